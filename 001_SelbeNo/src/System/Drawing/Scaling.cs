@@ -1,0 +1,26 @@
+using SelbeNo;
+
+namespace System.Drawing
+{
+    public static class Scaling
+    {
+        public static Point Scaled(this Point point)
+        {
+            // Casting truncates: X = 15 with a width factor of 1.5 gives 22, not 23.
+            return new Point((int)(point.X * GlobalInfo.gblDisplayFactor.Width), (int)(point.Y * GlobalInfo.gblDisplayFactor.Height));
+        }
+
+        public static Size Scaled(this Size size)
+        {
+            return new Size(
+                (int)(size.Width * GlobalInfo.gblDisplayFactor.Width),
+                (int)(size.Height * GlobalInfo.gblDisplayFactor.Height));
+        }
+
+        public static Font Scaled(this Font font)
+        {
+            // The result is always Regular, so bold or italic styles are dropped.
+            return new Font(font.Name, Convert.ToSingle(font.Size * (float)GlobalInfo.gblDisplayMultiplier), System.Drawing.FontStyle.Regular);
+        }
+    }
+}
