@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
-using gLabor;
 using System.IO;
 
 namespace SelbeNo

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using DataAccess;
 using System.Xml;
-using gcntlScreen;
 using SelbeNo.myControls;
 
 namespace SelbeNo

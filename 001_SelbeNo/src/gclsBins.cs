@@ -5,7 +5,6 @@ using System.Data.SqlServerCe;
 using System.Drawing;
 using System.Windows.Forms;
 
-using SelbeNo.Status;
 
 namespace SelbeNo
 {

@@ -7,8 +7,6 @@ namespace SelbeNo
 {
     public partial class gfrmItems : FormBase
     {
-        private enum LPBasis { None, Each, Carton }
-
         /// <summary>
         /// Closes the current pack. If the pack is already closed, or no pack details need asking
         /// for, onReturn runs right away; otherwise it runs only after the details form is

@@ -165,6 +165,7 @@ namespace SelbeNo
             Qty,
             StkQty,
             PopupInputs,
+            Item8 = PopupInputs,
             BinInput,
             LotInput,
             SerialInput,

@@ -222,23 +222,6 @@ namespace SelbeNo
 
 		private bool frmLoaded;
 
-		/// <summary>
-		/// FirstField is a placeholder, not a real field. SetFocus replaces it with the FirstField
-		/// member before choosing a control to focus.
-		/// </summary>
-		private enum eCurrentField
-		{
-			FirstField,
-			Stock,
-			Bin,
-			Lot,
-			Serial,
-			Qty,
-			/// <summary>
-			/// StkQty is the stocking-quantity entry and maps to tbStkQty.
-			/// </summary>
-			StkQty
-		}
 
 		private gcntlQuery cQuery;
 		private gclsInfo.eProgram lclProgram;

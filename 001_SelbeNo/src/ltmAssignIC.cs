@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using SelbeNo.R;
+using static SelbeNo.R;
 
 namespace SelbeNo
 {
