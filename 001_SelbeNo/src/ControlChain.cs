@@ -2563,7 +2563,7 @@ namespace SelbeNo
             {
                 if (tbSerial != null)
                 {
-                    tbSerial.Enabled = (GlobalInfo.StockLookup.Serials != gclsStockCodes.eYesNo.No) || bSerialsOptional;
+                    tbSerial.Enabled = (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None) || bSerialsOptional;
                 }
                 if (tbLot != null)
                 {
@@ -2691,7 +2691,7 @@ namespace SelbeNo
                 }
                 if (tbSerial != null)
                 {
-                    tbSerial.Enabled = (GlobalInfo.StockLookup.Serials != gclsStockCodes.eYesNo.No);
+                    tbSerial.Enabled = (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None);
                 }
                 if (tbLot != null)
                 {

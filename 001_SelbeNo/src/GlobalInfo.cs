@@ -16,6 +16,11 @@ namespace SelbeNo
 	{
 		#region System Globals
 		public const string gblRelease = "October 29, 2024";
+		/// <summary>
+		/// The program's version: the release date, then the assembly version in brackets, for example
+		/// "October 29, 2024 (3.0.5.0)". Callers read the text before "(" as the date.
+		/// </summary>
+		public static readonly string gblVersion = gblRelease + " (" + typeof(GlobalInfo).Assembly.GetName().Version + ")";
 		public const string gblCopyright = "Copyright (c) 2003-2024";
 
 		public const int GridRowBorderWidth = 15;
@@ -133,6 +138,10 @@ namespace SelbeNo
 		public static gclsInfo.eProgram gblProgram;
 		public static gclsInfo.eProgram gblDefault;
 		public static int gblCustom;
+		/// <summary>
+		/// The custom forms (clsFrmCustom takes form program - 1000).
+		/// </summary>
+		public static CustomForms gblCustomForms;
 		public static string gblSystemName = "Velnovia Handheld WMS";
 		public static string gblSystemNameLocal = gblSystemName;
 		public static bool gblDebug = false;

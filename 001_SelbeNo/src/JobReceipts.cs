@@ -427,7 +427,7 @@ namespace SelbeNo
         /// </summary>
         public bool Validate(ref string Item)
         {
-            if (GlobalInfo.Info.Key == gclsInfo.eKey.Numeric)
+            if (GlobalInfo.Info.JobKey.Key == gclsInfo.eKey.Numeric)
             {
                 if (!GlobalInfo.TryParseInt32(Item))
                 {

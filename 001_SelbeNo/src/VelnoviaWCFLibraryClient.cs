@@ -1,3 +1,6 @@
+using SelbeNo;
+using SelbeNo.VelnoviaWCFLibrary;
+
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
 public class VelnoviaWCFLibraryClient : SelbeNo.Microsoft.Tools.ServiceModel.CFClientBase<IVelnoviaWCFLibrary>, IVelnoviaWCFLibrary {

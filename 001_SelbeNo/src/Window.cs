@@ -527,17 +527,17 @@ namespace SelbeNo
                 foreach (Control @c in form.Controls)
                 {
                     // These composite controls are left unscaled here.
-                    if (c is Controls.gcntlBin ||
-                        c is Controls.gcntlID ||
-                        c is Controls.gcntlInfo ||
-                        c is Controls.gcntlInput ||
-                        c is Controls.gcntlLot ||
-                        c is Controls.gcntlMsg ||
-                        c is Controls.gcntlNumbers ||
-                        c is Controls.gcntlQty ||
-                        c is Controls.gcntlSerial ||
-                        c is Controls.gcntlVerify ||
-                        c is Controls.gcntlWeb
+                    if (c is gcntlBin ||
+                        c is gcntlID ||
+                        c is gcntlInfo ||
+                        c is gcntlInput ||
+                        c is gcntlLot ||
+                        c is gcntlMsg ||
+                        c is gcntlNumbers ||
+                        c is gcntlQty ||
+                        c is gcntlSerial ||
+                        c is gcntlVerify ||
+                        c is gcntlWeb
                         )     // Do Not Adjust
                         continue;
                     // Only the form's direct children are scaled, and each call multiplies again.

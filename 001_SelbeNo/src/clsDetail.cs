@@ -797,7 +797,7 @@ namespace SelbeNo
                 LotInView = iCount;
             }
 
-            if (GlobalInfo.Options.BinCapture == clsOptions.eCapture.No
+            if (GlobalInfo.Options.BinCapture == clsOptions.eCapture.DoNotAsk
               || GlobalInfo.Options.BinCapture == clsOptions.eCapture.AskOnce
               || GlobalInfo.Options.BinCapture == clsOptions.eCapture.Track)
             {
@@ -807,7 +807,7 @@ namespace SelbeNo
             }
 
             // Serial appears for any serial capture mode except No.
-            if (GlobalInfo.Options.SerialCapture != clsOptions.eCapture.No)
+            if (GlobalInfo.Options.SerialCapture != clsOptions.eSerials.No)
             {
                 sTemp = sTemp + ", Details.Serial";
                 iCount++;
@@ -816,8 +816,8 @@ namespace SelbeNo
 
             // The three scan columns are selected together. ScanInView points at TareScan, and
             // PackScan and StockScan follow it directly.
-            if (GlobalInfo.Info.ScanInterface != gclsInfo.eInterface.None
-              && GlobalInfo.Options.ScanInterface != clsOptions.eInterface.None)
+            if (GlobalInfo.Info.ScanInterface != gclsInfo.eScanInterface.None
+              && GlobalInfo.Options.ScanInterface != clsOptions.eScanInterface.eScanInterfaceNo)
             {
                 sTemp = sTemp + ", Details.TareScan, Details.PackScan, Details.StockScan";
                 ScanInView = iCount + 1;

@@ -66,6 +66,27 @@ namespace SelbeNo
             return true;
         }
 
+        /// <summary>
+        /// Success, Notice and EndPost mean the form's function went through (a notice is shown);
+        /// any other answer is shown as the post's error and the entry stays.
+        /// </summary>
+        private bool CheckScriptResponse(Post.ScriptActionResponse Response)
+        {
+            switch (Response)
+            {
+                case Post.ScriptActionResponse.Success:
+                    return true;
+                case Post.ScriptActionResponse.Notice:
+                case Post.ScriptActionResponse.EndPost:
+                    if (Post.ErrorMessage.Length > 0)
+                        Window.mBox(Post.ErrorMessage, lclForm.Title);
+                    return true;
+                default:
+                    Window.mBoxPostError(this, string.Empty, lclForm.Title);
+                    return false;
+            }
+        }
+
         internal override void frm_Activated(object sender, EventArgs e)
         {
             base.frm_Activated(sender, e);

@@ -405,7 +405,7 @@ namespace SelbeNo
 
             // A script response of EndPost stops the post here, clears the line fields and counts
             // as success, so nothing is sent to the ERP.
-            if (ScriptResponse == gclsPost.ScriptActionResponse.EndPost)
+            if (ScriptResponse == Post.ScriptActionResponse.EndPost)
             {
                 Clear(false);
                 return true;

@@ -198,7 +198,7 @@ namespace SelbeNo
 			// If the code is missing from the stock-take table, the user may add it with
 			// PerformSelectStockTake and the count is posted once more, but only if that add gave
 			// no error or warning.
-			if (bAddStock & Post.ErrorsFound)
+			if (bAddStock & Post.PostError)
 			{
 				if (Post.ErrorMessage.Contains("not in stock take table"))
 				if (MessageBoxF.Show(Post.ErrorMessage + GlobalInfo.CrLf + "Add stock code to stock take?", "Stock Take", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)

@@ -391,7 +391,7 @@ namespace SelbeNo
             {
                 if (!Post.PostError)
                 {
-                    string sTag = Post.GetTag("Line");
+                    string sTag = Post.GetXMLTagString("Line");
                     if (sTag.Length > 0)
                     {
                         Post.AlphaLine = sTag;

@@ -584,7 +584,7 @@ namespace SelbeNo
 
                 string Error = string.Empty;
                 if (sLotCFF.Length > 0 && GlobalInfo.StockLookup.Lots != gclsStockCodes.eLots.NotTraceable && sLotCFFInfo.Length == 0) { Error = "No lot information found on job"; }
-                else if (iPriorityCheck > 0 && iPriorityCheck > AskQuery.Priority) { Error = "Job below minimum priority"; }
+                else if (iPriorityCheck > 0 && iPriorityCheck > Job.AskQuery.Priority) { Error = "Job below minimum priority"; }
                 else if (Job.Status2 == "Unconfirmed" && !bAllowUnconfirmed) { Error = "Job is unconfirmed"; }
                 else if (Job.Status2 == "Complete" && !bAllowComplete) { Error = "Job is complete"; }
 
@@ -1397,7 +1397,7 @@ namespace SelbeNo
                 {
                     // For later operations, the quantity is what the previous operation finished,
                     // less its scrap. For example, 100 completed and 4 scrapped posts 96.
-                    Post.Quantity = AskQuery.LaborAlloc[Job.PreviousOp].QtyCompleted - AskQuery.LaborAlloc[Job.PreviousOp].QtyScrapped;
+                    Post.Quantity = Job.AskQuery.LaborAlloc[Job.PreviousOp].QtyCompleted - Job.AskQuery.LaborAlloc[Job.PreviousOp].QtyScrapped;
                 }
                 // A zero or negative carry-over quantity is rejected, because there is nothing to
                 // receive.
@@ -1722,7 +1722,7 @@ namespace SelbeNo
             // Waits up to about one second for the job utilities object before giving up.
             while (Job == null && i++ < 10) { Thread.Sleep(100); }
             if (Job == null) { return false; }
-            switch (Job.PerformAutoIssueBuild(Job.Scrap, AskQuery.QtyToMakeFactor))
+            switch (Job.PerformAutoIssueBuild(Job.Scrap, Job.AskQuery.QtyToMakeFactor))
             {
                 case clsJobUtilities.AutoIssueResponse.eError: return false;
                 // No material or nothing to issue still lets the receipt go ahead.
@@ -1766,7 +1766,7 @@ namespace SelbeNo
                     // instead of asking for details.
                     if (Job.AutoIssueLotsSerialsFlag == "Skip")
                     {
-                        if (l.ComponentInfo.Lots == gclsStockCodes.eLots.Traceable || l.ComponentInfo.Serials != gclsStockCodes.eSerials.NotSerialized)
+                        if (l.ComponentInfo.Lots == gclsStockCodes.eLots.Traceable || l.ComponentInfo.Serials != gclsStockCodes.eSerials.None)
                         {
                             RemoveNodes.Add(n);
                             l = new clsLSInfo();
@@ -1776,7 +1776,7 @@ namespace SelbeNo
 
                     // Components that need lots, serials or a bin open the lot form. Cancelling
                     // aborts the whole post before anything is issued.
-                    if (Job.AutoIssueAskBin || l.ComponentInfo.Lots == gclsStockCodes.eLots.Traceable || l.ComponentInfo.Serials != gclsStockCodes.eSerials.NotSerialized)
+                    if (Job.AutoIssueAskBin || l.ComponentInfo.Lots == gclsStockCodes.eLots.Traceable || l.ComponentInfo.Serials != gclsStockCodes.eSerials.None)
                     {
                         MyProject.Forms.frmLots.LSInfo = l;
                         MyProject.Forms.frmLots.ParentQty = decimal.One;

@@ -508,7 +508,7 @@ namespace SelbeNo
 		{
 			if (Post.PerformJobAllocation() && Post.ErrorMessage.Length == 0)
 			{
-				string sLine = Post.GetTag("Line");
+				string sLine = Post.GetXMLTagString("Line");
 				if (sLine.Length > 0)
 				{
 					Post.AlphaLine = sLine;

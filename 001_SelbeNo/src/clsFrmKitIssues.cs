@@ -146,7 +146,7 @@ namespace SelbeNo
 				{
 					// The quantity is what the previous operation completed minus what it
 					// scrapped. For example, 50 completed with 3 scrapped gives 47.
-					Post.Quantity = AskQuery.LaborAlloc[Job.PreviousOp].QtyCompleted - AskQuery.LaborAlloc[Job.PreviousOp].QtyScrapped;
+					Post.Quantity = Job.AskQuery.LaborAlloc[Job.PreviousOp].QtyCompleted - Job.AskQuery.LaborAlloc[Job.PreviousOp].QtyScrapped;
 				}
 				if (Post.Quantity <= 0m)
 				{

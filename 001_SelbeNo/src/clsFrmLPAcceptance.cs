@@ -583,7 +583,7 @@ namespace SelbeNo
                     // The allocation returns the line that was created. The issue is then retried
                     // against that line for the real mill quantity, not the padded allocation
                     // quantity.
-                    string Lot = Post.GetTag("Line");
+                    string Lot = Post.GetXMLTagString("Line");
                     if (Lot.Length > 0)
                     {
                         Post.AlphaLine = Lot;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using SelbeNo.Common;
 using SelbeNo.myControls;
 
 namespace SelbeNo
@@ -130,7 +129,7 @@ namespace SelbeNo
             // are skipped and stock goes on the pallet.
             if (iCtnQty > 0)
             {
-                gFrm.Items.Add(new gfrmInputManyItem("Carton LP", false, CtnPlate, clsCommon.eFieldType.Plate, delegate (string inputString)
+                gFrm.Items.Add(new gfrmInputManyItem("Carton LP", false, CtnPlate, eFieldType.Plate, delegate (string inputString)
                 {
                     CtnPlate = inputString;
 
@@ -159,7 +158,7 @@ namespace SelbeNo
             }
 
             // The pallet prompt starts with CtnPlate, which RequestLP leaves empty.
-            gFrm.Items.Add(new gfrmInputManyItem("Pallet LP", false, CtnPlate, clsCommon.eFieldType.Plate, delegate (string inputString)
+            gFrm.Items.Add(new gfrmInputManyItem("Pallet LP", false, CtnPlate, eFieldType.Plate, delegate (string inputString)
             {
                 PltPlate = inputString;
                 if (AddPlateToPlate())
@@ -238,14 +237,14 @@ namespace SelbeNo
                 return;
             }
 
-            tbLP = cChain.CreateTB(clsCommon.eFieldType.Other, "LP", "Plate : ", 150);
+            tbLP = cChain.CreateTB(eFieldType.Other, "LP", "Plate : ", 150);
             bu = cChain.CreateStockCode();
             bu.Enabled = false;
 
-            tbCustom1 = cChain.CreateTB(clsCommon.eFieldType.Other, "Custom1", "Carton Config", 100);
+            tbCustom1 = cChain.CreateTB(eFieldType.Other, "Custom1", "Carton Config", 100);
             tbCustom1.Enabled = false;
 
-            tbCustom2 = cChain.CreateTB(clsCommon.eFieldType.Other, "Custom2", "Pallet Config", 100);
+            tbCustom2 = cChain.CreateTB(eFieldType.Other, "Custom2", "Pallet Config", 100);
             tbCustom2.Enabled = false;
 
             Input.Accepted += Input_Accepted;

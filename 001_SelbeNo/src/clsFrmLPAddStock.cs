@@ -126,7 +126,7 @@ namespace SelbeNo
 				return;
 			}
 
-			SetLabelFlagandCode(LabelFlag: eLabelFlag.NotRequired);
+			SetLabelFlagandCode(eLabelFlag.NotRequired);
 
 			sDefaultContainer = GlobalInfo.Info.FindInfoString("Container", string.Empty, EProgram);
 			if (string.IsNullOrEmpty(sDefaultContainer)) {
@@ -843,7 +843,7 @@ namespace SelbeNo
 
 			//********
 			//Contents
-			if (bLPInUse && GlobalInfo.StockLookup.LPRequired == gclsInfo.eStockLP.Forbidden) {
+			if (bLPInUse && GlobalInfo.StockLookup.LPRequired == gclsStockCodes.eYesNo.No) {
 				Window.mBoxError("Stock code is not license plated!");
 				ChainAddToPost = false;
 				return;

@@ -194,7 +194,7 @@ namespace SelbeNo
             // serial.
             while (i < AskQuery.LineDetails.Count && i != -1)
             {
-                AskQueryClass.PlateLineDetail detail = AskQuery.LineDetails[i];
+                AskQueryClass.LineDetail detail = AskQuery.LineDetails[i];
                 if (detail.StockCode == bu.Trimmed)
                 {
                     if (bDefaultQtyToLP)

@@ -47,7 +47,7 @@ namespace SelbeNo
             tbLP = cChain.CreateTB(eFieldType.Plate, "LP", "Plate to Merge:");
             cChain.MoveAfterDirectScan = true;
 
-            if (LabelFlag != DirectForm.eLabelFlag.NotPrinted)
+            if (LabelFlag != DirectForm.eLabelFlag.NotRequired)
             {
                 this.cbReprint = cChain.CreateCB("Reprint", "Reprint Label?");
             }

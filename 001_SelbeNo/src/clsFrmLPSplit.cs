@@ -221,7 +221,7 @@ namespace SelbeNo
             {
                 if (item.StockCode == sStk)
                 {
-                    if (GlobalInfo.StockLookup.Serials == ProgramControl.TrackingType.None || item.Serial == sSerial)
+                    if (GlobalInfo.StockLookup.Serials == gclsStockCodes.eSerials.None || item.Serial == sSerial)
                     {
                         if (string.IsNullOrEmpty(sLot))
                             sLot = item.Lot;

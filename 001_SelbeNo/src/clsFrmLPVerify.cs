@@ -184,7 +184,7 @@ namespace SelbeNo
             Post.Quantity = tbQuantity.Quantity - Quantity;
             if (GlobalInfo.StockLookup.Lots == gclsStockCodes.eLots.Traceable)
             { Post.Lot = Lot; }
-            if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.NoSerials)
+            if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None)
             { Post.Serial = Serial; }
 
             Post.PerformINVTMA();

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using SelbeNo.myControls;
-using SelbeNo.Common;
 
 namespace SelbeNo
 {
@@ -181,23 +180,23 @@ namespace SelbeNo
             cChain.CheckSerialOverride = false;
 
             if (bAskStockCode) { bu = cChain.CreateStockCode(); }
-            if (bAskJob) { tbJob = cChain.CreateTB(clsCommon.eFieldType.Job); }
-            if (bAskPO) { tbPO = cChain.CreateTB(clsCommon.eFieldType.PO); }
-            if (bAskWhse) { tbWhse = cChain.CreateTB(clsCommon.eFieldType.Warehouse); }
+            if (bAskJob) { tbJob = cChain.CreateTB(eFieldType.Job); }
+            if (bAskPO) { tbPO = cChain.CreateTB(eFieldType.PO); }
+            if (bAskWhse) { tbWhse = cChain.CreateTB(eFieldType.Warehouse); }
             // The bin field also needs bins enabled globally; with bins off it is never created
             // even when AskBin allows it.
-            if (bAskBin && GlobalInfo.Info.Bins) { tbBin = cChain.CreateTB(clsCommon.eFieldType.Bin); }
-            if (bAskLot) { tbLot = cChain.CreateTB(clsCommon.eFieldType.Lot); }
-            if (bAskSerial) { tbSerial = cChain.CreateTB(clsCommon.eFieldType.Serial); }
-            if (bAskPlate) { tbPlate = cChain.CreateTB(clsCommon.eFieldType.Plate); }
-            if (bAskShipment) { tbShipment = cChain.CreateTB(clsCommon.eFieldType.Shipment); }
-            if (bAskTare) { tbTare = cChain.CreateTB(clsCommon.eFieldType.Other, "Tare", "Tare"); }
-            if (bAskPack) { tbPack = cChain.CreateTB(clsCommon.eFieldType.Other, "Pack", "Pack"); }
+            if (bAskBin && GlobalInfo.Info.Bins) { tbBin = cChain.CreateTB(eFieldType.Bin); }
+            if (bAskLot) { tbLot = cChain.CreateTB(eFieldType.Lot); }
+            if (bAskSerial) { tbSerial = cChain.CreateTB(eFieldType.Serial); }
+            if (bAskPlate) { tbPlate = cChain.CreateTB(eFieldType.Plate); }
+            if (bAskShipment) { tbShipment = cChain.CreateTB(eFieldType.Shipment); }
+            if (bAskTare) { tbTare = cChain.CreateTB(eFieldType.Other, "Tare", "Tare"); }
+            if (bAskPack) { tbPack = cChain.CreateTB(eFieldType.Other, "Pack", "Pack"); }
             if (bAskQty) { tbQuantity = cChain.CreateQty(); }
-            if (bAskCode) { tbLabelCode = cChain.CreateTB(clsCommon.eFieldType.Other, "LabelCode", "Label"); }
-            if (bAskExtra) { tbExtra1 = cChain.CreateTB(clsCommon.eFieldType.Other, "Extra1", sExtraDesc); }
-            if (bAskDate) { tbDate = cChain.CreateTB(clsCommon.eFieldType.Other, "Date", sDateDesc); }
-            if (bAskLabelQty) { tbLabelQty = cChain.CreateTB(clsCommon.eFieldType.Other, "LabelQty", "Label Qty"); }
+            if (bAskCode) { tbLabelCode = cChain.CreateTB(eFieldType.Other, "LabelCode", "Label"); }
+            if (bAskExtra) { tbExtra1 = cChain.CreateTB(eFieldType.Other, "Extra1", sExtraDesc); }
+            if (bAskDate) { tbDate = cChain.CreateTB(eFieldType.Other, "Date", sDateDesc); }
+            if (bAskLabelQty) { tbLabelQty = cChain.CreateTB(eFieldType.Other, "LabelQty", "Label Qty"); }
 
             this.Controls.Add(cChain.AddButtons());
 

@@ -361,7 +361,7 @@ namespace SelbeNo
             lblQty.TextAlign = ContentAlignment.TopCenter;
             lblQty.Top = Window.Below(lblMsg);
 
-            tbInput = cChain.CreateTB(Common.clsCommon.eFieldType.Other, "tbInput", "");
+            tbInput = cChain.CreateTB(eFieldType.Other, "tbInput", "");
             tbQty = cChain.CreateQty();
 
             cChain.MainPanel.Top = Window.Below(lblQty);

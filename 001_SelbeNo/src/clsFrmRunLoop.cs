@@ -190,7 +190,7 @@ namespace SelbeNo
 
 			// =======================================================================================================
 			// Check for required employee
-			if (GlobalInfo.Info.EmployeeCheck != gclsInfo.eCheck.eNone && AskedEmployee == false)
+			if (GlobalInfo.Info.EmployeeCheck != gclsInfo.eEmployeeCheck.eNone && AskedEmployee == false)
 			{
 				// Cancelling the employee prompt ends the run loop and exits the system.
 				if (MyProject.Forms.frmEmployee.ShowDialog() == DialogResult.Cancel)

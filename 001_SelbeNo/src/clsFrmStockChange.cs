@@ -26,7 +26,7 @@ namespace SelbeNo
 
         internal override void Clear(bool ClearAll)
         {
-            this.Post.Clear();
+            Post.Clear();
 
             this.ClearTB(this.tbSerial);
             this.ClearTB(this.tbOldStock);
@@ -58,7 +58,7 @@ namespace SelbeNo
 
         public override bool PerformPost()
         {
-            this.Post.Clear();
+            Post.Clear();
             // Checks the new code first without a message so its serial setting is loaded into
             // StockLookup before the old code replaces it.
             if (!gmdlChecks.CheckStk(this.tbNewStock, false)) return false;
@@ -90,7 +90,7 @@ namespace SelbeNo
 
             // CheckQty accepts the field, but zero and negatives are rejected here because the
             // sign is flipped to make the issue.
-            if (this.Post.Quantity < 1)
+            if (Post.Quantity < 1)
             {
                 Window.mBoxError("Invalid Quantity", "Validation");
                 this.tbQuantity.Focus();
@@ -106,7 +106,7 @@ namespace SelbeNo
 
             // Validate mandatory
             if ((this.sBinOption.StartsWith("C"))
-                && string.IsNullOrEmpty(this.Post.Bin))
+                && string.IsNullOrEmpty(Post.Bin))
             {
                 Window.mBoxError("No current bin informaton found!", "Validation");
                 return false;
@@ -119,7 +119,7 @@ namespace SelbeNo
 
             // With a "D" bin option the configured default replaces whatever bin was read from the
             // current stock.
-            if (this.sBinOption.StartsWith("D")) this.Post.Bin = this.sBinDefault;
+            if (this.sBinOption.StartsWith("D")) Post.Bin = this.sBinDefault;
 
 
             // Lot
@@ -127,7 +127,7 @@ namespace SelbeNo
 
             // Validate destination
             if (!gmdlChecks.CheckDestinationWH(this.tbNewWhse)) return false;
-            if (!gmdlChecks.CheckDestinationBin(this.tbNewBin, this.Post.DestinationWarehouse)) return false;
+            if (!gmdlChecks.CheckDestinationBin(this.tbNewBin, Post.DestinationWarehouse)) return false;
 
             if (!gmdlChecks.CheckRef(this.bv)) return false;
             if (!gmdlChecks.CheckNote(this.tbNote)) return false;
@@ -137,7 +137,7 @@ namespace SelbeNo
             // The whole quantity is attached to the one scanned serial.
             if (!string.IsNullOrEmpty(this.tbSerial.Text))
             {
-                this.Post.AddSerial(this.tbSerial.Text, this.Post.Quantity);
+                Post.AddSerial(this.tbSerial.Text, Post.Quantity);
             }
 
             // Check new warehouse, is stock code stocked there?
@@ -156,24 +156,24 @@ namespace SelbeNo
             // Querying bucket for new code
             if (this.bQueryBucket)
             {
-                this.Post.PerformBucketQuery();
+                Post.PerformBucketQuery();
                 if (Window.mBoxPostError()) return false;
             }
 
             // Isssue from
-            this.Post.Quantity = -this.Post.Quantity;
+            Post.Quantity = -Post.Quantity;
             // The quantity is negated so this INVTMA call issues from the old code; it is negated
             // back before the receipt, so both postings use the same magnitude.
-            if (!this.Post.PerformINVTMA()) return false;
+            if (!Post.PerformINVTMA()) return false;
             if (Window.mBoxPostError()) return false;
 
             // Receipt to
-            this.Post.Quantity = -this.Post.Quantity;
+            Post.Quantity = -Post.Quantity;
             // The serial-tracked case sends an extra EDIGSP posting; it tests the setting left in
             // StockLookup, which matched the new code's setting.
-            if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.NoSerials)
+            if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None)
             {
-                if (!this.Post.PerformEDIGSP()) return false;
+                if (!Post.PerformEDIGSP()) return false;
             }
             if (Window.mBoxPostError()) return false;
 
@@ -183,23 +183,23 @@ namespace SelbeNo
             // Either a receipt or an ISS
             if (this.bAskWhBin)
             {
-                this.Post.Warehouse = this.Post.DestinationWarehouse;
-                this.Post.Bin = this.Post.DestinationBin;
+                Post.Warehouse = Post.DestinationWarehouse;
+                Post.Bin = Post.DestinationBin;
             }
 
             // Appends the old code to a non-empty note so the receipt records where the stock came
             // from.
-            if (!string.IsNullOrEmpty(this.Post.Notation)) this.Post.Notation = this.Post.Notation + " - " + this.tbOldStock.Text;
+            if (!string.IsNullOrEmpty(Post.Notation)) Post.Notation = Post.Notation + " - " + this.tbOldStock.Text;
 
             // ReceiptType starting with "A" posts the receiving side as an adjustment, otherwise
             // as a receipt.
             if (this.sReceiptType.StartsWith("A"))
             {
-                if (!this.Post.PerformINVTMA()) return false;
+                if (!Post.PerformINVTMA()) return false;
             }
             else
             {
-                if (!this.Post.PerformReceipt()) return false;
+                if (!Post.PerformReceipt()) return false;
             }
 
             // On a post error the fields are kept for correction; on success only the item fields
@@ -223,7 +223,7 @@ namespace SelbeNo
         {
             // Query to see if stock code is stocked in warehouse
             GlobalInfo.gblMessage.ShowMessage("Checking StockCode/Warehouse");
-            string q = GlobalInfo.SYSPRO.Query("INVQRY", AskQuery.STKQuery(this.tbNewStock.Text, this.Post.Warehouse).XMLString);
+            string q = GlobalInfo.SYSPRO.Query("INVQRY", AskQuery.STKQuery(this.tbNewStock.Text, Post.Warehouse).XMLString);
             if (Window.mBoxCommError()) return false;
 
             // Does stockcode exist in warehouse?
@@ -251,7 +251,7 @@ namespace SelbeNo
             // Query current bin
             GlobalInfo.gblMessage.ShowMessage("Checking current bin");
             AskQuery.IncludeBins = true;
-            string q = GlobalInfo.SYSPRO.Query("INVQRY", AskQuery.STKQuery(this.tbOldStock.Text, this.Post.Warehouse).XMLString);
+            string q = GlobalInfo.SYSPRO.Query("INVQRY", AskQuery.STKQuery(this.tbOldStock.Text, Post.Warehouse).XMLString);
             if (Window.mBoxCommError()) return false;
             if (string.IsNullOrEmpty(q)) return false;
 
@@ -271,14 +271,14 @@ namespace SelbeNo
             // check decides.
             if (xNodeList.Count == 1)
             {
-                this.Post.Bin = xNodeList.Item(0).InnerText;
+                Post.Bin = xNodeList.Item(0).InnerText;
             }
 
             // Store
             xNodeList = xDoc.GetElementsByTagName("Current");
             // Assumes the reply holds a Current element with a decimal value; if it is missing or
             // not numeric this throws rather than returning false.
-            this.Post.Cost = decimal.Parse(xNodeList.Item(0).InnerText);
+            Post.Cost = decimal.Parse(xNodeList.Item(0).InnerText);
             return true;
         }
 
@@ -294,8 +294,8 @@ namespace SelbeNo
             this.bQueryBucket = GlobalInfo.Info.IsYes("QueryBucket", string.Empty, this.EProgram);
 
             // ADD controls
-            if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) this.tbSerial = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Serial);
-            this.bt = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Warehouse);
+            if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) this.tbSerial = this.cChain.CreateTB(eFieldType.Serial);
+            this.bt = this.cChain.CreateTB(eFieldType.Warehouse);
             this.cChain.AddLastButton(this.bt.Parent);
             this.tbOldStock = this.cChain.CreateStockCode(string.Empty, "Old Code");
             this.tbQuantity = this.cChain.CreateQty();
@@ -305,22 +305,22 @@ namespace SelbeNo
                 && (!this.sBinOption.StartsWith("D"))
                 && (!this.sBinOption.StartsWith("C")))
             {
-                this.tbBin = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Bin);
+                this.tbBin = this.cChain.CreateTB(eFieldType.Bin);
             }
             this.tbNewStock = this.cChain.CreateStockCode("tbNewStock", "New Code");
             // After a serial lookup, focus moves on to the new code.
             this.cChain.AfterSerialLookup = this.tbNewStock;
 
-            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial) this.tbSerial = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Serial);
+            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial) this.tbSerial = this.cChain.CreateTB(eFieldType.Serial);
 
-            this.tbLot = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Lot);
+            this.tbLot = this.cChain.CreateTB(eFieldType.Lot);
             if (this.bAskWhBin)
             {
-                this.tbNewWhse = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Warehouse, "NewWhse", "New Warehouse");
-                this.tbNewBin = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Bin, "NewBin", "New Bin");
+                this.tbNewWhse = this.cChain.CreateTB(eFieldType.Warehouse, "NewWhse", "New Warehouse");
+                this.tbNewBin = this.cChain.CreateTB(eFieldType.Bin, "NewBin", "New Bin");
             }
-            this.bv = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Reference);
-            this.tbNote = this.cChain.CreateTB(SelbeNo.myControls.myTextbox.eFieldType.Notation);
+            this.bv = this.cChain.CreateTB(eFieldType.Reference);
+            this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
 
             // continue add form
             this.Controls.Add(this.cChain.AddButtons());

@@ -69,12 +69,12 @@ namespace SelbeNo {
             if (this.tbBin != null) {
                 this.tbBin.Clear();
                 this.tbBin.Enabled = true;
-                this.Window.SetFieldBkgrd((Control)this.tbBin);
+                Window.SetFieldBkgrd((Control)this.tbBin);
             }
             if (this.tbToBin != null) {
                 this.tbToBin.Clear();
                 this.tbToBin.Enabled = this.bToBinEnabled;
-                this.Window.SetFieldBkgrd((Control)this.tbToBin);
+                Window.SetFieldBkgrd((Control)this.tbToBin);
             }
             if (this.tbSerial != null)
                 this.tbSerial.Clear();
@@ -143,15 +143,15 @@ namespace SelbeNo {
         }
 
         private bool CheckGITReference() {
-            this.GlobalInfo.gblMessage.Message = "Checking GIT Reference";
-            this.GlobalInfo.gblMessage.ShowMessage();
+            GlobalInfo.gblMessage.Message = "Checking GIT Reference";
+            GlobalInfo.gblMessage.ShowMessage();
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.Append("<?xml version=\"1.0\" encoding=\"Windows-1252\"?>");
             stringBuilder.Append("<Query>");
             stringBuilder.Append("<Key>");
             // The reference is added to the XML as it stands, with no escaping. Source and target
             // warehouse are sent empty, so the query matches on the reference alone.
-            stringBuilder.Append("<GtrReference>" + this.Post.Reference + "</GtrReference>");
+            stringBuilder.Append("<GtrReference>" + Post.Reference + "</GtrReference>");
             stringBuilder.Append("<SourceWarehouse></SourceWarehouse>");
             stringBuilder.Append("<TargetWarehouse></TargetWarehouse>");
             stringBuilder.Append("</Key>");
@@ -167,8 +167,8 @@ namespace SelbeNo {
             stringBuilder.Append("<XslStylesheet/>");
             stringBuilder.Append("</Option>");
             stringBuilder.Append("</Query>");
-            string str = this.GlobalInfo.SYSPRO.Query("INVQGT", stringBuilder.ToString());
-            this.GlobalInfo.gblMessage.HideMessage();
+            string str = GlobalInfo.SYSPRO.Query("INVQGT", stringBuilder.ToString());
+            GlobalInfo.gblMessage.HideMessage();
             // The business system answers with an XML document even when nothing matches. A reply
             // shorter than 300 characters is taken to hold no transfer, so the reference is free.
             // Any longer reply means the GIT reference is already used and the post is refused.
@@ -180,41 +180,41 @@ namespace SelbeNo {
         }
 
         public override bool PerformPost() {
-            this.Post.Clear();
-            this.Post.RealTimeGL = this.bRealTime;
-            this.Post.WhseTransferType = this.TransferType;
+            Post.Clear();
+            Post.RealTimeGL = this.bRealTime;
+            Post.WhseTransferType = this.TransferType;
             if (this.bWhseFlag)
-                this.Post.Warehouse = this.sDefaultWhse;
-            else if (!this.gmdlChecks.CheckWH(this.bt))
+                Post.Warehouse = this.sDefaultWhse;
+            else if (!gmdlChecks.CheckWH(this.bt))
                 return false;
-            if (!this.gmdlChecks.CheckStk((TextBox)this.bu))
+            if (!gmdlChecks.CheckStk((TextBox)this.bu))
                 return false;
-            if (!this.gmdlChecks.CheckQty(this.tbQuantity.Multiplier, (TextBox)this.tbQuantity))
+            if (!gmdlChecks.CheckQty(this.tbQuantity.Multiplier, (TextBox)this.tbQuantity))
                 return false;
-            if (!this.gmdlChecks.CheckBin((TextBox)this.tbBin))
+            if (!gmdlChecks.CheckBin((TextBox)this.tbBin))
                 return false;
-            if (!this.gmdlChecks.CheckLot((TextBox)this.tbLot))
+            if (!gmdlChecks.CheckLot((TextBox)this.tbLot))
                 return false;
             if (this.tbSerial.NotEmpty) {
-                this.Post.AddSerial(this.tbSerial.Text, this.Post.Quantity);
+                Post.AddSerial(this.tbSerial.Text, Post.Quantity);
             }
-            if (!this.gmdlChecks.CheckRevRel(this.tbRev, this.tbRel))
+            if (!gmdlChecks.CheckRevRel(this.tbRev, this.tbRel))
                 return false;
             if ((TransferType != gclsInfo.eWhseTransfer.eOutND && TransferType != gclsInfo.eWhseTransfer.eIn)) {
                 if (this.bToWhseFlag)
-                    this.Post.DestinationWarehouse = this.sDefaultToWhse;
-                else if (!this.gmdlChecks.CheckDestinationWH(this.tbToWhse))
+                    Post.DestinationWarehouse = this.sDefaultToWhse;
+                else if (!gmdlChecks.CheckDestinationWH(this.tbToWhse))
                     return false;
             }
-            if ((TransferType == gclsInfo.eWhseTransfer.eImmediate || TransferType == gclsInfo.eWhseTransfer.eIn) && !this.gmdlChecks.CheckDestinationBin(this.tbToBin, this.Post.DestinationWarehouse))
+            if ((TransferType == gclsInfo.eWhseTransfer.eImmediate || TransferType == gclsInfo.eWhseTransfer.eIn) && !gmdlChecks.CheckDestinationBin(this.tbToBin, Post.DestinationWarehouse))
                 return false;
-            if (!this.gmdlChecks.CheckRef(this.bv))
+            if (!gmdlChecks.CheckRef(this.bv))
                 return false;
             // The GIT reference check applies only to Out transfers, only when CheckGITRef is on,
             // and only when a reference was entered. An empty reference skips the query.
-            if (this.TransferType == gclsInfo.eWhseTransfer.eOut && this.bCheckGITRef && this.Post.Reference.Length > 0 && !this.CheckGITReference())
+            if (this.TransferType == gclsInfo.eWhseTransfer.eOut && this.bCheckGITRef && Post.Reference.Length > 0 && !this.CheckGITReference())
                 return false;
-            if (!this.gmdlChecks.CheckNote(this.tbNote))
+            if (!gmdlChecks.CheckNote(this.tbNote))
                 return false;
             if (TransferType != gclsInfo.eWhseTransfer.eIn && TransferType != gclsInfo.eWhseTransfer.eOutND) {
                 // Route checks run only for Out and Immediate, because In and Out without
@@ -222,7 +222,7 @@ namespace SelbeNo {
                 // keeps the expense box as the user left it.
                 if (this.CheckTransfers(false))
                     return false;
-                if (this.GlobalInfo.WhseTransfers.Msg.Length > 0) {
+                if (GlobalInfo.WhseTransfers.Msg.Length > 0) {
                     if (this.CheckMessage())
                         return false;
                     // A routing message that the user accepted is not posted on the same scan: the
@@ -234,7 +234,7 @@ namespace SelbeNo {
                     }
                 }
             }
-            if (this.Post.RunTest(this.bv, this.tbNote))
+            if (Post.RunTest(this.bv, this.tbNote))
                 return false;
             if (!this.PostVerify())
                 return false;
@@ -247,19 +247,19 @@ namespace SelbeNo {
             // GtrReference is asked for before the transfer so the system puts it in the reply.
             // Without this the message after posting never appears.
             if (this.bDisplayGIT)
-                this.Post.AddReturn("GtrReference");
-            this.Post.PerformWhseTransfer();
-            if (this.Window.mBoxPostError()) {
+                Post.AddReturn("GtrReference");
+            Post.PerformWhseTransfer();
+            if (Window.mBoxPostError()) {
                 this.cChain.SetFirstFocus();
                 return false;
             }
-            string returnValue = this.Post.GetReturnValue("GtrReference");
+            string returnValue = Post.GetReturnValue("GtrReference");
             if (!string.IsNullOrEmpty(returnValue))
-                this.Window.mBox("GIT Reference : " + returnValue);
+                Window.mBox("GIT Reference : " + returnValue);
             // The bin is cleared before the serial location is updated. Otherwise the serial is
             // placed in the source bin and not where the stock went.
-            this.Post.Bin = string.Empty;
-            this.gmdlBins.UpdateSerialLocation();
+            Post.Bin = string.Empty;
+            gmdlBins.UpdateSerialLocation();
             // Expensing runs only for Immediate transfers. This check matters because the expense
             // box can still be ticked when the type changes without a clear.
             if (this.cbExpense != null && this.cbExpense.Checked && this.TransferType == gclsInfo.eWhseTransfer.eImmediate)
@@ -276,31 +276,31 @@ namespace SelbeNo {
         /// </summary>
         private bool ExpenseAfterTransfer() {
             bool flag = false;
-            if (!this.gmdlChecks.CheckWH(this.tbToWhse))
+            if (!gmdlChecks.CheckWH(this.tbToWhse))
                 return flag;
-            if (!this.gmdlChecks.CheckBin((TextBox)this.tbToBin))
+            if (!gmdlChecks.CheckBin((TextBox)this.tbToBin))
                 return flag;
-            this.Post.PerformINVTME();
+            Post.PerformINVTME();
             return true;
         }
 
         private void frm_Load(object sender, EventArgs e) {
             if (!this.StartLoad())
                 return;
-            this.sDefaultWhse = this.GlobalInfo.Info.FindInfoString("DefaultWhse", string.Empty, this.EProgram);
-            this.bWhseFlag = this.GlobalInfo.Info.IsValue("Restrict", "WhseFlag", string.Empty, this.EProgram);
-            this.sDefaultToWhse = this.GlobalInfo.Info.FindInfoString("DefaultToWhse", string.Empty, this.EProgram);
-            this.bToWhseFlag = this.GlobalInfo.Info.IsValue("Restrict", "ToWhseFlag", string.Empty, this.EProgram);
-            this.bRealTime = this.GlobalInfo.Info.IsYes("RealTimeInv");
-            this.bCheckGITRef = this.GlobalInfo.Info.IsYes("CheckGITRef", string.Empty, this.GlobalInfo.gblProgram);
-            this.bDisplayGIT = this.GlobalInfo.Info.IsYes("DisplayGIT", string.Empty, this.GlobalInfo.gblProgram);
-            this.bDisplayDefault = this.GlobalInfo.Info.IsYes("DisplayDefault", string.Empty, this.GlobalInfo.gblProgram);
-            this.sReportCode = this.GlobalInfo.Info.FindInfoString("ReportCode", string.Empty, this.EProgram);
-            this.allowOut = this.GlobalInfo.Info.ModuleAllowed(23) || this.GlobalInfo.Info.ModuleAllowed(6);
-            this.allowImmediate = this.GlobalInfo.Info.ModuleAllowed(24) || this.GlobalInfo.Info.ModuleAllowed(6);
-            this.allowOutND = this.GlobalInfo.Info.ModuleAllowed(25) || this.GlobalInfo.Info.ModuleAllowed(6);
+            this.sDefaultWhse = GlobalInfo.Info.FindInfoString("DefaultWhse", string.Empty, this.EProgram);
+            this.bWhseFlag = GlobalInfo.Info.IsValue("Restrict", "WhseFlag", string.Empty, this.EProgram);
+            this.sDefaultToWhse = GlobalInfo.Info.FindInfoString("DefaultToWhse", string.Empty, this.EProgram);
+            this.bToWhseFlag = GlobalInfo.Info.IsValue("Restrict", "ToWhseFlag", string.Empty, this.EProgram);
+            this.bRealTime = GlobalInfo.Info.IsYes("RealTimeInv");
+            this.bCheckGITRef = GlobalInfo.Info.IsYes("CheckGITRef", string.Empty, GlobalInfo.gblProgram);
+            this.bDisplayGIT = GlobalInfo.Info.IsYes("DisplayGIT", string.Empty, GlobalInfo.gblProgram);
+            this.bDisplayDefault = GlobalInfo.Info.IsYes("DisplayDefault", string.Empty, GlobalInfo.gblProgram);
+            this.sReportCode = GlobalInfo.Info.FindInfoString("ReportCode", string.Empty, this.EProgram);
+            this.allowOut = GlobalInfo.Info.Authorized(23) || GlobalInfo.Info.Authorized(6);
+            this.allowImmediate = GlobalInfo.Info.Authorized(24) || GlobalInfo.Info.Authorized(6);
+            this.allowOutND = GlobalInfo.Info.Authorized(25) || GlobalInfo.Info.Authorized(6);
             // In transfers are never offered when GIT is on, even if the module allows them.
-            this.allowIn = (this.GlobalInfo.Info.ModuleAllowed(26) || this.GlobalInfo.Info.ModuleAllowed(6)) && !this.GlobalInfo.Info.GIT;
+            this.allowIn = (GlobalInfo.Info.Authorized(26) || GlobalInfo.Info.Authorized(6)) && !GlobalInfo.Info.GIT;
             // The count of allowed types decides whether radio buttons are made. With one type or
             // none there are no buttons, and Clear never selects one.
             this.allowed = 0;
@@ -312,7 +312,7 @@ namespace SelbeNo {
                 ++this.allowed;
             if (this.allowIn)
                 ++this.allowed;
-            this.TransferType = this.GlobalInfo.Info.TransferMethod;
+            this.TransferType = GlobalInfo.Info.TransferMethod;
             bool flag = false;
             switch (this.TransferType) {
                 case gclsInfo.eWhseTransfer.eOut:
@@ -354,7 +354,7 @@ namespace SelbeNo {
                     this.rbWhseIn.CheckedChanged += new EventHandler(this.rbWhseIn_CheckedChanged);
                 }
             }
-            if (this.GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) {
+            if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) {
                 this.tbSerial = this.cChain.CreateTB(eFieldType.Serial);
                 if (this.bWhseFlag)
                     this.cChain.AddLastButton((Panel)this.tbSerial.Parent);
@@ -365,14 +365,14 @@ namespace SelbeNo {
                 this.bt.LostFocus += new EventHandler(this.tbWh_LostFocus);
             }
             this.bu = this.cChain.CreateStockCode();
-            if (this.bWhseFlag && this.GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eNone)
+            if (this.bWhseFlag && GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eNone)
                 this.cChain.AddLastButton((Panel)this.bu.Parent);
             this.tbQuantity = this.cChain.CreateQty();
             this.bu.Qty = this.tbQuantity;
             this.cChain.DirectBinCode = false;
-            if (this.GlobalInfo.Info.Bins)
+            if (GlobalInfo.Info.Bins)
                 this.tbBin = this.cChain.CreateTB(eFieldType.Bin);
-            if (this.GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial)
+            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial)
                 this.tbSerial = this.cChain.CreateTB(eFieldType.Serial);
             this.tbLot = this.cChain.CreateTB(eFieldType.Lot);
             this.cChain.AddRevRel(ref this.tbRev, ref this.tbRel);
@@ -380,30 +380,30 @@ namespace SelbeNo {
                 this.tbToWhse = this.cChain.CreateTB(eFieldType.Warehouse, "ToWhse", "To Whse:");
                 this.tbToWhse.LostFocus += new EventHandler(this.tbToWh_LostFocus);
             }
-            if (this.GlobalInfo.Info.Bins)
+            if (GlobalInfo.Info.Bins)
                 this.tbToBin = this.cChain.CreateTB(eFieldType.Bin, "ToBin", "To Bin:");
             this.bv = this.cChain.CreateTB(eFieldType.Reference);
             this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
-            if (this.GlobalInfo.Info.FindInfoString("Expense", string.Empty, this.GlobalInfo.gblProgram) == "Allow") {
+            if (GlobalInfo.Info.FindInfoString("Expense", string.Empty, GlobalInfo.gblProgram) == "Allow") {
                 this.cbExpense = this.cChain.CreateCB("Expense", "Expense after transfer");
                 this.cbExpense.Checked = false;
             }
             if (!string.IsNullOrEmpty(this.sReportCode))
                 this.btnReport = this.cChain.CreateBTN("Report", "Report", new EventHandler(this.btnReport_Click));
             this.Controls.Add((Control)this.cChain.AddButtons());
-            this.cChain.AutoPost = this.GlobalInfo.Info.IsYes("AutoPost", string.Empty, this.EProgram);
-            this.bCheckSerialSetWhse = this.GlobalInfo.Info.IsNotNo("SerialFirstWhse", string.Empty, this.EProgram);
-            this.cChain.CheckSerialSetBin = this.GlobalInfo.Info.IsNotNo("SerialFirstBin", string.Empty, this.EProgram);
+            this.cChain.AutoPost = GlobalInfo.Info.IsYes("AutoPost", string.Empty, this.EProgram);
+            this.bCheckSerialSetWhse = GlobalInfo.Info.IsNotNo("SerialFirstWhse", string.Empty, this.EProgram);
+            this.cChain.CheckSerialSetBin = GlobalInfo.Info.IsNotNo("SerialFirstBin", string.Empty, this.EProgram);
             // Called with false so the fields are enabled for the starting type without Clear
             // running before the form has finished loading.
             this.AfterTransferTypeChanged(false);
-            this.gmdlMenus.AddQueries((Form)this);
-            this.gmdlMenus.AddModules((Form)this);
-            this.gmdlMenus.AddHelp((Form)this);
-            this.gmdlMenus.AddContextMenu((Form)this);
-            this.imgSignal = this.NetworkStatus.CreateImage();
+            gmdlMenus.AddQueries((Form)this);
+            gmdlMenus.AddModules((Form)this);
+            gmdlMenus.AddHelp((Form)this);
+            gmdlMenus.AddContextMenu((Form)this);
+            this.imgSignal = NetworkStatus.CreateImage();
             this.Controls.Add((Control)this.imgSignal);
-            this.bMaximized = this.Window.Restore((Form)this);
+            this.bMaximized = Window.Restore((Form)this);
             this.cChain.FunctionKey += new ControlChain.FunctionKeyEventHandler(this.cChain_FunctionKey);
             this.cChain.CREvent += new ControlChain.CREventEventHandler(this.HandleCR);
             this.cChain.DirectCode += new ControlChain.DirectCodeEventHandler(this.CheckCode);
@@ -414,7 +414,7 @@ namespace SelbeNo {
         private void SetWhseLabels() {
             if (!GlobalInfo.Info.GIT)
                 return;
-            this.bv.Parent.Controls[0].Text = this.GlobalInfo.Translation.Translate((this.TransferType != gclsInfo.eWhseTransfer.eOut) ? "Reference" : "GTR Ref.") + ":";
+            this.bv.Parent.Controls[0].Text = GlobalInfo.Translation.Translate((this.TransferType != gclsInfo.eWhseTransfer.eOut) ? "Reference" : "GTR Ref.") + ":";
         }
 
         private void rbWhseOut_CheckedChanged(object sender, EventArgs e) {
@@ -464,7 +464,7 @@ namespace SelbeNo {
                     this.bToWhEnabled = false;
                     break;
                 case gclsInfo.eWhseTransfer.eImmediate:
-                    this.bToBinEnabled = this.GlobalInfo.Info.Bins;
+                    this.bToBinEnabled = GlobalInfo.Info.Bins;
                     this.bExpense = true;
                     break;
                 case gclsInfo.eWhseTransfer.eIn:
@@ -474,11 +474,11 @@ namespace SelbeNo {
             }
             if (this.tbToWhse != null) {
                 this.tbToWhse.Enabled = this.bToWhEnabled;
-                this.Window.SetFieldBkgrd((Control)this.tbToWhse);
+                Window.SetFieldBkgrd((Control)this.tbToWhse);
             }
             if (this.tbToBin != null) {
                 this.tbToBin.Enabled = this.bToBinEnabled;
-                this.Window.SetFieldBkgrd((Control)this.tbToBin);
+                Window.SetFieldBkgrd((Control)this.tbToBin);
             }
             if (this.cbExpense != null)
                 this.cbExpense.Enabled = this.bExpense;
@@ -491,10 +491,10 @@ namespace SelbeNo {
             // Runs only in serial-first mode, and only when a warehouse is entered, no quantity is
             // entered yet and scanned warehouse quantities exist. The quantity is then taken from
             // that warehouse's count for the serial.
-            if (this.GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial || string.IsNullOrEmpty(this.bt.Text) || !string.IsNullOrEmpty(this.tbQuantity.Text) || this.Scan.Warehouses == null)
+            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial || string.IsNullOrEmpty(this.bt.Text) || !string.IsNullOrEmpty(this.tbQuantity.Text) || Scan.Warehouses == null)
                 return;
-            if (this.Scan.Warehouses.ContainsKey(this.bt.Text))
-                this.tbQuantity.Text = this.Scan.Warehouses[this.bt.Text].ToString();
+            if (Scan.Warehouses.ContainsKey(this.bt.Text))
+                this.tbQuantity.Text = Scan.Warehouses[this.bt.Text].ToString();
             this.cChain.FirstFocus(true);
             this.cChain.ForceFocus();
         }
@@ -511,7 +511,7 @@ namespace SelbeNo {
         private void HandleCR(object sender, ref bool MoveFocus) {
             // Handles Enter only on the destination warehouse field of this form. A refused route
             // clears the field and keeps focus there.
-            if (!(this.gmdlMain.CurrentForm == this.Name && ((Control)sender).Name == "tbToWhse"))
+            if (!(gmdlMain.CurrentForm == this.Name && ((Control)sender).Name == "tbToWhse"))
                 return;
             string str1 = this.sDefaultWhse;
             if (this.bt != null)
@@ -536,12 +536,12 @@ namespace SelbeNo {
                 ToWarehouse = this.tbToWhse.Text;
             // When the pair is not in the route table, no check is made and the transfer is
             // allowed. Returns true when the route is refused.
-            if (this.GlobalInfo.WhseTransfers.Lookup(Warehouse, ToWarehouse)) {
-                if (this.GlobalInfo.WhseTransfers.Allowed) {
+            if (GlobalInfo.WhseTransfers.Lookup(Warehouse, ToWarehouse)) {
+                if (GlobalInfo.WhseTransfers.Allowed) {
                     // Uses the non-short-circuit &, so both sides are always evaluated. The result
                     // is the same as with &&, because a null box makes the whole test false.
                     if (this.cbExpense != null & SetExpense) {
-                        switch (this.GlobalInfo.WhseTransfers.ExpenseFlag) {
+                        switch (GlobalInfo.WhseTransfers.ExpenseFlag) {
                             case gclsWhseTrans.eExpenseFlag.Allowed:
                                 this.cbExpense.Enabled = true;
                                 break;
@@ -555,11 +555,11 @@ namespace SelbeNo {
                                 break;
                         }
                     }
-                    if (this.rbWhseImmediate != null && this.rbWhseImmediate.Checked && !this.GlobalInfo.WhseTransfers.Immediate) {
+                    if (this.rbWhseImmediate != null && this.rbWhseImmediate.Checked && !GlobalInfo.WhseTransfers.Immediate) {
                         MessageBox.Show("Immediate transfers from warehouse " + Warehouse + " to " + ToWarehouse + " are not allowed.", "Warehouse Transfers", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         return true;
                     }
-                    else if (this.rbWhseOut != null && this.rbWhseOut.Checked && !this.GlobalInfo.WhseTransfers.Out) {
+                    else if (this.rbWhseOut != null && this.rbWhseOut.Checked && !GlobalInfo.WhseTransfers.Out) {
                         MessageBox.Show("Transfers out from warehouse " + Warehouse + " to " + ToWarehouse + " are not allowed.", "Warehouse Transfers", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         return true;
                     }
@@ -583,9 +583,9 @@ namespace SelbeNo {
             // either warehouse shows it again.
             if ((Warehouse1 == this.sFromWhse && Warehouse2 == this.sToWhse) && this.bWhseTransChecked)
                 return false;
-            if (this.GlobalInfo.WhseTransfers.Msg.Length == 0)
+            if (GlobalInfo.WhseTransfers.Msg.Length == 0)
                 this.bWhseTransChecked = true;
-            else if (MessageBoxF.Show(this.GlobalInfo.WhseTransfers.Msg, "Warehouse Transfers", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
+            else if (MessageBoxF.Show(GlobalInfo.WhseTransfers.Msg, "Warehouse Transfers", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
                 return true;
             this.sFromWhse = Warehouse1;
             this.sToWhse = Warehouse2;
@@ -619,7 +619,7 @@ namespace SelbeNo {
             // When both warehouses are the same, an error is shown but e.Cancel stays false, so
             // focus can still leave the field.
             if (Warehouse == ToWarehouse) {
-                this.Window.mBoxError("From and to warehouses must be different!");
+                Window.mBoxError("From and to warehouses must be different!");
             }
             else {
                 e.Cancel = this.CheckTransfers();
@@ -629,15 +629,15 @@ namespace SelbeNo {
                 else {
                     if (!this.bDisplayDefault || this.tbToWhse.Text.Length == 0 || this.bu.Text.Length == 0)
                         return;
-                    this.GlobalInfo.WhseLookup.Lookup(this.tbToWhse.Text);
-                    if (!this.GlobalInfo.WhseLookup.Bins)
+                    GlobalInfo.WhseLookup.Lookup(this.tbToWhse.Text);
+                    if (!GlobalInfo.WhseLookup.Bins)
                         return;
-                    this.GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
+                    GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
                     // The default bin is looked up only when the destination warehouse uses bins
                     // and a stock code is entered. It is then filled in over any bin already
                     // typed.
-                    this.tbToBin.Text = this.Post.COMFCH("InvWarehouse", "DefaultBin", this.bu.Text, "N", this.tbToWhse.Text);
-                    this.GlobalInfo.gblMessage.HideMessage();
+                    this.tbToBin.Text = Post.COMFCH("InvWarehouse", "DefaultBin", this.bu.Text, "N", this.tbToWhse.Text);
+                    GlobalInfo.gblMessage.HideMessage();
                 }
             }
         }
@@ -656,7 +656,7 @@ namespace SelbeNo {
                 }
                 else {
                     this.tbToBin.Text = InputInfo;
-                    if (this.GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial) {
+                    if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial) {
                         this.cChain.ForceFocus((Control)this.tbSerial);
                     }
                     else {
@@ -674,10 +674,10 @@ namespace SelbeNo {
         private void btnReport_Click(object sender, EventArgs e) {
             if (string.IsNullOrEmpty(this.sReportCode))
                 return;
-            this.Post.LabelType = "REPORT";
-            this.Post.LabelCode = this.sReportCode;
-            this.Post.PerformEDISCL();
-            this.Window.mBoxPostError();
+            Post.LabelType = "REPORT";
+            Post.LabelCode = this.sReportCode;
+            Post.PerformEDISCL();
+            Window.mBoxPostError();
         }
 
         private void cChain_FunctionKey(Keys Key) {

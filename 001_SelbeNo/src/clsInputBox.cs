@@ -143,7 +143,7 @@ namespace SelbeNo
             // 
             //llMain 
             // 
-            llMain.LayoutMargin = System.Windows.Forms.Scaling.Scaled(new System.Windows.Forms.Padding(3, 3, 3, 0));
+            llMain.LayoutMargin = System.Drawing.Scaling.Scaled(new System.Windows.Forms.Padding(3, 3, 3, 0));
             // 
             //llCommands 
             // 

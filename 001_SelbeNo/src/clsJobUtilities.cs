@@ -669,7 +669,7 @@ namespace SelbeNo
 				Operation = 0;
 			}
 
-			return Post.PostError;
+			return !Post.PostError;
 		}
 
 		public bool CheckScrap(string ScrapCode, decimal Quantity)

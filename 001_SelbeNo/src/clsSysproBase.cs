@@ -727,7 +727,7 @@ namespace SelbeNo
             XMLData.AddTag("Company", CompanyID);
             // The text before "(" in the program version must parse as a date, or Convert throws.
             // The first character after "(", if present, is sent as the sub-release.
-            string[] VersionInfo = gmdlMain.StrProgramVersion.Split('(');
+            string[] VersionInfo = GlobalInfo.gblVersion.Split('(');
             XMLData.AddTag("Release", Convert.ToDateTime(VersionInfo[0]).ToString("yyyyMMdd"));
             if (VersionInfo.GetLength(0) > 1)
                 XMLData.AddTag("SubRelease", VersionInfo[1].Substring(0, 1));

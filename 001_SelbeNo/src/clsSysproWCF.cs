@@ -84,15 +84,13 @@ namespace SelbeNo
             {
                 if (GlobalInfo.gblInstance == "1")
                 {
-                    eInstance = Utility.Instance.EncoreInstance_1;
+                    eInstance = Instance.SelbeNoInstance_1;
                 }
             }
             bInProcess = true;
             try
             {
-                // Each local enum is cast to the service's own enum type, so the two enums must
-                // keep the same underlying values.
-                sUserID = CheckForException(VelnoviaService.Logon(sOperator, sOperatorPassword, sCompanyID, sCompanyPassword, (SelbeNo.VelnoviaWCFLibrary.Language)eLanguage, (SelbeNo.VelnoviaWCFLibrary.LogDetail)elogDetail, (SelbeNo.VelnoviaWCFLibrary.Instance)eInstance, LogonXMLIn()));
+                sUserID = CheckForException(VelnoviaService.Logon(sOperator, sOperatorPassword, sCompanyID, sCompanyPassword, eLanguage, elogDetail, eInstance, LogonXMLIn()));
                 bLogon = sUserID.Length > 0;
             }
             catch (CFFaultException ex)

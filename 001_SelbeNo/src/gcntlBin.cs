@@ -154,9 +154,9 @@ namespace SelbeNo
             {
                 if (!GlobalInfo.BinLookup.Lookup(s))
                 {
-                    // Only the default table lets the operator accept an unknown bin; any other
+                    // Only the Select table lets the operator accept an unknown bin; any other
                     // table refuses it.
-                    if (GlobalInfo.Info.BinTable == Def.BinTable.Default)
+                    if (GlobalInfo.Info.BinTable == gclsInfo.eBinTable.Select)
                     {
                         
                         // Non-blocking prompt with No as the default; Yes hides the panel and

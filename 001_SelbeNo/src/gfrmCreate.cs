@@ -326,7 +326,7 @@ namespace SelbeNo
 			this.Text = GlobalInfo.gblSystemName;
 
 
-            llMain.LayoutMargin = System.Windows.Forms.Scaling.Scaled(new Padding(3, 30, 3, 0));
+            llMain.LayoutMargin = System.Drawing.Scaling.Scaled(new Padding(3, 30, 3, 0));
 
             llCommands.Dock = DockStyle.Bottom;
             llCommands.LayoutMargin = new Padding(btnAccept.Height / 2);            

@@ -265,7 +265,7 @@ namespace SelbeNo
 					break;
 			}
 
-			if ((clsOptions.eQtyOptions.QtyNone == GlobalInfo.Options.QtyOnUPCScan))
+			if ((clsOptions.eQtyOptions.QtyAsk == GlobalInfo.Options.QtyOnUPCScan))
 				cChain.AutoQuantity = false;
 			else
 				cChain.AutoQuantity = true;
@@ -581,7 +581,7 @@ namespace SelbeNo
 				case gclsInfo.eProgram.eStagedBinTransfers:
 					switch (GlobalInfo.gblDirection)
 					{
-						case gclsInfo.eDirection.ePut:
+						case GlobalInfo.Direction.PutAwayOrCount:
 							// In staged transfers the header label is the opposite of the
 							// direction name: Put shows "Pulling", and any other direction shows
 							// "Put Away".
@@ -767,7 +767,7 @@ namespace SelbeNo
 		/// </summary>
 		private void EndTareAsync(bool closeTare, Action onReturn)
 		{
-			if (GlobalInfo.Options.TareStatus == clsOptions.eStatus.eStatusNone)
+			if (GlobalInfo.Options.TareStatus == clsOptions.eStatus.eStatusNotUsed)
 			{
 				onReturn?.Invoke();
 				return;

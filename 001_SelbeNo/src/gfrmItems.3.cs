@@ -15,7 +15,7 @@ namespace SelbeNo
         private void EndPackAsync(Action onReturn)
         {
             // A closed pack needs no details, so only the continuation runs.
-            if (GlobalInfo.Options.PackStatus == clsOptions.eStatus.Closed)
+            if (GlobalInfo.Options.PackStatus == clsOptions.eStatus.eStatusClosed)
             {
                 if (onReturn != null)
                 {
@@ -138,7 +138,7 @@ namespace SelbeNo
 
                 // A configured scale gets the weight item that can read from the scale; without
                 // one the weight is typed in.
-                if (GlobalInfo.Info.ScaleSelection != gclsInfo.eScale.None)
+                if (GlobalInfo.Info.ScaleSelection != gclsInfo.eScaleSelection.None)
                 {
                     EndPackForm.Items.Add(new gfrmInputManyWeightItem(
                         "Weight",
@@ -362,7 +362,7 @@ namespace SelbeNo
             // A new pallet is only asked for when pallet tracking is open and the tare was already
             // closed before this save began; TareStatus was read before the quantity loop for that
             // reason.
-            if (sPalletTracking == "open" && TareStatus == clsOptions.eStatus.Closed)
+            if (sPalletTracking == "open" && TareStatus == clsOptions.eStatus.eStatusClosed)
             {
 
                 // We need to skip the first focus, because then we will get an endless
@@ -904,7 +904,7 @@ namespace SelbeNo
             }
 
             // If the option is specifically no, then let the empty bin be used
-            if (GlobalInfo.Options.BinCapture == clsOptions.eCapture.DontUse)
+            if (GlobalInfo.Options.BinCapture == clsOptions.eCapture.DoNotAsk)
             {
                 Bin = string.Empty;
             }
@@ -959,7 +959,7 @@ namespace SelbeNo
             }
 
             // Check to see if the scanning program is set to not ask for lots
-            if (GlobalInfo.Options.LotCapture == clsOptions.eCapture.DontUse)
+            if (GlobalInfo.Options.LotCapture == clsOptions.eLots.No)
             {
                 return false;
             }
@@ -990,13 +990,13 @@ namespace SelbeNo
             Serial = string.Empty;
 
             // Check to see if this item is not using serials
-            if (GlobalInfo.Items.Serials == gclsInfo.eYesNo.No)
+            if (GlobalInfo.Items.Serials == clsItem.eSerialType.None)
             {
                 return false;
             }
 
             // Check to see if the scanning program is set to not ask for serials
-            if (GlobalInfo.Options.SerialCapture == clsOptions.eCapture.DontUse)
+            if (GlobalInfo.Options.SerialCapture == clsOptions.eSerials.No)
             {
                 return false;
             }

@@ -42,6 +42,7 @@ namespace SelbeNo
 			// FieldOverride is cleared before the prefix parsing, so a "Q" value from an earlier
 			// scan cannot redirect this one.
 			FieldOverride = eCurrentField.NoField;
+			ScanHasProcessFlag = false;
 			// CheckScanForDimensions is called up to three times on the same input. Each outcome
 			// ends processing, and only a result other than NoPack, Ask or Yes falls through to
 			// field handling.
@@ -128,6 +129,7 @@ namespace SelbeNo
 								tmpInput = tmpValue;
 								break;
 							case "P":
+								ScanHasProcessFlag = true;
 								// A "P" tag asks to process. It saves only when FirstFocus(true)
 								// reports no field still needing focus, and it always ends this
 								// scan, so later tags in the same scan are ignored.

@@ -224,9 +224,9 @@ namespace SelbeNo
 						bool tmpSer = true;
 						// Change Qty is allowed only when the line needs no lot or serial capture
 						// that the quantity box cannot collect.
-						if (GlobalInfo.Options.LotCapture != gclsOptions.eAskCapture.No)
+						if (GlobalInfo.Options.LotCapture != clsOptions.eLots.No)
 							tmpLot = GlobalInfo.Items.Lots == gclsInfo.eYesNo.No;
-						if ((GlobalInfo.Options.SerialCapture != gclsOptions.eAskCapture.No) || (GlobalInfo.Options.BinCapture == gclsOptions.eAskCapture.No))
+						if ((GlobalInfo.Options.SerialCapture != clsOptions.eSerials.No) || (GlobalInfo.Options.BinCapture == clsOptions.eCapture.DoNotAsk))
 							tmpSer = GlobalInfo.Items.Serials == clsItem.eSerialType.None;
 						cMenuChange.Enabled = tmpLot && tmpSer;
 						// The Bins view is offered only when the grid has no bin column of its
@@ -514,7 +514,7 @@ namespace SelbeNo
 
 		private void ClearXStatus()
 		{
-			if (GlobalInfo.Info.XFlag == gclsInfo.eXFlagType.eXFlagPerClick)
+			if (GlobalInfo.Info.XFlag == gclsInfo.eXFlag.StartOff)
 			{
 				XStatus = false;
 				btnX.Text = "X";
@@ -868,11 +868,11 @@ namespace SelbeNo
 					{
 						bValidAutosave = GlobalInfo.Codes.QuantityFlag == gclsCodes.eQuantityFlag.eQuantityFlagDontAsk;
 						if (bValidAutosave)
-							bValidAutosave = GlobalInfo.Options.QtyOnUPCScan != gclsOptions.eQtyOnScanType.No;
+							bValidAutosave = GlobalInfo.Options.QtyOnUPCScan != clsOptions.eQtyOptions.QtyAsk;
 					}
 					else
 					{
-						bValidAutosave = GlobalInfo.Options.QtyOnStockScan != gclsOptions.eQtyOnScanType.No;
+						bValidAutosave = GlobalInfo.Options.QtyOnStockScan != clsOptions.eQtyOptions.QtyAsk;
 					}
 
 					if (bValidAutosave || GlobalInfo.Info.InputAutoSave)

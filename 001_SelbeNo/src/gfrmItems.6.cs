@@ -502,7 +502,7 @@ namespace SelbeNo
             {
                 return true;
             }
-            if (GlobalInfo.StockLookup.Lots == clsStockLookup.eStockLotOverride.NoLots)
+            if (GlobalInfo.StockLookup.Lots == gclsStockCodes.eLots.NotTraceable)
             { //There are no lots for this stock code
                 return true;
             }
@@ -547,7 +547,7 @@ namespace SelbeNo
                 Serial = tbSerial.Text.Trim();
             }
             // Items with no serial type skip all checks unless capture mode is Accept.
-            if (GlobalInfo.Items.Serials == clsItem.eSerialType.NotSet && GlobalInfo.Options.SerialCapture != clsOptions.eSerials.Accept)
+            if (GlobalInfo.Items.Serials == clsItem.eSerialType.None && GlobalInfo.Options.SerialCapture != clsOptions.eSerials.Accept)
             {
                 return true;
             }

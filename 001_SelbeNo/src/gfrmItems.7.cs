@@ -226,7 +226,7 @@ namespace SelbeNo
         // 
         this.cMenuScanEntry.Index = 0;
         this.cMenuScanEntry.Text = GlobalInfo.Translation.Translate(SelbeNo.R.gcScanEntry);
-        var scaledPadding = System.Windows.Forms.Scaling.Scaled(new Padding(3, 0, 3, 3));
+        var scaledPadding = System.Drawing.Scaling.Scaled(new Padding(3, 0, 3, 3));
         llLeft.LayoutMargin = scaledPadding;
         this.llLeft.AddControl(this.lblHeader, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, System.Drawing.Scaling.Scaled(new Size(0, 21)).Height);
         this.llLeft.AddControl(this.mainPanelHolder, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.SizeToContents, 0);

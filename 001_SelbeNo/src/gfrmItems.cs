@@ -175,6 +175,10 @@ namespace SelbeNo
 		}
 
 		private bool bTareFlag;
+		/// <summary>
+		/// Set while a scan carrying the process tag ("P") is handled.
+		/// </summary>
+		private bool ScanHasProcessFlag;
 		private clsInputBox withEventsField_TareInput;
 		private clsInputBox TareInput
 		{

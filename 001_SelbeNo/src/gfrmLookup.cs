@@ -56,6 +56,7 @@ namespace SelbeNo
             FIFOBuckets,
             WhereUsed,
             DispatchNote,
+            Checklist,
         }
 
         private eLookupType lclLookupType;

@@ -130,7 +130,7 @@ namespace SelbeNo
                 string UploadFileNameWithPath = string.Format("{0}/{1}", UploadDirectory, UploadFileName);
                 using (var client = GlobalInfo.Info.ftpClient())
                 {
-                    client.ValidateCertificate += new FluentFTP.FtpSslValidation((FluentFTP.FtpClient s, FluentFTP.FtpSslValidationEventArgs e) =>
+                    client.ValidateCertificate += new FluentFTP.FtpSslValidation((FluentFTP.Client.BaseClient.BaseFtpClient s, FluentFTP.FtpSslValidationEventArgs e) =>
                     {
                         // The server certificate is accepted only when it validates with no policy
                         // errors.
@@ -474,7 +474,7 @@ namespace SelbeNo
             this.lblInfo.TextAlign = System.Drawing.ContentAlignment.TopLeft;
             this.lblInfo.BackColor = System.Drawing.Color.Transparent;
             llMain.Dock = DockStyle.Fill;
-            llMain.LayoutMargin = System.Windows.Forms.Scaling.Scaled(new Padding(10, 0, 10, 0));
+            llMain.LayoutMargin = System.Drawing.Scaling.Scaled(new Padding(10, 0, 10, 0));
             llMain.AddControl(lblInfo, LayoutModes.FillEvenly, 0, LayoutModes.Fixed, sizeCellHeight.Height * 2);
             llMain.AddControl(lstFiles, LayoutModes.Percent, 100, LayoutModes.FillEvenly, 0);
             llCommands.Dock = DockStyle.Bottom;

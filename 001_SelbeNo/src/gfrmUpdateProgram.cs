@@ -392,7 +392,7 @@ namespace SelbeNo
 					ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 					using (FtpClient ftpClient = GlobalInfo.Info.ftpClient())
 					{
-						ftpClient.ValidateCertificate += delegate (FtpClient s, FtpSslValidationEventArgs e)
+						ftpClient.ValidateCertificate += delegate (FluentFTP.Client.BaseClient.BaseFtpClient s, FtpSslValidationEventArgs e)
 						{
 							// Accepts the server certificate only when validation reports no
 							// policy errors.

@@ -745,7 +745,7 @@ namespace SelbeNo
 
             // Only an empty serial gets "Required", and only when the stock item uses serials. The
             // Validate call below also fails on empty input, so its message replaces this one.
-            if ((GlobalInfo.StockLookup.Serials != gclsInfo.eSerials.NoSerials) && (String.IsNullOrEmpty(H)))
+            if ((GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None) && (String.IsNullOrEmpty(H)))
             {
                 B = false;
                 HH = "Serial Number Required";
@@ -940,7 +940,7 @@ namespace SelbeNo
         public static Boolean CheckRevRel(TextBox tbRev, TextBox tbRel)
         {
             if (GlobalInfo.Info.ECC == gclsInfo.eECC.None) return true;
-            if (GlobalInfo.StockLookup.ECC == gclsInfo.eECC.None) return true;
+            if (GlobalInfo.StockLookup.ECC == gclsStockCodes.eYesNo.No) return true;
 
             String H = string.Empty, Rev = string.Empty, Rel = string.Empty;
 
@@ -1412,7 +1412,7 @@ namespace SelbeNo
 
             if (LPUserField.Enabled == true)
             {
-                if (AskLPUserField == eRequired.eRequired)
+                if (AskLPUserField == eRequired.IsRequired)
                     if (LPUserField.Empty)
                     {
                         Window.mBoxError(LPUserPrompt + " required", "Validation Error");

@@ -372,12 +372,11 @@ namespace SelbeNo
 
 		public static bool InitializeLogDatabase()
 		{
-			GlobalInfo.LogDB = new gclsLog(new gclsDatabase(gclsDatabase.eDatabases.eDBLog));
+			gclsDatabase LogDatabase = new gclsDatabase(gclsDatabase.eDatabases.eDBLog);
+			GlobalInfo.LogDB = new gclsLog(LogDatabase);
 			if (!GlobalInfo.LogDB.Open())
 			{
-				// The message text is taken from the Info database's ExceptionMessage, not from
-				// the log database.
-				Window.mBoxError("Unable to open log database" + Environment.NewLine + GlobalInfo.InfoDB.ExceptionMessage, "Initialization Error");
+				Window.mBoxError("Unable to open log database" + Environment.NewLine + LogDatabase.ExceptionMessage, "Initialization Error");
 				return false;
 			}
 

@@ -158,7 +158,7 @@ namespace SelbeNo
 				M.MenuItems.Add(Item);
                 Item.Click += new EventHandler(MenuHelpSetPrinter);
 			}
-            if (GlobalInfo.Info.ScaleSelection != gclsInfo.eScaleSelection.eNone)
+            if (GlobalInfo.Info.ScaleSelection != gclsInfo.eScaleSelection.None)
 			{
                 Item = new System.Windows.Forms.MenuItem();
 				Item.Text = GlobalInfo.Translation.Translate("Set Scale");

@@ -32,7 +32,7 @@ namespace SelbeNo
                     if (GlobalInfo.Items.LookUp(GlobalInfo.Codes.StockCode))
                     {
                         sInput = GlobalInfo.Codes.StockCode;
-                        if (GlobalInfo.Options.QtyOnUPCScan == clsOptions.eQtyOptions.QtyPrompt)
+                        if (GlobalInfo.Options.QtyOnUPCScan == clsOptions.eQtyOptions.QtyAsk)
                         {
                             iQty = -1;
                         }
@@ -59,7 +59,7 @@ namespace SelbeNo
             // item was found.
             switch (GlobalInfo.Options.QtyOnStockScan)
             {
-                case clsOptions.eQtyOptions.QtyPrompt:
+                case clsOptions.eQtyOptions.QtyAsk:
                     iQty = -1;
                     break;
 
@@ -241,7 +241,7 @@ namespace SelbeNo
         /// </summary>
         public static eCheckScan CheckScanInterface(ref string ScanCode)
         {
-            if (GlobalInfo.Info.ScanInterface != gclsInfo.eScanInterface.None && GlobalInfo.Options.ScanInterface != clsOptions.eScanInterface.eScanInterfaceNone)
+            if (GlobalInfo.Info.ScanInterface != gclsInfo.eScanInterface.None && GlobalInfo.Options.ScanInterface != clsOptions.eScanInterface.eScanInterfaceNo)
             {
                 switch (ScanInterface(ref ScanCode))
                 {

@@ -165,7 +165,7 @@ namespace SelbeNo
 
         public static void SetHandheldDate(string NewDate, string NewTime)
         {
-            DateTime Current;
+            bool Current;
             Current = GlobalInfo.Info.Time;
         }
         public static void SetHandheldDate(DateTime DateAndTime)

@@ -588,19 +588,14 @@ namespace SelbeNo.My
             private clsFrmJobIssues frmJobIssues_instance;
             private bool frmJobIssues_isCreating;
 
-            /// <summary>
-            /// Same form type as frmJobIssues but with its own backing field and flag. The two
-            /// properties therefore hand out two separate instances, and releasing one leaves the
-            /// other open.
-            /// </summary>
-            public clsFrmJobIssues frmJobReservations
+            public clsFrmJobReservations frmJobReservations
             {
                  [System.Diagnostics.DebuggerStepThrough]
-                get { return GetForm<clsFrmJobIssues>(ref frmJobReservations_instance, ref frmJobReservations_isCreating); }
+                get { return GetForm<clsFrmJobReservations>(ref frmJobReservations_instance, ref frmJobReservations_isCreating); }
                  [System.Diagnostics.DebuggerStepThrough]
                 set { SetForm(ref frmJobReservations_instance, value); }
             }
-            private clsFrmJobIssues frmJobReservations_instance;
+            private clsFrmJobReservations frmJobReservations_instance;
             private bool frmJobReservations_isCreating;
 
             public gfrmNew gfrmNew

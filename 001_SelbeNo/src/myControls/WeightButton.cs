@@ -51,7 +51,7 @@ namespace SelbeNo.myControls
     }
 
     /// <summary>
-    /// A Pounds reading is divided by 16, so 32 gives "2.00"; other readings are multiplied by
+    /// An English reading is divided by 16, so 32 gives "2.00"; other readings are multiplied by
     /// 2.20462262185, so 1 gives "2.20". Text that does not parse passes through as it is.
     /// </summary>
     private String convertedWeight(String weight)
@@ -59,7 +59,7 @@ namespace SelbeNo.myControls
       Decimal d;
       if (Decimal.TryParse(weight, out d))
       {
-        if (weightType == GlobalInfo.scaleWeightType.Pounds)
+        if (weightType == GlobalInfo.scaleWeightType.English)
         {
           return (d / 16M).ToString("##0.#0");
         }

@@ -252,6 +252,10 @@ namespace SelbeNo.myControls
       None, Sticky, Cleared
     }
     public ePersistence Persistence;
+    /// <summary>
+    /// The field must be filled before posting (custom forms).
+    /// </summary>
+    public bool Required;
 
     public Control NextControl
     {

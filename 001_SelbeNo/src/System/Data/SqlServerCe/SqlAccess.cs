@@ -444,13 +444,18 @@ namespace System.Data.SqlServerCe
         }
     }
 
-    public class SqlCeConnection
+    public class SqlCeConnection : IDisposable
     {
         public SqliteConnection AConnection;
 
         public void Close()
         {
             AConnection.Close();
+        }
+
+        public void Dispose()
+        {
+            AConnection.Dispose();
         }
 
         /// <summary>
@@ -480,6 +485,10 @@ namespace System.Data.SqlServerCe
         public string ServerVersion
         {
             get { return AConnection.ServerVersion; }
+        }
+        public string Database
+        {
+            get { return AConnection.Database; }
         }
     
     }
@@ -567,7 +576,7 @@ namespace System.Data.SqlServerCe
             return ADataAdapter.Update(dataSet, srcTable);
         }
     }
-    public class SqlCeDataReader
+    public class SqlCeDataReader : IDisposable
     {
         private DisconnectedDataReader ADataReader;
 
@@ -615,6 +624,10 @@ namespace System.Data.SqlServerCe
         public string GetName(int ordinal)
         {
             return ADataReader.GetName(ordinal);
+        }
+        public int GetOrdinal(string name)
+        {
+            return ADataReader.GetOrdinal(name);
         }
         public string GetString(int ordinal)
         {
@@ -751,6 +764,10 @@ namespace System.Data.SqlServerCe
         public string GetName(int ordinal)
         {
             return fieldNames[ordinal];
+        }
+        public int GetOrdinal(string name)
+        {
+            return Array.IndexOf<string>(fieldNames, name);
         }
         public string GetString(int ordinal)
         {

@@ -1,0 +1,130 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace SelbeNo
+{
+    /// <summary>
+    /// The System menu's System Information: the Info/Value rows of GlobalInfo.GetSystemInfoDV,
+    /// read again each time the screen is shown.
+    /// </summary>
+    public class SystemInfo : Form
+    {
+        private LinearLayoutPanel llMain;
+        private Label lblHeader;
+        private gcntDataGrid dgInfo;
+        private Button btnExit;
+
+        public SystemInfo()
+        {
+            Load += SystemInfo_Load;
+            VisibleChanged += SystemInfo_VisibleChanged;
+            InitializeComponent();
+        }
+
+        private void SystemInfo_Load(object sender, EventArgs e)
+        {
+            Window.GlobalFormSetup(this);
+        }
+
+        private void SystemInfo_VisibleChanged(object sender, EventArgs e)
+        {
+            if (!Visible)
+                return;
+            Window.Waiting(true);
+            try
+            {
+                DataView dv = GlobalInfo.GetSystemInfoDV();
+                dgInfo.DataSource = dv;
+                if (!dgInfo.TableStyles.Contains(dv.Table.TableName))
+                    dgInfo.TableStyles.Add(Style(dv.Table.TableName));
+            }
+            finally
+            {
+                Window.Waiting(false);
+            }
+            llMain.RefreshLayout();
+        }
+
+        /// <summary>
+        /// The value column takes what the info column leaves of the grid's width.
+        /// </summary>
+        private DataGridTableStyle Style(string MappingName)
+        {
+            DataGridTableStyle ts = new DataGridTableStyle();
+            ts.MappingName = MappingName;
+
+            DataGridTextBoxColumn column = new DataGridTextBoxColumn();
+            column.MappingName = "Info";
+            column.HeaderText = GlobalInfo.Translation.Translate("Info");
+            column.Width = (int)(90 * GlobalInfo.gblDisplayFactor.Width);
+            ts.GridColumnStyles.Add(column);
+
+            column = new DataGridTextBoxColumn();
+            column.MappingName = "Value";
+            column.HeaderText = GlobalInfo.Translation.Translate("Value");
+            column.Width = Math.Max(dgInfo.ClientSize.Width - ts.GridColumnStyles[0].Width - 4, (int)(140 * GlobalInfo.gblDisplayFactor.Width));
+            ts.GridColumnStyles.Add(column);
+            return ts;
+        }
+
+        private void btnExit_Click(object sender, EventArgs e)
+        {
+            DialogResult = DialogResult.OK;
+            Close();
+        }
+
+        private void InitializeComponent()
+        {
+            llMain = new LinearLayoutPanel(Orientation.Vertical) { BackColor = GlobalInfo.gblBackColor };
+            lblHeader = new Label();
+            dgInfo = new gcntDataGrid();
+            btnExit = new Button();
+            Size btnSize = System.Drawing.Scaling.Scaled(new Size(75, 23));
+            int ht = btnSize.Height;
+
+            ((System.ComponentModel.ISupportInitialize)dgInfo).BeginInit();
+            SuspendLayout();
+
+            lblHeader.Font = new Font("Tahoma", 9F, FontStyle.Bold);
+            lblHeader.Name = "lblHeader";
+            lblHeader.Text = GlobalInfo.Translation.Translate(R.gcSystemInformation);
+            lblHeader.TextAlign = ContentAlignment.TopCenter;
+
+            dgInfo.BackgroundColor = Color.FromArgb(128, 128, 128);
+            dgInfo.CaptionVisible = false;
+            dgInfo.HeaderForeColor = SystemColors.ControlText;
+            dgInfo.Name = "dgInfo";
+            dgInfo.ParentRowsVisible = false;
+            dgInfo.ReadOnly = true;
+            dgInfo.RowHeadersVisible = false;
+            dgInfo.Font = System.Drawing.Scaling.Scaled(dgInfo.Font);
+
+            btnExit.BackColor = SystemColors.ButtonFace;
+            btnExit.Name = "btnExit";
+            btnExit.Size = btnSize;
+            btnExit.Font = System.Drawing.Scaling.Scaled(btnExit.Font);
+            btnExit.Text = GlobalInfo.Translation.Translate(R.gcExit);
+            btnExit.Click += btnExit_Click;
+
+            llMain.Dock = DockStyle.Fill;
+            llMain.LayoutMargin = new Padding(ht / 4);
+            llMain.AddControl(lblHeader, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
+            llMain.AddControl(dgInfo, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.FillEvenly, 0);
+            llMain.AddControl(btnExit, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
+
+            AutoScaleDimensions = new SizeF(96F, 96F);
+            AutoScaleMode = AutoScaleMode.Dpi;
+            BackColor = SystemColors.Window;
+            ClientSize = System.Drawing.Scaling.Scaled(new Size(240, 268));
+            ControlBox = false;
+            CancelButton = btnExit;
+            Controls.Add(llMain);
+            Name = "SystemInfo";
+            Text = GlobalInfo.Translation.Translate(R.gcSystemInformation);
+            ((System.ComponentModel.ISupportInitialize)dgInfo).EndInit();
+            ResumeLayout(false);
+        }
+    }
+}

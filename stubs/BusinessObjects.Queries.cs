@@ -1,0 +1,237 @@
+// Stand-in for the ERP server, for runs and tests on this machine (not part of the program): the
+// queries (stock code, purchase order, job, recommended bin, custom form fields, license plate).
+// The program sends them as <Query><Key>…</Key><Option>…</Option></Query> (AskQueryClass) or as
+// a document of its own; keys are read wherever they stand in the request.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+
+namespace ErpStandIn
+{
+    internal partial class BusinessObjects
+    {
+        /// <summary>
+        /// INVQRY: a stock code with its stock per warehouse (only the Warehouse option's, when
+        /// sent), per bin with IncludeBins and per lot with IncludeLots.
+        /// </summary>
+        private XElement InventoryQuery(Request R)
+        {
+            string Code = ErpData.Tag(R.Xml, "StockCode");
+            XElement Stock = StockCode(Code);
+            if (Stock == null)
+                throw new ErpException("Stock code '" + Code + "' not found");
+            string[] Whses = ErpData.Tag(R.Xml, "Warehouse").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            bool Bins = IsYes(ErpData.Tag(R.Xml, "IncludeBins"));
+            bool Lots = IsYes(ErpData.Tag(R.Xml, "IncludeLots"));
+
+            XElement Reply = Row("InvQuery", Stock, "StockCode");
+            foreach (var W in Data.StockRows(ErpData.Text(Stock, "Code"), string.Empty)
+                .Where(r => Whses.Length == 0 || Whses.Any(w => ErpData.SameKey(w, ErpData.Text(r, "Warehouse"))))
+                .GroupBy(r => ErpData.Text(r, "Warehouse")))
+            {
+                XElement Whse = Warehouse(W.Key);
+                XElement Item = new XElement("WarehouseItem",
+                    new XElement("Warehouse", W.Key),
+                    new XElement("Description", Whse == null ? string.Empty : ErpData.Text(Whse, "Description")),
+                    new XElement("QtyOnHand", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity")))));
+                if (Bins)
+                    foreach (var B in W.Where(r => ErpData.Text(r, "Bin").Length > 0).GroupBy(r => ErpData.Text(r, "Bin")))
+                        Item.Add(new XElement("BinItem", new XElement("Bin", B.Key), new XElement("QtyOnHand", ErpData.ToText(B.Sum(r => ErpData.Number(r, "Quantity"))))));
+                if (Lots)
+                    foreach (XElement L in W.Where(r => ErpData.Text(r, "Lot").Length > 0))
+                        Item.Add(new XElement("LotItem", new XElement("Lot", ErpData.Text(L, "Lot")), new XElement("Bin", ErpData.Text(L, "Bin")),
+                            new XElement("QtyOnHand", ErpData.Text(L, "Quantity"))));
+                Reply.Add(Item);
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// PORQRY: a purchase order and its lines, each a Merchandise line first thing in its
+        /// PurchaseOrderLine (clsFrmDirectReceiving reads them so).
+        /// </summary>
+        private XElement PurchaseOrderQuery(Request R)
+        {
+            string Number = ErpData.Tag(R.Xml, "PurchaseOrder");
+            XElement Order = Data.Find("PurchaseOrders", "Number", Number);
+            if (Order == null)
+                throw new ErpException("Purchase order '" + Number + "' not found");
+            bool SalesOrders = IsYes(ErpData.Tag(R.Xml, "IncludeSalesOrders"));
+            XElement Reply = new XElement("PorQuery",
+                new XElement("PurchaseOrder", ErpData.Text(Order, "Number")),
+                new XElement("Supplier", ErpData.Text(Order, "Supplier")),
+                new XElement("SupplierName", ErpData.Text(Order, "SupplierName")));
+            foreach (XElement Line in Order.Elements("Line"))
+            {
+                XElement Stock = StockCode(ErpData.Text(Line, "StockCode"));
+                XElement M = new XElement("Merchandise",
+                    new XElement("Line", ErpData.Text(Line, "Number")),
+                    new XElement("MStockCode", ErpData.Text(Line, "StockCode")),
+                    new XElement("MStockDes", Stock == null ? string.Empty : ErpData.Text(Stock, "Description")),
+                    new XElement("MWarehouse", ErpData.Text(Line, "Warehouse")),
+                    new XElement("MOrderQty", ErpData.Text(Line, "Quantity")),
+                    new XElement("MReceivedQty", ErpData.ToText(ErpData.Number(Line, "Received"))),
+                    new XElement("MOutstandingQty", ErpData.ToText(Outstanding(Line, "Received"))),
+                    new XElement("MOrderUom", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
+                    new XElement("MStockingUom", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
+                    new XElement("MPrice", ErpData.ToText(ErpData.Number(Line, "Price"))),
+                    new XElement("MGlCode", ErpData.Text(Line, "GlCode")),
+                    new XElement("ReceiptIntoFlag", ErpData.Text(Line, "ReceiptInto")));
+                if (ErpData.Text(Line, "Job").Length > 0)
+                    M.Add(new XElement("MJob", ErpData.Text(Line, "Job")), new XElement("MSubcontractOp", ErpData.Text(Line, "Operation")));
+                if (SalesOrders && ErpData.Text(Line, "SalesOrder").Length > 0)
+                    M.Add(new XElement("SalesOrder", new XElement("SalesOrder", ErpData.Text(Line, "SalesOrder")), new XElement("SalesOrderLine", ErpData.Text(Line, "SalesOrderLine"))));
+                Reply.Add(new XElement("PurchaseOrderLine", M));
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// WIPQRY: a job, with its material (MaterialAlloc) when IncludeMaterialAllocations.
+        /// </summary>
+        private XElement JobQuery(Request R)
+        {
+            string Number = ErpData.Tag(R.Xml, "Job");
+            XElement Found = Job(Number);
+            if (Found == null)
+                throw new ErpException("Job '" + Number + "' not found");
+            XElement Stock = StockCode(ErpData.Text(Found, "StockCode"));
+            XElement Reply = new XElement("WipQuery",
+                new XElement("Job", ErpData.Text(Found, "Number")),
+                new XElement("JobDescription", ErpData.Text(Found, "Description")),
+                new XElement("StockCode", ErpData.Text(Found, "StockCode")),
+                new XElement("StockDescription", Stock == null ? string.Empty : ErpData.Text(Stock, "Description")),
+                new XElement("Warehouse", ErpData.Text(Found, "Warehouse")),
+                new XElement("QtyToMake", ErpData.ToText(ErpData.Number(Found, "QtyToMake"))),
+                new XElement("QtyManufactured", ErpData.ToText(ErpData.Number(Found, "QtyManufactured"))),
+                new XElement("JobUOM", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")));
+            if (IsYes(ErpData.Tag(R.Xml, "IncludeMaterialAllocations")))
+                foreach (XElement M in Found.Elements("Material"))
+                {
+                    XElement MStock = StockCode(ErpData.Text(M, "StockCode"));
+                    Reply.Add(new XElement("MaterialAlloc",
+                        new XElement("Line", ErpData.Text(M, "Line")),
+                        new XElement("StockCode", ErpData.Text(M, "StockCode")),
+                        new XElement("StockDescription", MStock == null ? string.Empty : ErpData.Text(MStock, "Description")),
+                        new XElement("Warehouse", ErpData.Text(M, "Warehouse")),
+                        new XElement("Uom", MStock == null ? string.Empty : ErpData.Text(MStock, "UOM")),
+                        new XElement("TotalQtyReqd", ErpData.ToText(ErpData.Number(M, "Quantity"))),
+                        new XElement("QtyIssued", ErpData.ToText(ErpData.Number(M, "Issued"))),
+                        new XElement("StockingTotalQtyReqd", ErpData.ToText(ErpData.Number(M, "Quantity"))),
+                        new XElement("StockingQtyIssued", ErpData.ToText(ErpData.Number(M, "Issued")))));
+                }
+            return Reply;
+        }
+
+        /// <summary>
+        /// EDIQRB: a bin of the warehouse for the stock code, not one of the ExcludeBin ones:
+        /// first the bins holding the stock code (most first), then the empty bins.
+        /// </summary>
+        private XElement RecommendedBin(Request R)
+        {
+            string Whse = ErpData.Tag(R.Xml, "Warehouse");
+            string Code = ErpData.Tag(R.Xml, "StockCode");
+            string[] Exclude = R.Xml.Descendants("ExcludeBin").Select(e => e.Value.Trim()).ToArray();
+            Func<string, bool> Free = b => b.Length > 0 && !Exclude.Any(x => ErpData.SameKey(x, b));
+
+            string Bin = Data.StockRows(Code, Whse).Where(r => ErpData.Number(r, "Quantity") > 0 && Free(ErpData.Text(r, "Bin")))
+                .OrderByDescending(r => ErpData.Number(r, "Quantity")).Select(r => ErpData.Text(r, "Bin")).FirstOrDefault()
+                ?? Data.Section("Bins").Elements("Bin").Where(b => ErpData.SameKey(ErpData.Text(b, "Warehouse"), Whse) && Free(ErpData.Text(b, "Code"))
+                    && !Data.Section("Stock").Elements("OnHand").Any(r => ErpData.SameKey(ErpData.Text(r, "Warehouse"), Whse)
+                        && ErpData.SameKey(ErpData.Text(r, "Bin"), ErpData.Text(b, "Code")) && ErpData.Number(r, "Quantity") > 0))
+                    .Select(b => ErpData.Text(b, "Code")).OrderBy(b => b, StringComparer.Ordinal).FirstOrDefault();
+            if (Bin == null)
+                throw new ErpException("No bin to recommend for stock code '" + Code + "' in warehouse '" + Whse + "'");
+            return new XElement("RecommendedBin", new XElement("Warehouse", Whse), new XElement("StockCode", Code), new XElement("Bin", Bin));
+        }
+
+        /// <summary>
+        /// EDIQCF: the custom form (CustomForms/CustomForm of the CFFType) whose attributes match
+        /// every key sent. With CFFName, that field's value as Numeric and Alpha; without, every
+        /// field of the form as a CustomFormField.
+        /// </summary>
+        private XElement CustomFormQuery(Request R)
+        {
+            string Type = ErpData.Tag(R.Xml, "CFFType");
+            string Name = ErpData.Tag(R.Xml, "CFFName");
+            XElement[] Keys = R.Xml.Elements().Where(e => e.Name != "CFFType" && e.Name != "CFFName").ToArray();
+            XElement Form = Data.Section("CustomForms").Elements("CustomForm").FirstOrDefault(f => ErpData.SameKey(ErpData.Text(f, "Type"), Type)
+                && Keys.All(k => ErpData.SameKey(ErpData.Text(f, k.Name.LocalName), k.Value)));
+            XElement Reply = new XElement("CFFQueryResult", new XElement("CFFType", Type));
+            if (Form == null)
+            {
+                Reply.Add(new XElement("ErrorDescription", "No " + Type + " custom form for " + string.Join(", ", Keys.Select(k => k.Name.LocalName + " " + k.Value))));
+                return Reply;
+            }
+            IEnumerable<XElement> Fields = Form.Elements("Field").Where(f => Name.Length == 0 || ErpData.SameKey(ErpData.Text(f, "Name"), Name));
+            if (Name.Length > 0)
+            {
+                XElement Field = Fields.FirstOrDefault();
+                if (Field == null)
+                    Reply.Add(new XElement("ErrorDescription", "No field " + Name + " on the " + Type + " custom form"));
+                else
+                    Reply.Add(new XElement("CFFName", Name), new XElement("Alpha", Field.Value), new XElement("Numeric", ErpData.ToText(ErpData.ToDecimal(Field.Value))));
+                return Reply;
+            }
+            Reply.Add(new XElement("CustomFormFields", Fields.Select(f => new XElement("CustomFormField",
+                new XElement("CFFName", ErpData.Text(f, "Name")), new XElement("Info", f.Value)))));
+            return Reply;
+        }
+
+        /// <summary>
+        /// EDILPQ: license plates found by the key (Plate, or a plate attribute such as
+        /// SalesOrder, or StockCode for the plates holding it). Summary and Plate give the plate
+        /// with its stock lines (and its child plates as Items with a Plate); List gives every
+        /// plate found.
+        /// </summary>
+        private XElement LicensePlateQuery(Request R)
+        {
+            XElement Reply = new XElement("LicensePlateQuery");
+            XElement KeyLevel = R.Xml.Element("Key");
+            XElement Key = KeyLevel == null ? null : KeyLevel.Elements().FirstOrDefault();
+            string Action = ErpData.Tag(R.Xml, "Action");
+            if (Key == null)
+            {
+                Reply.Add(new XElement("ErrorDescription", "No license plate key sent"));
+                return Reply;
+            }
+            if (Action != "Summary" && Action != "Plate" && Action != "List")
+            {
+                Reply.Add(new XElement("ErrorDescription", "License plate action '" + Action + "' is not answered by the stand-in"));
+                return Reply;
+            }
+
+            string KeyName = Key.Name.LocalName;
+            string Value = Key.Value.Trim();
+            List<XElement> Plates = Data.Section("Plates").Elements("Plate").Where(p =>
+                KeyName == "Plate" ? ErpData.SameKey(ErpData.Text(p, "Number"), Value)
+                : KeyName == "StockCode" ? p.Elements("Item").Any(i => ErpData.SameKey(ErpData.Text(i, "StockCode"), Value))
+                : ErpData.SameKey(ErpData.Text(p, KeyName), Value)).ToList();
+            if (Plates.Count == 0)
+            {
+                Reply.Add(new XElement("ErrorDescription", "No license plate for " + KeyName + " '" + Value + "'"));
+                return Reply;
+            }
+            foreach (XElement Plate in Action == "List" ? Plates : Plates.Take(1))
+            {
+                XElement Level = Row("LicensePlate", Plate, "Code", "Number", "Parent");
+                Level.AddFirst(new XElement("Plate", ErpData.Text(Plate, "Number")), new XElement("ParentPlate", ErpData.Text(Plate, "Parent")));
+                int Line = 0;
+                foreach (XElement Item in Plate.Elements("Item"))
+                    Level.Add(new XElement("Item",
+                        new XElement("Line", ++Line),
+                        new XElement("StockCode", ErpData.Text(Item, "StockCode")),
+                        new XElement("Warehouse", ErpData.Text(Plate, "Warehouse")),
+                        new XElement("Bin", ErpData.Text(Plate, "Bin")),
+                        new XElement("Lot", ErpData.Text(Item, "Lot")),
+                        new XElement("Serial", ErpData.Text(Item, "Serial")),
+                        new XElement("Quantity", ErpData.ToText(ErpData.Number(Item, "Quantity")))));
+                foreach (XElement Child in Data.Section("Plates").Elements("Plate").Where(p => ErpData.SameKey(ErpData.Text(p, "Parent"), ErpData.Text(Plate, "Number"))))
+                    Level.Add(new XElement("Item", new XElement("Plate", ErpData.Text(Child, "Number"))));
+                Reply.Add(Level);
+            }
+            return Reply;
+        }
+    }
+}
