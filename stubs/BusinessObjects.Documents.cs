@@ -39,14 +39,16 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// Registers a new document and writes its file into Export/; gives the file's name.
+        /// Registers a document (a new one as Exported) and writes its file into Export/; gives
+        /// the file's name.
         /// </summary>
         private string Export(Session Session, string System, string FileKind, string ID, string Extra, IEnumerable<string> Orders, XElement Content)
         {
             XElement Doc = DocumentOrNew(Session, System, ID, string.Empty);
             Doc.SetAttributeValue("Extra", Extra);
             Doc.SetAttributeValue("Orders", string.Join(",", Orders));
-            Doc.SetAttributeValue("Status", "Exported");
+            if (ErpData.Text(Doc, "Status") == "New")
+                Doc.SetAttributeValue("Status", "Exported");
             string Name = Data.WriteFile("Export", FileKind + "_" + ID + ".xml", Content);
             Doc.SetAttributeValue("Export", Name);
             return Name;
@@ -585,6 +587,42 @@ namespace ErpStandIn
             File.WriteAllLines(Full, Lines);
             return new XElement("Print", new XElement("System", System), new XElement("ID", ID),
                 new XElement("Printer", Printer), new XElement("File", Data.FileName(Full)));
+        }
+
+        /// <summary>
+        /// EDIGCQ: the status of the documents the device holds: StatusCode C once posted, and
+        /// the device that saved it.
+        /// </summary>
+        private XElement DocumentStatus(Request R)
+        {
+            string System = ErpData.Tag(R.Xml, "System");
+            XElement Reply = new XElement("QueryResults");
+            foreach (XElement Reference in R.Xml.Elements("Reference"))
+            {
+                XElement Doc = Document(System, ErpData.Tag(Reference, "ID"), null);
+                if (Doc != null)
+                    Reply.Add(new XElement("Item", new XElement("ID", ErpData.Tag(Reference, "ID")),
+                        new XElement("StatusCode", ErpData.Text(Doc, "Status") == "Posted" ? "C" : string.Empty),
+                        new XElement("Status", ErpData.Text(Doc, "Status")),
+                        new XElement("Handheld", ErpData.Text(Doc, "SaveHandheld"))));
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// EDIGSC: adds a serial of a stock code in a warehouse to the serials held.
+        /// </summary>
+        private XElement SerialCreate(Request R)
+        {
+            string Code = ErpData.Tag(R.Xml, "StockCode");
+            string Serial = ErpData.Tag(R.Xml, "SerialNumber");
+            if (StockCode(Code) == null)
+                throw new ErpException("EDIGSC: stock code '" + Code + "' not found");
+            if (Data.Section("Serials").Elements("Serial").Any(s => ErpData.SameKey(ErpData.Text(s, "Number"), Serial) && ErpData.SameKey(ErpData.Text(s, "StockCode"), Code)))
+                throw new ErpException("EDIGSC: serial '" + Serial + "' of stock code '" + Code + "' already exists");
+            Data.Section("Serials").Add(new XElement("Serial", new XAttribute("Number", Serial), new XAttribute("StockCode", Code),
+                new XAttribute("Warehouse", ErpData.Tag(R.Xml, "Warehouse")), new XAttribute("Bin", string.Empty), new XAttribute("Lot", string.Empty)));
+            return new XElement("CreateSerial", new XElement("StockCode", Code), new XElement("SerialNumber", Serial), new XElement("Status", "Created"));
         }
         #endregion
 

@@ -1,11 +1,15 @@
 // Stand-in for the ERP server, for runs and tests on this machine (not part of the program): the
-// queries (stock code, purchase order, job, recommended bin, custom form fields, license plate).
+// queries (stock code, purchase order, job, recommended bin, custom form fields, license plate,
+// serials, default bins, table find, bill of materials) and the queries laid out as pages.
 // The program sends them as <Query><Key>…</Key><Option>…</Option></Query> (AskQueryClass) or as
 // a document of its own; keys are read wherever they stand in the request.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
+using System.Xml.Xsl;
 
 namespace ErpStandIn
 {
@@ -232,6 +236,223 @@ namespace ErpStandIn
                 Reply.Add(Level);
             }
             return Reply;
+        }
+            /// <summary>
+        /// EDIQSV: whether the stock (Item: stock code, warehouse, bin, lot) holds the Quantity
+        /// on top of what the device already Picked from it.
+        /// </summary>
+        private XElement QuantityVerify(Request R)
+        {
+            XElement Reply = new XElement("QuantityVerify");
+            foreach (XElement Item in R.Xml.Elements("Item"))
+            {
+                string Code = ErpData.Tag(Item, "StockCode");
+                string Whse = ErpData.Tag(Item, "Warehouse");
+                string Bin = ErpData.Tag(Item, "Bin");
+                string Lot = ErpData.Tag(Item, "Lot");
+                decimal Available = Data.StockRows(Code, Whse).Where(r => (Bin.Length == 0 || ErpData.SameKey(ErpData.Text(r, "Bin"), Bin))
+                    && (Lot.Length == 0 || ErpData.SameKey(ErpData.Text(r, "Lot"), Lot))).Sum(r => ErpData.Number(r, "Quantity"))
+                    - ErpData.ToDecimal(ErpData.Tag(Item, "Picked"));
+                decimal Wanted = ErpData.ToDecimal(ErpData.Tag(Item, "Quantity"));
+                Reply.Add(new XElement("Item", new XElement("StockCode", Code), new XElement("Available", ErpData.ToText(Available))));
+                if (Wanted > Available)
+                    Reply.Add(new XElement("ErrorDescription", "Only " + ErpData.ToText(Available) + " of " + Code + " available in warehouse " + Whse
+                        + (Bin.Length > 0 ? " bin " + Bin : string.Empty) + (Lot.Length > 0 ? " lot " + Lot : string.Empty)));
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// INVQSE: the serials held that match the filter's SerialNumber and StockCode values
+        /// (a blank value matches all).
+        /// </summary>
+        private XElement SerialQuery(Request R)
+        {
+            Func<string, string> Filter = Name =>
+            {
+                XElement F = R.Xml.Descendants(Name).FirstOrDefault();
+                return F == null ? string.Empty : ((string)F.Attribute("FilterValue") ?? F.Value).Trim();
+            };
+            string Serial = Filter("SerialNumber");
+            string Code = Filter("StockCode");
+            XElement Reply = new XElement("InvQuerySerials");
+            foreach (XElement S in Data.Section("Serials").Elements("Serial").Where(s => (Serial.Length == 0 || ErpData.SameKey(ErpData.Text(s, "Number"), Serial))
+                && (Code.Length == 0 || ErpData.SameKey(ErpData.Text(s, "StockCode"), Code))))
+            {
+                XElement Stock = StockCode(ErpData.Text(S, "StockCode"));
+                XElement Whse = Warehouse(ErpData.Text(S, "Warehouse"));
+                Reply.Add(new XElement("SerialItem",
+                    new XElement("SerialNumber", ErpData.Text(S, "Number")),
+                    new XElement("StockCode", ErpData.Text(S, "StockCode")),
+                    new XElement("StockDescription", Stock == null ? string.Empty : ErpData.Text(Stock, "Description")),
+                    new XElement("Warehouse", ErpData.Text(S, "Warehouse")),
+                    new XElement("WarehouseDescription", Whse == null ? string.Empty : ErpData.Text(Whse, "Description")),
+                    new XElement("Location", ErpData.Text(S, "Bin")),
+                    new XElement("Lot", ErpData.Text(S, "Lot")),
+                    new XElement("DateCreated", ErpData.Text(S, "DateCreated")),
+                    new XElement("ExpiryDate", ErpData.Text(S, "ExpiryDate")),
+                    new XElement("QtyOnHand", "1")));
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// EDIQSW: the default bin of each stock code and warehouse sent (the bin holding most of
+        /// it, else the warehouse's first bin).
+        /// </summary>
+        private XElement DefaultBins(Request R)
+        {
+            XElement Reply = new XElement("DefaultBins");
+            foreach (XElement Item in R.Xml.Elements("Item"))
+            {
+                string Code = ErpData.Tag(Item, "StockCode");
+                string Whse = ErpData.Tag(Item, "Warehouse");
+                string Bin = Data.StockRows(Code, Whse).Where(r => ErpData.Text(r, "Bin").Length > 0).OrderByDescending(r => ErpData.Number(r, "Quantity"))
+                    .Select(r => ErpData.Text(r, "Bin")).FirstOrDefault()
+                    ?? Data.Section("Bins").Elements("Bin").Where(b => ErpData.SameKey(ErpData.Text(b, "Warehouse"), Whse)).Select(b => ErpData.Text(b, "Code")).FirstOrDefault()
+                    ?? string.Empty;
+                Reply.Add(new XElement("Item", new XElement("StockCode", Code), new XElement("Warehouse", Whse), new XElement("DefaultBin", Bin)));
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// COMFND: the rows of a table that meet the Where expressions (EQ, NE, LT, LE, GT, GE
+        /// joined by And or Or, from left to right), with the columns asked for. SorDetail is made
+        /// of the sales order lines; any other table is the section of the data file of that name
+        /// (under Tables), each row an element whose attributes are the columns.
+        /// </summary>
+        private XElement TableFind(Request R)
+        {
+            string Table = ErpData.Tag(R.Xml, "TableName");
+            List<Dictionary<string, string>> Rows;
+            if (Table == "SorDetail")
+                Rows = Data.Section("SalesOrders").Elements("SalesOrder").SelectMany(o => o.Elements("Line").Select(l => new Dictionary<string, string>
+                {
+                    { "SalesOrder", ErpData.Text(o, "Number") }, { "SalesOrderLine", ErpData.Text(l, "Number") },
+                    { "MStockCode", ErpData.Text(l, "StockCode") }, { "MWarehouse", ErpData.Text(l, "Warehouse") },
+                    { "MOrderQty", ErpData.Text(l, "Quantity") }, { "MShipQty", ErpData.ToText(ErpData.Number(l, "Shipped")) },
+                })).ToList();
+            else
+            {
+                XElement Section = Data.Section("Tables").Element(Table);
+                if (Section == null)
+                    throw new ErpException("COMFND: table '" + Table + "' not found");
+                Rows = Section.Elements().Select(e => e.Attributes().ToDictionary(a => a.Name.LocalName, a => a.Value)).ToList();
+            }
+
+            int Max = (int)ErpData.ToDecimal(ErpData.Tag(R.Xml, "ReturnRows"));
+            string[] Columns = R.Xml.Elements("Columns").Elements("Column").Select(c => c.Value.Trim()).ToArray();
+            List<Dictionary<string, string>> Found = Rows.Where(Row => Matches(Row, R.Xml.Elements("Where").Elements("Expression"))).ToList();
+            if (Max > 0)
+                Found = Found.Take(Max).ToList();
+            return new XElement("COMFND", new XElement("TableName", Table),
+                Found.Select(Row => new XElement("Row", (Columns.Length > 0 ? Columns : Row.Keys.ToArray())
+                    .Select(c => new XElement(c, Row.ContainsKey(c) ? Row[c] : string.Empty)))),
+                new XElement("RowsReturned", Found.Count));
+        }
+
+        private static bool Matches(Dictionary<string, string> Row, IEnumerable<XElement> Expressions)
+        {
+            bool Result = true;
+            bool First = true;
+            foreach (XElement E in Expressions)
+            {
+                string Value;
+                Row.TryGetValue(ErpData.Tag(E, "Column"), out Value);
+                Value = Value ?? string.Empty;
+                string Wanted = ErpData.Tag(E, "Value");
+                int Order = ErpData.SameKey(Value, Wanted) ? 0 : string.Compare(Value, Wanted, StringComparison.OrdinalIgnoreCase);
+                bool Test;
+                switch (ErpData.Tag(E, "Condition").ToUpperInvariant())
+                {
+                    case "NE": Test = Order != 0; break;
+                    case "LT": Test = Order < 0; break;
+                    case "LE": Test = Order <= 0; break;
+                    case "GT": Test = Order > 0; break;
+                    case "GE": Test = Order >= 0; break;
+                    default: Test = Order == 0; break;
+                }
+                bool Or = ErpData.Tag(E, "AndOr").Equals("Or", StringComparison.OrdinalIgnoreCase);
+                Result = First ? Test : (Or ? Result || Test : Result && Test);
+                First = false;
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// BOMQRY: the bill of materials of a stock code (the data's Boms).
+        /// </summary>
+        private XElement BomQuery(Request R)
+        {
+            string Code = ErpData.Tag(R.Xml, "StockCode");
+            XElement Bom = Data.Find("Boms", "StockCode", Code);
+            if (Bom == null)
+                throw new ErpException("No bill of materials for stock code '" + Code + "'");
+            XElement Stock = StockCode(Code);
+            return new XElement("BomQuery", new XElement("Parent",
+                new XElement("StockCode", ErpData.Text(Bom, "StockCode")),
+                new XElement("Description", Stock == null ? string.Empty : ErpData.Text(Stock, "Description")),
+                Bom.Elements("Component").Select(c =>
+                {
+                    XElement CStock = StockCode(ErpData.Text(c, "StockCode"));
+                    return new XElement("Component",
+                        new XElement("Component", ErpData.Text(c, "StockCode")),
+                        new XElement("Description", CStock == null ? string.Empty : ErpData.Text(CStock, "Description")),
+                        new XElement("QtyPer", ErpData.ToText(ErpData.Number(c, "QtyPer"))),
+                        new XElement("Warehouse", ErpData.Text(c, "Warehouse")),
+                        new XElement("StockUom", CStock == null ? string.Empty : ErpData.Text(CStock, "UOM")),
+                        new XElement("PartCategory", ErpData.Text(c, "PartCategory")));
+                })));
+        }
+
+        /// <summary>
+        /// EDIQRY: a query shown as a page (gcntlQuery): XMLParameters names the query, XMLIn is
+        /// its request. The query's reply is laid out by the style sheet named (XSL) when Query/
+        /// of the file area has it, else as a plain page.
+        /// </summary>
+        private XElement QueryPage(Request R)
+        {
+            Dictionary<string, string> Objects = new Dictionary<string, string>
+            {
+                { "PoQuery", "PORQRY" }, { "InvQuery", "INVQRY" }, { "JobQuery", "WIPQRY" }, { "RecommendedBin", "EDIQRB" },
+                { "LPSummary", "EDILPQ" }, { "LPDetail", "EDILPQ" }, { "LPList", "EDILPQ" }, { "LPListBySO", "EDILPQ" }, { "LPStockCode", "EDILPQ" },
+                { "SerialQuery", "INVQSE" },
+            };
+            string Query = ErpData.Tag(R.Xml, "Query");
+            string BusinessObject;
+            if (!Objects.TryGetValue(Query, out BusinessObject))
+                throw new ErpException("EDIQRY: the query '" + Query + "' is not answered by the stand-in");
+            return Layout(XElement.Parse(Run(R.Session, Method.Query, BusinessObject, null, R.XmlIn)), ErpData.Tag(R.Xml, "XSL"));
+        }
+
+        /// <summary>
+        /// EDITSF: a document (XMLIn) laid out as a page by the style sheet named in XSL.
+        /// </summary>
+        private XElement TransformPage(Request R)
+        {
+            return Layout(R.XmlInDocument, ErpData.Tag(R.Xml, "XSL"));
+        }
+
+        private XElement Layout(XElement Content, string Sheet)
+        {
+            string Full = Sheet.Length == 0 ? null : new[] { Sheet, Sheet + ".xsl", Sheet + ".xslt" }
+                .Select(n => Data.FilePath("Query/" + Path.GetFileName(n))).FirstOrDefault(File.Exists);
+            if (Full != null)
+            {
+                XslCompiledTransform Transform = new XslCompiledTransform();
+                Transform.Load(Full);
+                XDocument Output = new XDocument();
+                using (XmlWriter Writer = Output.CreateWriter())
+                {
+                    Transform.Transform(Content.CreateReader(), Writer);
+                }
+                return Output.Root;
+            }
+            return new XElement("html", new XElement("body", new XElement("h3", Content.Name.LocalName),
+                new XElement("table", Content.Descendants().Where(d => !d.HasElements).Select(d => new XElement("tr",
+                    new XElement("td", string.Join("/", d.AncestorsAndSelf().Reverse().Skip(1).Select(a => a.Name.LocalName))),
+                    new XElement("td", d.Value))))));
         }
     }
 }

@@ -81,6 +81,13 @@ namespace ErpStandIn
             Register("EDIGCR", SavedFileCheck, Method.Query);
             Register("EDIGCE", ExportedFileCheck, Method.Query);
             Register("EDIGCP", PrintDocument, Method.Post);
+            Register("EDIGCQ", DocumentStatus, Method.Post);
+            Register("EDIGSC", SerialCreate, Method.Post);
+
+            // Labels and verification
+            Register("EDISCK", LabelSave, Method.Post);
+            Register("EDISCL", LabelPrint, Method.Post);
+            Register("EDIGCV", Verification, Method.Post);
 
             // The file area
             Register("EDISXF", ReceiveFile, Method.Post);
@@ -94,6 +101,13 @@ namespace ErpStandIn
             Register("EDIQRB", RecommendedBin, Method.Query);
             Register("EDIQCF", CustomFormQuery, Method.Query);
             Register("EDILPQ", LicensePlateQuery, Method.Query);
+            Register("EDIQSV", QuantityVerify, Method.Query);
+            Register("INVQSE", SerialQuery, Method.Query);
+            Register("EDIQSW", DefaultBins, Method.Query);
+            Register("COMFND", TableFind, Method.Query);
+            Register("BOMQRY", BomQuery, Method.Query);
+            Register("EDIQRY", QueryPage, Method.Post);
+            Register("EDITSF", TransformPage, Method.Post);
         }
 
         private void Register(string BusinessObject, Func<Request, XElement> Handler, params Method[] Answers)

@@ -6,15 +6,17 @@ namespace SelbeNo
 {
     /// <summary>
     /// A Lua script file of the system folder (Scripts.txt, R.gcScripts), run by MoonSharp to
-    /// tell which functions it holds (System Information). GlobalScripts.txt (R.gcGlobalScripts),
-    /// when it is there, is run first, as the file may use its functions. Nothing is read until
-    /// the functions are asked for, so creating the object never fails; a script that doesn't
-    /// run throws then.
+    /// tell which functions it holds (System Information) and to call them (Post.PerformAction,
+    /// Post.PerformCustom). GlobalScripts.txt (R.gcGlobalScripts), when it is there, is run first,
+    /// as the file may use its functions. Nothing is read until a function is asked for, so
+    /// creating the object never fails; a script that doesn't run throws then. The file is run
+    /// once: its functions keep the state it left.
     /// </summary>
     public class gclsScript
     {
         private string sFile;
         private List<string> lclFunctions;
+        private Script Lua;
 
         public gclsScript(string FileName)
         {
@@ -33,6 +35,27 @@ namespace SelbeNo
         {
             Load();
             return lclFunctions;
+        }
+
+        /// <summary>
+        /// True when the file, or GlobalScripts.txt run before it, defines a global function of
+        /// that name; false when there is no file.
+        /// </summary>
+        public bool FunctionFound(string Name)
+        {
+            Load();
+            return Lua.Globals.Get(Name).Type == DataType.Function;
+        }
+
+        /// <summary>
+        /// Calls the function with the arguments, which MoonSharp turns into Lua values (a
+        /// dictionary or a list into a table), and gives back its first return value. A Lua
+        /// error throws.
+        /// </summary>
+        public DynValue Call(string Name, params object[] Args)
+        {
+            Load();
+            return Lua.Call(Lua.Globals.Get(Name), Args).ToScalar();
         }
 
         /// <summary>
@@ -68,6 +91,7 @@ namespace SelbeNo
                 NewFunctions.Sort();
             }
             lclFunctions = NewFunctions;
+            Lua = NewLua;
         }
     }
 }

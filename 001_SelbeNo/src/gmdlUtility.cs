@@ -201,7 +201,7 @@ namespace SelbeNo
         /// </summary>
         public static int ScreenHeight()
         {
-            return GetSystemMetrics(SM_CYSCREEN);
+            return Screen.PrimaryScreen.Bounds.Height;
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace SelbeNo
         /// </summary>
         public static int ScreenWidth()
         {
-            return GetSystemMetrics(SM_CXSCREEN);
+            return Screen.PrimaryScreen.Bounds.Width;
 
         }
 
