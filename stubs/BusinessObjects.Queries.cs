@@ -1,6 +1,7 @@
 // Stand-in for the ERP server, for runs and tests on this machine (not part of the program): the
-// queries (stock code, purchase order, job, recommended bin, custom form fields, license plate,
-// serials, default bins, table find, bill of materials) and the queries laid out as pages.
+// queries (stock code, purchase order, job, sales order, recommended bin, custom form fields,
+// license plate, lot and serial, serials, default bins, table find, bill of materials) and the
+// queries laid out as pages.
 // The program sends them as <Query><Key>…</Key><Option>…</Option></Query> (AskQueryClass) or as
 // a document of its own; keys are read wherever they stand in the request.
 using System;
@@ -92,7 +93,10 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// WIPQRY: a job, with its material (MaterialAlloc) when IncludeMaterialAllocations.
+        /// WIPQRY: a job with its status (Status Y and Status2 Complete once completed), its
+        /// material (MaterialAlloc) when IncludeMaterialAllocations, its operations (LaborAlloc)
+        /// when IncludeOperationAllocations, and the custom form fields written for it (EDITCF)
+        /// when IncludeCustomForms.
         /// </summary>
         private XElement JobQuery(Request R)
         {
@@ -109,7 +113,12 @@ namespace ErpStandIn
                 new XElement("Warehouse", ErpData.Text(Found, "Warehouse")),
                 new XElement("QtyToMake", ErpData.ToText(ErpData.Number(Found, "QtyToMake"))),
                 new XElement("QtyManufactured", ErpData.ToText(ErpData.Number(Found, "QtyManufactured"))),
-                new XElement("JobUOM", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")));
+                new XElement("JobUOM", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
+                new XElement("Status", Complete(Found) ? "Y" : "N"),
+                new XElement("Status2", Complete(Found) ? "Complete" : ErpData.Text(Found, "Confirmed") == "N" ? "Unconfirmed" : "Open"),
+                new XElement("Confirmed", ErpData.Text(Found, "Confirmed") == "N" ? "N" : "Y"));
+            if (IsYes(ErpData.Tag(R.Xml, "IncludeCustomForms")))
+                Reply.Add(CustomFormFields(ErpData.Text(Found, "Number")));
             if (IsYes(ErpData.Tag(R.Xml, "IncludeMaterialAllocations")))
                 foreach (XElement M in Found.Elements("Material"))
                 {
@@ -125,6 +134,110 @@ namespace ErpStandIn
                         new XElement("StockingTotalQtyReqd", ErpData.ToText(ErpData.Number(M, "Quantity"))),
                         new XElement("StockingQtyIssued", ErpData.ToText(ErpData.Number(M, "Issued")))));
                 }
+            if (IsYes(ErpData.Tag(R.Xml, "IncludeOperationAllocations")))
+                foreach (XElement Op in Found.Elements("Operation"))
+                    Reply.Add(new XElement("LaborAlloc",
+                        new XElement("Operation", ErpData.Text(Op, "Number")),
+                        new XElement("WorkCenter", ErpData.Text(Op, "WorkCenter")),
+                        new XElement("RateIndicator", ErpData.Text(Op, "RateIndicator")),
+                        new XElement("UnitRunTime", ErpData.ToText(ErpData.Number(Op, "UnitRunTime"))),
+                        new XElement("StartupTime", ErpData.ToText(ErpData.Number(Op, "StartupTime"))),
+                        new XElement("SetupTime", ErpData.ToText(ErpData.Number(Op, "SetupTime"))),
+                        new XElement("ShutdownTime", ErpData.ToText(ErpData.Number(Op, "ShutdownTime"))),
+                        new XElement("QtyCompleted", ErpData.ToText(ErpData.Number(Op, "QtyCompleted"))),
+                        new XElement("QtyScrapped", ErpData.ToText(ErpData.Number(Op, "QtyScrapped"))),
+                        new XElement("Completed", IsYes(ErpData.Text(Op, "Completed")) ? "Y" : "N")));
+            return Reply;
+        }
+
+        /// <summary>
+        /// SORQRY: a sales order and its lines: Quantity ordered, Backorder (still to allocate
+        /// or ship), ToShipInStockingUOM (allocated, EDITSA), the bin of the first allocation.
+        /// Status 9 once every line has shipped, 4 while something is allocated, 1 otherwise.
+        /// The custom form fields written for the order and for each line (EDITCF) come with
+        /// IncludeCustomForms.
+        /// </summary>
+        private XElement SalesOrderQuery(Request R)
+        {
+            string Number = ErpData.Tag(R.Xml, "SalesOrder");
+            XElement Order = Data.Find("SalesOrders", "Number", Number);
+            if (Order == null)
+                throw new ErpException("Sales order '" + Number + "' not found");
+            bool Forms = IsYes(ErpData.Tag(R.Xml, "IncludeCustomForms"));
+            List<XElement> Lines = Order.Elements("Line").ToList();
+            string Status = Lines.All(l => Outstanding(l, "Shipped") <= 0m) ? "9" : Lines.Any(l => Allocated(l) > 0m) ? "4" : "1";
+            XElement Reply = new XElement("SorQuery",
+                new XElement("SalesOrder", ErpData.Text(Order, "Number")),
+                new XElement("Customer", ErpData.Text(Order, "Customer")),
+                new XElement("CustomerName", ErpData.Text(Order, "CustomerName")),
+                new XElement("PurchaseOrder", ErpData.Text(Order, "CustomerPO")),
+                new XElement("Status", Status));
+            if (Forms)
+                Reply.Add(CustomFormFields(ErpData.Text(Order, "Number")));
+            foreach (XElement Line in Lines)
+            {
+                XElement First = Line.Elements("Allocation").FirstOrDefault();
+                XElement L = new XElement("SalesOrderLine",
+                    new XElement("Line", ErpData.Text(Line, "Number")),
+                    new XElement("InitLine", ErpData.Text(Line, "Number")),
+                    new XElement("StockCode", ErpData.Text(Line, "StockCode")),
+                    new XElement("Warehouse", ErpData.Text(Line, "Warehouse")),
+                    new XElement("Bin", First == null ? string.Empty : ErpData.Text(First, "Bin")),
+                    new XElement("Quantity", ErpData.ToText(ErpData.Number(Line, "Quantity"))),
+                    new XElement("Backorder", ErpData.ToText(Backorder(Line))),
+                    new XElement("QuantityInStockingUOM", ErpData.ToText(ErpData.Number(Line, "Quantity"))),
+                    new XElement("ToShipInStockingUOM", ErpData.ToText(Allocated(Line))));
+                if (Forms)
+                    L.Add(CustomFormFields(ErpData.Text(Order, "Number"), ErpData.Text(Line, "Number")));
+                Reply.Add(L);
+            }
+            return Reply;
+        }
+
+        /// <summary>
+        /// EDIQLS: the stock code and stock of a Serial or Lot: the place holding most of it
+        /// (Warehouse, Bin, Quantity) and a WarehouseItem for each warehouse; only the Warehouse
+        /// option's, when sent. With OnHand Y, a lot or serial no longer in stock is refused.
+        /// SerialMethod is M for a stock code whose serials are entered by hand.
+        /// </summary>
+        private XElement LotSerialQuery(Request R)
+        {
+            string Serial = ErpData.Tag(R.Xml, "Serial"), Lot = ErpData.Tag(R.Xml, "Lot"), Whse = ErpData.Tag(R.Xml, "Warehouse");
+            bool OnHand = IsYes(ErpData.Tag(R.Xml, "OnHand"));
+            XElement Reply = new XElement("LotSerialQuery");
+            List<XElement> Places;
+            string Code;
+            if (Serial.Length > 0)
+            {
+                XElement Held = Data.Section("Serials").Elements("Serial").FirstOrDefault(x => ErpData.SameKey(ErpData.Text(x, "Number"), Serial)
+                    && (Whse.Length == 0 || ErpData.SameKey(ErpData.Text(x, "Warehouse"), Whse)));
+                Code = Held == null ? null : ErpData.Text(Held, "StockCode");
+                Lot = Held == null ? string.Empty : ErpData.Text(Held, "Lot");
+                Places = Held == null ? new List<XElement>() : new List<XElement> { new XElement("OnHand", Held.Attributes().Where(a => a.Name != "Number"), new XAttribute("Quantity", "1")) };
+            }
+            else
+            {
+                Places = Data.Section("Stock").Elements("OnHand").Where(r => Lot.Length > 0 && ErpData.SameKey(ErpData.Text(r, "Lot"), Lot)
+                    && (Whse.Length == 0 || ErpData.SameKey(ErpData.Text(r, "Warehouse"), Whse))).ToList();
+                Code = Places.Select(r => ErpData.Text(r, "StockCode")).FirstOrDefault();
+            }
+            if (OnHand)
+                Places = Places.Where(r => ErpData.Number(r, "Quantity") > 0m).ToList();
+            if (Code == null || (OnHand && Places.Count == 0))
+            {
+                Reply.Add(new XElement("ErrorDescription", (Serial.Length > 0 ? "Serial " + Serial : "Lot " + Lot) + (OnHand ? " not in stock" : " not found")
+                    + (Whse.Length > 0 ? " in warehouse " + Whse : string.Empty)));
+                return Reply;
+            }
+            XElement Stock = StockCode(Code);
+            XElement Most = Places.OrderByDescending(r => ErpData.Number(r, "Quantity")).FirstOrDefault();
+            Reply.Add(new XElement("StockCode", Code), new XElement("Lot", Lot), new XElement("Serial", Serial),
+                new XElement("SerialMethod", Stock != null && ErpData.Text(Stock, "Serials") == "Manual" ? "M" : string.Empty),
+                new XElement("Warehouse", Most == null ? string.Empty : ErpData.Text(Most, "Warehouse")),
+                new XElement("Bin", Most == null ? string.Empty : ErpData.Text(Most, "Bin")),
+                new XElement("Quantity", Most == null ? "0" : ErpData.ToText(ErpData.Number(Most, "Quantity"))));
+            foreach (var W in Places.GroupBy(r => ErpData.Text(r, "Warehouse")))
+                Reply.Add(new XElement("WarehouseItem", new XElement("Warehouse", W.Key), new XElement("Quantity", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity"))))));
             return Reply;
         }
 
@@ -185,9 +298,11 @@ namespace ErpStandIn
 
         /// <summary>
         /// EDILPQ: license plates found by the key (Plate, or a plate attribute such as
-        /// SalesOrder, or StockCode for the plates holding it). Summary and Plate give the plate
-        /// with its stock lines (and its child plates as Items with a Plate); List gives every
-        /// plate found.
+        /// SalesOrder or User1, or StockCode for the plates holding it). Summary, Validate and
+        /// Plate give the plate with its stock lines (and the plates on it as Items with a
+        /// Plate); List gives every plate found; the posting actions give the document of the
+        /// stock post for the plate (PlateDocument). A key that matches no plate is a server
+        /// error, not an ErrorDescription (clsFrmLPAcceptance.CheckPlate tests ErrorString).
         /// </summary>
         private XElement LicensePlateQuery(Request R)
         {
@@ -200,11 +315,6 @@ namespace ErpStandIn
                 Reply.Add(new XElement("ErrorDescription", "No license plate key sent"));
                 return Reply;
             }
-            if (Action != "Summary" && Action != "Plate" && Action != "List")
-            {
-                Reply.Add(new XElement("ErrorDescription", "License plate action '" + Action + "' is not answered by the stand-in"));
-                return Reply;
-            }
 
             string KeyName = Key.Name.LocalName;
             string Value = Key.Value.Trim();
@@ -213,10 +323,9 @@ namespace ErpStandIn
                 : KeyName == "StockCode" ? p.Elements("Item").Any(i => ErpData.SameKey(ErpData.Text(i, "StockCode"), Value))
                 : ErpData.SameKey(ErpData.Text(p, KeyName), Value)).ToList();
             if (Plates.Count == 0)
-            {
-                Reply.Add(new XElement("ErrorDescription", "No license plate for " + KeyName + " '" + Value + "'"));
-                return Reply;
-            }
+                throw new ErpException("No license plate for " + KeyName + " '" + Value + "'");
+            if (Action != "Summary" && Action != "Validate" && Action != "Plate" && Action != "List")
+                return PlateDocument(R.Xml, Action, Plates[0]);
             foreach (XElement Plate in Action == "List" ? Plates : Plates.Take(1))
             {
                 XElement Level = Row("LicensePlate", Plate, "Code", "Number", "Parent");
@@ -231,13 +340,14 @@ namespace ErpStandIn
                         new XElement("Lot", ErpData.Text(Item, "Lot")),
                         new XElement("Serial", ErpData.Text(Item, "Serial")),
                         new XElement("Quantity", ErpData.ToText(ErpData.Number(Item, "Quantity")))));
-                foreach (XElement Child in Data.Section("Plates").Elements("Plate").Where(p => ErpData.SameKey(ErpData.Text(p, "Parent"), ErpData.Text(Plate, "Number"))))
-                    Level.Add(new XElement("Item", new XElement("Plate", ErpData.Text(Child, "Number"))));
+                foreach (XElement Child in PlatesOn(Plate))
+                    Level.Add(new XElement("Item", new XElement("Plate", ErpData.Text(Child, "Number")), new XElement("Weight", ErpData.ToText(ErpData.Number(Child, "Weight")))));
                 Reply.Add(Level);
             }
             return Reply;
         }
-            /// <summary>
+
+        /// <summary>
         /// EDIQSV: whether the stock (Item: stock code, warehouse, bin, lot) holds the Quantity
         /// on top of what the device already Picked from it.
         /// </summary>
@@ -297,8 +407,8 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// EDIQSW: the default bin of each stock code and warehouse sent (the bin holding most of
-        /// it, else the warehouse's first bin).
+        /// EDIQSW: the default bin of each stock code and warehouse sent (DefaultBin: the one set
+        /// with EDIGSW, else the bin holding most of it, else the warehouse's first bin).
         /// </summary>
         private XElement DefaultBins(Request R)
         {
@@ -307,11 +417,7 @@ namespace ErpStandIn
             {
                 string Code = ErpData.Tag(Item, "StockCode");
                 string Whse = ErpData.Tag(Item, "Warehouse");
-                string Bin = Data.StockRows(Code, Whse).Where(r => ErpData.Text(r, "Bin").Length > 0).OrderByDescending(r => ErpData.Number(r, "Quantity"))
-                    .Select(r => ErpData.Text(r, "Bin")).FirstOrDefault()
-                    ?? Data.Section("Bins").Elements("Bin").Where(b => ErpData.SameKey(ErpData.Text(b, "Warehouse"), Whse)).Select(b => ErpData.Text(b, "Code")).FirstOrDefault()
-                    ?? string.Empty;
-                Reply.Add(new XElement("Item", new XElement("StockCode", Code), new XElement("Warehouse", Whse), new XElement("DefaultBin", Bin)));
+                Reply.Add(new XElement("Item", new XElement("StockCode", Code), new XElement("Warehouse", Whse), new XElement("DefaultBin", DefaultBin(Code, Whse))));
             }
             return Reply;
         }
@@ -417,13 +523,31 @@ namespace ErpStandIn
             {
                 { "PoQuery", "PORQRY" }, { "InvQuery", "INVQRY" }, { "JobQuery", "WIPQRY" }, { "RecommendedBin", "EDIQRB" },
                 { "LPSummary", "EDILPQ" }, { "LPDetail", "EDILPQ" }, { "LPList", "EDILPQ" }, { "LPListBySO", "EDILPQ" }, { "LPStockCode", "EDILPQ" },
-                { "SerialQuery", "INVQSE" },
+                { "SerialQuery", "INVQSE" }, { "SoQuery", "SORQRY" }, { "Shipment", "EDIQSH" },
             };
             string Query = ErpData.Tag(R.Xml, "Query");
+            if (Query == "LotQuery" || Query == "BinQuery")
+                return Layout(StockPage(Query, R.XmlInDocument), ErpData.Tag(R.Xml, "XSL"));
             string BusinessObject;
             if (!Objects.TryGetValue(Query, out BusinessObject))
                 throw new ErpException("EDIQRY: the query '" + Query + "' is not answered by the stand-in");
             return Layout(XElement.Parse(Run(R.Session, Method.Query, BusinessObject, null, R.XmlIn)), ErpData.Tag(R.Xml, "XSL"));
+        }
+
+        /// <summary>
+        /// The pages of the lot query (Key LotJob) and the bin query (Key Bin): the stock held of
+        /// that lot, or in that bin, place by place.
+        /// </summary>
+        private XElement StockPage(string Query, XElement Request)
+        {
+            string Key = ErpData.Tag(Request, Query == "LotQuery" ? "LotJob" : "Bin");
+            string Attribute = Query == "LotQuery" ? "Lot" : "Bin";
+            XElement Page = new XElement(Query, new XElement(Attribute, Key));
+            foreach (XElement Held in Data.Section("Stock").Elements("OnHand").Where(r => Key.Length > 0 && ErpData.SameKey(ErpData.Text(r, Attribute), Key) && ErpData.Number(r, "Quantity") > 0m))
+                Page.Add(Row("StockItem", Held, "Code"));
+            if (!Page.Elements("StockItem").Any())
+                throw new ErpException("No stock held " + (Query == "LotQuery" ? "of lot '" : "in bin '") + Key + "'");
+            return Page;
         }
 
         /// <summary>

@@ -108,6 +108,58 @@ namespace ErpStandIn
             Register("BOMQRY", BomQuery, Method.Query);
             Register("EDIQRY", QueryPage, Method.Post);
             Register("EDITSF", TransformPage, Method.Post);
+            Register("SORQRY", SalesOrderQuery, Method.Query);
+            Register("EDIQLS", LotSerialQuery, Method.Query);
+            Register("EDIQSH", ShipmentQuery, Method.Query);
+            Register("EDIQVR", VerifyQuery, Method.Query);
+            Register("INVQGT", GitQuery, Method.Query);
+            Register("EDIQBK", BucketQuery, Method.Query);
+            Register("COMQMM", MultimediaQuery, Method.Query);
+            Register("COMFCH", FetchColumn, Method.Query);
+
+            // Direct posts of the Post module: inventory and stock take
+            Register("INVTMB", BinTransfer, Method.Post);
+            Register("EDITBT", BinTransfer, Method.Post);
+            Register("INVTMT", WarehouseTransfer, Method.Post);
+            Register("INVTMO", WarehouseTransfer, Method.Post);
+            Register("INVTMI", WarehouseTransfer, Method.Post);
+            Register("INVTMA", Adjustment, Method.Post);
+            Register("INVTME", Expense, Method.Post);
+            Register("INVTMR", Receipt, Method.Post);
+            Register("INVTSR", SerialLocation, Method.Post);
+            Register("EDIGSP", SerialPost, Method.Post);
+            Register("EDITST", StockTakeCount, Method.Post);
+            Register("EDITSK", StockTakeAdd, Method.Post);
+            Register("EDITCC", CycleCount, Method.Post);
+            Register("EDITSA", SOAllocation, Method.Post);
+
+            // Jobs and purchasing
+            Register("WIPTMI", MaterialIssue, Method.Build, Method.Post);
+            Register("WIPTLP", LabourIssue, Method.Build, Method.Post);
+            Register("WIPTJR", JobReceipt, Method.Post);
+            Register("EDITJR", JobReceipt, Method.Post);
+            Register("EDITJA", JobAllocation, Method.Post);
+            Register("EDITJV", JobReservation, Method.Post);
+            Register("EDITJC", JobCreate, Method.Post);
+            Register("EDITJX", JobClose, Method.Post);
+            Register("EDITBF", BackFlush, Method.Post);
+            Register("EDITWA", WIPAccept, Method.Post);
+            Register("PORTOR", POReceipt, Method.Post);
+            Register("EDITRQ", RequisitionLine, Method.Post);
+
+            // License plates
+            Register("EDILPM", PlateMaster, Method.Post);
+            Register("EDILPD", PlateDetail, Method.Post);
+            Register("EDILPT", PlateTransfer, Method.Post);
+            Register("EDICLP", PlatePick, Method.Post);
+            Register("EDISLP", PlatePick, Method.Post);
+
+            // Shipments, bins, custom forms
+            Register("EDISLB", ShipmentLoad, Method.Post);
+            Register("EDISRB", ShipmentRelease, Method.Post);
+            Register("EDIGSW", SetDefaultBin, Method.Post);
+            Register("EDIGBN", BinLocation, Method.Post);
+            Register("EDITCF", WriteCustomForms, Method.Post);
         }
 
         private void Register(string BusinessObject, Func<Request, XElement> Handler, params Method[] Answers)

@@ -23,6 +23,9 @@ namespace ErpStandIn
             this.Root = Root;
             FilesFolder = Path.Combine(Folder, "Files");
             Directory.CreateDirectory(FilesFolder);
+            // The folders gmdlUpdate lists must be there, even when empty.
+            foreach (string Listed in new[] { "Query", "Resources", "Sounds", "Program" })
+                Directory.CreateDirectory(Path.Combine(FilesFolder, Listed));
         }
 
         public static ErpData Load(string Folder)
@@ -89,6 +92,20 @@ namespace ErpStandIn
             long Next = (long)ToDecimal((string)Counter.Attribute("Last")) + 1;
             Counter.SetAttributeValue("Last", Next.ToString(CultureInfo.InvariantCulture));
             return Next.ToString(CultureInfo.InvariantCulture).PadLeft(Digits, '0');
+        }
+
+        /// <summary>
+        /// A copy of the whole data, taken before a post; Restore puts it back when the post is
+        /// refused, so a refused post changes nothing.
+        /// </summary>
+        public XElement Snapshot()
+        {
+            return new XElement(Root);
+        }
+
+        public void Restore(XElement Saved)
+        {
+            Root.ReplaceAll(Saved.Attributes().ToArray(), Saved.Nodes().ToArray());
         }
         #endregion
 

@@ -31,6 +31,7 @@ namespace ErpStandIn
     {
         private readonly ErpData Data;
         private readonly BusinessObjects Objects;
+        private readonly LtmService Ltm;
         private readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
         /// <summary>
         /// Queued posts by queue ID: each is run at once and its outcome kept for QueueCheck.
@@ -41,6 +42,15 @@ namespace ErpStandIn
         {
             this.Data = Data;
             Objects = new BusinessObjects(Data);
+            Ltm = new LtmService(Data);
+        }
+
+        /// <summary>
+        /// An operation of the LTM web service (LTMSolomon.asmx).
+        /// </summary>
+        public string CallLtm(string Op, IDictionary<string, string> P)
+        {
+            return Ltm.Call(Op, P);
         }
 
         /// <summary>

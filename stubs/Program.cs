@@ -1,7 +1,8 @@
 // Stand-in for the ERP server, for runs and tests on this machine (not part of the program).
 // Start: mono bin/ErpStandIn.exe PORT [DATADIR]. It listens on http://127.0.0.1:PORT/ and answers
 // both of the program's transports: the WCF service at <address>SOAP and the web services
-// utilities.asmx, query.asmx, transaction.asmx and setup.asmx. DATADIR holds the data file
+// utilities.asmx, query.asmx, transaction.asmx and setup.asmx; and the LTM web service
+// LTMSolomon.asmx (the LTMServer setting points at the same address). DATADIR holds the data file
 // ErpData.xml and the file area Files/; it defaults to the Data folder beside these sources.
 using System;
 using System.IO;

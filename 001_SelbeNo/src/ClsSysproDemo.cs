@@ -53,7 +53,7 @@ namespace SelbeNo
             string result = string.Empty;
             try
                 {
-                using (StreamReader sr = new StreamReader("Demo_" + sBO + ".xml"))
+                using (StreamReader sr = new StreamReader(gmdlMain.SystemDir + "Demo_" + sBO + ".xml"))
                     {
                     result = sr.ReadToEnd();
                     sr.Close();

@@ -96,7 +96,7 @@ namespace SelbeNo
         public void SetModuleList()
         {
             ModuleList.Clear();
-            string fileName = gmdlMain.DefaultDirectory(gmdlMain.eDirectory.System) + "HandheldConfig.xml";
+            string fileName = gmdlMain.StartingSystemDir + "HandheldConfig.xml";
             if (!File.Exists(fileName))
                 return;
             XmlDocument doc = new XmlDocument();

@@ -493,7 +493,7 @@ namespace SelbeNo
                     try
                     {
 
-                        string FileName = Path.Combine(gmdlMain.DefaultDirectory(gmdlMain.eDirectory.System), "Resources", Program.Icon);
+                        string FileName = Path.Combine(gmdlMain.StartingSystemDir, "Resources", Program.Icon);
                         if (File.Exists(FileName))
                         {
                             CreateButton.Image = Image.FromFile(FileName);

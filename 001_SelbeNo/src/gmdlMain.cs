@@ -220,7 +220,7 @@ namespace SelbeNo
 			GlobalInfo.Translation = new clsTranslate();
 			// Global.ini is read first and the system Velnovia.ini second, so settings in the
 			// system file override the global ones.
-			ReadINI(DefaultDirectory(eDirectory.System) + "Global.ini");
+			ReadINI(StartingSystemDir + "Global.ini");
 			ReadINI();
 			// These run after the INI files, because the INI decides whether DataWedge and the
 			// taskbar are handled.

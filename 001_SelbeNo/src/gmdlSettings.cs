@@ -50,7 +50,7 @@ namespace SelbeNo
 		{
 
 			bool success = false;
-			string directory = DefaultDirectory(eDirectory.System);
+			string directory = StartingSystemDir;
 			success = RetrieveFile($@"{directory}Global.ini", $@"Settings{Path.DirectorySeparatorChar}Global.ini", string.Empty);
 			// The Settings folder is tried first, then the INI folder.
 			if (!success)
