@@ -150,6 +150,9 @@ namespace SelbeNo
         /// </summary>
         public void AddLevel(string Name, bool OpenForAttributes)
         {
+            // A name that is not a valid XML name (a system name such as "Wave Picking") is
+            // written encoded, so the document stays well formed.
+            Name = XmlConvert.EncodeLocalName(Name);
             Write("<" + Name + (OpenForAttributes ? string.Empty : ">"));
             Levels.Push(Name);
         }
