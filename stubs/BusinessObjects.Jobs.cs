@@ -479,9 +479,11 @@ namespace ErpStandIn
                 if (J == null)
                     continue;
                 if (Complete(J))
+                {
                     P.Error("Job " + ErpData.Text(J, "Number") + " is already complete");
-                else
-                    J.SetAttributeValue("Status", "Complete");
+                    continue;
+                }
+                J.SetAttributeValue("Status", "Complete");
                 P.Reply.Add(new XElement("Job", ErpData.Text(J, "Number")));
             }
             return EndPost(P, false);

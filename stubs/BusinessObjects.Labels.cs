@@ -1,6 +1,7 @@
 // Stand-in for the ERP server, for runs and tests on this machine (not part of the program):
-// shipping labels and verification. A pack or tare label saved (EDISCK) gets a serial; printing
-// it (EDISCL) writes it into Print/ of the file area; a verification (EDIGCV) is recorded.
+// labels and verification. A pack or tare label saved (EDISCK) gets a serial; printing it
+// (EDISCL) writes it into Print/ of the file area, and so does a label the Post module asks for
+// with its fields (EDISCL too); a verification (EDIGCV) is recorded.
 using System;
 using System.IO;
 using System.Linq;

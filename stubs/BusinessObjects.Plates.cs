@@ -131,6 +131,7 @@ namespace ErpStandIn
             XElement Document = R.XmlInDocument;
             Posting P = StartPost(R, "LPMaster");
             string Action = V(Document, "Action");
+            List<string> Plates = new List<string>();
             foreach (XElement Item in Items(P, Document))
             {
                 string Number = V(Item, "Plate");
@@ -149,7 +150,7 @@ namespace ErpStandIn
                             new XAttribute("Parent", string.Empty), new XAttribute("Status", "A"));
                         SetPlateFields(Made, Document, Item);
                         Data.Section("Plates").Add(Made);
-                        P.Reply.Add(new XElement("Plate", ErpData.Text(Made, "Number")));
+                        Plates.Add(ErpData.Text(Made, "Number"));
                     }
                     continue;
                 }
@@ -207,8 +208,10 @@ namespace ErpStandIn
                         P.Error("License plate action '" + Action + "' is not known");
                         break;
                 }
-                P.Reply.Add(new XElement("Plate", ErpData.Text(Found, "Number")));
+                Plates.Add(ErpData.Text(Found, "Number"));
             }
+            if (!P.Refused)
+                P.Reply.Add(Plates.Select(p => new XElement("Plate", p)));
             return EndPost(P, false);
         }
 
@@ -335,10 +338,11 @@ namespace ErpStandIn
                         break;
                 }
             }
-            P.Reply.Add(new XElement("ParentPlate", ParentNumber),
-                new XElement("Count", Parent.Elements("Item").Count() + PlatesOn(Parent).Count()),
-                new XElement("Quantity", ErpData.ToText(Parent.Elements("Item").Sum(i => ErpData.Number(i, "Quantity")))),
-                new XElement("Plate", ParentNumber));
+            if (!P.Refused)
+                P.Reply.Add(new XElement("ParentPlate", ParentNumber),
+                    new XElement("Count", Parent.Elements("Item").Count() + PlatesOn(Parent).Count()),
+                    new XElement("Quantity", ErpData.ToText(Parent.Elements("Item").Sum(i => ErpData.Number(i, "Quantity")))),
+                    new XElement("Plate", ParentNumber));
             return EndPost(P, false);
         }
 
@@ -376,8 +380,9 @@ namespace ErpStandIn
                     P.Error("License plate " + ErpData.Text(Plate, "Number") + " has already been transferred");
                 Plate.SetAttributeValue("Status", "O");
                 Plate.SetAttributeValue("ToCompany", To);
-                P.Reply.Add(new XElement("Plate", ErpData.Text(Plate, "Number")));
             }
+            if (!P.Refused)
+                P.Reply.Add(Moved.Distinct().Select(p => new XElement("Plate", ErpData.Text(p, "Number"))));
             return EndPost(P, false);
         }
         #endregion

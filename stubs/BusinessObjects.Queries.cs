@@ -77,7 +77,7 @@ namespace ErpStandIn
                     new XElement("MWarehouse", ErpData.Text(Line, "Warehouse")),
                     new XElement("MOrderQty", ErpData.Text(Line, "Quantity")),
                     new XElement("MReceivedQty", ErpData.ToText(ErpData.Number(Line, "Received"))),
-                    new XElement("MOutstandingQty", ErpData.ToText(Outstanding(Line, "Received"))),
+                    new XElement("MOutstandingQty", ErpData.ToText(Math.Max(0m, Outstanding(Line, "Received")))),
                     new XElement("MOrderUom", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
                     new XElement("MStockingUom", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
                     new XElement("MPrice", ErpData.ToText(ErpData.Number(Line, "Price"))),
