@@ -556,13 +556,23 @@ namespace SelbeNo
             get
             {
                 string r = string.Empty;
+                PowerStatus Power;
+                try
+                {
+                    Power = SystemInformation.PowerStatus;
+                }
+                catch (NotImplementedException)
+                {
+                    // Mono's X11 driver reads no power status: no battery to report.
+                    return r;
+                }
 
                 // PowerStatus.BatteryLifePercent is a fraction from 0 to 1, so 0.85 becomes "85%".
-                r = (SystemInformation.PowerStatus.BatteryLifePercent * 100).ToString() + "%";
+                r = (Power.BatteryLifePercent * 100).ToString() + "%";
                 // BatteryLifeRemaining is -1 when the time is unknown, and only a positive value
                 // is appended.
-                if (SystemInformation.PowerStatus.BatteryLifeRemaining > 0)
-                    r = r + " / " + SystemInformation.PowerStatus.BatteryLifeRemaining.ToString() + " secs";
+                if (Power.BatteryLifeRemaining > 0)
+                    r = r + " / " + Power.BatteryLifeRemaining.ToString() + " secs";
 
                 return r;
             }

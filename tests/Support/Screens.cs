@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+using Xunit;
+
+namespace SelbeNo.Tests
+{
+    public static class Screens
+    {
+        /// <summary>
+        /// On the UI thread: Open opens a screen as the program does (modal, e.g. gmdlMain.ShowModule
+        /// or a menu item's PerformClick); once a new T shows and is activated, Look runs on it and
+        /// the screen is closed. Fails when no T shows within Seconds, when Look fails, or when an
+        /// exception reaches Application.ThreadException meanwhile. Show may be nested in Look.
+        /// </summary>
+        public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 30) where T : Form
+        {
+            P.OnUi(delegate
+            {
+                HashSet<Form> Before = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
+                int Errors = P.UiErrors.Count;
+                DateTime Shown = DateTime.MaxValue, Until = DateTime.Now.AddSeconds(Seconds);
+                T Screen = null;
+                bool Looking = false, Looked = false, TimedOut = false;
+                ExceptionDispatchInfo LookError = null;
+                Timer Tick = new Timer { Interval = 100 };
+                Tick.Tick += delegate
+                {
+                    if (Looking)
+                        return;
+                    if (DateTime.Now > Until)
+                    {
+                        TimedOut = true;
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && !Before.Contains(f)).Reverse().ToList())
+                            f.Dispose();
+                        return;
+                    }
+                    if (Screen == null)
+                    {
+                        Screen = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !Before.Contains(f));
+                        if (Screen != null)
+                            Shown = DateTime.Now;
+                    }
+                    // Without a window manager no form is ever activated: then Look runs anyway.
+                    else if (!Looked && (Form.ActiveForm == Screen || DateTime.Now > Shown.AddSeconds(3)))
+                    {
+                        Looking = true;
+                        try { Look(Screen); }
+                        catch (Exception ex) { LookError = ExceptionDispatchInfo.Capture(ex); }
+                        Looking = false;
+                        Looked = true;
+                    }
+                    else if (Looked && !Screen.IsDisposed && Screen.Visible)
+                        Screen.Close();
+                };
+                Tick.Start();
+                try { Open(); }
+                finally { Tick.Stop(); Tick.Dispose(); }
+                Assert.False(Screen == null, typeof(T).Name + " did not show; messages: " + string.Join(" | ", P.Messages));
+                Assert.Empty(P.UiErrors.Skip(Errors));
+                LookError?.Throw();
+                Assert.False(TimedOut, typeof(T).Name + " did not close within " + Seconds + " s");
+            });
+        }
+
+        /// <summary>
+        /// The controls of type T within Parent, at any depth.
+        /// </summary>
+        public static IEnumerable<T> All<T>(Control Parent) where T : Control
+        {
+            foreach (Control c in Parent.Controls)
+            {
+                if (c is T)
+                    yield return (T)c;
+                foreach (T Inner in All<T>(c))
+                    yield return Inner;
+            }
+        }
+
+        /// <summary>
+        /// A form's menu item by its texts less any leading symbol, e.g. MenuItem(menu, "System",
+        /// "System Information").
+        /// </summary>
+        public static MenuItem MenuItem(Form Form, params string[] Texts)
+        {
+            Menu Menu = Form.Menu;
+            foreach (string Text in Texts)
+            {
+                Menu Item = Menu.MenuItems.Cast<MenuItem>().SingleOrDefault(i => new string(i.Text.SkipWhile(c => !char.IsLetterOrDigit(c)).ToArray()) == Text);
+                Assert.True(Item != null, "No menu item " + Text + " in " + string.Join(", ", Menu.MenuItems.Cast<MenuItem>().Select(i => i.Text)));
+                Menu = Item;
+            }
+            return (MenuItem)Menu;
+        }
+    }
+}
