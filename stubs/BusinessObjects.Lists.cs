@@ -77,8 +77,8 @@ namespace ErpStandIn
                     .Where(s => Filter.Length == 0 || ErpData.SameKey(ErpData.Text(s, Filter), FilterValue)),
                 s => ErpData.Text(s, "Code"), Item, ErpData.Tag(R.Xml, "StartAfter"), ErpData.Tag(R.Xml, "MaxRowsToReturn"));
             Reply.Add(new XElement("LastStock", (string)Reply.Element("LastKey")),
-                new XElement("ServerDate", DateTime.Now.ToString("yyyy-MM-dd")),
-                new XElement("ServerTime", DateTime.Now.ToString("HH:mm:ss")));
+                new XElement("ServerDate", DateTime.Now.ToString("yyyyMMdd")),
+                new XElement("ServerTime", DateTime.Now.ToString("HHmmssff")));
             return Reply;
         }
 

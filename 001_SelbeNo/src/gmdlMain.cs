@@ -2196,6 +2196,9 @@ namespace SelbeNo
 		/// <remarks></remarks>
 		public static void ShowSplash()
 		{
+			// A new splash: under Mono the menu's modal loop disables the start's splash (shown
+			// before it), which ShowDialog then refuses.
+			SelbeNo.My.MyProject.Forms.Splash = null;
 			// In this mode the splash waits for the user to press continue.
 			SelbeNo.My.MyProject.Forms.Splash.ContinueButton = true;
 			SelbeNo.My.MyProject.Forms.Splash.Hide();
