@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using SelbeNo.My;
@@ -98,6 +99,29 @@ namespace SelbeNo.Tests
                 Assert.Equal(new[] { "Restore from files complete." }, P.Messages);
                 Assert.Equal("Backed up", GlobalInfo.Info.FindInfoString("DeviceComment"));
             });
+        }
+
+        /// <summary>
+        /// Services → Updates, then Download → Program Update lists the installs of the current
+        /// release (the dated folder under /HandheldClients on the update server).
+        /// </summary>
+        [Fact]
+        public void ProgramUpdateListsTheCurrentInstallsOnTheUpdateServer()
+        {
+            using (FtpServer Ftp = new FtpServer(P.Root))
+            {
+                string Current = Path.Combine(Ftp.Folder, "HandheldClients", "2024-10-29");
+                Directory.CreateDirectory(Current);
+                File.WriteAllText(Path.Combine(Current, "Handheld.msi"), string.Empty);
+                Ftp.PointProgramAt(P);
+                P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                    P.Show<gfrmUpdate>(() => Screens.MenuItem(Menu, "Services", "Updates").PerformClick(), Updates =>
+                        P.Show<gfrmUpdateProgram>(() => Screens.MenuItem(Updates, "Download", "Program Update").PerformClick(), Program =>
+                        {
+                            Pump(() => Program.lstFiles.Items.Count > 0);
+                            Assert.Equal(new object[] { "Handheld.msi" }, Program.lstFiles.Items.Cast<object>());
+                        })));
+            }
         }
 
         /// <summary>

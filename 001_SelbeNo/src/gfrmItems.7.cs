@@ -446,6 +446,7 @@ namespace SelbeNo
 			MenuActions.MenuItems.Add(MenuActionsReloadData);
 			MenuActions.MenuItems.Add(MenuActionsVerify);
 			MenuActions.MenuItems.Add(MenuActionsSave);
+			MenuActions.MenuItems.Add(MenuActionsImages);
 			// Update Picks is added, and its click wired, only in split mode. Both checks must
 			// stay in step.
 			if (GlobalInfo.Options.IsSplit())

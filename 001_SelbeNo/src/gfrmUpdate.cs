@@ -193,7 +193,7 @@ namespace SelbeNo
             gmdlMenus.AddTranslatedToSubMenu(MenuClr, "All", eh);
 
             MenuItem MenuUpd = gmdlMenus.AddTransaltedToMenu(this, "Download");
-            gmdlMenus.AddTranslatedToSubMenu(MenuUpd, "Program Update", eh);
+            gmdlMenus.AddTranslatedToSubMenu(MenuUpd, "Program Update", (s, a) => new gfrmUpdateProgram().ShowDialog());
 
             gmdlMenus.AddServices(this, false);
             gmdlMenus.AddHelp(this);

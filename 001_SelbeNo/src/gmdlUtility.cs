@@ -610,7 +610,9 @@ namespace SelbeNo
 
         public static void SoundBeep(int Beep)
         {
-            MessageBeep(Beep);
+            // MessageBeep is Windows' own (user32); elsewhere, as under Mono, the managed beep.
+            if (Platform() == ePlatform.Win32NT) MessageBeep(Beep);
+            else System.Media.SystemSounds.Beep.Play();
         }
 
         /// <summary>
