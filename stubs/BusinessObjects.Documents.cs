@@ -140,7 +140,7 @@ namespace ErpStandIn
             string Whse = ErpData.Text(Found, "Code");
             bool Bins = IsYes(ErpData.Tag(R.Xml, "Bins"));
 
-            string ID = Data.NextNumber("Take", 6);
+            string ID = Data.NextNumber("Take", 9);
             XElement Take = new XElement("Take", new XAttribute("Number", ID), new XAttribute("Warehouse", Whse),
                 new XElement("Company", Company(R.Session)));
             foreach (var Group in Data.StockRows(string.Empty, Whse).GroupBy(r => new { Code = ErpData.Text(r, "StockCode"), Bin = Bins ? ErpData.Text(r, "Bin") : string.Empty }))
@@ -289,7 +289,7 @@ namespace ErpStandIn
             List<XElement> New = SalesOrders(NewOrders, Errors);
             if (New.Count > 0)
             {
-                Name = Data.NextNumber("WavePick", 6);
+                Name = Data.NextNumber("WavePick", 9);
                 Waves.Add(ShipmentElement("WavePick", Name, R.Session, New, "Order"));
             }
             if (Errors.Count == 0 && Name == null)
@@ -353,7 +353,7 @@ namespace ErpStandIn
             if (Errors.Count > 0)
                 return new XElement("ReceiverReturn", new XElement("Error", string.Join("; ", Errors)));
 
-            string ID = Data.NextNumber("Receiver", 6);
+            string ID = Data.NextNumber("Receiver", 9);
             XElement Receiver = new XElement("Receiver", new XAttribute("Number", ID),
                 new XElement("Company", Company(R.Session)),
                 new XElement("Vendor", ErpData.Text(Found[0], "Supplier")));
@@ -417,7 +417,7 @@ namespace ErpStandIn
             if (Errors.Count > 0)
                 return new XElement("Get", new XElement("Error", string.Join("; ", Errors)));
 
-            string ID = Data.NextNumber("JobIssue", 6);
+            string ID = Data.NextNumber("JobIssue", 9);
             XElement Batch = new XElement("JobIssue", new XAttribute("Number", ID), new XElement("Company", Company(R.Session)));
             foreach (XElement J in Found)
                 Batch.Add(new XElement("Order", new XAttribute("Number", ErpData.Text(J, "Number")),
@@ -452,7 +452,7 @@ namespace ErpStandIn
             if (Errors.Count > 0)
                 return new XElement("LCTReturn", new XElement("Error", string.Join("; ", Errors)));
 
-            string ID = Data.NextNumber("LCT", 6);
+            string ID = Data.NextNumber("LCT", 9);
             XElement Lct = new XElement("LCT", new XAttribute("Number", ID),
                 new XElement("Company", Company(R.Session)),
                 new XElement("Vessel", ErpData.Text(Found[0], "Vessel")));
