@@ -50,5 +50,36 @@ namespace SelbeNo.Tests
                 Assert.Contains("EDIGCS", Erp.Log.ToString());
             }
         }
+        /// <summary>
+        /// A scanner's scan: queued and signalled from the scanner's own thread to the handler the
+        /// active screen set (FormBase), it reaches gfrmMain's ProcessInput on the UI thread, which
+        /// takes an order it does not hold as the first entry of a new document.
+        /// </summary>
+        [Fact]
+        public void AScannedOrderOnTheDocumentScreenStartsANewDocument()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Erp.Connect(P, true, BehindRegistrationCheck: true);
+                P.OnUi(() => P.ChooseProgram(gclsInfo.eProgram.eReceiving));
+                P.Show<gfrmMain>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Main =>
+                {
+                    bool Shown = false;
+                    P.Show<gfrmNew>(delegate
+                    {
+                        new System.Threading.Thread(delegate ()
+                        {
+                            GlobalInfo.gblScans.AddToQueue("201");
+                            Scanning.MyEventHandler?.Invoke(null, System.EventArgs.Empty);
+                        }).Start();
+                        Wait.Until(() => Shown, "the new document screen");
+                    }, New =>
+                    {
+                        Shown = true;
+                        Assert.Equal(new[] { "000201" }, Named<ListBox>(New, "lbNew").Items.Cast<string>());
+                    });
+                });
+            }
+        }
     }
 }
