@@ -1,10 +1,16 @@
+using System;
 using System.Data;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
 namespace SelbeNo.Tests
 {
+    /// <summary>
+    /// The document screen of the batch programs (gfrmMain) and the items screen it opens, in
+    /// Receiving against the stand-in.
+    /// </summary>
     [Collection("Program")]
     public class BatchProgramTests
     {
@@ -20,29 +26,52 @@ namespace SelbeNo.Tests
             return Screens.All<T>(Parent).Single(c => c.Name == Name);
         }
 
+        /// <summary>
+        /// Receiving's gfrmMain from the menu's ShowModule, holding no document; Look runs on it.
+        /// </summary>
+        private void InReceiving(ErpServer Erp, Action<gfrmMain> Look)
+        {
+            Erp.Connect(P, true, BehindRegistrationCheck: true);
+            P.OnUi(delegate
+            {
+                P.ChooseProgram(gclsInfo.eProgram.eReceiving);
+                // The program menu, from which the program is chosen, is the current screen then.
+                gmdlMain.CurrentForm = "gfrmProgram";
+                GlobalInfo.Status.RemoveAll();
+            });
+            P.Show(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Look);
+        }
+
+        /// <summary>
+        /// Inside InReceiving: New, the order entered and accepted; returns the items screen once
+        /// it shows the lines.
+        /// </summary>
+        private gfrmItems NewReceiver(gfrmMain Main, string Order)
+        {
+            P.Show<gfrmNew>(() => Named<Button>(Main, "btnNew").PerformClick(), New =>
+            {
+                Screens.All<TextBox>(New).Single().Text = Order;
+                Named<Button>(New, "btnAccept").PerformClick();
+            });
+            gfrmItems Items = Application.OpenForms.OfType<gfrmItems>().Single(f => f.Visible);
+            Ui.Until(() => Named<gcntDataGrid>(Items, "dgItems").DataSource != null, "the order's lines");
+            return Items;
+        }
+
         [Fact]
         public void ReceivingTakesAPurchaseOrderIntoTheItemsScreenAndBack()
         {
             using (ErpServer Erp = new ErpServer())
             {
-                Erp.Connect(P, true, BehindRegistrationCheck: true);
-                P.OnUi(() => P.ChooseProgram(gclsInfo.eProgram.eReceiving));
-                P.Show<gfrmMain>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Main =>
+                InReceiving(Erp, Main =>
                 {
-                    P.Show<gfrmNew>(() => Named<Button>(Main, "btnNew").PerformClick(), New =>
-                    {
-                        Screens.All<TextBox>(New).Single().Text = "200";
-                        Named<Button>(New, "btnAccept").PerformClick();
-                    });
-                    gfrmItems Items = Application.OpenForms.OfType<gfrmItems>().Single(f => f.Visible);
-                    gcntDataGrid Lines = Named<gcntDataGrid>(Items, "dgItems");
-                    Wait.Until(() => Lines.DataSource != null, "the order's lines");
-                    Assert.Equal(2, ((DataTable)Lines.DataSource).Rows.Count);
+                    gfrmItems Items = NewReceiver(Main, "200");
+                    Assert.Equal(2, ((DataTable)Named<gcntDataGrid>(Items, "dgItems").DataSource).Rows.Count);
 
                     // Closing unfinished ("Input Complete?" No) saves the receiver and returns.
                     P.Answers.Enqueue(DialogResult.No);
                     Items.btnClose.PerformClick();
-                    Wait.Until(() => !Items.Visible, "the items screen to close");
+                    Ui.Until(() => !Items.Visible, "the items screen to close");
                     DataRow Held = ((DataTable)Named<gcntDataGrid>(Main, "dgInfo").DataSource).Rows.Cast<DataRow>().Single();
                     Assert.Equal("000200", Held[clsStatus.ColEXTRA]);
                     Assert.Equal("Saved", Held[clsStatus.ColSTATUS]);
@@ -50,6 +79,7 @@ namespace SelbeNo.Tests
                 Assert.Contains("EDIGCS", Erp.Log.ToString());
             }
         }
+
         /// <summary>
         /// A scanner's scan: queued and signalled from the scanner's own thread to the handler the
         /// active screen set (FormBase), it reaches gfrmMain's ProcessInput on the UI thread, which
@@ -60,9 +90,7 @@ namespace SelbeNo.Tests
         {
             using (ErpServer Erp = new ErpServer())
             {
-                Erp.Connect(P, true, BehindRegistrationCheck: true);
-                P.OnUi(() => P.ChooseProgram(gclsInfo.eProgram.eReceiving));
-                P.Show<gfrmMain>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Main =>
+                InReceiving(Erp, Main =>
                 {
                     bool Shown = false;
                     P.Show<gfrmNew>(delegate
@@ -70,14 +98,70 @@ namespace SelbeNo.Tests
                         new System.Threading.Thread(delegate ()
                         {
                             GlobalInfo.gblScans.AddToQueue("201");
-                            Scanning.MyEventHandler?.Invoke(null, System.EventArgs.Empty);
+                            Scanning.MyEventHandler?.Invoke(null, EventArgs.Empty);
                         }).Start();
-                        Wait.Until(() => Shown, "the new document screen");
+                        Ui.Until(() => Shown, "the new document screen");
                     }, New =>
                     {
                         Shown = true;
                         Assert.Equal(new[] { "000201" }, Named<ListBox>(New, "lbNew").Items.Cast<string>());
                     });
+                });
+            }
+        }
+
+        /// <summary>
+        /// The quantity panel of the items screen (Change on a line) opens its keypad inside it,
+        /// takes a decimal quantity from the keys and counts it on the line.
+        /// </summary>
+        [Fact]
+        public void TheQuantityKeypadCountsADecimalQuantityOnALine()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                InReceiving(Erp, Main =>
+                {
+                    gfrmItems Items = NewReceiver(Main, "201");
+                    gcntDataGrid Lines = Named<gcntDataGrid>(Items, "dgItems");
+                    Rectangle Cell = Lines.GetCellBounds(0, 0);
+                    Ui.Click(Lines, new Point(Cell.X + 2, Cell.Y + 2));
+                    Items.cMenuChange.PerformClick();
+                    gcntlQty Qty = Screens.All<gcntlQty>(Items).Single();
+                    gcntlNumbers Keypad = Screens.All<gcntlNumbers>(Qty).Single();
+                    Assert.True(Qty.Visible && Keypad.Visible);
+                    Assert.True(Items.ClientRectangle.Contains(Qty.Bounds) && Qty.ClientRectangle.Contains(Keypad.Bounds));
+                    foreach (string Key in new[] { "1", ".", "5" })
+                        Named<Button>(Keypad, "btn" + Key).PerformClick();
+                    Assert.Equal("1.5", Qty.Text);
+                    Named<Button>(Keypad, "btnEnter").PerformClick();
+                    Ui.Until(() => !Qty.Visible, "the quantity panel to close");
+                    Ui.Until(() => (decimal)((DataTable)Lines.DataSource).Rows[0]["Counted"] == 1.5m, "the line counted");
+                });
+            }
+        }
+
+        /// <summary>
+        /// The recall panel of gfrmMain (Actions, Recall): its keypad takes no decimals and
+        /// refuses a digit past its maximum of nine.
+        /// </summary>
+        [Fact]
+        public void TheRecallKeypadTakesNineDigitsAndNoDecimals()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                InReceiving(Erp, Main =>
+                {
+                    Screens.MenuItem(Main, "Actions", "Recall").PerformClick();
+                    gcntlID Recall = Screens.All<gcntlID>(Main).Single();
+                    gcntlNumbers Keypad = Screens.All<gcntlNumbers>(Recall).Single();
+                    Assert.True(Recall.Visible && Recall.ClientRectangle.Contains(Keypad.Bounds));
+                    P.Messages.Clear();
+                    foreach (char Key in "1234.567890")
+                        Named<Button>(Keypad, "btn" + Key).PerformClick();
+                    Assert.Equal("123456789", Recall.Text);
+                    Assert.Equal(new[] { "Entry can not be larger the 9 digits" }, P.Messages);
+                    Named<Button>(Keypad, "btnCancel").PerformClick();
+                    Assert.False(Recall.Visible);
                 });
             }
         }

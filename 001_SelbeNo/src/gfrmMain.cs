@@ -237,7 +237,6 @@ namespace SelbeNo
             cntlID = new gcntlID();
             cntlID.Visible = false;
             Controls.Add(cntlID);
-            cntlID.Setup();
 
             CreateMenu();
             Window.Restore(this);
@@ -349,6 +348,10 @@ namespace SelbeNo
         {
             if (DoNotActivate)
                 return;
+            // Setup places the keypad once, by the panel's size; the panel fills the client area,
+            // which is final only once the screen shows with its menu.
+            cntlID.Size = ClientSize;
+            cntlID.Setup();
             cntlID.Show();
         }
 

@@ -80,8 +80,11 @@ namespace SelbeNo.Tests
                 GlobalInfo.Info.VelnoviaWCF = Wcf;
                 GlobalInfo.Info.CheckForEmployeeOperator();
                 GlobalInfo.Info.InitializeSyspro();
+                // The client is kept while its kind stays the same, so the check is set either way.
                 if (BehindRegistrationCheck)
                     GlobalInfo.SYSPRO.DisableRegistrationCheck();
+                else
+                    GlobalInfo.SYSPRO.EnableRegistrationCheck();
             });
         }
 

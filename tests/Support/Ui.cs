@@ -1,10 +1,12 @@
 using System;
+using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
 namespace SelbeNo.Tests
 {
-    public static class Wait
+    public static class Ui
     {
         /// <summary>
         /// On the UI thread (e.g. inside a Look of Screens.Show): lets the program handle its
@@ -19,6 +21,17 @@ namespace SelbeNo.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(20);
             }
+        }
+
+        /// <summary>
+        /// A left click at At (client coordinates of Target), as the control gets it from Windows
+        /// Forms: its OnMouseDown and OnMouseUp.
+        /// </summary>
+        public static void Click(Control Target, Point At)
+        {
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, At.X, At.Y, 0);
+            foreach (string On in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(On, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, new object[] { e });
         }
     }
 }
