@@ -165,5 +165,53 @@ namespace SelbeNo.Tests
                 });
             }
         }
+
+        /// <summary>
+        /// Visible controls of a column stack in the order added, each LayoutMargin apart, across
+        /// the panel less its margins, the last ending at the panel's foot less its margin.
+        /// </summary>
+        private static void AssertColumnFilled(LinearLayoutPanel Column)
+        {
+            Padding M = Column.LayoutMargin;
+            int Top = 0;
+            foreach (Control Row in Column.Controls.Cast<Control>().Where(c => c.Visible))
+            {
+                Assert.Equal(new Rectangle(M.Left, Top + M.Top, Column.ClientSize.Width - M.Horizontal, Row.Height), Row.Bounds);
+                Top = Row.Bottom + M.Bottom;
+            }
+            Assert.Equal(Column.ClientSize.Height, Top);
+        }
+
+        /// <summary>
+        /// LinearLayoutPanel's modes as the two screens use them: gfrmMain's column (a fixed
+        /// header, the list filling what is left, the commands row sharing its width evenly) fills
+        /// the client area under the menu; gfrmItems' column sizes its panels to their contents,
+        /// leaves the hidden input panel out and gives the rest to the lines.
+        /// </summary>
+        [Fact]
+        public void TheDocumentAndItemsScreensLayTheirColumnsOutByTheirModes()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                InReceiving(Erp, Main =>
+                {
+                    LinearLayoutPanel Column = Main.Controls.OfType<LinearLayoutPanel>().Single();
+                    Assert.Equal(Main.ClientSize, Column.Size);
+                    AssertColumnFilled(Column);
+                    Button New = Named<Button>(Main, "btnNew"), Exit = Named<Button>(Main, "btnExit");
+                    Assert.Equal(New.Width, Exit.Width);
+                    Assert.InRange(Exit.Parent.ClientSize.Width - Exit.Right - New.Left, 0, 1);
+
+                    gfrmItems Items = NewReceiver(Main, "200");
+                    Column = (LinearLayoutPanel)Named<gcntDataGrid>(Items, "dgItems").Parent;
+                    AssertColumnFilled(Column);
+                    Control[] Rows = Column.Controls.Cast<Control>().ToArray();
+                    Assert.Equal(Scaling.Scaled(new Size(0, 21)).Height, Rows[0].Height);
+                    Assert.False(Items.PanelInput.Visible);
+                    foreach (Control Panel in new[] { Rows[1], Items.PanelBtns })
+                        Assert.Equal(Panel.GetPreferredSize(Size.Empty).Height, Panel.Height);
+                });
+            }
+        }
     }
 }

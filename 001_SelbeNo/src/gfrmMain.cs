@@ -250,6 +250,9 @@ namespace SelbeNo
             if (gmdlMain.CurrentForm == Name)
                 return;
             SetCurrent();
+            // The menu takes its share of the window only once shown (Mono), so the column is
+            // docked again in the client area left.
+            PerformLayout();
             llMain.RefreshLayout();
         }
 
