@@ -213,5 +213,34 @@ namespace SelbeNo.Tests
                 });
             }
         }
+
+        /// <summary>
+        /// A click on the header of the column the lines are sorted on turns the order round, each
+        /// time; the items screen keeps the sort among its settings.
+        /// </summary>
+        [Fact]
+        public void TheLinesSortOnAHeaderClickAndTheScreenKeepsTheSort()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                InReceiving(Erp, Main =>
+                {
+                    gfrmItems Items = NewReceiver(Main, "200");
+                    gcntDataGrid Lines = Named<gcntDataGrid>(Items, "dgItems");
+                    Rectangle Cell = Lines.GetCellBounds(0, 0);
+                    Point Header = new Point(Cell.X + 5, Cell.Y - 5);
+                    Assert.Equal(DataGrid.HitTestType.ColumnHeader, Lines.HitTest(Header).Type);
+                    // The screen opens sorted on its first column, ascending; each click turns it.
+                    foreach (bool Ascending in new[] { false, true })
+                    {
+                        Ui.Click(Lines, Header);
+                        Assert.Equal("DisplayStk", Lines.SortedOnColumn);
+                        Assert.Equal(Ascending, Lines.SortedColumnAscending);
+                        Assert.Equal(Ascending ? "A100" : "B200", Lines[0, 0]);
+                        Assert.Equal("DisplayStk," + Ascending, GlobalInfo.Info.FindInfoString(Window.TableColumnsSort, Items.Name + GlobalInfo.gblSystem));
+                    }
+                });
+            }
+        }
     }
 }
