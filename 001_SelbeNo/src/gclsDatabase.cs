@@ -205,13 +205,12 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// "" when there is no row or the value is NULL (the callers read options that may be
-        /// unset, e.g. clsOptions.OptionMatch).
+        /// Null when there is no row; a NULL value gives "".
         /// </summary>
         public string ExecuteScalerString(string SQL)
         {
             object Value = ExecuteScalar(SQL);
-            if (Value == null) return string.Empty;
+            if (Value == null) return null;
             return Value.ToString();
         }
 
