@@ -1886,6 +1886,15 @@ namespace SelbeNo
 					case gclsInfo.eProgram.eAdjustments:
 						SelbeNo.My.MyProject.Forms.frmAdjustments.ShowDialog();
 						break;
+					case gclsInfo.eProgram.eExpenses:
+						SelbeNo.My.MyProject.Forms.frmExpenses.ShowDialog();
+						break;
+					case gclsInfo.eProgram.ePhysicals:
+						SelbeNo.My.MyProject.Forms.frmPhysicals.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eReceipts:
+						SelbeNo.My.MyProject.Forms.frmReceipts.ShowDialog();
+						break;
 					case gclsInfo.eProgram.eBackFlushing:
 						SelbeNo.My.MyProject.Forms.frmBackFlush.ShowDialog();
 						break;
