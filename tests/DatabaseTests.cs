@@ -151,5 +151,38 @@ namespace SelbeNo.Tests
                 Assert.Empty(P.Messages);
             });
         }
+
+        [Fact]
+        public void FailuresAreReportedToTheCallerAndTheUser()
+        {
+            P.OnUi(delegate
+            {
+                P.Messages.Clear();
+                gclsDatabase Db = GlobalInfo.InfoDB;
+                Assert.Equal(0, Db.ExecuteNonQuery("DELETE FROM Missing"));
+                Assert.True(Db.Exception);
+                Assert.Contains("Missing", Db.ExceptionMessage);
+                Db.DisplayError("Cleanup");
+                Assert.Contains(Db.ExceptionMessage, P.Messages);
+                Assert.Null(Db.ExecuteScalerString("SELECT Code FROM Lists WHERE 1 = 0"));
+                Assert.False(Db.Exception);
+                Assert.Equal(0, Db.ExecuteScalerInteger("SELECT MAX(Quantity) FROM Codes WHERE 1 = 0"));
+
+                // A program's database that can't be opened keeps the program from starting.
+                File.WriteAllText(P.DataDir + "Verify.wms", "Not a database, though long enough to hold a database header.");
+                try
+                {
+                    P.Messages.Clear();
+                    GlobalInfo.gblProgram = gclsInfo.eProgram.eVerify;
+                    Assert.False(GlobalInfo.OpenDatabases());
+                    Assert.Matches(@"^Unable to Open System Database\r\n\w", Assert.Single(P.Messages));
+                }
+                finally
+                {
+                    GlobalInfo.Info.Program = gclsInfo.eProgram.eUnknown;
+                    File.Delete(P.DataDir + "Verify.wms");
+                }
+            });
+        }
     }
 }
