@@ -184,5 +184,50 @@ namespace SelbeNo.Tests
                 }
             });
         }
+
+        /// <summary>
+        /// Saving writes the document's tables into XML (gclsXML, gclsDatabase.ToXML) and sends it;
+        /// recalling reads it back (FromXML). Values holding XML's reserved characters come back as
+        /// they were.
+        /// </summary>
+        [Fact]
+        public void WorkSavedToTheServerIsRecalledAsItWas()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Erp.Connect(P, true, BehindRegistrationCheck: true);
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eReceiving);
+                    GlobalInfo.Status.Clear();
+                    GlobalInfo.Status.ID = "PO0000009";
+                    GlobalInfo.Status.Company = GlobalInfo.Info.Company;
+                    Assert.True(GlobalInfo.Status.Add());
+                    GlobalInfo.Status.Current = "PO0000009";
+                    GlobalInfo.Items.Clear();
+                    GlobalInfo.Items.ID = "PO0000009";
+                    GlobalInfo.Items.Item = 1;
+                    GlobalInfo.Items.StockCode = "A&B <1>";
+                    GlobalInfo.Items.Description = "5\" \"bolt\" 'x'";
+                    GlobalInfo.Items.Expected = 3;
+                    Assert.True(GlobalInfo.Items.Add());
+                    GlobalInfo.Scans.Clear();
+                    GlobalInfo.Scans.ID = "PO0000009";
+                    GlobalInfo.Scans.Scan = "<S&1>";
+                    Assert.True(GlobalInfo.Scans.Add());
+
+                    Assert.True(gmdlSave.SaveData(), string.Join(" | ", P.Messages));
+                    GlobalInfo.Items.ClearTable();
+                    GlobalInfo.Scans.ClearTable();
+                    Assert.True(mdlRecall.Recall("PO0000009", false, true, false), string.Join(" | ", P.Messages));
+
+                    Assert.True(GlobalInfo.Items.ReadItem(1));
+                    Assert.Equal(("A&B <1>", "5\" \"bolt\" 'x'", 3m), (GlobalInfo.Items.StockCode, GlobalInfo.Items.Description, GlobalInfo.Items.Expected));
+                    Assert.True(GlobalInfo.Scans.LookUpByScan("<S&1>"));
+                    Assert.Empty(P.Messages);
+                });
+            }
+        }
     }
 }
