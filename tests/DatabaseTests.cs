@@ -170,6 +170,7 @@ namespace SelbeNo.Tests
 
                 // A program's database that can't be opened keeps the program from starting.
                 File.WriteAllText(P.DataDir + "Verify.wms", "Not a database, though long enough to hold a database header.");
+                gclsInfo.eProgram Was = GlobalInfo.gblProgram;
                 try
                 {
                     P.Messages.Clear();
@@ -179,6 +180,8 @@ namespace SelbeNo.Tests
                 }
                 finally
                 {
+                    // The next ChooseProgram opens the program's databases again.
+                    GlobalInfo.gblProgram = Was;
                     GlobalInfo.Info.Program = gclsInfo.eProgram.eUnknown;
                     File.Delete(P.DataDir + "Verify.wms");
                 }
@@ -194,6 +197,7 @@ namespace SelbeNo.Tests
         public void WorkSavedToTheServerIsRecalledAsItWas()
         {
             using (ErpServer Erp = new ErpServer())
+            try
             {
                 Erp.Connect(P, true, BehindRegistrationCheck: true);
                 P.OnUi(delegate
@@ -227,6 +231,10 @@ namespace SelbeNo.Tests
                     Assert.True(GlobalInfo.Scans.LookUpByScan("<S&1>"));
                     Assert.Empty(P.Messages);
                 });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.SYSPRO.EnableRegistrationCheck());
             }
         }
     }
