@@ -64,24 +64,25 @@ namespace SelbeNo.Tests
         {
             P.OnUi(delegate
             {
+                gclsInfo.eProgram Current = GlobalInfo.Info.Program;
                 GlobalInfo.Info.SaveInfo("Warehouse", "FG");
                 GlobalInfo.Info.SaveInfo("Warehouse", gclsInfo.eProgram.eUniversal, "RM");
                 GlobalInfo.Info.SaveInfo("Warehouse", gclsInfo.eProgram.eStockTake, "ST");
                 try
                 {
-                    P.ChooseProgram(gclsInfo.eProgram.eStockTake);
+                    GlobalInfo.Info.Read(gclsInfo.eProgram.eStockTake);
                     Assert.Equal("ST", GlobalInfo.Info.Warehouse);
-                    P.ChooseProgram(gclsInfo.eProgram.eShipping);
+                    GlobalInfo.Info.Read(gclsInfo.eProgram.eShipping);
                     Assert.Equal("RM", GlobalInfo.Info.Warehouse);
                     GlobalInfo.Info.ClearCode("Warehouse");
                     GlobalInfo.Info.SaveInfo("Warehouse", "FG");
-                    P.ChooseProgram(gclsInfo.eProgram.eStockTake);
+                    GlobalInfo.Info.Read(gclsInfo.eProgram.eStockTake);
                     Assert.Equal("FG", GlobalInfo.Info.Warehouse);
                 }
                 finally
                 {
                     GlobalInfo.Info.ClearCode("Warehouse");
-                    GlobalInfo.Info.Read();
+                    GlobalInfo.Info.Read(Current);
                 }
             });
         }

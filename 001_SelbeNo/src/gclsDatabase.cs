@@ -205,12 +205,13 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// Null when there is no row; a NULL value gives "".
+        /// "" when there is no row or the value is NULL (callers such as clsOptions.OptionMatch
+        /// take the text as it comes).
         /// </summary>
         public string ExecuteScalerString(string SQL)
         {
             object Value = ExecuteScalar(SQL);
-            if (Value == null) return null;
+            if (Value == null) return string.Empty;
             return Value.ToString();
         }
 
