@@ -49,14 +49,22 @@ namespace SelbeNo.Tests
         }
 
         [Fact]
-        public void ScanQueueLosesNoScanAddedFromSeveralThreadsWhileTheScreenTakesThem()
+        public void ScanQueueKeepsEveryScanAddedFromSeveralThreadsInOrder()
         {
             ScanQueue<string> Queue = new ScanQueue<string>();
             List<string> Taken = new List<string>();
+            List<System.Exception> Errors = new List<System.Exception>();
             Thread[] Scanners = Enumerable.Range(0, 4).Select(t => new Thread(() =>
             {
-                for (int i = 0; i < 5000; i++)
-                    Queue.AddToQueue(t + "-" + i);
+                try
+                {
+                    for (int i = 0; i < 5000; i++)
+                        Queue.AddToQueue(t + "-" + i);
+                }
+                catch (System.Exception ex)
+                {
+                    lock (Errors) Errors.Add(ex);
+                }
             })).ToArray();
             foreach (Thread Scanner in Scanners)
                 Scanner.Start();
@@ -65,6 +73,7 @@ namespace SelbeNo.Tests
                 if (Queue.Count > 0)
                     Taken.Add(Queue.Dequeue());
             }
+            Assert.Empty(Errors);
             Assert.Equal(20000, Taken.Distinct().Count());
             for (int t = 0; t < 4; t++)
                 Assert.Equal(Enumerable.Range(0, 5000).Select(i => t + "-" + i), Taken.Where(s => s.StartsWith(t + "-")));
