@@ -1208,7 +1208,7 @@ namespace SelbeNo
 
         public string GetOptionString(string sCode)
         {
-            return db.ExecuteScalerString("SELECT InfoString FROM Options WHERE ID='" + sID + "' AND Code='Option' AND SubCode='" + sCode + "'");
+            return db.ExecuteScalerString("SELECT InfoString FROM Options WHERE ID='" + sID + "' AND Code='Option' AND SubCode='" + sCode + "'") ?? string.Empty;
         }
 
         public void SetOptionString(string sCode, string value)

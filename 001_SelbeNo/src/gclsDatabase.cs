@@ -205,13 +205,12 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// "" when there is no row or the value is NULL (callers such as clsOptions.OptionMatch
-        /// take the text as it comes).
+        /// Null when there is no row; a NULL value gives "".
         /// </summary>
         public string ExecuteScalerString(string SQL)
         {
             object Value = ExecuteScalar(SQL);
-            if (Value == null) return string.Empty;
+            if (Value == null) return null;
             return Value.ToString();
         }
 
