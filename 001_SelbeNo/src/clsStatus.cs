@@ -303,7 +303,7 @@ namespace SelbeNo
                                                "FROM Status INNER JOIN Options ON Status.ID = Options.ID " +
                                                "WHERE (((Status.State)<>" + ((int)eState.eStateComplete).ToString() + " AND (Status.State)<>" + ((int)eState.eStatePosted).ToString() + ") AND " +
                                                "((Options.Code)='Extra') AND " +
-                                               "((Options.SubCode)='" + SqlText(value) + "'))");
+                                               "((Options.SubCode)='" + SqlText(value) + " '))");
             if (CmdResponse != 0)
             {
                 return true;
@@ -319,7 +319,7 @@ namespace SelbeNo
                                                "FROM Status INNER JOIN Options ON Status.ID = Options.ID " +
                                                "WHERE (((Status.State)<>" + ((int)eState.eStateComplete).ToString() + " AND (Status.State)<>" + ((int)eState.eStatePosted).ToString() + ") AND " +
                                                "((Options.Code)='Extra') AND " +
-                                               "((Options.SubCode)='" + SqlText(value) + "'))");
+                                               "((Options.SubCode)='" + SqlText(value) + " '))");
             // A null or empty scalar both mean no open job holds this extra value.
             if (cID == null)
             {

@@ -31,8 +31,9 @@ namespace System.Data.SqlServerCe
 
         /// <summary>
         /// Every command text passes through here. "SELECT Top(1) X ..." becomes "SELECT X ...
-        /// LIMIT 1", getdate() the local time, "int identity" an autoincrementing key, and the
-        /// INFORMATION_SCHEMA views are read from the catalogue. Null or empty text comes back as
+        /// LIMIT 1", getdate() the local time, "int identity" an autoincrementing key, text columns
+        /// compare without trailing spaces, and the INFORMATION_SCHEMA views are read from the
+        /// catalogue. Null or empty text comes back as
         /// it is.
         /// </summary>
         public static string FixCommand(string commandText)
@@ -45,6 +46,10 @@ namespace System.Data.SqlServerCe
 
             sql = Regex.Replace(sql, @"\bgetdate\s*\(\s*\)", "datetime('now', 'localtime')", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bint\s+identity\b(\s*\(\s*\d+\s*,\s*\d+\s*\))?", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+            // SQL Server Compact ignores trailing spaces when it compares text; text columns are
+            // declared with SQLite's RTRIM collation so that comparisons do the same.
+            if (Regex.IsMatch(sql, @"^\s*(CREATE|ALTER)\s+TABLE\b", RegexOptions.IgnoreCase))
+                sql = Regex.Replace(sql, @"\bn?(var)?char\s*\(\s*\d+\s*\)", "$0 COLLATE RTRIM", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.TABLES\b", InformationSchemaTables, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.COLUMNS\b", InformationSchemaColumns, RegexOptions.IgnoreCase);
             return sql;
