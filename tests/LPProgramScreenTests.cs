@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Forms;
-using SelbeNo.My;
 using Xunit;
 
 namespace SelbeNo.Tests
@@ -19,6 +17,9 @@ namespace SelbeNo.Tests
         }
 
         [Theory]
+        [InlineData(gclsInfo.eProgram.eLPAcceptance, typeof(clsFrmLPAcceptance))]
+        [InlineData(gclsInfo.eProgram.eLPFinishing, typeof(clsfrmLPFinishing))]
+        [InlineData(gclsInfo.eProgram.eLPLabels, typeof(clsFrmLPLabel))]
         [InlineData(gclsInfo.eProgram.eLPAddPlate, typeof(clsFrmLPAddPlate))]
         [InlineData(gclsInfo.eProgram.eLPAddStock, typeof(clsFrmLPAddStock))]
         [InlineData(gclsInfo.eProgram.eLPAdjustments, typeof(clsFrmLPAdjustments))]
@@ -49,19 +50,6 @@ namespace SelbeNo.Tests
         {
             Choose(Program);
             P.Show<DirectForm>(() => gmdlMain.ShowModule(Program), Shown => Look(Shown, Screen));
-        }
-
-        /// <summary>
-        /// Programs the run loop opens itself (gmdlMain.ShowModule has no case for them).
-        /// </summary>
-        [Theory]
-        [InlineData(gclsInfo.eProgram.eLPAcceptance, typeof(clsFrmLPAcceptance))]
-        [InlineData(gclsInfo.eProgram.eLPFinishing, typeof(clsfrmLPFinishing))]
-        [InlineData(gclsInfo.eProgram.eLPLabels, typeof(clsFrmLPLabel))]
-        public void LPProgramOpensFromTheRunLoop(gclsInfo.eProgram Program, Type Screen)
-        {
-            Choose(Program);
-            P.Show<DirectForm>(() => ((Form)typeof(MyProject.MyForms).GetProperty(Screen.Name).GetValue(MyProject.Forms)).ShowDialog(), Shown => Look(Shown, Screen));
         }
 
         [Fact]

@@ -2031,6 +2031,15 @@ namespace SelbeNo
 					case gclsInfo.eProgram.eLPAdjustments:
 						SelbeNo.My.MyProject.Forms.clsFrmLPAdjustments.ShowDialog();
 						break;
+					case gclsInfo.eProgram.eLPFinishing:
+						SelbeNo.My.MyProject.Forms.clsfrmLPFinishing.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eLPLabels:
+						SelbeNo.My.MyProject.Forms.clsFrmLPLabel.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eLPAcceptance:
+						SelbeNo.My.MyProject.Forms.clsFrmLPAcceptance.ShowDialog();
+						break;
 					case gclsInfo.eProgram.eLPVerify:
 						SelbeNo.My.MyProject.Forms.clsFrmLPVerify.ShowDialog();
 						break;
