@@ -30,6 +30,8 @@ namespace SelbeNo.Tests
         /// <summary>Exceptions that reached Application.ThreadException.</summary>
         public readonly List<Exception> UiErrors = new List<Exception>();
         private Control Marshal;
+        /// <summary>The answer given to each box (null: closed), given again while it still shows.</summary>
+        private readonly Dictionary<Form, DialogResult?> Answered = new Dictionary<Form, DialogResult?>();
 
         public ProgramFixture()
         {
@@ -129,10 +131,14 @@ namespace SelbeNo.Tests
         {
             foreach (Form Box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
             {
-                System.Reflection.FieldInfo Text = Box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                Messages.Add((Text == null ? null : (string)Text.GetValue(Box)) ?? Box.Text);
-                if (Answers.Count > 0)
-                    Box.DialogResult = Answers.Dequeue();
+                if (!Answered.ContainsKey(Box))
+                {
+                    System.Reflection.FieldInfo Text = Box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    Messages.Add((Text == null ? null : (string)Text.GetValue(Box)) ?? Box.Text);
+                    Answered[Box] = Answers.Count > 0 ? Answers.Dequeue() : (DialogResult?)null;
+                }
+                if (Answered[Box].HasValue)
+                    Box.DialogResult = Answered[Box].Value;
                 else
                     Box.Close();
             }

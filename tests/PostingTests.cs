@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using Xunit;
+
+namespace SelbeNo.Tests
+{
+    /// <summary>
+    /// The direct-posting screens as the menu opens them, posting to the ERP stand-in (behind the
+    /// licence check) what is typed into their fields.
+    /// </summary>
+    [Collection("Program")]
+    public class PostingTests
+    {
+        private readonly ProgramFixture P;
+
+        public PostingTests(ProgramFixture P)
+        {
+            this.P = P;
+        }
+
+        /// <summary>
+        /// Opens the program's screen as the run loop does, connected to the stand-in with bins
+        /// in use, and runs Look on it; gives the messages shown.
+        /// </summary>
+        private string[] Use<T>(ErpServer Erp, gclsInfo.eProgram Program, Action<T> Look) where T : Form
+        {
+            P.OnUi(delegate
+            {
+                P.Messages.Clear();
+                P.ChooseProgram(Program);
+                GlobalInfo.Info.Bins = true;
+            });
+            Erp.Connect(P, true, BehindRegistrationCheck: true);
+            P.Show<T>(() => gmdlMain.ShowModule(Program), Look);
+            return P.OnUi(() => P.Messages.ToArray());
+        }
+
+        /// <summary>
+        /// The stand-in's stock of a stock code in a bin, through the program's own query.
+        /// </summary>
+        private decimal OnHand(string StockCode, string Bin)
+        {
+            XElement Reply = Ask("INVQRY", "<Query><Key><StockCode>" + StockCode + "</StockCode></Key><Option><IncludeBins>Y</IncludeBins></Option></Query>");
+            return Reply.Descendants("BinItem").Where(b => (string)b.Element("Bin") == Bin).Select(b => (decimal)b.Element("QtyOnHand")).SingleOrDefault();
+        }
+
+        private XElement Ask(string BO, string XMLIn)
+        {
+            return XElement.Parse(P.OnUi(() => GlobalInfo.SYSPRO.Query(BO, XMLIn)));
+        }
+
+        [Fact]
+        public void BinTransferPostsTheFieldsAndShowsARefusal()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                string[] Shown = Use<clsFrmBinTransfer>(Erp, gclsInfo.eProgram.eBinTransfers, Screen =>
+                {
+                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "7", "tbBin", "A01", "tbBinTo", "B01");
+                    Fields.Post(Screen);
+                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "500", "tbBin", "A01", "tbBinTo", "B01");
+                    Fields.Post(Screen);
+                });
+                Assert.Equal(new[] { "Insufficient stock: 113 of A100 in warehouse FG bin A01, 500 wanted" }, Shown);
+                Assert.Equal(113m, OnHand("A100", "A01"));
+                Assert.Equal(7m, OnHand("A100", "B01"));
+            }
+        }
+
+        [Fact]
+        public void JobIssuePostsTheFieldsAndShowsAnOverIssue()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                string[] Shown = Use<clsFrmJobIssues>(Erp, gclsInfo.eProgram.eJobIssues, Screen =>
+                {
+                    Fields.Fill(Screen, "tbJob", "10", "tbWhse", "RM", "tbStock", "A100", "tbQty", "4", "tbBin", "R01");
+                    Fields.Post(Screen);
+                    Fields.Fill(Screen, "tbJob", "10", "tbWhse", "RM", "tbStock", "A100", "tbQty", "7", "tbBin", "R01");
+                    Fields.Post(Screen);
+                });
+                Assert.Equal(new[] { "Quantity to issue of A100 is greater than the 6 outstanding on job 00000010" }, Shown);
+                Assert.Equal(496m, OnHand("A100", "R01"));
+            }
+        }
+
+        [Fact]
+        public void POReceiptPostsTheFieldsAndRetriesAnInspectionLineIntoInspection()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                string[] Shown = Use<clsFrmDirectReceiving>(Erp, gclsInfo.eProgram.eDirectReceiving, Screen =>
+                {
+                    Fields.Fill(Screen, "tbPO", "200", "tbWhse", "FG", "tbStock", "A100", "tbQty", "30", "tbBin", "REC");
+                    Fields.Post(Screen);
+                    Fields.Fill(Screen, "tbPO", "201", "tbWhse", "RM", "tbStock", "D400", "tbQty", "40", "tbBin", "R02");
+                    Fields.Post(Screen);
+                });
+                Assert.Empty(Shown);
+                Assert.Equal(30m, OnHand("A100", "REC"));
+                Assert.Equal(250.5m, OnHand("D400", "R02"));
+                XElement Order = Ask("PORQRY", "<Query><Key><PurchaseOrder>000201</PurchaseOrder></Key></Query>");
+                Assert.Equal(40m, (decimal)Order.Descendants("MReceivedQty").Single());
+            }
+        }
+
+        [Fact]
+        public void CycleCountAsksAboutWarningsAndPostsIgnoringThem()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(() => { P.Answers.Enqueue(DialogResult.No); P.Answers.Enqueue(DialogResult.Yes); });
+                string[] Shown = Use<clsFrmDirectCycleCounting>(Erp, gclsInfo.eProgram.eDirectCycleCounting, Screen =>
+                {
+                    for (int i = 0; i < 2; i++)
+                    {
+                        Fields.Fill(Screen, "tbCycleCount", "1", "tbWhse", "FG", "tbStock", "A100", "tbQty", "100", "tbBin", "A01");
+                        Fields.Post(Screen);
+                    }
+                });
+                string Warning = "Count of 100 differs from the 120 on hand of A100 in warehouse FG bin A01" + GlobalInfo.CrLf + "Ignore warnings and post?";
+                Assert.Equal(new[] { Warning, Warning }, Shown);
+                Assert.False(P.OnUi(() => Post.ErrorsOrWarning));
+                Assert.Contains("<Counted>100</Counted>", P.OnUi(() => Post.XMLOut));
+            }
+        }
+
+        [Fact]
+        public void LabelPrintSendsTheFieldsToThePrinter()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                string[] Shown = Use<clsFrmLabels>(Erp, gclsInfo.eProgram.eLabels, Screen =>
+                {
+                    Fields.Fill(Screen, "tbStock", "A100", "tbWhse", "FG", "tbQty", "5", "tbLabelCode", "BIN", "tbLabelQty", "2");
+                    Fields.Post(Screen);
+                    Fields.Fill(Screen, "tbStock", "Z999", "tbQty", "1", "tbLabelCode", "BIN");
+                    Fields.Post(Screen);
+                });
+                Assert.Equal(new[] { "Stock code 'Z999' not found" }, Shown);
+                string[] Label = File.ReadAllLines(Directory.GetFiles(Path.Combine(Erp.DataDir, "Files", "Print")).Single());
+                Assert.Equal(2, Label.Count(l => l == "StockCode: A100"));
+                Assert.Equal(2, Label.Count(l => l == "Quantity: 5"));
+            }
+        }
+    }
+}
