@@ -37,5 +37,13 @@ namespace SelbeNo.Tests
         {
             Find<Button>(Screen, "btnPost").PerformClick();
         }
+
+        /// <summary>
+        /// Presses the screen's Close button (ControlChain's btnClose).
+        /// </summary>
+        public static void Close(Form Screen)
+        {
+            Find<Button>(Screen, "btnClose").PerformClick();
+        }
     }
 }
