@@ -107,24 +107,34 @@ namespace SelbeNo.Tests
             }
         }
 
+        /// <summary>
+        /// A count that differs is a warning: declined, nothing is posted; accepted, it is posted
+        /// again ignoring warnings. The next post starts clear and is warned about again.
+        /// </summary>
         [Fact]
         public void CycleCountAsksAboutWarningsAndPostsIgnoringThem()
         {
             using (ErpServer Erp = new ErpServer())
             {
-                P.OnUi(() => { P.Answers.Enqueue(DialogResult.No); P.Answers.Enqueue(DialogResult.Yes); });
+                P.OnUi(delegate
+                {
+                    foreach (DialogResult Answer in new[] { DialogResult.No, DialogResult.Yes, DialogResult.No })
+                        P.Answers.Enqueue(Answer);
+                });
                 string[] Shown = Use<clsFrmDirectCycleCounting>(Erp, gclsInfo.eProgram.eDirectCycleCounting, Screen =>
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 3; i++)
                     {
                         Fields.Fill(Screen, "tbCycleCount", "1", "tbWhse", "FG", "tbStock", "A100", "tbQty", "100", "tbBin", "A01");
                         Fields.Post(Screen);
+                        if (i == 1)
+                            Assert.Contains("<Counted>100</Counted>", Post.XMLOut);
                     }
                 });
                 string Warning = "Count of 100 differs from the 120 on hand of A100 in warehouse FG bin A01" + GlobalInfo.CrLf + "Ignore warnings and post?";
-                Assert.Equal(new[] { Warning, Warning }, Shown);
-                Assert.False(P.OnUi(() => Post.ErrorsOrWarning));
-                Assert.Contains("<Counted>100</Counted>", P.OnUi(() => Post.XMLOut));
+                Assert.Equal(new[] { Warning, Warning, Warning.Replace("Count of 100", "Count of 200") }, Shown);
+                Assert.False(P.OnUi(() => Post.PostError));
+                Assert.True(P.OnUi(() => Post.WarningsOnly));
             }
         }
 
