@@ -4,7 +4,7 @@
 // order allocations) and the shared way every direct post is answered: the parameters document
 // says whether warnings are ignored, XMLIn holds the items, and the reply carries each refusal as
 // an ErrorDescription (with the Number the program tests, where it tests one) and each warning as
-// a WarningDescription. A refused post changes nothing.
+// a WarningDescription. A refused post changes nothing. Also the stock code set-up (INVSST).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -831,6 +831,54 @@ namespace ErpStandIn
                 P.Reply.Add(new XElement("Item", new XElement("WarehouseCode", Whse), new XElement("StockCode", Code), new XElement("Counted", ErpData.ToText(Counted))));
             }
             return EndPost(P, false);
+        }
+        #endregion
+
+        #region Stock code set-up
+        /// <summary>
+        /// INVSST (an Update): sets up the stock codes of the SetupInvMaster items, each named
+        /// in its Key; the program sets the serial method (SerialMethod M manual, B batch, N
+        /// none). An unknown stock code or method is an ERP error (the program reads it from the
+        /// empty reply) and changes nothing; with ValidateOnly Y nothing is changed either.
+        /// </summary>
+        private XElement StockCodeSetup(Request R)
+        {
+            List<XElement> Found = R.XmlInDocument.Elements("Item").ToList();
+            if (Found.Count == 0)
+                throw new ErpException("INVSST: no Item in the SetupInvMaster document");
+            XElement Reply = new XElement("SetupInvMaster");
+            List<KeyValuePair<XElement, string>> Changes = new List<KeyValuePair<XElement, string>>();
+            foreach (XElement Item in Found)
+            {
+                string Code = ErpData.Tag(Item.Element("Key") ?? Item, "StockCode");
+                XElement Stock = StockCode(Code);
+                if (Stock == null)
+                    throw new ErpException("INVSST: stock code '" + Code + "' not found");
+                string Serials = ErpData.Text(Stock, "Serials");
+                switch (V(Item, "SerialMethod").ToUpperInvariant())
+                {
+                    case "":
+                        break;
+                    case "M":
+                        Serials = "Manual";
+                        break;
+                    case "B":
+                        Serials = "Batch";
+                        break;
+                    case "N":
+                        Serials = "None";
+                        break;
+                    default:
+                        throw new ErpException("INVSST: serial method '" + V(Item, "SerialMethod") + "' of stock code " + Code + " is not valid");
+                }
+                Changes.Add(new KeyValuePair<XElement, string>(Stock, Serials));
+                Reply.Add(new XElement("Item", new XElement("Key", new XElement("StockCode", ErpData.Text(Stock, "Code"))), new XElement("Serials", Serials)));
+            }
+            if (!IsYes(ErpData.Tag(R.Xml, "ValidateOnly")))
+                foreach (KeyValuePair<XElement, string> Change in Changes)
+                    Change.Key.SetAttributeValue("Serials", Change.Value);
+            Reply.Add(new XElement("StatusOfItems", new XElement("ItemsProcessed", Found.Count), new XElement("ItemsInvalid", 0)));
+            return Reply;
         }
         #endregion
 

@@ -83,6 +83,8 @@ namespace ErpStandIn
             Register("EDIGCP", PrintDocument, Method.Post);
             Register("EDIGCQ", DocumentStatus, Method.Post);
             Register("EDIGSC", SerialCreate, Method.Post);
+            Register("EDISPP", SplitPickPost, Method.Post);
+            Register("EDISPQ", SplitPickQuery, Method.Query);
 
             // Labels and verification
             Register("EDISCK", LabelSave, Method.Post);
@@ -132,6 +134,7 @@ namespace ErpStandIn
             Register("EDITSK", StockTakeAdd, Method.Post);
             Register("EDITCC", CycleCount, Method.Post);
             Register("EDITSA", SOAllocation, Method.Post);
+            Register("INVSST", StockCodeSetup, Method.Update);
 
             // Jobs and purchasing
             Register("WIPTMI", MaterialIssue, Method.Build, Method.Post);
