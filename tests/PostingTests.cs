@@ -52,21 +52,31 @@ namespace SelbeNo.Tests
             return XElement.Parse(P.OnUi(() => GlobalInfo.SYSPRO.Query(BO, XMLIn)));
         }
 
+        /// <summary>
+        /// A transfer goes through; one the server refuses, and one it can't be reached for, each
+        /// show the program's posting error.
+        /// </summary>
         [Fact]
-        public void BinTransferPostsTheFieldsAndShowsARefusal()
+        public void BinTransferPostsTheFieldsAndShowsARefusalOrAFailure()
         {
             using (ErpServer Erp = new ErpServer())
             {
                 string[] Shown = Use<clsFrmBinTransfer>(Erp, gclsInfo.eProgram.eBinTransfers, Screen =>
                 {
-                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "7", "tbBin", "A01", "tbBinTo", "B01");
-                    Fields.Post(Screen);
-                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "500", "tbBin", "A01", "tbBinTo", "B01");
+                    foreach (string Quantity in new[] { "7", "500" })
+                    {
+                        Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", Quantity, "tbBin", "A01", "tbBinTo", "B01");
+                        Fields.Post(Screen);
+                    }
+                    Assert.Equal(113m, OnHand("A100", "A01"));
+                    Assert.Equal(7m, OnHand("A100", "B01"));
+                    Erp.Dispose();
+                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "1", "tbBin", "A01", "tbBinTo", "B01");
                     Fields.Post(Screen);
                 });
-                Assert.Equal(new[] { "Insufficient stock: 113 of A100 in warehouse FG bin A01, 500 wanted" }, Shown);
-                Assert.Equal(113m, OnHand("A100", "A01"));
-                Assert.Equal(7m, OnHand("A100", "B01"));
+                Assert.Equal(2, Shown.Length);
+                Assert.Equal("Insufficient stock: 113 of A100 in warehouse FG bin A01, 500 wanted", Shown[0]);
+                Assert.Contains("Connection refused", Shown[1]);
             }
         }
 
