@@ -39,7 +39,22 @@ namespace SelbeNo.Tests
                 gmdlMain.CurrentForm = "gfrmProgram";
                 GlobalInfo.Status.RemoveAll();
             });
-            P.Show(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Look);
+            try
+            {
+                P.Show(() => gmdlMain.ShowModule(gclsInfo.eProgram.eReceiving), Look);
+            }
+            finally
+            {
+                // Left with no screen: the message panel of a screen still open here goes with
+                // it, and a save keeps the session (gmdlSave.SaveData sets StayConnected).
+                P.OnUi(delegate
+                {
+                    GlobalInfo.gblMessage.DisableMessage();
+                    GlobalInfo.SYSPRO.StayConnected = false;
+                    if (GlobalInfo.SYSPRO.LogonStatus)
+                        GlobalInfo.SYSPRO.Logoff();
+                });
+            }
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -10,13 +11,27 @@ namespace SelbeNo.Tests
     /// The lookup tables of the Info database: stock codes, warehouses and warehouse transfer rules.
     /// </summary>
     [Collection("Program")]
-    public class LookupTests
+    public class LookupTests : IDisposable
     {
         private readonly ProgramFixture P;
 
         public LookupTests(ProgramFixture P)
         {
             this.P = P;
+        }
+
+        /// <summary>
+        /// The tables are left empty, as the program starts with them: screens check entries
+        /// against a table only when it holds some (PostingTests rely on that).
+        /// </summary>
+        public void Dispose()
+        {
+            P.OnUi(delegate
+            {
+                GlobalInfo.StockLookup.ClearTable();
+                GlobalInfo.WhseLookup.ClearTable();
+                GlobalInfo.WhseTransfers.ClearTable();
+            });
         }
 
         private static void AddStockCode()
