@@ -237,7 +237,6 @@ namespace SelbeNo
             cntlID = new gcntlID();
             cntlID.Visible = false;
             Controls.Add(cntlID);
-            cntlID.Setup();
 
             CreateMenu();
             Window.Restore(this);
@@ -251,6 +250,9 @@ namespace SelbeNo
             if (gmdlMain.CurrentForm == Name)
                 return;
             SetCurrent();
+            // The menu takes its share of the window only once shown (Mono), so the column is
+            // docked again in the client area left.
+            PerformLayout();
             llMain.RefreshLayout();
         }
 
@@ -349,6 +351,10 @@ namespace SelbeNo
         {
             if (DoNotActivate)
                 return;
+            // Setup places the keypad once, by the panel's size; the panel fills the client area,
+            // which is final only once the screen shows with its menu.
+            cntlID.Size = ClientSize;
+            cntlID.Setup();
             cntlID.Show();
         }
 

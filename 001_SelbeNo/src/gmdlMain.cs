@@ -1886,6 +1886,15 @@ namespace SelbeNo
 					case gclsInfo.eProgram.eAdjustments:
 						SelbeNo.My.MyProject.Forms.frmAdjustments.ShowDialog();
 						break;
+					case gclsInfo.eProgram.eExpenses:
+						SelbeNo.My.MyProject.Forms.frmExpenses.ShowDialog();
+						break;
+					case gclsInfo.eProgram.ePhysicals:
+						SelbeNo.My.MyProject.Forms.frmPhysicals.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eReceipts:
+						SelbeNo.My.MyProject.Forms.frmReceipts.ShowDialog();
+						break;
 					case gclsInfo.eProgram.eBackFlushing:
 						SelbeNo.My.MyProject.Forms.frmBackFlush.ShowDialog();
 						break;
@@ -2021,6 +2030,15 @@ namespace SelbeNo
 						break;
 					case gclsInfo.eProgram.eLPAdjustments:
 						SelbeNo.My.MyProject.Forms.clsFrmLPAdjustments.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eLPFinishing:
+						SelbeNo.My.MyProject.Forms.clsfrmLPFinishing.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eLPLabels:
+						SelbeNo.My.MyProject.Forms.clsFrmLPLabel.ShowDialog();
+						break;
+					case gclsInfo.eProgram.eLPAcceptance:
+						SelbeNo.My.MyProject.Forms.clsFrmLPAcceptance.ShowDialog();
 						break;
 					case gclsInfo.eProgram.eLPVerify:
 						SelbeNo.My.MyProject.Forms.clsFrmLPVerify.ShowDialog();
