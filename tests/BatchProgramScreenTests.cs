@@ -1,5 +1,4 @@
 using System.Linq;
-using SelbeNo.My;
 using Xunit;
 
 namespace SelbeNo.Tests
@@ -16,10 +15,10 @@ namespace SelbeNo.Tests
 
         /// <summary>
         /// Each batch program opens its document screen as the run loop does once the menu returns
-        /// (the program chosen, then ShowModule), lists the documents held and closes.
+        /// (the program chosen, then ShowModule), lists the documents held and closes (Receiving:
+        /// BatchProgramTests).
         /// </summary>
         [Theory]
-        [InlineData(gclsInfo.eProgram.eReceiving)]
         [InlineData(gclsInfo.eProgram.eReplenishment)]
         [InlineData(gclsInfo.eProgram.eShipping)]
         [InlineData(gclsInfo.eProgram.eWavePicking)]
@@ -33,11 +32,12 @@ namespace SelbeNo.Tests
         [InlineData(gclsInfo.eProgram.eLCTVerification)]
         public void BatchProgramOpensItsDocumentScreenFromTheMenu(gclsInfo.eProgram Program)
         {
-            P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu => { });
             P.OnUi(delegate
             {
                 P.Messages.Clear();
                 P.ChooseProgram(Program);
+                // The program menu, from which the program is chosen, is the current screen then.
+                gmdlMain.CurrentForm = "gfrmProgram";
             });
             P.Show<gfrmMain>(() => gmdlMain.ShowModule(Program), Screen =>
             {

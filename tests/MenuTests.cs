@@ -1,83 +1,115 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using SelbeNo.My;
 using Xunit;
 
 namespace SelbeNo.Tests
 {
+    /// <summary>
+    /// The program menu's System, View, Query and Services entries, each through its menu item's
+    /// own click (System Information, Support Logs, Set Printer, the View menu's stock codes and
+    /// warehouses, the queries and Updates have tests of their own).
+    /// </summary>
     [Collection("Program")]
-    public class MenuTests
+    public class MenuTests : IDisposable
     {
         private readonly ProgramFixture P;
-        private static bool Loaded;
+        private readonly ErpServer Erp = new ErpServer();
+        private string Modules, ScaleSelection, BinTable;
 
         /// <summary>
-        /// Once: the settings that bring the menu's printer, scale and query entries (what
-        /// gmdlSettings.UpdateFromXML sets from the server's parameters) and the lookups the View
-        /// entries show, loaded from the server stand-in as the menu's update timer loads them.
+        /// Connected, and with the settings (as gmdlSettings.UpdateFromXML sets them from the
+        /// server's parameters) that bring the scale, default bin and bin entries and the bin table.
         /// </summary>
         public MenuTests(ProgramFixture P)
         {
             this.P = P;
-            if (Loaded)
-                return;
-            Loaded = true;
-            using (ErpServer Erp = new ErpServer())
+            Erp.Connect(P, true, BehindRegistrationCheck: true);
+            P.OnUi(delegate
             {
-                Erp.Connect(P, true, BehindRegistrationCheck: true);
-                P.OnUi(delegate
-                {
-                    GlobalInfo.Info.Modules = new string('Y', 120);
-                    GlobalInfo.Info.setPrinterSelection("Yes");
-                    GlobalInfo.Info.setScaleSelection("Yes");
-                    GlobalInfo.Info.SetBinTable("Query");
-                    gmdlCodes.UpdateScanCodes();
-                    gmdlStockCodes.UpdateStockCodes();
-                    gmdlBins.UpdateBins(string.Empty);
-                    gmdlWarehouses.UpdateWarehouses();
-                    gmdlUpdate.UpdateResources();
-                    gmdlUpdate.UpdateLists();
-                    MyProject.Forms.gfrmProgram = null;
-                });
-            }
+                Modules = GlobalInfo.Info.Modules;
+                ScaleSelection = GlobalInfo.Info.FindInfoString("ScaleSelection");
+                BinTable = GlobalInfo.Info.FindInfoString("BinTable");
+                GlobalInfo.Info.Modules = new string('Y', 120);
+                GlobalInfo.Info.setScaleSelection("Yes");
+                GlobalInfo.Info.SetBinTable("Query");
+                MyProject.Forms.gfrmProgram = null;
+                P.Messages.Clear();
+            });
         }
 
         /// <summary>
-        /// Each entry of the program menu's System, View, Query and Services menus opens its
-        /// screen, through the menu item's own click, and the screen closes.
+        /// The settings as found, the lookup tables empty (as the program starts with them), and
+        /// the menu built again from them.
         /// </summary>
+        public void Dispose()
+        {
+            P.OnUi(delegate
+            {
+                GlobalInfo.Info.Modules = Modules;
+                GlobalInfo.Info.setScaleSelection(ScaleSelection);
+                GlobalInfo.Info.SetBinTable(BinTable);
+                GlobalInfo.Codes.ClearTable();
+                GlobalInfo.StockLookup.ClearTable();
+                GlobalInfo.BinLookup.ClearTable();
+                GlobalInfo.WhseLookup.ClearTable();
+                GlobalInfo.Lists.ClearTable();
+                MyProject.Forms.gfrmProgram = null;
+                MyProject.Forms.gfrmCodes = null;
+            });
+            Erp.Dispose();
+        }
+
         [Theory]
         [InlineData(typeof(Splash), "System", "About")]
-        [InlineData(typeof(InputForm), "System", "Set Printer")]
         [InlineData(typeof(InputForm), "System", "Set Scale")]
         [InlineData(typeof(ScanTest), "System", "Scanner Test")]
-        [InlineData(typeof(gfrmCodes), "View", "Stock Codes")]
-        [InlineData(typeof(gfrmCodes), "View", "Scan Codes")]
-        [InlineData(typeof(gfrmCodes), "View", "Warehouses")]
-        [InlineData(typeof(gfrmCodes), "View", "Bins")]
-        [InlineData(typeof(gfrmCodes), "View", "Lists")]
-        [InlineData(typeof(gfrmQuery), "Query", "Stock Codes")]
         [InlineData(typeof(clsFrmDefaultBin), "Query", "Default Bins")]
         [InlineData(typeof(clsFrmBins), "Query", "Bin Maint.")]
         [InlineData(typeof(clsFrmConnection), "Services", "Setup Webservices")]
-        [InlineData(typeof(gfrmUpdate), "Services", "Updates")]
         public void MenuEntryOpensItsScreen(Type Screen, params string[] Entry)
         {
-            P.OnUi(() => P.Messages.Clear());
             P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+            {
                 P.Show<Form>(() => Screens.MenuItem(Menu, Entry).PerformClick(), Shown =>
                 {
                     Assert.IsType(Screen, Shown);
                     Assert.Empty(P.Messages);
-                }));
+                });
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Visible && f.GetType() == Screen);
+            });
         }
 
         /// <summary>
-        /// System → Backup writes each database to the data folder on a worker thread and then
-        /// offers the logs (gfrmSendLogs); System → Restore reads the files back.
+        /// Services → Updates brings the scan codes, stock codes, bins, warehouses and lists from
+        /// the server; the View menu then shows the scan codes, bins and lists.
+        /// </summary>
+        [Fact]
+        public void UpdatesBringTheLookupsTheViewMenuShows()
+        {
+            P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                P.Show<gfrmUpdate>(() => Screens.MenuItem(Menu, "Services", "Updates").PerformClick(), Update =>
+                {
+                    Update.cbScanCodes.Checked = Update.cbStockCodes.Checked = Update.cbBins.Checked = Update.cbWhses.Checked = Update.cbResources.Checked = true;
+                    Update.btnUpdate.PerformClick();
+                }));
+            Assert.Empty(P.Messages);
+            Assert.True(P.OnUi(() => GlobalInfo.StockLookup.Lookup("A100") && GlobalInfo.WhseLookup.Lookup("FG")), "stock code and warehouse loaded");
+            foreach (var (Item, Code) in new[] { ("Scan Codes", "5012345678917"), ("Bins", "R02"), ("Lists", "DMG") })
+                P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                    P.Show<gfrmCodes>(() => Screens.MenuItem(Menu, "View", Item).PerformClick(), Codes =>
+                    {
+                        DataTable Shown = (DataTable)Screens.All<DataGrid>(Codes).Single().DataSource;
+                        Assert.Contains(Shown.Rows.Cast<DataRow>(), r => r.ItemArray.Contains(Code));
+                    }));
+        }
+
+        /// <summary>
+        /// System → Backup writes each database to the data folder on a worker thread, then offers
+        /// the logs (gfrmSendLogs); System → Restore, on a worker thread too, reads the files back.
         /// </summary>
         [Fact]
         public void BackupWritesTheDatabasesAndRestoreReadsThemBack()
@@ -89,13 +121,13 @@ namespace SelbeNo.Tests
                 P.Show<gfrmSendLogs>(delegate
                 {
                     Screens.MenuItem(Menu, "System", "Backup").PerformClick();
-                    Pump(() => Offered);
+                    Ui.Until(() => Offered, "the logs offered");
                 }, Logs => Offered = true);
                 Assert.True(File.Exists(P.DataDir + "VelnoviaHandheld_Info_Backup.xml"));
                 GlobalInfo.Info.DeviceComment = "Changed";
                 P.Messages.Clear();
                 Screens.MenuItem(Menu, "System", "Restore").PerformClick();
-                Pump(() => P.Messages.Count > 0);
+                Ui.Until(() => P.Messages.Count > 0, "the restore");
                 Assert.Equal(new[] { "Restore from files complete." }, P.Messages);
                 Assert.Equal("Backed up", GlobalInfo.Info.FindInfoString("DeviceComment"));
             });
@@ -118,19 +150,10 @@ namespace SelbeNo.Tests
                     P.Show<gfrmUpdate>(() => Screens.MenuItem(Menu, "Services", "Updates").PerformClick(), Updates =>
                         P.Show<gfrmUpdateProgram>(() => Screens.MenuItem(Updates, "Download", "Program Update").PerformClick(), Program =>
                         {
-                            Pump(() => Program.lstFiles.Items.Count > 0);
+                            Ui.Until(() => Program.lstFiles.Items.Count > 0, "the installs listed");
                             Assert.Equal(new object[] { "Handheld.msi" }, Program.lstFiles.Items.Cast<object>());
                         })));
             }
-        }
-
-        /// <summary>
-        /// Runs the UI thread's messages until Done or 30 s.
-        /// </summary>
-        private static void Pump(Func<bool> Done)
-        {
-            for (DateTime Until = DateTime.Now.AddSeconds(30); !Done() && DateTime.Now < Until; Thread.Sleep(20))
-                Application.DoEvents();
         }
     }
 }

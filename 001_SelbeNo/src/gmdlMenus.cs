@@ -355,19 +355,25 @@ namespace SelbeNo
 
         private static void MenuDefaultBin(object sender, EventArgs e)
 		{
+			// The screen makes itself the return form as it activates: the one before it is
+			// shown again.
+			System.Windows.Forms.Form Return = gmdlMain.ReturnForm;
 			SelbeNo.My.MyProject.Forms.frmDefaultBin.ShowDialog();
-            if (gmdlMain.ReturnForm != null)
+            if (Return != null)
             {
-                gmdlMain.ReturnForm.Show();
+                Return.Show();
             }
 		}
 
         private static void MenuBinMaint(object sender, EventArgs e)
 		{
+			// The screen makes itself the return form as it activates: the one before it is
+			// shown again.
+			System.Windows.Forms.Form Return = gmdlMain.ReturnForm;
 			SelbeNo.My.MyProject.Forms.frmBins.ShowDialog();
-            if (gmdlMain.ReturnForm != null)
+            if (Return != null)
             {
-                gmdlMain.ReturnForm.Show();
+                Return.Show();
             }
 		}
 
