@@ -96,6 +96,45 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// The items screen's feedback and its Actions menu: a stock code not on the order shows
+        /// the error and, with the error sound off (a setting of the server's), sounds the failure
+        /// beeps; Actions → Images opens the document's pictures.
+        /// </summary>
+        [Fact]
+        public void TheItemsScreenBeepsAStockCodeNotOnTheOrderAndOpensTheImages()
+        {
+            string Sound = P.OnUi(() => GlobalInfo.Info.FindInfoString("Errors", "Sound"));
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(() => GlobalInfo.Info.SetError("Sound", "No"));
+                InReceiving(Erp, Main =>
+                {
+                    gfrmItems Items = NewReceiver(Main, "200");
+                    P.Messages.Clear();
+                    Items.ProcessInput("C300");
+                    Assert.EndsWith(P.Messages.Single(), Items.tsLabel.Text);
+                    gfrmImages Shown = null;
+                    P.Show<gfrmImages>(delegate
+                    {
+                        Screens.MenuItem(Items, "Actions", "Images").PerformClick();
+                        Ui.Until(() => Shown != null, "the images screen");
+                        // Mono closes no form while a modal one (gfrmMain) is the active form, as
+                        // it stays here without the user's tap on the screen.
+                        Shown.Dispose();
+                    }, Images => Shown = Images);
+                    P.Answers.Enqueue(DialogResult.No);
+                    Items.btnClose.PerformClick();
+                    Ui.Until(() => !Items.Visible, "the items screen to close");
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.Info.SetError("Sound", Sound));
+            }
+        }
+
+        /// <summary>
         /// A scanner's scan: queued and signalled from the scanner's own thread to the handler the
         /// active screen set (FormBase), it reaches gfrmMain's ProcessInput on the UI thread, which
         /// takes an order it does not hold as the first entry of a new document.
