@@ -21,9 +21,7 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformBinTransfer(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("INVTMB", EndParameters(p), XMLIn);
+            return Send("INVTMB", EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         /// <summary>
@@ -37,8 +35,7 @@ namespace SelbeNo
 
         public static bool PerformAdvancedBinTransfer(string AllocFlag, string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
+            gclsXML p = RealTimeGLParameters();
             p.AddTag("AllocFlag", AllocFlag);
             return Send("EDITBT", EndParameters(p), XMLIn);
         }
@@ -88,9 +85,7 @@ namespace SelbeNo
                     BO = "INVTMI";
                     break;
             }
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send(BO, EndParameters(p), XMLIn);
+            return Send(BO, EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         /// <summary>
@@ -139,25 +134,12 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformINVTMA()
         {
-            gclsXML x = StartXMLIn("Adjustment");
-            x.AddLevel("Item");
-            AddStock(x, PostDetail);
-            x.AddTagIfNotBlank("Revision", PostDetail.Revision);
-            x.AddTagIfNotBlank("Release", PostDetail.Release);
-            x.AddTagIfNotBlank("LedgerCode", PostDetail.LedgerCode);
-            x.AddTagIfNotBlank("Bucket", PostDetail.Bucket);
-            if (PostDetail.Physical)
-                x.AddTag("Physical", YesNo(true));
-            AddReferenceAndNote(x, PostDetail);
-            x.EndLevel();
-            x.Close();
-            return PerformINVTMA(x.XMLString);
+            return PerformINVTMA(AdjustmentXMLIn("Adjustment", PostDetail.Physical));
         }
 
         public static bool PerformINVTMA(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
+            gclsXML p = RealTimeGLParameters();
             p.AddTag("AdjustExpiredLots", YesNo(PostDetail.AdjustExpiredLots));
             return Send("INVTMA", EndParameters(p), XMLIn);
         }
@@ -167,19 +149,27 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformINVTME()
         {
-            gclsXML x = StartXMLIn("Expense");
+            return Send("INVTME", EndParameters(RealTimeGLParameters()), AdjustmentXMLIn("Expense", false));
+        }
+
+        /// <summary>
+        /// The one item of an adjustment or an expense; Physical marks a physical count.
+        /// </summary>
+        private static string AdjustmentXMLIn(string Root, bool Physical)
+        {
+            gclsXML x = StartXMLIn(Root);
             x.AddLevel("Item");
             AddStock(x, PostDetail);
             x.AddTagIfNotBlank("Revision", PostDetail.Revision);
             x.AddTagIfNotBlank("Release", PostDetail.Release);
             x.AddTagIfNotBlank("LedgerCode", PostDetail.LedgerCode);
             x.AddTagIfNotBlank("Bucket", PostDetail.Bucket);
+            if (Physical)
+                x.AddTag("Physical", YesNo(true));
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("INVTME", EndParameters(p), x.XMLString);
+            return x.XMLString;
         }
 
         /// <summary>
@@ -197,9 +187,7 @@ namespace SelbeNo
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("INVTMR", EndParameters(p), x.XMLString);
+            return Send("INVTMR", EndParameters(RealTimeGLParameters()), x.XMLString);
         }
 
         /// <summary>

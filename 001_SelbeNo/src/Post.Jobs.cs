@@ -77,9 +77,7 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformJobIssue(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("WIPTMI", EndParameters(p), XMLIn);
+            return Send("WIPTMI", EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         private static void AddIssueBin(gclsXML x, string IssueBin, decimal Quantity)
@@ -159,9 +157,7 @@ namespace SelbeNo
 
         public static bool PerformLaborIssue(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("WIPTLP", EndParameters(p), XMLIn);
+            return Send("WIPTLP", EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         private static string LabourEmployee()
@@ -207,9 +203,7 @@ namespace SelbeNo
                 PostDetail.CFFClass.AddXML(x);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send(BO, EndParameters(p), x.XMLString);
+            return Send(BO, EndParameters(RealTimeGLParameters()), x.XMLString);
         }
 
         /// <summary>
@@ -280,9 +274,7 @@ namespace SelbeNo
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("EDITJV", EndParameters(p), x.XMLString);
+            return Send("EDITJV", EndParameters(RealTimeGLParameters()), x.XMLString);
         }
 
         /// <summary>
@@ -319,9 +311,7 @@ namespace SelbeNo
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("EDITJX", EndParameters(p), x.XMLString);
+            return Send("EDITJX", EndParameters(RealTimeGLParameters()), x.XMLString);
         }
 
         #endregion
@@ -368,9 +358,7 @@ namespace SelbeNo
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("EDITBF", EndParameters(p), x.XMLString);
+            return Send("EDITBF", EndParameters(RealTimeGLParameters()), x.XMLString);
         }
 
         /// <summary>
@@ -379,9 +367,7 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformWIPAccept(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("EDITWA", EndParameters(p), XMLIn);
+            return Send("EDITWA", EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         #endregion

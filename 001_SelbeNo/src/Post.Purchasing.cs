@@ -64,9 +64,7 @@ namespace SelbeNo
         /// </summary>
         public static bool PerformPOReceipt(string XMLIn)
         {
-            gclsXML p = StartParameters();
-            p.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
-            return Send("PORTOR", EndParameters(p), XMLIn);
+            return Send("PORTOR", EndParameters(RealTimeGLParameters()), XMLIn);
         }
 
         private static void POReceiptItem(gclsXML x, PostDetails d)

@@ -640,6 +640,16 @@ namespace SelbeNo
             return x;
         }
 
+        /// <summary>
+        /// The parameters of a posting that updates the ledger at once when RealTimeGL is set.
+        /// </summary>
+        private static gclsXML RealTimeGLParameters()
+        {
+            gclsXML x = StartParameters();
+            x.AddTag("RealTimeGL", YesNo(PostDetail.RealTimeGL));
+            return x;
+        }
+
         private static string EndParameters(gclsXML x)
         {
             foreach (KeyValuePair<string, string> e in ExtraParameters)
