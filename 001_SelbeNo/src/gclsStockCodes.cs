@@ -393,41 +393,12 @@ namespace SelbeNo
         private DataTable View(string queryString)
         {
             ViewName = "StockCodes";
-
-            SqlCeDataAdapter da = new SqlCeDataAdapter(queryString, db.Connection);
-            DataSet ds = new DataSet();
-            da.Fill(ds, ViewName);
-            ds.Tables[0].DefaultView.AllowNew = false;
-
-            return ds.Tables[ViewName];
+            return gclsWarehouses.CodeView(db, queryString, ViewName);
         }
 
-        /// <summary>
-        /// The stock code takes a third of the grid width after 27 pixels are kept back, the
-        /// description two thirds.
-        /// </summary>
         public DataGridTableStyle Style(Font f, DataGrid c)
         {
-            DataGridTableStyle rval = new DataGridTableStyle { };
-            rval.MappingName = this.ViewName;
-
-            DataGridColumnStyle aCol = new DataGridTextBoxColumn();
-            aCol.MappingName = "StockCode";
-            aCol.Width = 0;
-            aCol.HeaderText = " Stock Code ";
-            rval.GridColumnStyles.Add(aCol);
-
-            aCol = new DataGridTextBoxColumn();
-            aCol.MappingName = "Description";
-            aCol.Width = 0;
-            aCol.HeaderText = "  Description";
-            rval.GridColumnStyles.Add(aCol);
-
-            int Width = (c.Width - 27) / 3;
-            rval.GridColumnStyles["StockCode"].Width = Width;
-            rval.GridColumnStyles["Description"].Width = Width * 2;
-
-            return rval;
+            return gclsWarehouses.CodeStyle(ViewName, "StockCode", " Stock Code ", c);
         }
         #endregion
 

@@ -127,7 +127,15 @@ namespace SelbeNo
         private DataTable View(string queryString)
         {
             ViewName = "Warehouses";
+            return CodeView(db, queryString, ViewName);
+        }
 
+        /// <summary>
+        /// The query's rows as the table ViewName, closed to new rows; gclsStockCodes fills its
+        /// view here too.
+        /// </summary>
+        internal static DataTable CodeView(gclsDatabase db, string queryString, string ViewName)
+        {
             SqlCeDataAdapter da = new SqlCeDataAdapter(queryString, db.Connection);
             DataSet ds = new DataSet();
             da.Fill(ds, ViewName);
@@ -136,19 +144,24 @@ namespace SelbeNo
             return ds.Tables[ViewName];
         }
 
-        /// <summary>
-        /// The warehouse takes a third of the grid width after 27 pixels are kept back, the
-        /// description two thirds.
-        /// </summary>
         public DataGridTableStyle Style(Font f, DataGrid c)
         {
+            return CodeStyle(ViewName, "Warehouse", " Whse ", c);
+        }
+
+        /// <summary>
+        /// The code takes a third of the grid width after 27 pixels are kept back, the
+        /// description two thirds; gclsStockCodes' grid is styled here too.
+        /// </summary>
+        internal static DataGridTableStyle CodeStyle(string ViewName, string CodeColumn, string CodeHeader, DataGrid c)
+        {
             DataGridTableStyle rval = new DataGridTableStyle { };
-            rval.MappingName = this.ViewName;
+            rval.MappingName = ViewName;
 
             DataGridColumnStyle aCol = new DataGridTextBoxColumn();
-            aCol.MappingName = "Warehouse";
+            aCol.MappingName = CodeColumn;
             aCol.Width = 0;
-            aCol.HeaderText = " Whse ";
+            aCol.HeaderText = CodeHeader;
             rval.GridColumnStyles.Add(aCol);
 
             aCol = new DataGridTextBoxColumn();
@@ -158,7 +171,7 @@ namespace SelbeNo
             rval.GridColumnStyles.Add(aCol);
 
             int Width = (c.Width - 27) / 3;
-            rval.GridColumnStyles["Warehouse"].Width = Width;
+            rval.GridColumnStyles[CodeColumn].Width = Width;
             rval.GridColumnStyles["Description"].Width = Width * 2;
 
             return rval;
