@@ -57,8 +57,7 @@ namespace SelbeNo
                 IsOkay = false;
             }
 
-            // The error stays at this default unless a ShipmentReturn root is found.
-            string Error = "Invalid Information Returned";
+            string Error = string.Empty;
             string XMLName = string.Empty;
             if (IsOkay)
             {
@@ -71,24 +70,7 @@ namespace SelbeNo
                 catch (Exception)
                 {
                 }
-                foreach (XmlNode Node in Doc.ChildNodes)
-                {
-                    if (Node.Name != "ShipmentReturn")
-                        continue;
-                    Error = string.Empty;
-                    foreach (XmlNode Child in Node.ChildNodes)
-                    {
-                        switch (Child.Name)
-                        {
-                            case "Error":
-                                Error = Child.InnerText;
-                                break;
-                            case "File":
-                                XMLName = Child.InnerText;
-                                break;
-                        }
-                    }
-                }
+                Error = ReadReturn(Doc, "ShipmentReturn", "File", ref XMLName);
             }
             if (IsOkay && !string.IsNullOrEmpty(Error))
             {
@@ -179,25 +161,7 @@ namespace SelbeNo
                 return false;
             }
 
-            string Error = "Invalid Information Returned";
-            foreach (XmlNode Node in Doc.ChildNodes)
-            {
-                if (Node.Name != "CheckOrderReturn")
-                    continue;
-                Error = string.Empty;
-                foreach (XmlNode Child in Node.ChildNodes)
-                {
-                    switch (Child.Name)
-                    {
-                        case "Error":
-                            Error = Child.InnerText;
-                            break;
-                        case "CorrectedOrder":
-                            Item = Child.InnerText;
-                            break;
-                    }
-                }
-            }
+            string Error = ReadReturn(Doc, "CheckOrderReturn", "CorrectedOrder", ref Item);
             if (Error.Length > 0)
             {
                 Window.mBox(Error);
@@ -209,6 +173,29 @@ namespace SelbeNo
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The Error of the reply's Root element, with its ValueTag read into Value; the error
+        /// stays "Invalid Information Returned" unless the reply has that root.
+        /// </summary>
+        private static string ReadReturn(XmlDocument Doc, string Root, string ValueTag, ref string Value)
+        {
+            string Error = "Invalid Information Returned";
+            foreach (XmlNode Node in Doc.ChildNodes)
+            {
+                if (Node.Name != Root)
+                    continue;
+                Error = string.Empty;
+                foreach (XmlNode Child in Node.ChildNodes)
+                {
+                    if (Child.Name == "Error")
+                        Error = Child.InnerText;
+                    else if (Child.Name == ValueTag)
+                        Value = Child.InnerText;
+                }
+            }
+            return Error;
         }
 
         public bool Update
