@@ -77,54 +77,15 @@ namespace SelbeNo
 
         private void InitializeComponent()
         {
-            llMain = new LinearLayoutPanel(Orientation.Vertical) { BackColor = GlobalInfo.gblBackColor };
             lblHeader = new Label();
             dgInfo = new gcntDataGrid();
             btnExit = new Button();
-            Size btnSize = System.Drawing.Scaling.Scaled(new Size(75, 23));
-            int ht = btnSize.Height;
-
-            ((System.ComponentModel.ISupportInitialize)dgInfo).BeginInit();
-            SuspendLayout();
-
-            lblHeader.Font = new Font("Tahoma", 9F, FontStyle.Bold);
-            lblHeader.Name = "lblHeader";
             lblHeader.Text = GlobalInfo.Translation.Translate(R.gcSystemInformation);
-            lblHeader.TextAlign = ContentAlignment.TopCenter;
-
-            dgInfo.BackgroundColor = Color.FromArgb(128, 128, 128);
-            dgInfo.CaptionVisible = false;
-            dgInfo.HeaderForeColor = SystemColors.ControlText;
             dgInfo.Name = "dgInfo";
-            dgInfo.ParentRowsVisible = false;
-            dgInfo.ReadOnly = true;
-            dgInfo.RowHeadersVisible = false;
-            dgInfo.Font = System.Drawing.Scaling.Scaled(dgInfo.Font);
-
-            btnExit.BackColor = SystemColors.ButtonFace;
-            btnExit.Name = "btnExit";
-            btnExit.Size = btnSize;
-            btnExit.Font = System.Drawing.Scaling.Scaled(btnExit.Font);
-            btnExit.Text = GlobalInfo.Translation.Translate(R.gcExit);
             btnExit.Click += btnExit_Click;
-
-            llMain.Dock = DockStyle.Fill;
-            llMain.LayoutMargin = new Padding(ht / 4);
-            llMain.AddControl(lblHeader, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
-            llMain.AddControl(dgInfo, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.FillEvenly, 0);
-            llMain.AddControl(btnExit, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
-
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            BackColor = SystemColors.Window;
-            ClientSize = System.Drawing.Scaling.Scaled(new Size(240, 268));
-            ControlBox = false;
-            CancelButton = btnExit;
-            Controls.Add(llMain);
+            llMain = gfrmDetails.LayOut(this, lblHeader, dgInfo, btnExit);
             Name = "SystemInfo";
             Text = GlobalInfo.Translation.Translate(R.gcSystemInformation);
-            ((System.ComponentModel.ISupportInitialize)dgInfo).EndInit();
-            ResumeLayout(false);
         }
     }
 }

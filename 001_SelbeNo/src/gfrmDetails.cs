@@ -69,53 +69,63 @@ namespace SelbeNo
 
         private void InitializeComponent()
         {
-            llMain = new LinearLayoutPanel(Orientation.Vertical) { BackColor = GlobalInfo.gblBackColor };
             lblHeader = new Label();
             dgDetails = new gcntDataGrid();
             btnExit = new Button();
+            dgDetails.Name = "dgDetails";
+            btnExit.Click += btnExit_Click;
+            llMain = LayOut(this, lblHeader, dgDetails, btnExit);
+            Name = "gfrmDetails";
+            Text = GlobalInfo.gblSystemName;
+        }
+
+        /// <summary>
+        /// Lays the screen out as a bold header, the read-only grid and the Exit button (the
+        /// form's Cancel button), down the panel it returns; SystemInfo is laid out here too.
+        /// </summary>
+        internal static LinearLayoutPanel LayOut(Form Screen, Label lblHeader, gcntDataGrid Grid, Button btnExit)
+        {
+            LinearLayoutPanel llMain = new LinearLayoutPanel(Orientation.Vertical) { BackColor = GlobalInfo.gblBackColor };
             Size btnSize = System.Drawing.Scaling.Scaled(new Size(75, 23));
             int ht = btnSize.Height;
 
-            ((System.ComponentModel.ISupportInitialize)dgDetails).BeginInit();
-            SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)Grid).BeginInit();
+            Screen.SuspendLayout();
 
             lblHeader.Font = new Font("Tahoma", 9F, FontStyle.Bold);
             lblHeader.Name = "lblHeader";
             lblHeader.TextAlign = ContentAlignment.TopCenter;
 
-            dgDetails.BackgroundColor = Color.FromArgb(128, 128, 128);
-            dgDetails.CaptionVisible = false;
-            dgDetails.HeaderForeColor = SystemColors.ControlText;
-            dgDetails.Name = "dgDetails";
-            dgDetails.ParentRowsVisible = false;
-            dgDetails.ReadOnly = true;
-            dgDetails.RowHeadersVisible = false;
-            dgDetails.Font = System.Drawing.Scaling.Scaled(dgDetails.Font);
+            Grid.BackgroundColor = Color.FromArgb(128, 128, 128);
+            Grid.CaptionVisible = false;
+            Grid.HeaderForeColor = SystemColors.ControlText;
+            Grid.ParentRowsVisible = false;
+            Grid.ReadOnly = true;
+            Grid.RowHeadersVisible = false;
+            Grid.Font = System.Drawing.Scaling.Scaled(Grid.Font);
 
             btnExit.BackColor = SystemColors.ButtonFace;
             btnExit.Name = "btnExit";
             btnExit.Size = btnSize;
             btnExit.Font = System.Drawing.Scaling.Scaled(btnExit.Font);
             btnExit.Text = GlobalInfo.Translation.Translate(R.gcExit);
-            btnExit.Click += btnExit_Click;
 
             llMain.Dock = DockStyle.Fill;
             llMain.LayoutMargin = new Padding(ht / 4);
             llMain.AddControl(lblHeader, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
-            llMain.AddControl(dgDetails, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.FillEvenly, 0);
+            llMain.AddControl(Grid, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.FillEvenly, 0);
             llMain.AddControl(btnExit, LinearLayoutPanel.LayoutModes.Percent, 100, LinearLayoutPanel.LayoutModes.Fixed, ht);
 
-            AutoScaleDimensions = new SizeF(96F, 96F);
-            AutoScaleMode = AutoScaleMode.Dpi;
-            BackColor = SystemColors.Window;
-            ClientSize = System.Drawing.Scaling.Scaled(new Size(240, 268));
-            ControlBox = false;
-            CancelButton = btnExit;
-            Controls.Add(llMain);
-            Name = "gfrmDetails";
-            Text = GlobalInfo.gblSystemName;
-            ((System.ComponentModel.ISupportInitialize)dgDetails).EndInit();
-            ResumeLayout(false);
+            Screen.AutoScaleDimensions = new SizeF(96F, 96F);
+            Screen.AutoScaleMode = AutoScaleMode.Dpi;
+            Screen.BackColor = SystemColors.Window;
+            Screen.ClientSize = System.Drawing.Scaling.Scaled(new Size(240, 268));
+            Screen.ControlBox = false;
+            Screen.CancelButton = btnExit;
+            Screen.Controls.Add(llMain);
+            ((System.ComponentModel.ISupportInitialize)Grid).EndInit();
+            Screen.ResumeLayout(false);
+            return llMain;
         }
     }
 }
