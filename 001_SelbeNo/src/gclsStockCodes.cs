@@ -382,12 +382,7 @@ namespace SelbeNo
         /// </summary>
         public DataTable View(int SortCol, bool SortAsc)
         {
-            string queryString = "SELECT StockCode, Description FROM StockCodes ORDER BY " + (SortCol == 0 ? "StockCode" : "Description");
-            if (!SortAsc)
-            {
-                queryString += " DESC";
-            }
-            return View(queryString);
+            return View(gclsWarehouses.CodeOrder("SELECT StockCode, Description FROM StockCodes", "StockCode", SortCol, SortAsc));
         }
 
         private DataTable View(string queryString)

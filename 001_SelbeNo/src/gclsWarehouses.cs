@@ -116,12 +116,21 @@ namespace SelbeNo
         /// </summary>
         public DataTable View(int SortCol, bool SortAsc)
         {
-            string queryString = "SELECT Warehouse, Description FROM Warehouses ORDER BY " + (SortCol == 0 ? "Warehouse" : "Description");
+            return View(CodeOrder("SELECT Warehouse, Description FROM Warehouses", "Warehouse", SortCol, SortAsc));
+        }
+
+        /// <summary>
+        /// The query ordered by the code column for SortCol 0, by the description for any other
+        /// value, descending unless SortAsc; gclsStockCodes sorts its view here too.
+        /// </summary>
+        internal static string CodeOrder(string queryString, string CodeColumn, int SortCol, bool SortAsc)
+        {
+            queryString += " ORDER BY " + (SortCol == 0 ? CodeColumn : "Description");
             if (!SortAsc)
             {
                 queryString += " DESC";
             }
-            return View(queryString);
+            return queryString;
         }
 
         private DataTable View(string queryString)
