@@ -73,15 +73,14 @@ namespace SelbeNo.Tests
                 Assert.True(Whse.Lookup("FG"));
                 Assert.Equal(("Finished goods", true, false), (Whse.Description, Whse.Bins, Whse.FIFO));
             });
-            P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
-            {
-                foreach (var (Item, Row) in new[] { ("Stock Codes", "A100 Bolt & nut"), ("Warehouses", "FG Finished goods") })
+            // Each list from the menu shown afresh: the menu's activation is what lets gfrmCodes reload.
+            foreach (var (Item, Row) in new[] { ("Stock Codes", "A100 Bolt & nut"), ("Warehouses", "FG Finished goods") })
+                P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
                     P.Show<gfrmCodes>(() => Screens.MenuItem(Menu, "View", Item).PerformClick(), Codes =>
                     {
                         DataTable Shown = (DataTable)Screens.All<DataGrid>(Codes).Single().DataSource;
                         Assert.Equal(Row, string.Join(" ", Shown.Rows.Cast<DataRow>().Single().ItemArray));
-                    });
-            });
+                    }));
         }
 
         [Fact]
