@@ -154,7 +154,7 @@ namespace ErpStandIn
             }
             catch (XmlException ex)
             {
-                throw new ErpException(What + " is not valid XML: " + ex.Message);
+                throw new ErpException(What + " is not valid XML: " + ex.Message) { Malformed = true };
             }
         }
         #endregion

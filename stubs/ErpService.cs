@@ -15,6 +15,11 @@ namespace ErpStandIn
     /// </summary>
     internal class ErpException : Exception
     {
+        /// <summary>
+        /// A request that is not XML: the WCF service faults on it too.
+        /// </summary>
+        public bool Malformed;
+
         public ErpException(string Message) : base(Message)
         {
         }

@@ -6,8 +6,8 @@ namespace SelbeNo.Tests
 {
     /// <summary>
     /// The program's two ERP clients (clsSysproWCF, clsSysproWeb) against the stand-in, behind
-    /// the licence check: a query and a post each log on and off, a refusal of the server
-    /// reaches ErrorString, and a server that went away leaves the program running.
+    /// the licence check: a query and a post each log on and off, a refusal or a SOAP fault of
+    /// the server reaches ErrorString, and a server that went away leaves the program running.
     /// </summary>
     [Collection("Program")]
     public class ErpClientTests
@@ -64,6 +64,13 @@ namespace SelbeNo.Tests
                 {
                     Assert.Equal(string.Empty, GlobalInfo.SYSPRO.Query("XYZQRY", StockOfD400));
                     Assert.Contains("Business object 'XYZQRY' is not known", GlobalInfo.SYSPRO.ErrorString);
+                    // The WCF service faults on a request that is not XML (the web services on
+                    // every refusal, as above).
+                    if (Wcf)
+                    {
+                        Assert.Equal(string.Empty, GlobalInfo.SYSPRO.Query("INVQRY", "<Query>"));
+                        Assert.StartsWith(typeof(Microsoft.Tools.ServiceModel.CFFaultException) + ": XMLIn is not valid XML", GlobalInfo.SYSPRO.ErrorString);
+                    }
                     GlobalInfo.SYSPRO.StayConnected = true;
                     Assert.True(GlobalInfo.SYSPRO.Logon());
                 });
