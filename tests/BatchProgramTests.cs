@@ -165,6 +165,41 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// With the select-if-multiple option, a stock code on two open lines of the order offers
+        /// those lines (gcntDataGrid.SelectRows), and the one chosen is the line selected.
+        /// </summary>
+        [Fact]
+        public void AStockCodeOnTwoLinesOffersThemAndSelectsTheOneChosen()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(() => GlobalInfo.Info.SaveInfo("SelectIfMult", gclsInfo.eProgram.eReceiving, "Yes"));
+                InReceiving(Erp, Main =>
+                {
+                    gfrmItems Items = NewReceiver(Main, "202");
+                    object Chosen = null;
+                    P.Show<gfrmSelectRecord>(() => Fields.Fill(Items, "tbStock", "A100", "tbQty", string.Empty), Select =>
+                    {
+                        gcntDataGrid Offered = Named<gcntDataGrid>(Select, "dgItems");
+                        DataTable Rows = (DataTable)Offered.DataSource;
+                        Assert.Equal(new object[] { "A100", "A100" }, Rows.Rows.Cast<DataRow>().Select(r => r["StockCode"]));
+                        Chosen = Rows.Rows[1]["Item"];
+                        Rectangle Cell = Offered.GetCellBounds(1, 0);
+                        Ui.Click(Offered, new Point(Cell.X + 2, Cell.Y + 2));
+                    });
+                    gcntDataGrid Lines = Named<gcntDataGrid>(Items, "dgItems");
+                    DataView Shown = ((DataTable)Lines.DataSource).DefaultView;
+                    Assert.Equal(new[] { Chosen }, Enumerable.Range(0, Shown.Count).Where(i => Lines.IsSelected(i)).Select(i => Shown[i]["Item"]));
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.Info.ClearCode("SelectIfMult"));
+            }
+        }
+
+        /// <summary>
         /// The quantity panel of the items screen (Change on a line) opens its keypad inside it,
         /// takes a decimal quantity from the keys and counts it on the line.
         /// </summary>

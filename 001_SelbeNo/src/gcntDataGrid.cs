@@ -92,6 +92,16 @@ namespace SelbeNo
         }
 
         /// <summary>
+        /// Mono's grid ends the edit of its list on leaving and throws while it has none (no data
+        /// source yet), which leaves the control taking the focus unable to take it again.
+        /// </summary>
+        protected override void OnLeave(EventArgs e)
+        {
+            if (ListManager != null)
+                base.OnLeave(e);
+        }
+
+        /// <summary>
         /// The grid sorts on a header click itself; the sort it made is then reported.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)
