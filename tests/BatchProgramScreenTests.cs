@@ -36,8 +36,6 @@ namespace SelbeNo.Tests
             {
                 P.Messages.Clear();
                 P.ChooseProgram(Program);
-                // The program menu, from which the program is chosen, is the current screen then.
-                gmdlMain.CurrentForm = "gfrmProgram";
             });
             P.Show<gfrmMain>(() => gmdlMain.ShowModule(Program), Screen =>
             {

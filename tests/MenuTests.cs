@@ -84,6 +84,22 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// A program screen's Query → Default Bins, once closed, hands the screen back: its Exit
+        /// answers again (Windows activates the screen then; under Mono the dialog does it).
+        /// </summary>
+        [Fact]
+        public void ProgramScreenAnswersItsExitAfterAQueryMenuScreenCloses()
+        {
+            P.OnUi(() => P.ChooseProgram(gclsInfo.eProgram.eBinTransfers));
+            P.Show<clsFrmBinTransfer>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eBinTransfers), Screen =>
+            {
+                P.Show<clsFrmDefaultBin>(() => Screens.MenuItem(Screen, "Query", "Default Bins").PerformClick(), DefaultBins => { });
+                Screens.All<Button>(Screen).Single(b => b.Name == "btnClose").PerformClick();
+                Assert.Equal(DialogResult.OK, Screen.DialogResult);
+            });
+        }
+
+        /// <summary>
         /// Services → Updates brings the scan codes, stock codes, bins, warehouses and lists from
         /// the server; the View menu then shows the scan codes, bins and lists.
         /// </summary>

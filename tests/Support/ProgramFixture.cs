@@ -94,6 +94,8 @@ namespace SelbeNo.Tests
             }
             GlobalInfo.gblFormStart = true;
             MyProject.Forms.gfrmMain = null;
+            // The program menu, from which the program is chosen, is the current screen then.
+            gmdlMain.CurrentForm = "gfrmProgram";
         }
 
         /// <summary>

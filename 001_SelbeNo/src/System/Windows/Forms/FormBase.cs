@@ -16,6 +16,14 @@ namespace System.Windows.Forms
         /// </summary>
         protected bool ProcessingScans;
 
+        /// <summary>
+        /// The screen last activated, the one this form was shown over as a dialog, and whether
+        /// this form hid itself while active.
+        /// </summary>
+        private static FormBase Active;
+        private FormBase Opener;
+        private bool Hidden;
+
         public FormBase(gclsInfo.eProgram Program)
         {
             EProgram = Program;
@@ -79,9 +87,41 @@ namespace System.Windows.Forms
         /// </summary>
         protected override void OnActivated(EventArgs e)
         {
+            Active = this;
             Scanning.MyEventHandler = HandleScan;
             Scanning.StartRead();
             base.OnActivated(e);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (Active == this)
+                Active = null;
+            base.OnFormClosed(e);
+        }
+
+        /// <summary>
+        /// Windows activates the screen a dialog was shown over once the dialog closes, and a
+        /// screen shown again after hiding itself; Mono raises no Activated then, so it is raised
+        /// here.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!Modal || gmdlUtility.Platform() == gmdlUtility.ePlatform.Win32NT)
+                return;
+            if (Visible)
+            {
+                Opener = Active != null && Active.Visible ? Active : null;
+                if (Hidden)
+                    OnActivated(e);
+            }
+            else
+            {
+                Hidden = Active == this;
+                if (Opener != null && Opener.Visible)
+                    Opener.OnActivated(e);
+            }
         }
 
         protected override void OnDeactivate(EventArgs e)
