@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using SelbeNo.My;
 using Xunit;
 
 namespace SelbeNo.Tests
@@ -46,6 +47,25 @@ namespace SelbeNo.Tests
                 Assert.Contains("<Takes>", File.ReadAllText(P.TempDir + "Take.xml"));
                 P.OnUi(() => Assert.True(GlobalInfo.Status.FindByExtra("FG"), "take loaded; messages: " + string.Join(" | ", P.Messages)));
             }
+        }
+
+        /// <summary>
+        /// System → Scanner Test lists each scan typed through its Scan Entry, the newest on top.
+        /// </summary>
+        [Fact]
+        public void ScannerTestListsTheScansOfItsScanEntry()
+        {
+            P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                P.Show<ScanTest>(() => Screens.MenuItem(Menu, "System", "Scanner Test").PerformClick(), Test =>
+                {
+                    foreach (string Scan in new[] { "ABC123", "DEF456" })
+                        P.Show<InputForm>(() => Test.ContextMenu.MenuItems.Cast<MenuItem>().Single(i => i.Text == "Scan Entry").PerformClick(), Input =>
+                        {
+                            Screens.All<TextBoxStyled>(Input).First(t => t.Visible).Text = Scan;
+                            Screens.All<Button>(Input).Single(b => b.Text == "Accept").PerformClick();
+                        });
+                    Assert.Equal(new object[] { "DEF456", "ABC123" }, new[] { Test.dgInfo[0, 0], Test.dgInfo[1, 0] });
+                }));
         }
 
         [Fact]

@@ -162,6 +162,7 @@ namespace SelbeNo
 		{
 			Window.GlobalFormSetup(this);
 			SetupForm();
+			gmdlMenus.AddContextMenu(this);
 
             imgSignal = NetworkStatus.CreateImage();
             this.Controls.Add(imgSignal);
