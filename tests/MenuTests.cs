@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -153,6 +154,47 @@ namespace SelbeNo.Tests
                             Ui.Until(() => Program.lstFiles.Items.Count > 0, "the installs listed");
                             Assert.Equal(new object[] { "Handheld.msi" }, Program.lstFiles.Items.Cast<object>());
                         })));
+            }
+        }
+
+        /// <summary>
+        /// A program button whose Icon is an .svg in the Resources folder draws the image.
+        /// </summary>
+        [Fact]
+        public void ProgramButtonDrawsItsSvgIcon()
+        {
+            string Config = gmdlMain.StartingSystemDir + "HandheldConfig.xml", Icon = Path.Combine(gmdlMain.StartingSystemDir, "Resources", "Check.svg");
+            string Found = File.Exists(Config) ? File.ReadAllText(Config) : null;
+            bool Reload = GlobalInfo.gblReloadButtons;
+            // As on a start with the new HandheldConfig.xml (the update of settings restarts).
+            GlobalInfo.gblReloadButtons = true;
+            File.WriteAllText(Config, "<HandheldConfig><Module Program=\"eReceiving\" Name=\"Receiving\" Icon=\"Check.svg\" Menu=\"0\" /></HandheldConfig>");
+            File.WriteAllText(Icon, "<svg xmlns=\"http://www.w3.org/2000/svg\" viewBox=\"0 0 24 24\"><circle cx=\"12\" cy=\"12\" r=\"10\" fill=\"#22aa88\"/></svg>");
+            try
+            {
+                P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                {
+                    ButtonStyled Button = Screens.All<ButtonStyled>(Menu).Single(b => b.Text == "Receiving");
+                    Ui.Until(delegate
+                    {
+                        using (Bitmap Shown = new Bitmap(Button.Width, Button.Height))
+                        {
+                            using (Graphics Screen = Graphics.FromImage(Shown))
+                                Screen.CopyFromScreen(Button.PointToScreen(Point.Empty), Point.Empty, Shown.Size);
+                            return Enumerable.Range(0, Shown.Width * Shown.Height).Any(i => Shown.GetPixel(i % Shown.Width, i / Shown.Width).ToArgb() == unchecked((int)0xFF22AA88));
+                        }
+                    }, "the icon on the screen", 10);
+                });
+            }
+            finally
+            {
+                if (Found == null)
+                    File.Delete(Config);
+                else
+                    File.WriteAllText(Config, Found);
+                File.Delete(Icon);
+                GlobalInfo.gblReloadButtons = Reload;
+                P.OnUi(() => ImageFactory.Clear());
             }
         }
     }

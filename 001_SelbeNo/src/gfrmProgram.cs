@@ -496,7 +496,15 @@ namespace SelbeNo
                         string FileName = Path.Combine(gmdlMain.StartingSystemDir, "Resources", Program.Icon);
                         if (File.Exists(FileName))
                         {
-                            CreateButton.Image = Image.FromFile(FileName);
+                            // An .svg icon, which Image can't read, is drawn by the button
+                            // (ImageFactory) on the side away from its text.
+                            if (FileName.EndsWith(".svg", StringComparison.OrdinalIgnoreCase))
+                            {
+                                CreateButton.TextAlign = ContentAlignment.MiddleRight;
+                                CreateButton.ImageName = FileName;
+                            }
+                            else
+                                CreateButton.Image = Image.FromFile(FileName);
                         }
 
                     }
