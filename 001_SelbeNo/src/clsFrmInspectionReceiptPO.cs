@@ -565,10 +565,13 @@ namespace SelbeNo
 			sEmployee = GlobalInfo.Info.FindInfoString("LaborEmployee", string.Empty, EProgram);
 			bGRNDisplay = GlobalInfo.Info.IsYes("GrnDisplay", EProgram);
 			sNonStockedWhse = GlobalInfo.Info.FindInfoString("NonStockedWhse", string.Empty, EProgram);
-			// A PO lookup on each stock entry is needed for showing quantity or UOM and for the
-			// labour issue, which uses the job and operation of the line.
+			// A PO lookup on each stock entry is needed for showing quantity or UOM, for the
+			// labour issue, which uses the job and operation of the line, and for overage checks.
 			bNeedLookup = bDispQty || bDispUOM || AutoJobPost != eAutoJobPost.No;
 			OverageFlag = (gclsInfo.eOverage)GlobalInfo.Info.FindInfoInteger("Overage", string.Empty, EProgram, 0);
+			if (OverageFlag != gclsInfo.eOverage.eOverageAllowed) {
+				bNeedLookup = true;
+			}
 			OveragePct = GlobalInfo.Info.FindInfoInteger("OveragePct", string.Empty, EProgram, 0);
 			tbPO = cChain.CreateTB(eFieldType.PO);
 			cChain.AddLastButton((Panel)tbPO.Parent);

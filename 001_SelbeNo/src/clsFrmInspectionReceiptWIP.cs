@@ -702,6 +702,9 @@ namespace SelbeNo
 
 			//Enable override for overage settings
 			OverageFlag = (gclsInfo.eOverage)GlobalInfo.Info.FindInfoInteger("Overage", string.Empty, EProgram, 0);
+			if (OverageFlag != gclsInfo.eOverage.eOverageAllowed) {
+				bNeedLookup = true;
+			}
 			OveragePct = GlobalInfo.Info.FindInfoInteger("OveragePct", string.Empty, EProgram, 0);
 
 			//Now that all the info is looked up and set, we move on the the creating the universal boxes for SYSPRO compatibility!
