@@ -735,9 +735,15 @@ namespace SelbeNo
             return SaveInfo(Code, string.Empty, eProgram.eUnknown, false, false, InfoNumber, InfoNumber.ToString());
         }
 
+        /// <summary>
+        /// A setting sent as text (a section's attribute): a number is kept as a number too, as
+        /// FindInfoInteger reads it.
+        /// </summary>
         public bool SaveInfo(string Code, eProgram Program, string InfoString)
         {
-            return SaveInfo(Code, string.Empty, Program, false, false, 0, InfoString);
+            int InfoNumber;
+            int.TryParse(InfoString, out InfoNumber);
+            return SaveInfo(Code, string.Empty, Program, false, false, InfoNumber, InfoString);
         }
 
         public bool SaveInfo(string Code, eProgram Program, int InfoNumber)
