@@ -141,7 +141,10 @@ namespace SelbeNo
 
             if (OnLots && !gmdlChecks.CheckLot(tbInput)) { return false; }
             if (OnSerials && !gmdlChecks.CheckSerial(tbInput)) { return false; }
-            if (OnBins && !gmdlChecks.CheckBin(tbInput)) { return false; }
+            // The bin is checked into a local, not Post.Bin, which holds the caller's own bin
+            // (e.g. the bin Job Receipts receives into).
+            string sBin = string.Empty;
+            if (OnBins && !gmdlChecks.TestBin(tbInput, ref sBin, Post.Warehouse)) { return false; }
 
             // The case flag is applied after validation, so checks see the typed text but cList
             // gets the upper-cased value.
