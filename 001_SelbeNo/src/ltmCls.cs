@@ -104,8 +104,7 @@ namespace SelbeNo
 		#region Public Routines
 
 		/// <summary>
-		/// Returns false when the call throws. It never sets ErrorString, so after Hello that
-		/// property is always empty.
+		/// Returns false when the call throws, with the reason in ErrorString.
 		/// </summary>
 		public bool Hello()
 		{
@@ -117,8 +116,9 @@ namespace SelbeNo
 			{
 				return Convert.ToBoolean(LTMws.Hello());
 			}
-			catch
+			catch (Exception Ex)
 			{
+				sErrorString = Ex.Message;
 				return bStatus;
 			}
 		}

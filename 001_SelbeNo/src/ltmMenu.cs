@@ -342,12 +342,10 @@ namespace SelbeNo
 			GlobalInfo.gblMessage.Message = "Checking Webservices";
 			GlobalInfo.gblMessage.ShowMessage();
 			gmdlMain.StartInterval();
-			LTM.Hello();
+			bool bHello = LTM.Hello();
 			gmdlMain.StopInterval();
 			string sMsg = null;
-			// Hello never sets ErrorString, so this branch always reports success. The real result
-			// of Hello is discarded.
-			if (LTM.ErrorString.Length == 0)
+			if (bHello)
 			{
 				sMsg = "Connection to webservice Successful";
 			}
