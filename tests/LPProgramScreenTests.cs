@@ -66,6 +66,32 @@ namespace SelbeNo.Tests
             });
         }
 
+        /// <summary>
+        /// The set-up's Test (Services → Show webservice) reports an address where nothing
+        /// listens as a failure, and the stand-in's LTM service as a success.
+        /// </summary>
+        [Fact]
+        public void LtmSetupTestReportsWhetherTheServiceAnswers()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Choose(gclsInfo.eProgram.eSolomonLTM);
+                P.Show<ltmMenu>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eSolomonLTM), Menu =>
+                {
+                    Screens.MenuItem(Menu, "Services", "Show webservice").PerformClick();
+                    foreach (int Port in new[] { ErpServer.FreePort(), Erp.Port })
+                    {
+                        Menu.txtURL.Text = "http://127.0.0.1:" + Port + "/";
+                        Menu.btnTest.PerformClick();
+                    }
+                });
+                string[] Shown = P.OnUi(() => P.Messages.ToArray());
+                Assert.Equal(2, Shown.Length);
+                Assert.StartsWith("Not Successful!", Shown[0]);
+                Assert.StartsWith("Connection to webservice Successful", Shown[1]);
+            }
+        }
+
         private void Choose(gclsInfo.eProgram Program)
         {
             P.OnUi(delegate

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -114,6 +115,112 @@ namespace SelbeNo.Tests
                 Assert.Equal(250.5m, OnHand("D400", "R02"));
                 XElement Order = Ask("PORQRY", "<Query><Key><PurchaseOrder>000201</PurchaseOrder></Key></Query>");
                 Assert.Equal(40m, (decimal)Order.Descendants("MReceivedQty").Single());
+            }
+        }
+
+        /// <summary>
+        /// An inspection receipt checks the quantity against the order line with the overage not
+        /// allowed (the default): 5 of the 100 posts, 200 is refused. An overage allowed in the
+        /// server's settings for the program (applied as Update Settings applies them: each
+        /// element through gmdlSettings.SetOne, then the screens built afresh) lets 200 go to the
+        /// server, which warns of it.
+        /// </summary>
+        [Theory]
+        [InlineData(gclsInfo.eProgram.eInspectionReceiptPO, "InspectionReceivingPO")]
+        [InlineData(gclsInfo.eProgram.eInspectionReceiptWIP, "InspectionReceivingWIP")]
+        public void InspectionReceiptChecksTheOverageAgainstTheOrderLine(gclsInfo.eProgram Program, string Section)
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Action<DirectForm> Receive(params string[] Quantities) => Screen =>
+                {
+                    foreach (string Quantity in Quantities)
+                    {
+                        Fields.Fill(Screen, "tbPO", "201", "tbWhse", "RM", "tbStock", "D400", "tbQty", Quantity, "tbBin", "R02");
+                        Fields.Post(Screen);
+                    }
+                };
+                Assert.Equal(new[] { "Quantity Exceeded" }, Use(Erp, Program, Receive("5", "200")));
+                XElement Order = Ask("PORQRY", "<Query><Key><PurchaseOrder>000201</PurchaseOrder></Key></Query>");
+                Assert.Equal(5m, (decimal)Order.Descendants("MReceivedQty").Single());
+                P.OnUi(delegate
+                {
+                    gmdlSettings.SetOne(SettingsNode("<" + Section + " Overage=\"1\" />"));
+                    SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                });
+                try
+                {
+                    Assert.StartsWith("Receipt of 200 is more than the 95 outstanding on purchase order 201 line 1", Assert.Single(Use(Erp, Program, Receive("200"))));
+                }
+                finally
+                {
+                    P.OnUi(delegate
+                    {
+                        GlobalInfo.Info.ClearCode("Overage");
+                        SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                    });
+                }
+            }
+        }
+
+        private static System.Xml.XmlNode SettingsNode(string Xml)
+        {
+            System.Xml.XmlDocument Document = new System.Xml.XmlDocument();
+            Document.LoadXml(Xml);
+            return Document.DocumentElement;
+        }
+
+        /// <summary>
+        /// A job receipt that issues the material asks the bin of each component (the lots form)
+        /// and still receives into the bin typed on the screen.
+        /// </summary>
+        [Fact]
+        public void JobReceiptIssuesFromTheComponentBinsAndReceivesIntoItsOwnBin()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(delegate
+                {
+                    gclsWarehouses Whse = GlobalInfo.WhseLookup;
+                    Whse.Clear();
+                    Whse.Warehouse = "RM";
+                    Whse.Bins = true;
+                    Assert.True(Whse.Add());
+                });
+                List<string> Asked = new List<string>();
+                Queue<string> Bins = new Queue<string>(new[] { "R01", "R02" });
+                try
+                {
+                    Assert.Empty(Use<clsFrmJobReceipts>(Erp, gclsInfo.eProgram.eJobReceipts, Screen =>
+                    {
+                        using (Timer Lots = new Timer { Interval = 100 })
+                        {
+                            // The operator answers the lots form once it asks for a bin.
+                            Lots.Tick += delegate
+                            {
+                                clsFrmLots Form = Application.OpenForms.OfType<clsFrmLots>().FirstOrDefault(f => f.Visible);
+                                if (Form == null || !Form.lblMsg.Text.StartsWith("Enter Bins") || Form.tbInput.Text.Length > 0)
+                                    return;
+                                Asked.Add(Form.lblMsg.Text);
+                                Form.tbInput.Text = Bins.Dequeue();
+                                Form.btnAccept.PerformClick();
+                            };
+                            Lots.Start();
+                            Fields.Fill(Screen, "tbJob", "10", "tbQty", "1", "tbBin", "A01");
+                            Fields.Post(Screen);
+                        }
+                    }));
+                }
+                finally
+                {
+                    P.OnUi(() => GlobalInfo.WhseLookup.ClearTable());
+                }
+                Assert.Equal(new[] { "Enter Bins for A100", "Enter Bins for D400" }, Asked);
+                // The screen turns the licence check back on after its post.
+                P.OnUi(() => GlobalInfo.SYSPRO.DisableRegistrationCheck());
+                Assert.Equal(498m, OnHand("A100", "R01"));
+                Assert.Equal(248m, OnHand("D400", "R02"));
+                Assert.Equal(1m, OnHand("FG100", "A01"));
             }
         }
 
