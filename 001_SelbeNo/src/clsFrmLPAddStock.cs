@@ -797,9 +797,10 @@ namespace SelbeNo
 
 		private void btnAdd_Click(object sender, EventArgs e)
 		{
-			// A scan passes when it is either a valid stock code or a valid plate. Every failure
-			// path clears ChainAddToPost so the automatic post does not run.
-			if (!gmdlChecks.CheckStk(bu, false, false) && !gmdlChecks.CheckLP(tbLP, false)) {
+			// A scan passes when it is a valid stock code (a plate scanned into the box is listed by
+			// LookupStock). Every failure path clears ChainAddToPost so the automatic post does not
+			// run.
+			if (!gmdlChecks.CheckStk(bu, false, false)) {
 				Window.mBoxError("Invalid stock code or plate");
 				bu.Focus();
 				ChainAddToPost = false;
