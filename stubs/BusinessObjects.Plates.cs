@@ -220,7 +220,7 @@ namespace ErpStandIn
         /// says. For a plate: Add (or none) and Move put it on the parent (Move from another
         /// plate), Remove takes it off, Merge empties it into the parent and makes it inactive.
         /// For stock: Add, Move and NegativeIssue put it on (onto the same line with Merge),
-        /// Remove takes it off, Transfer takes it from the plate holding it, Update sets the
+        /// Remove takes it off, Transfer takes it from the document's Plate, Update sets the
         /// lot of the stock code's lines. CopyDown SalesOrder gives a plate put on the parent's
         /// sales order, CopyUp Warehouse the parent its warehouse and bin. The reply gives the
         /// parent's Count (plates and stock lines on it) and Quantity.
@@ -319,10 +319,9 @@ namespace ErpStandIn
                     case "Transfer":
                         if (!CheckQuantity(P, Quantity))
                             continue;
-                        XElement From = Data.Section("Plates").Elements("Plate").FirstOrDefault(p => p != Parent && p.Elements("Item").Where(i => ErpData.SameKey(ErpData.Text(i, "StockCode"), Code)
-                            && (Lot.Length == 0 || ErpData.SameKey(ErpData.Text(i, "Lot"), Lot)) && (Serial.Length == 0 || ErpData.SameKey(ErpData.Text(i, "Serial"), Serial))).Sum(i => ErpData.Number(i, "Quantity")) >= Quantity);
+                        XElement From = Plate(V(Document, "Plate"));
                         if (From == null)
-                            P.Error("No other license plate holds " + ErpData.ToText(Quantity) + " of " + Code);
+                            P.Error("License plate '" + V(Document, "Plate") + "' not found");
                         else if (TakeFromPlate(P, From, Code, Lot, Serial, Quantity))
                             PutOnPlate(P, ParentNumber, Code, Lot, Serial, Quantity, true);
                         break;

@@ -69,8 +69,9 @@ namespace SelbeNo
 
         /// <summary>
         /// Changes the contents of ParentPlate as Action says ("Add" when blank, "Remove",
-        /// "Move", "Merge"...): the listed plates and stock lines, or else the plate in Plate, or
-        /// the stock in the fields.
+        /// "Move", "Merge"...): the listed plates and stock lines (Plate then names the plate
+        /// they come from, as for a "Transfer"), or else the plate in Plate, or the stock in the
+        /// fields.
         /// </summary>
         public static bool PerformLPDetail()
         {
@@ -85,6 +86,7 @@ namespace SelbeNo
             AddReferenceAndNote(x, PostDetail);
             if (PostDetail.PlateList.Count > 0)
             {
+                x.AddTagIfNotBlank("Plate", PostDetail.Plate);
                 foreach (PlateInfo pi in PostDetail.PlateList)
                 {
                     x.AddLevel("Item");
