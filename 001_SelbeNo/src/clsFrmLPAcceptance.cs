@@ -1024,6 +1024,7 @@ namespace SelbeNo
         private bool JobCreate()
         {
             Post.Clear();
+            Post.Action = "A";
             Post.StockCode = this.StockCode;
             Post.Warehouse = this.sFinWhse;
             Post.Quantity = dQtyToMake;
