@@ -192,6 +192,12 @@ namespace SelbeNo {
 		private void ValidateLP(string Name, ref bool Cancel) {
 			if (Name == "tbLP") {
 				AddLP();
+				// A plate AddLP refused is still in the box: it is emptied and the focus kept there
+				// (Cancel), or the chain would check it again each time the focus came back.
+				Cancel = tbLP.Text.Length > 0;
+				if (Cancel) {
+					tbLP.Clear();
+				}
 			}
 		}
 
