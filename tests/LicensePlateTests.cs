@@ -1,12 +1,14 @@
+using System;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
 
 namespace SelbeNo.Tests
 {
     /// <summary>
-    /// An LP screen posts with the licence check turned off around its own post, as the program
-    /// does, and leaves it in force after.
+    /// The LP screens, opened from the menu as the run loop opens them, against the stand-in. An
+    /// LP screen that turns the licence check off around its own post leaves it in force after.
     /// </summary>
     [Collection("Program")]
     public class LicensePlateTests
@@ -46,6 +48,148 @@ namespace SelbeNo.Tests
                     // The plate and the plate on it moved with their stock (20 and 12).
                     Assert.Contains("<BinItem><Bin>B01</Bin><QtyOnHand>32</QtyOnHand></BinItem>",
                         GlobalInfo.SYSPRO.Query("INVQRY", "<Query><Key><StockCode>A100</StockCode></Key><Option><IncludeBins>Y</IncludeBins></Option></Query>"));
+                });
+            }
+        }
+
+        /// <summary>
+        /// LP Add Stock: a stock code not in the table, answered No to "Accept?", is not listed;
+        /// a known one is.
+        /// </summary>
+        [Fact]
+        public void LPAddStockListsNoStockCodeRefusedAsUnknown()
+        {
+            P.OnUi(delegate
+            {
+                P.Messages.Clear();
+                P.ChooseProgram(gclsInfo.eProgram.eLPAddStock);
+                GlobalInfo.StockLookup.Clear();
+                GlobalInfo.StockLookup.StockCode = "A100";
+                Assert.True(GlobalInfo.StockLookup.Add());
+            });
+            try
+            {
+                P.Show<clsFrmLPAddStock>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPAddStock), Screen =>
+                {
+                    ListBox Listed = Fields.Find<ListBox>(Screen, "boxLabelType");
+                    Fields.Fill(Screen, "tbLPParent", "LP000000000000001", "tbStock", "XX99", "tbQty", "1");
+                    P.Answers.Enqueue(DialogResult.No);
+                    Fields.Find<Button>(Screen, "btnAdd").PerformClick();
+                    Assert.Empty(Listed.Items);
+                    Assert.Equal("Unknown Stock Code - Accept?", P.Messages.First());
+                    Fields.Fill(Screen, "tbStock", "A100", "tbQty", "1");
+                    Fields.Find<Button>(Screen, "btnAdd").PerformClick();
+                    Assert.Equal(new object[] { "S: A100 / 1" }, Listed.Items.Cast<object>());
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.StockLookup.ClearTable());
+            }
+        }
+
+        /// <summary>
+        /// LP Transfer Stock sends the plate the stock comes from as well as the one it goes to.
+        /// </summary>
+        [Fact]
+        public void LPTransferStockTakesTheStockFromTheCurrentPlate()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPStockTransfer);
+                });
+                Erp.Connect(P, true, true);
+                P.Show<clsFrmLPStockTransfer>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPStockTransfer), Screen =>
+                {
+                    Fields.Fill(Screen, "tbLPParent", "LP000000000000001", "tbLPNewParent", "LP000000000000002", "tbStock", "A100", "tbQty", "3");
+                    Fields.Post(Screen);
+                });
+                P.OnUi(delegate
+                {
+                    Assert.Empty(P.Messages);
+                    Assert.Equal(new[] { "17", "15" }, new[] { "LP000000000000001", "LP000000000000002" }.Select(Plate =>
+                        XElement.Parse(GlobalInfo.SYSPRO.Query("EDILPQ", new AskQueryClass().LPQuery(Plate).XMLString)).Element("LicensePlate").Element("Item").Element("Quantity").Value));
+                });
+            }
+        }
+
+        /// <summary>
+        /// LP Acceptance: a sales order with no job yet creates one (Action A) for the order's
+        /// stock code and quantity.
+        /// </summary>
+        [Fact]
+        public void LPAcceptanceCreatesTheOrdersJob()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPAcceptance);
+                    GlobalInfo.Info.SaveInfo("FinishedWhse", gclsInfo.eProgram.eLPAcceptance, "FG");
+                });
+                Erp.Connect(P, true, true);
+                string Job = null;
+                // The acceptance then stops at the roll, which is not entered.
+                P.Show<clsFrmLPAcceptance>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPAcceptance), Screen =>
+                {
+                    Fields.Fill(Screen, "tbSO", "100");
+                    Fields.Post(Screen);
+                    Job = Fields.Find<TextBox>(Screen, "tbJob").Text;
+                });
+                P.OnUi(delegate
+                {
+                    AskQueryClass Query = new AskQueryClass();
+                    GlobalInfo.SYSPRO.DisableRegistrationCheck();
+                    Assert.True(Query.ParseJobQuery(Job), string.Join(" | ", P.Messages));
+                    Assert.Equal(("A100", 10m), (Query.StockCode, Query.QtyToMake));
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.Info.ClearCode("FinishedWhse"));
+            }
+        }
+
+        /// <summary>
+        /// LP Build Kit refuses a plate whose stock code is not on the kit's bill once, and leaves
+        /// its box empty for the next plate.
+        /// </summary>
+        [Fact]
+        public void LPBuildKitRefusesAPlateNotOnTheBillOnce()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Erp.Connect(P, true, true);
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPBuildKit);
+                    // A plate of B200, which the bill of FG100 does not hold.
+                    Post.Clear();
+                    Post.Plate = "LP000000000000009";
+                    Post.Quantity = 1;
+                    Assert.True(Post.PerformLPMaster());
+                    Post.Clear();
+                    Post.ParentPlate = "LP000000000000009";
+                    Post.StockCode = "B200";
+                    Post.Quantity = 5;
+                    Assert.True(Post.PerformLPDetail());
+                });
+                P.Show<clsFrmLPBuildKit>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPBuildKit), Screen =>
+                {
+                    TextBox Plate = Fields.Find<TextBox>(Screen, "tbLP");
+                    Fields.Fill(Screen, "tbStock", "FG100", "tbBoxSize", "1", "tbLP", "LP000000000000009");
+                    Fields.Find<Button>(Screen, "btnPost").Focus();
+                    DateTime Until = DateTime.Now.AddSeconds(5);
+                    Ui.Until(() => DateTime.Now > Until, "five seconds");
+                    Assert.Equal(new[] { "Component stock code not on BOM" }, P.Messages);
+                    Assert.Equal(string.Empty, Plate.Text);
+                    Assert.True(Plate.Focused);
                 });
             }
         }
