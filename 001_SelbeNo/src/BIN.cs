@@ -38,7 +38,11 @@ namespace SelbeNo
 
         public bool RetrieveNew(List<string> cNew)
         {
-            return Retrieved.Create(cNew, "Warehouse");
+            if (!Retrieved.Create(cNew, "Warehouse"))
+                return false;
+
+            GlobalInfo.Options.StockCheck = false;
+            return true;
         }
 
         public bool RetrieveAndLoad(string XMLFile)

@@ -47,7 +47,11 @@ namespace SelbeNo
         {
             // Lines are created locally with "Line" as the info label rather than requested from
             // the ERP.
-            return Retrieved.Create(cNew, "Line");
+            if (!Retrieved.Create(cNew, "Line"))
+                return false;
+
+            GlobalInfo.Options.StockCheck = false;
+            return true;
         }
 
         public bool RetrieveAndLoad(string XMLFile)
