@@ -809,8 +809,7 @@ namespace SelbeNo
 		}
 		/// <summary>
 		/// Closing goes through the completion check. Canceled runs on any cancel or on a data
-		/// check failure. Closed runs after posting, but on the checked path only when
-		/// AlternatePost returns false.
+		/// check failure. Closed runs after posting, whether normal or alternate.
 		/// </summary>
 		private void CheckCloseAsync(Action Canceled, Action Closed)
 		{
@@ -823,8 +822,8 @@ namespace SelbeNo
                     try {
                         if (GlobalInfo.Individual.AlternatePost() == false) {
                             mdlPost.SavePostPrint(true);
-                            Closed.Invoke();
                         }
+                        Closed.Invoke();
                     } finally {
                         Window.Waiting(false);
                     }
