@@ -303,7 +303,11 @@ namespace SelbeNo
                         GlobalInfo.Items.Bin = tmpBin;
                         GlobalInfo.Items.AddNew();
                         GlobalInfo.Items.LookUp(tmpCode, tmpBinCheck, tmpLotCheck);
-                        SaveQuantity(false);
+                        // A new line pulled is expected to be put away, as a line already held.
+                        if (GlobalInfo.gblDirection == GlobalInfo.Direction.Pulling)
+                            GlobalInfo.Items.UpdateExpected(tmpQty);
+                        else
+                            SaveQuantity(false);
                     }
                     else
                     {
@@ -892,7 +896,7 @@ namespace SelbeNo
             GlobalInfo.Items.CloseLookup();
             if (tbBin != null)
             {
-                tbBin.Enabled = (tbBin.Visible && GlobalInfo.Items.Bins == gclsInfo.eYesNo.Yes);
+                tbBin.Enabled = (tbBin.Visible && (GlobalInfo.Items.Bins == gclsInfo.eYesNo.Yes || GlobalInfo.gblProgram == gclsInfo.eProgram.eStagedBinTransfers));
                 Window.SetFieldBkgrd(tbBin);
             }
             HighlightStockCode();

@@ -702,9 +702,10 @@ namespace SelbeNo
 			if (tbBin != null)
 			{
 				tbBin.Clear();
-				// The bin field is usable only when the items include at least one bin. Lot and
-				// serial are always re-enabled.
-				tbBin.Enabled = GlobalInfo.Items.AnyBins();
+				// The bin field is usable only when the items include at least one bin, or in staged
+				// bin transfers, whose lines are all entered with their bins. Lot and serial are
+				// always re-enabled.
+				tbBin.Enabled = GlobalInfo.Items.AnyBins() || GlobalInfo.gblProgram == gclsInfo.eProgram.eStagedBinTransfers;
 				// The background is set after Enabled because it depends on the new enabled state.
 				// The lot and serial fields follow the same order.
 				Window.SetFieldBkgrd(tbBin);
