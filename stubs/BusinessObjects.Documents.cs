@@ -1,5 +1,6 @@
 // Stand-in for the ERP server, for runs and tests on this machine (not part of the program): the
-// documents of the batch programs (stock take, shipment, receiver, job issue, wave pick, LCT).
+// documents of the batch programs (stock take, shipment, receiver, job issue, wave pick, LCT,
+// pick to LP, staged bin transfer, VMI, replenishment).
 // A check business object (…CO) validates a warehouse, order or job; a create business object
 // (…CX) writes the document into Export/ of the file area and names it; the program then stores
 // its saved and posting files (EDIGCS), moves the status on (EDIGCU), asks about the files
@@ -674,9 +675,12 @@ namespace ErpStandIn
 
         /// <summary>
         /// EDIGCM: posts the document's posting file (stored by EDIGCS as Import). A take sets
-        /// the stock to what was counted; a shipment or wave pick ships the order lines from
-        /// stock; a receiver and an LCT verification receive into stock; a job issue issues
-        /// stock to the job's material. Nothing is changed when any line is in error.
+        /// the stock to what was counted; a shipment, wave pick or pick to LP ships the order
+        /// lines from stock; a receiver and an LCT verification receive into stock; a job issue
+        /// issues stock to the job's material; a staged bin transfer moves stock from the pulled
+        /// to the put bins; a VMI order makes a sales order and a replenishment purchase orders,
+        /// whose numbers come back to show (Display). Nothing is changed when any line is in
+        /// error.
         /// </summary>
         private XElement PostDocument(Request R)
         {
@@ -694,6 +698,7 @@ namespace ErpStandIn
             List<Posted> Lines = PostedLines(Content);
             List<string> Errors = new List<string>();
             List<Action> Changes = new List<Action>();
+            List<string> Shown = new List<string>();
             switch (System)
             {
                 case "Take":
@@ -708,6 +713,7 @@ namespace ErpStandIn
                     break;
                 case "Shipment":
                 case "Wave Picking":
+                case "Pick To LP":
                     PostAgainst(Lines, Errors, Changes, "SalesOrders", "Number", "Line", "Number", "Shipped", -1);
                     break;
                 case "Receiver":
@@ -719,6 +725,15 @@ namespace ErpStandIn
                 case "JobIssues":
                     PostAgainst(Lines, Errors, Changes, "Jobs", "Number", "Material", "Line", "Issued", -1);
                     break;
+                case "BIN":
+                    StagedTransfer(Doc, Content, Errors, Changes);
+                    break;
+                case "VMI":
+                    VmiOrder(Content, Lines, Errors, Changes, Shown);
+                    break;
+                case "Replenishment":
+                    ReplenishmentOrders(Content, Lines, Errors, Changes, Shown);
+                    break;
                 default:
                     Errors.Add("Posting of " + System + " documents is not handled by the stand-in");
                     break;
@@ -729,7 +744,142 @@ namespace ErpStandIn
                 Change();
             Doc.SetAttributeValue("Status", "Posted");
             return new XElement("Post", new XElement("System", System), new XElement("ID", ErpData.Text(Doc, "ID")),
-                new XElement("Status", "Posted"), new XElement("Lines", Lines.Count));
+                new XElement("Status", "Posted"), new XElement("Lines", Lines.Count), Shown.Select(d => new XElement("Display", d)));
+        }
+
+        /// <summary>
+        /// A staged bin transfer (BIN) in its warehouse (the Warehouse tag): each quantity put
+        /// moves into its bin from the bin its line was pulled from. The posting file holds only
+        /// the bins put to, so the moves are read from the document's saved file (EDIGCS Save),
+        /// where each detail (bin put to) stands under its item (bin pulled from); a detail in the
+        /// bin pulled from moves nothing.
+        /// </summary>
+        private void StagedTransfer(XElement Doc, XElement Content, List<string> Errors, List<Action> Changes)
+        {
+            XElement Saved = ErpData.Text(Doc, "Save").Length == 0 ? null : ReadFile(Data.FilePath(ErpData.Text(Doc, "Save")));
+            if (Saved == null)
+            {
+                Errors.Add("No saved file of staged bin transfer '" + ErpData.Text(Doc, "ID") + "' tells the bins pulled from");
+                return;
+            }
+            Dictionary<string, decimal> Taken = new Dictionary<string, decimal>();
+            foreach (XElement Detail in Saved.Elements("Details"))
+            {
+                XElement Item = Saved.Elements("Items").FirstOrDefault(i => ErpData.Text(i, "Item") == ErpData.Text(Detail, "Item"));
+                if (Item == null)
+                    continue;
+                string Code = ErpData.Text(Item, "StockCode"), From = ErpData.Text(Item, "Bin"), To = ErpData.Text(Detail, "Bin"), Lot = ErpData.Text(Detail, "Lot");
+                string Whse = ErpData.Text(Item, "Warehouse").Length > 0 ? ErpData.Text(Item, "Warehouse") : V(Content, "Warehouse");
+                decimal Quantity = ErpData.Number(Detail, "Quantity");
+                if (ErpData.SameKey(From, To) || Quantity == 0m)
+                    continue;
+                if (StockCode(Code) == null || Warehouse(Whse) == null)
+                {
+                    Errors.Add("Stock code '" + Code + "' or warehouse '" + Whse + "' not found");
+                    continue;
+                }
+                if (!BinExists(Whse, From) || !BinExists(Whse, To))
+                {
+                    Errors.Add("Bin " + (BinExists(Whse, From) ? To : From) + " not found in warehouse " + Whse);
+                    continue;
+                }
+                string Key = Code + "|" + Whse + "|" + From + "|" + Lot;
+                Taken[Key] = (Taken.ContainsKey(Key) ? Taken[Key] : 0m) + Quantity;
+                if (Data.OnHand(Code, Whse, From, Lot) < Taken[Key])
+                    Errors.Add("Not enough stock of " + Where(Code, Whse, From, Lot));
+                string Serial = ErpData.Text(Detail, "Serial");
+                Changes.Add(() =>
+                {
+                    Data.AddStock(Code, Whse, From, Lot, -Quantity);
+                    Data.AddStock(Code, Whse, To, Lot, Quantity);
+                    XElement Held = Serial.Length == 0 ? null : HeldSerial(Code, Serial);
+                    if (Held != null)
+                        Held.SetAttributeValue("Bin", To);
+                });
+            }
+        }
+
+        /// <summary>
+        /// The warehouse of a posted line that names none: its bin's, else the one holding most of
+        /// the stock code, else the first.
+        /// </summary>
+        private string LineWarehouse(Posted P)
+        {
+            if (P.Warehouse.Length > 0)
+                return P.Warehouse;
+            XElement Bin = Data.Section("Bins").Elements("Bin").FirstOrDefault(b => P.Bin.Length > 0 && ErpData.SameKey(ErpData.Text(b, "Code"), P.Bin));
+            if (Bin != null)
+                return ErpData.Text(Bin, "Warehouse");
+            XElement Most = Data.StockRows(P.StockCode, string.Empty).OrderByDescending(r => ErpData.Number(r, "Quantity")).FirstOrDefault();
+            return Most != null ? ErpData.Text(Most, "Warehouse") : ErpData.Text(Data.Section("Warehouses").Elements("Warehouse").First(), "Code");
+        }
+
+        /// <summary>
+        /// The stock codes of the lines must exist, and the quantities be more than zero.
+        /// </summary>
+        private void CheckLines(List<Posted> Lines, List<string> Errors)
+        {
+            if (Lines.Count == 0)
+                Errors.Add("No line to post");
+            foreach (Posted P in Lines)
+                if (StockCode(P.StockCode) == null)
+                    Errors.Add("Stock code '" + P.StockCode + "' not found");
+                else if (P.Quantity <= 0m)
+                    Errors.Add("The quantity of " + P.StockCode + " must be more than zero");
+        }
+
+        /// <summary>
+        /// A VMI order: a sales order of the lines for the customer (Customer) at its location
+        /// (Location), with the customer's purchase order (PONUM); released unless Release is No.
+        /// </summary>
+        private void VmiOrder(XElement Content, List<Posted> Lines, List<string> Errors, List<Action> Changes, List<string> Shown)
+        {
+            string Customer = V(Content, "Customer"), Location = V(Content, "Location");
+            if (Customer.Length == 0)
+                Errors.Add("A VMI order needs a customer");
+            CheckLines(Lines, Errors);
+            XElement Known = Data.Section("SalesOrders").Elements("SalesOrder").FirstOrDefault(o => ErpData.SameKey(ErpData.Text(o, "Customer"), Customer));
+            Changes.Add(() =>
+            {
+                XElement Order = new XElement("SalesOrder", new XAttribute("Number", Data.NextNumber("SalesOrder", 6)), new XAttribute("Customer", Customer),
+                    new XAttribute("CustomerName", Known == null ? string.Empty : ErpData.Text(Known, "CustomerName")), new XAttribute("Location", Location),
+                    new XAttribute("CustomerPO", V(Content, "PONUM")), new XAttribute("Released", YesNo(!V(Content, "Release").Equals("No", StringComparison.OrdinalIgnoreCase))));
+                foreach (Posted P in Lines)
+                    Order.Add(new XElement("Line", new XAttribute("Number", Order.Elements("Line").Count() + 1), new XAttribute("StockCode", P.StockCode),
+                        new XAttribute("Warehouse", LineWarehouse(P)), new XAttribute("Quantity", ErpData.ToText(P.Quantity)), new XAttribute("Shipped", "0")));
+                Data.Section("SalesOrders").Add(Order);
+                Shown.Add("Sales order " + ErpData.Text(Order, "Number") + " for customer " + Customer + (Location.Length > 0 ? " at " + Location : string.Empty));
+            });
+        }
+
+        /// <summary>
+        /// A replenishment of a line (Line): the lines ordered from each stock code's supplier,
+        /// one purchase order a supplier, into the bins posted (in their warehouse); released
+        /// unless Release is No.
+        /// </summary>
+        private void ReplenishmentOrders(XElement Content, List<Posted> Lines, List<string> Errors, List<Action> Changes, List<string> Shown)
+        {
+            CheckLines(Lines, Errors);
+            foreach (Posted P in Lines.Where(l => StockCode(l.StockCode) != null && ErpData.Text(StockCode(l.StockCode), "Supplier").Length == 0))
+                Errors.Add("Stock code " + P.StockCode + " has no supplier to order from");
+            if (Errors.Count > 0)
+                return;
+            foreach (var Supplier in Lines.GroupBy(l => ErpData.Text(StockCode(l.StockCode), "Supplier")))
+            {
+                XElement Known = Data.Section("PurchaseOrders").Elements("PurchaseOrder").FirstOrDefault(o => ErpData.SameKey(ErpData.Text(o, "Supplier"), Supplier.Key));
+                Changes.Add(() =>
+                {
+                    XElement Order = new XElement("PurchaseOrder", new XAttribute("Number", Data.NextNumber("PurchaseOrder", 6)), new XAttribute("Supplier", Supplier.Key),
+                        new XAttribute("SupplierName", Known == null ? string.Empty : ErpData.Text(Known, "SupplierName")), new XAttribute("Reference", V(Content, "Line")),
+                        new XAttribute("Released", YesNo(!V(Content, "Release").Equals("No", StringComparison.OrdinalIgnoreCase))));
+                    foreach (Posted P in Supplier)
+                        Order.Add(new XElement("Line", new XAttribute("Number", Order.Elements("Line").Count() + 1), new XAttribute("StockCode", P.StockCode),
+                            new XAttribute("Warehouse", LineWarehouse(P)), new XAttribute("Bin", P.Bin), new XAttribute("Quantity", ErpData.ToText(P.Quantity)),
+                            new XAttribute("Received", "0"), new XAttribute("ReceiptInto", "S")));
+                    Data.Section("PurchaseOrders").Add(Order);
+                    Shown.Add("Purchase order " + ErpData.Text(Order, "Number") + " from supplier " + Supplier.Key + " for line " + V(Content, "Line"));
+                });
+            }
         }
 
         /// <summary>

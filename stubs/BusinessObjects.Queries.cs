@@ -153,7 +153,8 @@ namespace ErpStandIn
         /// <summary>
         /// SORQRY: a sales order and its lines: Quantity ordered, Backorder (still to allocate
         /// or ship), ToShipInStockingUOM (allocated, EDITSA), the bin of the first allocation.
-        /// Status 9 once every line has shipped, 4 while something is allocated, 1 otherwise.
+        /// Status S while not released (a VMI order posted so), 9 once every line has shipped, 4
+        /// while something is allocated, 1 otherwise.
         /// The custom form fields written for the order and for each line (EDITCF) come with
         /// IncludeCustomForms.
         /// </summary>
@@ -165,7 +166,7 @@ namespace ErpStandIn
                 throw new ErpException("Sales order '" + Number + "' not found");
             bool Forms = IsYes(ErpData.Tag(R.Xml, "IncludeCustomForms"));
             List<XElement> Lines = Order.Elements("Line").ToList();
-            string Status = Lines.All(l => Outstanding(l, "Shipped") <= 0m) ? "9" : Lines.Any(l => Allocated(l) > 0m) ? "4" : "1";
+            string Status = ErpData.Text(Order, "Released") == "No" ? "S" : Lines.All(l => Outstanding(l, "Shipped") <= 0m) ? "9" : Lines.Any(l => Allocated(l) > 0m) ? "4" : "1";
             XElement Reply = new XElement("SorQuery",
                 new XElement("SalesOrder", ErpData.Text(Order, "Number")),
                 new XElement("Customer", ErpData.Text(Order, "Customer")),
