@@ -77,10 +77,11 @@ namespace ErpStandIn
 
         /// <summary>
         /// The item elements of a document line: the stock code's description, unit, decimals
-        /// and lot and serial tracking, the quantity under QuantityName, and the bin holding the
-        /// stock when Bin is set.
+        /// and lot and serial tracking, the quantity under QuantityName; in a warehouse with bins
+        /// the Bins flag (the items screen then asks for the bin) and, unless Bin is null, a bin:
+        /// Bin itself, or when empty the bin holding the stock.
         /// </summary>
-        private XElement[] ItemElements(string Code, string Warehouse, string QuantityName, decimal Quantity, bool Bin)
+        private XElement[] ItemElements(string Code, string Warehouse, string QuantityName, decimal Quantity, string Bin)
         {
             XElement Stock = StockCode(Code);
             List<XElement> Items = new List<XElement>
@@ -91,11 +92,12 @@ namespace ErpStandIn
                 new XElement(QuantityName, ErpData.ToText(Quantity)),
                 new XElement("UOM", Stock == null ? string.Empty : ErpData.Text(Stock, "UOM")),
             };
-            if (Bin)
+            if (Binned(Warehouse))
             {
-                XElement Row = Data.StockRows(Code, Warehouse).FirstOrDefault(r => ErpData.Number(r, "Quantity") > 0);
-                if (Row != null && ErpData.Text(Row, "Bin").Length > 0)
-                    Items.Add(new XElement("Bin", ErpData.Text(Row, "Bin")));
+                XElement Row = Data.StockRows(Code, Warehouse).FirstOrDefault(r => ErpData.Number(r, "Quantity") > 0 && ErpData.Text(r, "Bin").Length > 0);
+                if (Bin != null && (Bin.Length > 0 || Row != null))
+                    Items.Add(new XElement("Bin", Bin.Length > 0 ? Bin : ErpData.Text(Row, "Bin")));
+                Items.Add(new XElement("Bins", "Yes"));
             }
             if (Stock != null && IsYes(ErpData.Text(Stock, "Lots")))
                 Items.Add(new XElement("Lots", "Yes"));
@@ -146,7 +148,7 @@ namespace ErpStandIn
                 new XElement("Company", Company(R.Session)));
             foreach (var Group in Data.StockRows(string.Empty, Whse).GroupBy(r => new { Code = ErpData.Text(r, "StockCode"), Bin = Bins ? ErpData.Text(r, "Bin") : string.Empty }))
             {
-                XElement[] Items = ItemElements(Group.Key.Code, Whse, "Quantity", Group.Sum(r => ErpData.Number(r, "Quantity")), false);
+                XElement[] Items = ItemElements(Group.Key.Code, Whse, "Quantity", Group.Sum(r => ErpData.Number(r, "Quantity")), null);
                 XElement Item = new XElement("Item", Items);
                 if (Bins && Group.Key.Bin.Length > 0)
                     Item.Element("UOM").AddAfterSelf(new XElement("Bin", Group.Key.Bin));
@@ -199,7 +201,7 @@ namespace ErpStandIn
                 XElement O = new XElement(OrderName, new XAttribute("Number", ErpData.Text(Order, "Number")));
                 foreach (XElement Line in Order.Elements("Line").Where(l => Outstanding(l, "Shipped") > 0))
                     O.Add(new XElement("Line", new XAttribute("Number", ErpData.Text(Line, "Number")),
-                        ItemElements(ErpData.Text(Line, "StockCode"), ErpData.Text(Line, "Warehouse"), "ShipQty", Outstanding(Line, "Shipped"), true)));
+                        ItemElements(ErpData.Text(Line, "StockCode"), ErpData.Text(Line, "Warehouse"), "ShipQty", Outstanding(Line, "Shipped"), string.Empty)));
                 Result.Add(O);
             }
             return Result;
@@ -361,7 +363,7 @@ namespace ErpStandIn
             foreach (XElement Order in Found)
                 Receiver.Add(new XElement("Order", new XAttribute("Number", ErpData.Text(Order, "Number")),
                     ReceiveLines(Order, Whse).Select(l => new XElement("Line", new XAttribute("Number", ErpData.Text(l, "Number")),
-                        ItemElements(ErpData.Text(l, "StockCode"), ErpData.Text(l, "Warehouse"), "Quantity", Outstanding(l, "Received"), false)))));
+                        ItemElements(ErpData.Text(l, "StockCode"), ErpData.Text(l, "Warehouse"), "Quantity", Outstanding(l, "Received"), ErpData.Text(l, "Bin"))))));
             string File = Export(R.Session, "Receiver", "Receiver", ID, Whse, Found.Select(o => ErpData.Text(o, "Number")), new XElement("Receivers", Receiver));
             return new XElement("ReceiverReturn", new XElement("File", File));
         }
@@ -423,7 +425,7 @@ namespace ErpStandIn
             foreach (XElement J in Found)
                 Batch.Add(new XElement("Order", new XAttribute("Number", ErpData.Text(J, "Number")),
                     J.Elements("Material").Where(m => Outstanding(m, "Issued") > 0).Select(m => new XElement("Line", new XAttribute("Number", ErpData.Text(m, "Line")),
-                        ItemElements(ErpData.Text(m, "StockCode"), ErpData.Text(m, "Warehouse"), "Quantity", Outstanding(m, "Issued"), true)))));
+                        ItemElements(ErpData.Text(m, "StockCode"), ErpData.Text(m, "Warehouse"), "Quantity", Outstanding(m, "Issued"), string.Empty)))));
             string File = Export(R.Session, "JobIssues", "JobIssue", ID, string.Empty, Found.Select(j => ErpData.Text(j, "Number")), new XElement("JobIssues", Batch));
             return new XElement("Get", new XElement("File", File));
         }
@@ -460,7 +462,7 @@ namespace ErpStandIn
             foreach (XElement S in Found)
                 Lct.Add(new XElement("Shipment", new XAttribute("Number", ErpData.Text(S, "Number")),
                     S.Elements("Line").Where(l => Outstanding(l, "Received") > 0).Select(l => new XElement("Line", new XAttribute("Number", ErpData.Text(l, "Number")),
-                        ItemElements(ErpData.Text(l, "StockCode"), ErpData.Text(l, "Warehouse"), "Quantity", Outstanding(l, "Received"), false)))));
+                        ItemElements(ErpData.Text(l, "StockCode"), ErpData.Text(l, "Warehouse"), "Quantity", Outstanding(l, "Received"), string.Empty)))));
             string File = Export(R.Session, "LCT", "LCT", ID, string.Empty, Found.Select(s => ErpData.Text(s, "Number")), new XElement("LCTs", Lct));
             return new XElement("LCTReturn", new XElement("File", File));
         }
