@@ -710,7 +710,10 @@ namespace ErpStandIn
                         if (StockCode(Key.StockCode) == null)
                             Errors.Add("Stock code '" + Key.StockCode + "' not found");
                         decimal Counted = Count.Sum(l => l.Quantity);
-                        Changes.Add(() => Data.SetStock(Key.StockCode, Key.Warehouse, Key.Bin, Key.Lot, Counted));
+                        if (Key.Bin.Length == 0 && Binned(Key.Warehouse))
+                            Changes.Add(() => SetWarehouseStock(Key.StockCode, Key.Warehouse, Key.Lot, Counted));
+                        else
+                            Changes.Add(() => Data.SetStock(Key.StockCode, Key.Warehouse, Key.Bin, Key.Lot, Counted));
                     }
                     break;
                 case "Shipment":
@@ -747,6 +750,31 @@ namespace ErpStandIn
             Doc.SetAttributeValue("Status", "Posted");
             return new XElement("Post", new XElement("System", System), new XElement("ID", ErpData.Text(Doc, "ID")),
                 new XElement("Status", "Posted"), new XElement("Lines", Lines.Count), Shown.Select(d => new XElement("Display", d)));
+        }
+
+        /// <summary>
+        /// A count without a bin in a warehouse with bins: the stock code (of the lot) in the
+        /// whole warehouse becomes the count. Less is taken from its bins in bin order; more is
+        /// added to the bin holding most of it (or the warehouse's first bin).
+        /// </summary>
+        private void SetWarehouseStock(string Code, string Whse, string Lot, decimal Counted)
+        {
+            List<XElement> Rows = Data.StockRows(Code, Whse).Where(r => ErpData.SameKey(ErpData.Text(r, "Lot"), Lot)).ToList();
+            decimal Change = Counted - Rows.Sum(r => ErpData.Number(r, "Quantity"));
+            foreach (XElement Row in Rows.Where(r => ErpData.Number(r, "Quantity") > 0m))
+            {
+                decimal Taken = Math.Min(-Change, ErpData.Number(Row, "Quantity"));
+                if (Taken <= 0m)
+                    break;
+                Row.SetAttributeValue("Quantity", ErpData.ToText(ErpData.Number(Row, "Quantity") - Taken));
+                Change += Taken;
+            }
+            if (Change > 0m)
+            {
+                XElement Most = Rows.Where(r => ErpData.Text(r, "Bin").Length > 0).OrderByDescending(r => ErpData.Number(r, "Quantity")).FirstOrDefault();
+                XElement First = Data.Section("Bins").Elements("Bin").FirstOrDefault(b => ErpData.SameKey(ErpData.Text(b, "Warehouse"), Whse));
+                Data.AddStock(Code, Whse, Most != null ? ErpData.Text(Most, "Bin") : First == null ? string.Empty : ErpData.Text(First, "Code"), Lot, Change);
+            }
         }
 
         /// <summary>
