@@ -18,7 +18,8 @@ namespace ErpStandIn
     {
         /// <summary>
         /// INVQRY: a stock code with its stock per warehouse (only the Warehouse option's, when
-        /// sent), per bin with IncludeBins and per lot with IncludeLots.
+        /// sent) and current unit cost there (Current), per bin with IncludeBins and per lot with
+        /// IncludeLots.
         /// </summary>
         private XElement InventoryQuery(Request R)
         {
@@ -39,7 +40,8 @@ namespace ErpStandIn
                 XElement Item = new XElement("WarehouseItem",
                     new XElement("Warehouse", W.Key),
                     new XElement("Description", Whse == null ? string.Empty : ErpData.Text(Whse, "Description")),
-                    new XElement("QtyOnHand", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity")))));
+                    new XElement("QtyOnHand", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity")))),
+                    new XElement("Current", ErpData.ToText(ErpData.Number(Stock, "Cost"))));
                 if (Bins)
                     foreach (var B in W.Where(r => ErpData.Text(r, "Bin").Length > 0).GroupBy(r => ErpData.Text(r, "Bin")))
                         Item.Add(new XElement("BinItem", new XElement("Bin", B.Key), new XElement("QtyOnHand", ErpData.ToText(B.Sum(r => ErpData.Number(r, "Quantity"))))));
