@@ -18,7 +18,8 @@ namespace ErpStandIn
     {
         /// <summary>
         /// INVQRY: a stock code with its stock per warehouse (only the Warehouse option's, when
-        /// sent), per bin with IncludeBins and per lot with IncludeLots.
+        /// sent) and current unit cost there (Current), per bin with IncludeBins and per lot with
+        /// IncludeLots.
         /// </summary>
         private XElement InventoryQuery(Request R)
         {
@@ -39,7 +40,8 @@ namespace ErpStandIn
                 XElement Item = new XElement("WarehouseItem",
                     new XElement("Warehouse", W.Key),
                     new XElement("Description", Whse == null ? string.Empty : ErpData.Text(Whse, "Description")),
-                    new XElement("QtyOnHand", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity")))));
+                    new XElement("QtyOnHand", ErpData.ToText(W.Sum(r => ErpData.Number(r, "Quantity")))),
+                    new XElement("Current", ErpData.ToText(ErpData.Number(Stock, "Cost"))));
                 if (Bins)
                     foreach (var B in W.Where(r => ErpData.Text(r, "Bin").Length > 0).GroupBy(r => ErpData.Text(r, "Bin")))
                         Item.Add(new XElement("BinItem", new XElement("Bin", B.Key), new XElement("QtyOnHand", ErpData.ToText(B.Sum(r => ErpData.Number(r, "Quantity"))))));
@@ -153,7 +155,8 @@ namespace ErpStandIn
         /// <summary>
         /// SORQRY: a sales order and its lines: Quantity ordered, Backorder (still to allocate
         /// or ship), ToShipInStockingUOM (allocated, EDITSA), the bin of the first allocation.
-        /// Status 9 once every line has shipped, 4 while something is allocated, 1 otherwise.
+        /// Status S while not released (a VMI order posted so), 9 once every line has shipped, 4
+        /// while something is allocated, 1 otherwise.
         /// The custom form fields written for the order and for each line (EDITCF) come with
         /// IncludeCustomForms.
         /// </summary>
@@ -165,7 +168,7 @@ namespace ErpStandIn
                 throw new ErpException("Sales order '" + Number + "' not found");
             bool Forms = IsYes(ErpData.Tag(R.Xml, "IncludeCustomForms"));
             List<XElement> Lines = Order.Elements("Line").ToList();
-            string Status = Lines.All(l => Outstanding(l, "Shipped") <= 0m) ? "9" : Lines.Any(l => Allocated(l) > 0m) ? "4" : "1";
+            string Status = ErpData.Text(Order, "Released") == "No" ? "S" : Lines.All(l => Outstanding(l, "Shipped") <= 0m) ? "9" : Lines.Any(l => Allocated(l) > 0m) ? "4" : "1";
             XElement Reply = new XElement("SorQuery",
                 new XElement("SalesOrder", ErpData.Text(Order, "Number")),
                 new XElement("Customer", ErpData.Text(Order, "Customer")),
