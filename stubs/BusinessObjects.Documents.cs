@@ -830,8 +830,8 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// The warehouse of a posted line that names none: its bin's, else the one holding most of
-        /// the stock code, else the first.
+        /// The warehouse of a posted line that names none: its bin's, else the first holding the
+        /// stock code, else the first.
         /// </summary>
         private string LineWarehouse(Posted P)
         {
@@ -840,8 +840,8 @@ namespace ErpStandIn
             XElement Bin = Data.Section("Bins").Elements("Bin").FirstOrDefault(b => P.Bin.Length > 0 && ErpData.SameKey(ErpData.Text(b, "Code"), P.Bin));
             if (Bin != null)
                 return ErpData.Text(Bin, "Warehouse");
-            XElement Most = Data.StockRows(P.StockCode, string.Empty).OrderByDescending(r => ErpData.Number(r, "Quantity")).FirstOrDefault();
-            return Most != null ? ErpData.Text(Most, "Warehouse") : ErpData.Text(Data.Section("Warehouses").Elements("Warehouse").First(), "Code");
+            XElement Held = Data.StockRows(P.StockCode, string.Empty).FirstOrDefault(r => ErpData.Number(r, "Quantity") > 0m);
+            return Held != null ? ErpData.Text(Held, "Warehouse") : ErpData.Text(Data.Section("Warehouses").Elements("Warehouse").First(), "Code");
         }
 
         /// <summary>

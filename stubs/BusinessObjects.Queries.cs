@@ -19,7 +19,8 @@ namespace ErpStandIn
         /// <summary>
         /// INVQRY: a stock code with its stock per warehouse (only the Warehouse option's, when
         /// sent) and current unit cost there (Current), per bin with IncludeBins and per lot with
-        /// IncludeLots.
+        /// IncludeLots; the custom form fields written for the stock code (EDITCF) with
+        /// IncludeCustomForms.
         /// </summary>
         private XElement InventoryQuery(Request R)
         {
@@ -32,6 +33,8 @@ namespace ErpStandIn
             bool Lots = IsYes(ErpData.Tag(R.Xml, "IncludeLots"));
 
             XElement Reply = Row("InvQuery", Stock, "StockCode");
+            if (IsYes(ErpData.Tag(R.Xml, "IncludeCustomForms")))
+                Reply.Add(CustomFormFields(ErpData.Text(Stock, "Code")));
             foreach (var W in Data.StockRows(ErpData.Text(Stock, "Code"), string.Empty)
                 .Where(r => Whses.Length == 0 || Whses.Any(w => ErpData.SameKey(w, ErpData.Text(r, "Warehouse"))))
                 .GroupBy(r => ErpData.Text(r, "Warehouse")))

@@ -28,10 +28,17 @@ namespace ErpStandIn
                 Directory.CreateDirectory(Path.Combine(FilesFolder, Listed));
         }
 
+        /// <summary>
+        /// The data file's comments describe it and are no part of the data: they are dropped, so
+        /// that no reply carries them (the program takes every node of the handheld parameters
+        /// for a setting).
+        /// </summary>
         public static ErpData Load(string Folder)
         {
             Folder = Path.GetFullPath(Folder);
-            return new ErpData(Folder, XDocument.Load(Path.Combine(Folder, "ErpData.xml")).Root);
+            XElement Root = XDocument.Load(Path.Combine(Folder, "ErpData.xml")).Root;
+            Root.DescendantNodes().OfType<XComment>().Remove();
+            return new ErpData(Folder, Root);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using SelbeNo.My;
 using SelbeNo.myControls;
 using Xunit;
@@ -35,9 +36,12 @@ namespace SelbeNo.Tests
                 {
                     string Server = GlobalInfo.Info.WebServices;
                     GlobalInfo.Info.SaveInfo("Leftover", "old");
+                    P.Messages.Clear();
                     // The update ends by restarting the program, which a test run can't do.
                     Exception Restart = Assert.Throws<NotSupportedException>(() => gmdlSettings.UpdateSettingsAndConfig());
                     Assert.Contains("Application.Restart", Restart.StackTrace);
+                    // Every setting handed out is taken (the stand-in's data file comments its settings).
+                    Assert.Equal(new[] { "New settings loaded" }, P.Messages);
                     Assert.Equal("Shared", GlobalInfo.gblHeader);
                     File.Delete(gmdlMain.SystemDir + "Velnovia.ini");
 
@@ -53,7 +57,9 @@ namespace SelbeNo.Tests
                 P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
                 {
                     Assert.Contains("Stand-in Warehouse", Menu.Text);
-                    Assert.Equal(new[] { "Stock Take", "Cycle Counting", "Shipping", "Receiving", "Job Issues", "Wave Picking", "Bin Transfers", "License Plate Check" },
+                    // The first menu's buttons, in the file's order; the license plate programs are on their own menu.
+                    Assert.Equal(XDocument.Load(Path.Combine(ErpServer.Repo, "stubs", "Data", "Files", "Settings", "HandheldConfig.xml")).Root.Elements("Module")
+                        .Where(m => (string)m.Attribute("Menu") == "0").Select(m => (string)m.Attribute("Name")),
                         Screens.All<ButtonStyled>(Menu).OrderBy(b => b.TabIndex).Select(b => b.Text));
                 });
             }
