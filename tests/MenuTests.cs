@@ -101,6 +101,22 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// System → About over a program screen, once continued, hands the screen back too: the
+        /// splash is a plain form, not a FormBase.
+        /// </summary>
+        [Fact]
+        public void ProgramScreenAnswersItsExitAfterAbout()
+        {
+            P.OnUi(() => P.ChooseProgram(gclsInfo.eProgram.eBinTransfers));
+            P.Show<clsFrmBinTransfer>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eBinTransfers), Screen =>
+            {
+                P.Show<Splash>(() => Screens.MenuItem(Screen, "System", "About").PerformClick(), About => About.btnContinue.PerformClick());
+                Screens.All<Button>(Screen).Single(b => b.Name == "btnClose").PerformClick();
+                Assert.Equal(DialogResult.OK, Screen.DialogResult);
+            });
+        }
+
+        /// <summary>
         /// Services → Updates brings the scan codes, stock codes, bins, warehouses and lists from
         /// the server; the View menu then shows the scan codes, bins and lists.
         /// </summary>

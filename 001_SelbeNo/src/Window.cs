@@ -515,6 +515,7 @@ namespace SelbeNo
             // Records this starting size as the smallest size the form may have later, through
             // CheckFormSize.
             SetFormSize(frm);
+            FormBase.Follow(frm);
             return;
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using SelbeNo;
 
 namespace System.Windows.Forms
@@ -17,11 +18,11 @@ namespace System.Windows.Forms
         protected bool ProcessingScans;
 
         /// <summary>
-        /// The screen last activated, the one this form was shown over as a dialog, and whether
+        /// The form last activated, the one this form was shown over as a dialog, and whether
         /// this form hid itself while active.
         /// </summary>
-        private static FormBase Active;
-        private FormBase Opener;
+        private static Form Active;
+        private Form Opener;
         private bool Hidden;
 
         public FormBase(gclsInfo.eProgram Program)
@@ -120,8 +121,38 @@ namespace System.Windows.Forms
             {
                 Hidden = Active == this;
                 if (Opener != null && Opener.Visible)
-                    Opener.OnActivated(e);
+                    Raise(Opener);
             }
+        }
+
+        /// <summary>
+        /// A plain form set up by Window.GlobalFormSetup takes part too: its activation is
+        /// remembered and, shown as a dialog, it activates the form beneath once it closes.
+        /// </summary>
+        public static void Follow(Form frm)
+        {
+            if (frm is FormBase)
+                return;
+            // Window.GlobalFormSetup runs from Load, after the dialog became visible.
+            Form Opener = Active;
+            frm.Activated += (s, e) => Active = frm;
+            frm.VisibleChanged += (s, e) =>
+            {
+                if (!frm.Modal || gmdlUtility.Platform() == gmdlUtility.ePlatform.Win32NT)
+                    return;
+                if (frm.Visible)
+                    Opener = Active;
+                else if (Opener != null && Opener.Visible)
+                    Raise(Opener);
+            };
+        }
+
+        /// <summary>
+        /// Raises Activated on a form of any kind; OnActivated is protected.
+        /// </summary>
+        private static void Raise(Form frm)
+        {
+            typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frm, new object[] { EventArgs.Empty });
         }
 
         protected override void OnDeactivate(EventArgs e)
