@@ -127,22 +127,26 @@ namespace System.Windows.Forms
 
         /// <summary>
         /// A plain form set up by Window.GlobalFormSetup takes part too: its activation is
-        /// remembered and, shown as a dialog, it activates the form beneath once it closes.
+        /// remembered and, shown as a dialog, it activates the form beneath once it closes, and
+        /// again if Mono deactivates it after that.
         /// </summary>
         public static void Follow(Form frm)
         {
-            if (frm is FormBase)
+            if (frm is FormBase || gmdlUtility.Platform() == gmdlUtility.ePlatform.Win32NT)
                 return;
             // Window.GlobalFormSetup runs from Load, after the dialog became visible.
-            Form Opener = Active;
+            Form Opener = frm.Modal ? Active : null;
             frm.Activated += (s, e) => Active = frm;
             frm.VisibleChanged += (s, e) =>
             {
-                if (!frm.Modal || gmdlUtility.Platform() == gmdlUtility.ePlatform.Win32NT)
-                    return;
                 if (frm.Visible)
-                    Opener = Active;
+                    Opener = frm.Modal ? Active : null;
                 else if (Opener != null && Opener.Visible)
+                    Raise(Opener);
+            };
+            frm.Deactivate += (s, e) =>
+            {
+                if (!frm.Visible && Opener != null && Opener.Visible)
                     Raise(Opener);
             };
         }
@@ -155,11 +159,17 @@ namespace System.Windows.Forms
             typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frm, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>
+        /// Mono may deactivate a closed dialog after the screen beneath was activated, which takes
+        /// the scans from that screen: it is activated again.
+        /// </summary>
         protected override void OnDeactivate(EventArgs e)
         {
             Scanning.MyEventHandler = null;
             Scanning.StopRead();
             base.OnDeactivate(e);
+            if (!Visible && Opener != null && Opener.Visible)
+                Raise(Opener);
         }
     }
 }
