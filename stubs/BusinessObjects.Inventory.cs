@@ -605,7 +605,8 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// INVTMR: receives the quantity into stock.
+        /// INVTMR: receives the quantity into stock, at the unit cost sent (Cost, which then is the
+        /// stock code's current cost); with none or zero, at the current cost.
         /// </summary>
         private XElement Receipt(Request R)
         {
@@ -613,11 +614,13 @@ namespace ErpStandIn
             foreach (XElement Item in Items(P, R.XmlInDocument))
             {
                 string Code = V(Item, "StockCode"), Whse = V(Item, "Warehouse"), Bin = V(Item, "Bin"), Lot = V(Item, "Lot");
-                decimal Quantity = Q(Item, "Quantity");
+                decimal Quantity = Q(Item, "Quantity"), Cost = Q(Item, "Cost");
                 if (!CheckStock(P, Code, Whse, Bin, Lot) || !CheckQuantity(P, Quantity))
                     continue;
                 Put(Code, Whse, Bin, Lot, Quantity);
                 AddSerials(P, Item, Code, Whse, Bin, Lot);
+                if (Cost > 0m)
+                    StockCode(Code).SetAttributeValue("Cost", ErpData.ToText(Cost));
             }
             return EndPost(P, true);
         }

@@ -255,6 +255,26 @@ namespace SelbeNo.Tests
             }
         }
 
+        /// <summary>
+        /// Stock Code Change issues the old code and receives the new one at the old code's
+        /// current cost, which then is the new code's.
+        /// </summary>
+        [Fact]
+        public void StockCodeChangeReceivesTheNewCodeAtTheOldCodesCost()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Assert.Empty(Use<clsFrmStockChange>(Erp, gclsInfo.eProgram.eStockCodeChange, Screen =>
+                {
+                    Fields.Fill(Screen, "tbWhse", "FG", "tbStock", "A100", "tbQty", "5", "tbBin", "A01", "tbtbNewStock", "FG100");
+                    Fields.Post(Screen);
+                }));
+                Assert.Equal(115m, OnHand("A100", "A01"));
+                Assert.Equal(5m, OnHand("FG100", "A01"));
+                Assert.Equal(2.1m, (decimal)Ask("INVQRY", "<Query><Key><StockCode>FG100</StockCode></Key></Query>").Descendants("Current").Single());
+            }
+        }
+
         [Fact]
         public void LabelPrintSendsTheFieldsToThePrinter()
         {

@@ -184,6 +184,7 @@ namespace SelbeNo
             x.AddTagIfNotBlank("Revision", PostDetail.Revision);
             x.AddTagIfNotBlank("Release", PostDetail.Release);
             x.AddTagIfNotBlank("LedgerCode", PostDetail.LedgerCode);
+            x.AddTag("Cost", PostDetail.Cost);
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
