@@ -184,7 +184,9 @@ namespace SelbeNo
             x.AddTagIfNotBlank("Revision", PostDetail.Revision);
             x.AddTagIfNotBlank("Release", PostDetail.Release);
             x.AddTagIfNotBlank("LedgerCode", PostDetail.LedgerCode);
-            x.AddTag("Cost", PostDetail.Cost);
+            // Stock Code Change receives at the old code's cost; a plain receipt sets none.
+            if (PostDetail.Cost != 0)
+                x.AddTag("Cost", PostDetail.Cost);
             AddReferenceAndNote(x, PostDetail);
             x.EndLevel();
             x.Close();
