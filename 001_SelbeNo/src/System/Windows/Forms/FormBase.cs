@@ -120,8 +120,7 @@ namespace System.Windows.Forms
             else
             {
                 Hidden = Active == this;
-                if (Opener != null && Opener.Visible)
-                    Raise(Opener);
+                Raise(Opener);
             }
         }
 
@@ -141,22 +140,23 @@ namespace System.Windows.Forms
             {
                 if (frm.Visible)
                     Opener = frm.Modal ? Active : null;
-                else if (Opener != null && Opener.Visible)
+                else
                     Raise(Opener);
             };
             frm.Deactivate += (s, e) =>
             {
-                if (!frm.Visible && Opener != null && Opener.Visible)
+                if (!frm.Visible)
                     Raise(Opener);
             };
         }
 
         /// <summary>
-        /// Raises Activated on a form of any kind; OnActivated is protected.
+        /// Raises Activated on a form of any kind that is shown; OnActivated is protected.
         /// </summary>
         private static void Raise(Form frm)
         {
-            typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frm, new object[] { EventArgs.Empty });
+            if (frm != null && frm.Visible)
+                typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(frm, new object[] { EventArgs.Empty });
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace System.Windows.Forms
             Scanning.MyEventHandler = null;
             Scanning.StopRead();
             base.OnDeactivate(e);
-            if (!Visible && Opener != null && Opener.Visible)
+            if (!Visible)
                 Raise(Opener);
         }
     }
