@@ -269,25 +269,34 @@ namespace ErpStandIn
         }
 
         /// <summary>
-        /// Serials leaving stock must be held in the warehouse; they are taken off.
+        /// Serials leaving stock must be held in the warehouse; they are taken off, or only their
+        /// SerialQuantity when the serial holds more (its Quantity).
         /// </summary>
         private void TakeSerials(Posting P, XElement Item, string Code, string Whse)
         {
-            foreach (string Serial in SerialNumbers(Item))
+            foreach (XElement Level in Item.Elements("Serials").Where(s => V(s, "SerialNumber").Length > 0))
             {
+                string Serial = V(Level, "SerialNumber");
+                decimal Part = Q(Level, "SerialQuantity");
                 XElement Held = HeldSerial(Code, Serial);
                 if (Held == null || !ErpData.SameKey(ErpData.Text(Held, "Warehouse"), Whse))
                     P.Error("Serial " + Serial + " of " + Code + " is not in stock in warehouse " + Whse);
+                else if (Part > 0m && ErpData.Number(Held, "Quantity") > Part)
+                    Held.SetAttributeValue("Quantity", ErpData.ToText(ErpData.Number(Held, "Quantity") - Part));
                 else
                     Held.Remove();
             }
         }
 
         /// <summary>
-        /// Serials coming into stock must not be held already.
+        /// Serials coming into stock must not be held already; a stock code without serials keeps
+        /// none.
         /// </summary>
         private void AddSerials(Posting P, XElement Item, string Code, string Whse, string Bin, string Lot)
         {
+            XElement Stock = StockCode(Code);
+            if (Stock != null && ErpData.Text(Stock, "Serials").Equals("None", StringComparison.OrdinalIgnoreCase))
+                return;
             foreach (string Serial in SerialNumbers(Item))
             {
                 if (HeldSerial(Code, Serial) != null)

@@ -32,7 +32,7 @@ namespace ErpStandIn
         /// <summary>
         /// The allocation (material line) an issue or reservation is for: the line named, or
         /// else the first line of the stock code with something outstanding. Refused with
-        /// 300088 (allocation not found) or 300087 (stock code not allocated).
+        /// 300088 (allocation not found) when there is none.
         /// </summary>
         private static XElement Allocation(Posting P, XElement Job, string Line, string Code)
         {
@@ -50,7 +50,7 @@ namespace ErpStandIn
             XElement Found = Job.Elements("Material").Where(m => ErpData.SameKey(ErpData.Text(m, "StockCode"), Code))
                 .OrderBy(m => Outstanding(m, "Issued") > 0m ? 0 : 1).FirstOrDefault();
             if (Found == null)
-                P.Error(300087, "Stock code " + Code + " is not allocated to job " + Number);
+                P.Error(300088, "Stock code " + Code + " is not allocated to job " + Number);
             return Found;
         }
 

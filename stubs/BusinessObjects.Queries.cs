@@ -219,7 +219,7 @@ namespace ErpStandIn
                     && (Whse.Length == 0 || ErpData.SameKey(ErpData.Text(x, "Warehouse"), Whse)));
                 Code = Held == null ? null : ErpData.Text(Held, "StockCode");
                 Lot = Held == null ? string.Empty : ErpData.Text(Held, "Lot");
-                Places = Held == null ? new List<XElement>() : new List<XElement> { new XElement("OnHand", Held.Attributes().Where(a => a.Name != "Number"), new XAttribute("Quantity", "1")) };
+                Places = Held == null ? new List<XElement>() : new List<XElement> { new XElement("OnHand", Held.Attributes().Where(a => a.Name != "Number" && a.Name != "Quantity"), new XAttribute("Quantity", (string)Held.Attribute("Quantity") ?? "1")) };
             }
             else
             {
@@ -380,7 +380,7 @@ namespace ErpStandIn
 
         /// <summary>
         /// INVQSE: the serials held that match the filter's SerialNumber and StockCode values
-        /// (a blank value matches all).
+        /// (a blank value matches all), each with its Quantity, or 1.
         /// </summary>
         private XElement SerialQuery(Request R)
         {
@@ -407,7 +407,7 @@ namespace ErpStandIn
                     new XElement("Lot", ErpData.Text(S, "Lot")),
                     new XElement("DateCreated", ErpData.Text(S, "DateCreated")),
                     new XElement("ExpiryDate", ErpData.Text(S, "ExpiryDate")),
-                    new XElement("QtyOnHand", "1")));
+                    new XElement("QtyOnHand", (string)S.Attribute("Quantity") ?? "1")));
             }
             return Reply;
         }

@@ -118,10 +118,11 @@ namespace SelbeNo.Tests
 
         /// <summary>
         /// LP Acceptance: a sales order with no job yet creates one (Action A) for the order's
-        /// stock code and quantity.
+        /// stock code and quantity; a carton's weight from a mill roll is allocated to and issued
+        /// on the job from the roll, which keeps the rest, and the carton is received on it.
         /// </summary>
         [Fact]
-        public void LPAcceptanceCreatesTheOrdersJob()
+        public void LPAcceptanceAcceptsACartonFromAMillRollOnTheOrdersJob()
         {
             using (ErpServer Erp = new ErpServer())
             try
@@ -131,27 +132,36 @@ namespace SelbeNo.Tests
                     P.Messages.Clear();
                     P.ChooseProgram(gclsInfo.eProgram.eLPAcceptance);
                     GlobalInfo.Info.SaveInfo("FinishedWhse", gclsInfo.eProgram.eLPAcceptance, "FG");
+                    GlobalInfo.Info.SaveInfo("CompWhse", gclsInfo.eProgram.eLPAcceptance, "FI");
                 });
                 Erp.Connect(P, true, true);
                 string Job = null;
-                // The acceptance then stops at the roll, which is not entered.
                 P.Show<clsFrmLPAcceptance>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPAcceptance), Screen =>
                 {
-                    Fields.Fill(Screen, "tbSO", "100");
+                    // The job shows within the post, which clears the screen once it is done.
+                    TextBox Shown = Fields.Find<TextBox>(Screen, "tbJob");
+                    Shown.TextChanged += (s, e) => Job = Shown.Text.Length > 0 ? Shown.Text : Job;
+                    Fields.Fill(Screen, "tbSO", "100", "tbCustom2", "MR0001", "tbWeight", "52");
                     Fields.Post(Screen);
-                    Job = Fields.Find<TextBox>(Screen, "tbJob").Text;
                 });
                 P.OnUi(delegate
                 {
                     AskQueryClass Query = new AskQueryClass();
                     GlobalInfo.SYSPRO.DisableRegistrationCheck();
                     Assert.True(Query.ParseJobQuery(Job), string.Join(" | ", P.Messages));
-                    Assert.Equal(("A100", 10m), (Query.StockCode, Query.QtyToMake));
+                    Assert.Equal(("A100", 10m, 1m), (Query.StockCode, Query.QtyToMake, Query.QtyManufactured));
+                    Assert.Empty(P.Messages);
+                    Assert.Contains("<QtyOnHand>448</QtyOnHand>", GlobalInfo.SYSPRO.Query("INVQRY", "<Query><Key><StockCode>MR100</StockCode></Key></Query>"));
+                    Assert.Contains("<QtyOnHand>448</QtyOnHand>", GlobalInfo.SYSPRO.Query("INVQSE", "<Query><Filter><SerialNumber FilterValue=\"MR0001\" /></Filter></Query>"));
                 });
             }
             finally
             {
-                P.OnUi(() => GlobalInfo.Info.ClearCode("FinishedWhse"));
+                P.OnUi(delegate
+                {
+                    GlobalInfo.Info.ClearCode("FinishedWhse");
+                    GlobalInfo.Info.ClearCode("CompWhse");
+                });
             }
         }
 
