@@ -33,7 +33,12 @@ namespace SelbeNo.Tests
                 {
                     Erp.Connect(P, Wcf: true, BehindRegistrationCheck: true);
                     P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
-                        P.Show<SystemInfo>(() => Screens.MenuItem(Menu, "System", "System Information").PerformClick(), Info =>
+                        P.Show<SystemInfo>(delegate
+                        {
+                            // The menu's Activated makes it the form System Information returns to.
+                            Ui.Until(() => gmdlMain.ReturnForm == Menu, "the menu's activation");
+                            Screens.MenuItem(Menu, "System", "System Information").PerformClick();
+                        }, Info =>
                         {
                             DataRow[] Rows = ((DataView)Screens.All<gcntDataGrid>(Info).Single().DataSource).Table.Rows.Cast<DataRow>().ToArray();
                             Assert.Equal("Installed", Rows.Single(r => (string)r[0] == "Script File")[1]);
