@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
@@ -21,9 +22,10 @@ namespace SelbeNo.Tests
             {
                 HashSet<Form> Before = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
                 int Errors = P.UiErrors.Count;
-                DateTime Shown = DateTime.MaxValue, Until = DateTime.Now.AddSeconds(Seconds);
+                DateTime Until = DateTime.Now.AddSeconds(Seconds);
                 T Screen = null;
-                bool Looking = false, Looked = false, TimedOut = false;
+                bool Looking = false, Looked = false, TimedOut = false, Activated = false;
+                EventHandler OnActivated = delegate { Activated = true; };
                 ExceptionDispatchInfo LookError = null;
                 Timer Tick = new Timer { Interval = 100 };
                 Tick.Tick += delegate
@@ -40,11 +42,16 @@ namespace SelbeNo.Tests
                     if (Screen == null)
                     {
                         Screen = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !Before.Contains(f));
+                        // Mono names the form in Form.ActiveForm before it raises Activated (on the
+                        // WM_ACTIVATE it posts); it sets its private is_active just before raising it,
+                        // so an activation before the screen was found counts too.
                         if (Screen != null)
-                            Shown = DateTime.Now;
+                        {
+                            Activated = (bool)typeof(Form).GetField("is_active", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Screen);
+                            Screen.Activated += OnActivated;
+                        }
                     }
-                    // Without a window manager no form is ever activated: then Look runs anyway.
-                    else if (!Looked && (Form.ActiveForm == Screen || DateTime.Now > Shown.AddSeconds(3)))
+                    else if (!Looked && Activated)
                     {
                         Looking = true;
                         try { Look(Screen); }
@@ -57,11 +64,17 @@ namespace SelbeNo.Tests
                 };
                 Tick.Start();
                 try { Open(); }
-                finally { Tick.Stop(); Tick.Dispose(); }
+                finally
+                {
+                    Tick.Stop();
+                    Tick.Dispose();
+                    if (Screen != null)
+                        Screen.Activated -= OnActivated;
+                }
                 Assert.False(Screen == null, typeof(T).Name + " did not show; messages: " + string.Join(" | ", P.Messages));
                 Assert.Empty(P.UiErrors.Skip(Errors));
                 LookError?.Throw();
-                Assert.False(TimedOut, typeof(T).Name + " did not close within " + Seconds + " s");
+                Assert.False(TimedOut, typeof(T).Name + (Activated ? " did not close" : " was not activated") + " within " + Seconds + " s");
             });
         }
 
