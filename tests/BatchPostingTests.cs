@@ -53,6 +53,7 @@ namespace SelbeNo.Tests
                         P.Show<gfrmCreate>(() => Named<Button>(New, "btnAccept").PerformClick(), Create => Create.btnAccept.PerformClick());
                     });
                     gfrmItems Items = Application.OpenForms.OfType<gfrmItems>().Single(f => f.Visible);
+                    Ui.Until(() => Named<gcntDataGrid>(Items, "dgItems").DataSource != null, "the document's lines");
                     P.Messages.Clear();
                     Lines(Items);
                     Assert.Equal(Refused, P.Messages);

@@ -215,7 +215,7 @@ namespace SelbeNo.Tests
                                 Screen.CopyFromScreen(Button.PointToScreen(Point.Empty), Point.Empty, Shown.Size);
                             return Enumerable.Range(0, Shown.Width * Shown.Height).Any(i => Shown.GetPixel(i % Shown.Width, i / Shown.Width).ToArgb() == unchecked((int)0xFF22AA88));
                         }
-                    }, "the icon on the screen", 10);
+                    }, "the icon on the screen");
                 });
             }
             finally

@@ -51,7 +51,10 @@ namespace SelbeNo.Tests
                             Screen.Activated += OnActivated;
                         }
                     }
-                    else if (!Looked && Activated)
+                    // Mono activates a modeless screen over a modal one (gfrmImages over gfrmMain)
+                    // only for a moment, if at all, and perhaps before it was found: Look runs once
+                    // it shows.
+                    else if (!Looked && (Activated || !Screen.Modal))
                     {
                         Looking = true;
                         try { Look(Screen); }
