@@ -44,7 +44,9 @@ namespace SelbeNo.Tests
                         Screen = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !Before.Contains(f));
                         // Mono names the form in Form.ActiveForm before it raises Activated (on the
                         // WM_ACTIVATE it posts); it sets its private is_active just before raising it,
-                        // so an activation before the screen was found counts too.
+                        // so an activation before the screen was found counts too (as does the mark it
+                        // left on a reused screen closed while another window was active, which then
+                        // gets no Activated at all).
                         if (Screen != null)
                         {
                             Activated = (bool)typeof(Form).GetField("is_active", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Screen);
