@@ -15,8 +15,10 @@ namespace SelbeNo.Tests
         /// or a menu item's PerformClick); once a new T shows and is activated, Look runs on it and
         /// the screen is closed. Fails when no T shows within Seconds, when Look fails, or when an
         /// exception reaches Application.ThreadException meanwhile. Show may be nested in Look.
+        /// Seconds is longer than the program waits for the server (60 s a call, 100 s through
+        /// the web services), which Mono's client at times needs in full.
         /// </summary>
-        public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 30) where T : Form
+        public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 150) where T : Form
         {
             P.OnUi(delegate
             {

@@ -10,9 +10,9 @@ namespace SelbeNo.Tests
     {
         /// <summary>
         /// On the UI thread (e.g. inside a Look of Screens.Show): lets the program handle its
-        /// messages until Done holds; fails after Seconds.
+        /// messages until Done holds; fails after Seconds (as long as Screens.Show waits).
         /// </summary>
-        public static void Until(Func<bool> Done, string What, int Seconds = 30)
+        public static void Until(Func<bool> Done, string What, int Seconds = 150)
         {
             DateTime Until = DateTime.Now.AddSeconds(Seconds);
             while (!Done())
