@@ -81,7 +81,7 @@ namespace SelbeNo.Tests
                 Assert.False(Screen == null, typeof(T).Name + " did not show; messages: " + string.Join(" | ", P.Messages));
                 Assert.Empty(P.UiErrors.Skip(Errors));
                 LookError?.Throw();
-                Assert.False(TimedOut, typeof(T).Name + (Activated ? " did not close" : " was not activated") + " within " + Seconds + " s");
+                Assert.False(TimedOut, typeof(T).Name + (Looked ? " did not close" : " was not activated") + " within " + Seconds + " s");
             });
         }
 
