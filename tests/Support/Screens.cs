@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using Xunit;
@@ -14,16 +15,19 @@ namespace SelbeNo.Tests
         /// or a menu item's PerformClick); once a new T shows and is activated, Look runs on it and
         /// the screen is closed. Fails when no T shows within Seconds, when Look fails, or when an
         /// exception reaches Application.ThreadException meanwhile. Show may be nested in Look.
+        /// Seconds is longer than the program waits for the server (60 s a call, 100 s through
+        /// the web services), which Mono's client at times needs in full.
         /// </summary>
-        public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 30) where T : Form
+        public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 150) where T : Form
         {
             P.OnUi(delegate
             {
                 HashSet<Form> Before = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
                 int Errors = P.UiErrors.Count;
-                DateTime Shown = DateTime.MaxValue, Until = DateTime.Now.AddSeconds(Seconds);
+                DateTime Until = DateTime.Now.AddSeconds(Seconds);
                 T Screen = null;
-                bool Looking = false, Looked = false, TimedOut = false;
+                bool Looking = false, Looked = false, TimedOut = false, Activated = false;
+                EventHandler OnActivated = delegate { Activated = true; };
                 ExceptionDispatchInfo LookError = null;
                 Timer Tick = new Timer { Interval = 100 };
                 Tick.Tick += delegate
@@ -40,11 +44,21 @@ namespace SelbeNo.Tests
                     if (Screen == null)
                     {
                         Screen = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !Before.Contains(f));
+                        // Mono names the form in Form.ActiveForm before it raises Activated (on the
+                        // WM_ACTIVATE it posts); it sets its private is_active just before raising it,
+                        // so an activation before the screen was found counts too (as does the mark it
+                        // left on a reused screen closed while another window was active, which then
+                        // gets no Activated at all).
                         if (Screen != null)
-                            Shown = DateTime.Now;
+                        {
+                            Activated = (bool)typeof(Form).GetField("is_active", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Screen);
+                            Screen.Activated += OnActivated;
+                        }
                     }
-                    // Without a window manager no form is ever activated: then Look runs anyway.
-                    else if (!Looked && (Form.ActiveForm == Screen || DateTime.Now > Shown.AddSeconds(3)))
+                    // Mono activates a modeless screen over a modal one (gfrmImages over gfrmMain)
+                    // only for a moment, if at all, and perhaps before it was found: Look runs once
+                    // it shows.
+                    else if (!Looked && (Activated || !Screen.Modal))
                     {
                         Looking = true;
                         try { Look(Screen); }
@@ -57,11 +71,17 @@ namespace SelbeNo.Tests
                 };
                 Tick.Start();
                 try { Open(); }
-                finally { Tick.Stop(); Tick.Dispose(); }
+                finally
+                {
+                    Tick.Stop();
+                    Tick.Dispose();
+                    if (Screen != null)
+                        Screen.Activated -= OnActivated;
+                }
                 Assert.False(Screen == null, typeof(T).Name + " did not show; messages: " + string.Join(" | ", P.Messages));
                 Assert.Empty(P.UiErrors.Skip(Errors));
                 LookError?.Throw();
-                Assert.False(TimedOut, typeof(T).Name + " did not close within " + Seconds + " s");
+                Assert.False(TimedOut, typeof(T).Name + (Looked ? " did not close" : " was not activated") + " within " + Seconds + " s");
             });
         }
 
