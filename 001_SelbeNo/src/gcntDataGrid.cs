@@ -102,6 +102,16 @@ namespace SelbeNo
         }
 
         /// <summary>
+        /// Mono's grid starts an edit of its current cell on entering and throws while its list has
+        /// no rows (a new document's lines, bound by a load that comes while the screen shows).
+        /// </summary>
+        protected override void OnEnter(EventArgs e)
+        {
+            if (ListManager == null || ListManager.Count > 0)
+                base.OnEnter(e);
+        }
+
+        /// <summary>
         /// The grid sorts on a header click itself; the sort it made is then reported.
         /// </summary>
         protected override void OnMouseDown(MouseEventArgs e)

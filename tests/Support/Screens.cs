@@ -10,6 +10,8 @@ namespace SelbeNo.Tests
 {
     public static class Screens
     {
+        private static readonly System.Reflection.FieldInfo IsActive = typeof(Form).GetField("is_active", BindingFlags.NonPublic | BindingFlags.Instance);
+
         /// <summary>
         /// On the UI thread: Open opens a screen as the program does (modal, e.g. gmdlMain.ShowModule
         /// or a menu item's PerformClick); once a new T shows and is activated, Look runs on it and
@@ -24,7 +26,7 @@ namespace SelbeNo.Tests
             {
                 HashSet<Form> Before = new HashSet<Form>(Application.OpenForms.Cast<Form>().Where(f => f.Visible));
                 int Errors = P.UiErrors.Count;
-                DateTime Until = DateTime.Now.AddSeconds(Seconds);
+                DateTime Shown = DateTime.MaxValue, Until = DateTime.Now.AddSeconds(Seconds);
                 T Screen = null;
                 bool Looking = false, Looked = false, TimedOut = false, Activated = false;
                 EventHandler OnActivated = delegate { Activated = true; };
@@ -46,14 +48,20 @@ namespace SelbeNo.Tests
                         Screen = Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && !Before.Contains(f));
                         // Mono names the form in Form.ActiveForm before it raises Activated (on the
                         // WM_ACTIVATE it posts); it sets its private is_active just before raising it,
-                        // so an activation before the screen was found counts too (as does the mark it
-                        // left on a reused screen closed while another window was active, which then
-                        // gets no Activated at all).
+                        // so an activation before the screen was found counts too.
                         if (Screen != null)
                         {
-                            Activated = (bool)typeof(Form).GetField("is_active", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Screen);
+                            Activated = (bool)IsActive.GetValue(Screen);
                             Screen.Activated += OnActivated;
+                            Shown = DateTime.Now;
                         }
+                    }
+                    // The window manager may leave a new window unfocused on a loaded machine: it is
+                    // then tapped, as a user would, to activate it.
+                    else if (!Activated && Screen.Modal && DateTime.Now > Shown.AddSeconds(3))
+                    {
+                        Screen.Activate();
+                        Shown = DateTime.Now;
                     }
                     // Mono activates a modeless screen over a modal one (gfrmImages over gfrmMain)
                     // only for a moment, if at all, and perhaps before it was found: Look runs once
@@ -76,7 +84,13 @@ namespace SelbeNo.Tests
                     Tick.Stop();
                     Tick.Dispose();
                     if (Screen != null)
+                    {
                         Screen.Activated -= OnActivated;
+                        // A screen closed before Mono deactivated it would keep the mark, and get no
+                        // Activated when shown again.
+                        if (!Screen.Visible)
+                            IsActive.SetValue(Screen, false);
+                    }
                 }
                 Assert.False(Screen == null, typeof(T).Name + " did not show; messages: " + string.Join(" | ", P.Messages));
                 Assert.Empty(P.UiErrors.Skip(Errors));
