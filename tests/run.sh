@@ -3,6 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+export ALSA_CONFIG_PATH="$PWD/tests/asound.conf"
 dotnet build tests/SelbeNo.Tests.csproj -nologo -v q
 dotnet build stubs/ErpStandIn.csproj -nologo -v q
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
