@@ -18,7 +18,7 @@ namespace SelbeNo.Tests
         /// the screen is closed. Fails when no T shows within Seconds, when Look fails, or when an
         /// exception reaches Application.ThreadException meanwhile. Show may be nested in Look.
         /// Seconds is longer than the program waits for the server (60 s a call, 100 s through
-        /// the web services), which Mono's client at times needs in full.
+        /// the web services), so a call that times out is reported as the program reports it.
         /// </summary>
         public static void Show<T>(this ProgramFixture P, Action Open, Action<T> Look, int Seconds = 150) where T : Form
         {
