@@ -92,7 +92,7 @@ namespace SelbeNo
                     {
                         Pos.X = (int)(Rect.X + (cornerRadius / 2) + borderWidth + Padding.Left);
                         Pos.Y = (int)(Rect.Y + (cornerRadius / 2) + borderWidth + Padding.Top);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Near;
                         break;
                     }
                 case ContentAlignment.TopCenter:
@@ -100,7 +100,7 @@ namespace SelbeNo
 
                         Pos.X = (int)(Rect.X + (Rect.Width / 2));
                         Pos.Y = (int)(Rect.Y + (cornerRadius / 2) + borderWidth + Padding.Top);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Near;
                         SF.Alignment = StringAlignment.Center;
                         break;
                     }
@@ -108,7 +108,7 @@ namespace SelbeNo
                     {
                         Pos.X = (int)(Rect.X + Rect.Width - (cornerRadius / 2) - borderWidth - Padding.Right);
                         Pos.Y = (int)(Rect.Y + (cornerRadius / 2) + borderWidth + Padding.Top);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Near;
                         SF.Alignment = StringAlignment.Far;
                         break;
                     }
@@ -140,7 +140,7 @@ namespace SelbeNo
                     {
                         Pos.X = (int)(Rect.X + (cornerRadius / 2) + borderWidth + Padding.Left);
                         Pos.Y = (int)(Rect.Y + Rect.Height - (cornerRadius / 2) - borderWidth - Padding.Bottom);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Far;
                         break;
                     }
                 case ContentAlignment.BottomCenter:
@@ -148,7 +148,7 @@ namespace SelbeNo
 
                         Pos.X = (int)(Rect.X + (Rect.Width / 2));
                         Pos.Y = (int)(Rect.Y + Rect.Height - (cornerRadius / 2) - borderWidth - Padding.Bottom);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Far;
                         SF.Alignment = StringAlignment.Center;
                         break;
                     }
@@ -156,7 +156,7 @@ namespace SelbeNo
                     {
                         Pos.X = (int)(Rect.X + Rect.Width - (cornerRadius / 2) - borderWidth - Padding.Right);
                         Pos.Y = (int)(Rect.Y + Rect.Height - (cornerRadius / 2) - borderWidth - Padding.Bottom);
-                        SF.LineAlignment = StringAlignment.Center;
+                        SF.LineAlignment = StringAlignment.Far;
                         SF.Alignment = StringAlignment.Far;
                         break;
                     }
