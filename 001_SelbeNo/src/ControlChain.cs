@@ -1002,7 +1002,7 @@ namespace SelbeNo
             DisabledEntries = new List<TextBox>();
             foreach (ChainEntry ce in EntryFields.Values)
             {
-                if (ce.This.Enabled == true)
+                if (ce.This.Enabled == true && ce.This is TextBox)
                 {
                     ce.This.Enabled = false;
                     DisabledEntries.Add((TextBox)ce.This);
@@ -2960,7 +2960,7 @@ namespace SelbeNo
                                 cePrev.This.Text = Fld;
                             }
                             if (Validate != null) { Validate(cePrev.This.Name, ref bCancel); }
-                            Valid = !bCancel;
+                            Valid = (Valid || !DisplayStockError) && !bCancel;
                             break;
                     }
                 }
