@@ -46,11 +46,11 @@ namespace SelbeNo
 
         public bool RetrieveNew()
         {
-            return RetrieveNew(null);
+            return RetrieveNew(new List<string>());
         }
 
         /// <summary>
-        /// Requires a non-null list; the parameterless overload passes null, which throws here.
+        /// Requires a non-null list; the parameterless overload passes an empty list.
         /// Stops at the first warehouse that fails, leaving earlier ones loaded.
         /// </summary>
         public bool RetrieveNew(List<string> cNew)
@@ -367,9 +367,7 @@ namespace SelbeNo
                         }
                     case "Quantity":
                         {
-                            // Convert uses the current culture, so the decimal separator in the
-                            // file must match the device culture; bad text throws.
-                            GlobalInfo.Items.Expected = Convert.ToDecimal(xml_node.InnerText);
+                            GlobalInfo.Items.Expected = Convert.ToDecimal(xml_node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         }
                     case "Lots":
