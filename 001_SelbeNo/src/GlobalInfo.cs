@@ -157,7 +157,7 @@ namespace SelbeNo
 		/// Carriage return followed by line feed.
 		/// </summary>
 		public static string CrLf = Cr.ToString() + Convert.ToChar(10).ToString();
-		public static char Tab = Convert.ToChar(8);
+		public static char Tab = Convert.ToChar(9);
 		public static string Quote = Convert.ToChar(34).ToString();
 		public static char GS = Convert.ToChar(29);
 
