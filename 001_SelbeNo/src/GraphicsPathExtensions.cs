@@ -15,10 +15,10 @@ namespace SelbeNo
             // A NaN coordinate in End takes the start's coordinate; otherwise a relative End is
             // offset by start.
             PointF endpoint = ToAbsolute(End, IsRelative, start);
-            // Identical endpoints draw nothing, and two zero radii degrade the arc to a straight
+            // Identical endpoints draw nothing, and a zero radius degrades the arc to a straight
             // line.
             if (start == endpoint) return;
-            if (RadiusX == 0 && RadiusY == 0)
+            if (RadiusX == 0 || RadiusY == 0)
             {
                 graphicsPath.AddLine(start, endpoint);
                 return;
