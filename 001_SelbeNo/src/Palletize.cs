@@ -81,7 +81,10 @@ namespace SelbeNo
 
             if (PerPallet > 0)
             {
-                PalletCount = Quantity % PerPallet;
+                if (PerCarton > 0)
+                    PalletCount = (Quantity % (PerCarton * PerPallet) + PerCarton - 1) / PerCarton;
+                else
+                    PalletCount = Quantity % PerPallet;
             }
         }
 
@@ -251,11 +254,13 @@ namespace SelbeNo
             {
                 Level = eLevel.Pallet;
                 Post.ParentPlate = PalletPlate;
+                Post.Plate = Plate;
             }
             else if (PalletPlate.Length == 0)
             {
                 Level = eLevel.Carton;
                 Post.ParentPlate = CartonPlate;
+                Post.Plate = Plate;
             }
             else
             {
