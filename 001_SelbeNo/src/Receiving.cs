@@ -500,9 +500,9 @@ namespace SelbeNo
 						break;
 
 					case "Quantity":
-						// Parsed with the current culture, so decimal separators follow the
-						// device's regional settings.
-						GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText);    // ItemTemp.Quantity
+						// Parsed with the invariant culture, so the decimal separator does not
+						// depend on the device's regional settings.
+						GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);    // ItemTemp.Quantity
 						break;
 
                     case "UOM":
