@@ -59,9 +59,8 @@ namespace SelbeNo
         
         public bool RetrieveNew()
         {
-            // Passing null makes the loop below throw on cNew.Count, so this overload cannot run
-            // to completion.
-            return RetrieveNew(null);
+            // No warehouses are passed, so nothing is requested.
+            return RetrieveNew(new List<string>());
         }
 
         public bool RetrieveNew(List<string> cNew)
@@ -368,9 +367,7 @@ namespace SelbeNo
                         GlobalInfo.Items.Bin = NodeData.InnerText;
                         break;
                     case "Quantity":
-                        // Convert.ToDecimal uses the device's culture, so a reply using a
-                        // different decimal separator gives a wrong number or throws.
-                        GlobalInfo.Items.Expected = Convert.ToDecimal(NodeData.InnerText);
+                        GlobalInfo.Items.Expected = Convert.ToDecimal(NodeData.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "Lots":
                         // One lot-tracked item turns lot capture on for the whole take.
