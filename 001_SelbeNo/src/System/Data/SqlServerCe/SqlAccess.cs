@@ -23,7 +23,8 @@ namespace System.Data.SqlServerCe
         /// </summary>
         Dictionary<int, string> commandStrings = new Dictionary<int, string>();
         Dictionary<int, SqlCeParameterCollection> parametersThreaded = new Dictionary<int,SqlCeParameterCollection>();
-        bool executeLocked=false;
+        volatile bool executeLocked=false;
+        readonly object executeLockSync = new object();
         /// <summary>
         /// Setting true waits for another caller to release the flag. The wait is at most
         /// MAX_SLEEP_LOOPS polls of SLEEP_THREAD ms, 50 x 200 = 10 s, and then the lock is taken
@@ -36,19 +37,26 @@ namespace System.Data.SqlServerCe
             {
                 if (value)
                 {
-                    int loops = 0;
-                    while (executeLocked && loops++ < MAX_SLEEP_LOOPS)
-                    { // wait for the other thread to finish
-                        Thread.Sleep(SLEEP_THREAD);
-                    }
-                    if (executeLocked)
+                    lock (executeLockSync)
                     {
-                        gmdlUtility.WriteLog("Execute locked for too long. Ignoring lock.");
+                        int loops = 0;
+                        while (executeLocked && loops++ < MAX_SLEEP_LOOPS)
+                        { // wait for the other thread to finish
+                            Thread.Sleep(SLEEP_THREAD);
+                        }
+                        if (executeLocked)
+                        {
+                            gmdlUtility.WriteLog("Execute locked for too long. Ignoring lock.");
+                        }
+                        // make sure the command is right
+                        lock (commandStrings)
+                        {
+                            if (commandStrings.ContainsKey(Thread.CurrentThread.ManagedThreadId)) ACommand.CommandText = commandStrings[Thread.CurrentThread.ManagedThreadId];
+                        }
+                        executeLocked = true;
                     }
-                    // make sure the command is right
-                    if (commandStrings.ContainsKey(Thread.CurrentThread.ManagedThreadId)) ACommand.CommandText = commandStrings[Thread.CurrentThread.ManagedThreadId];
                 }
-                executeLocked = value;
+                else executeLocked = value;
             }
         }
         public string CommandText
@@ -74,12 +82,15 @@ namespace System.Data.SqlServerCe
                 try
                 {
                     int threadId = Thread.CurrentThread.ManagedThreadId;
-                    if (commandStrings.ContainsKey(threadId)) commandStrings[threadId] = SqlCommonFunctions.FixCommand(value);
-                    else commandStrings.Add(threadId, SqlCommonFunctions.FixCommand(value));
-                    // While another execute is running, the new text is stored only in the
-                    // per-thread map. ExecuteLocked copies it into the shared command when this
-                    // thread next takes the flag.
-                    if (!ExecuteLocked) ACommand.CommandText = commandStrings[threadId];
+                    lock (commandStrings)
+                    {
+                        if (commandStrings.ContainsKey(threadId)) commandStrings[threadId] = SqlCommonFunctions.FixCommand(value);
+                        else commandStrings.Add(threadId, SqlCommonFunctions.FixCommand(value));
+                        // While another execute is running, the new text is stored only in the
+                        // per-thread map. ExecuteLocked copies it into the shared command when this
+                        // thread next takes the flag.
+                        if (!ExecuteLocked) ACommand.CommandText = commandStrings[threadId];
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -143,10 +154,10 @@ namespace System.Data.SqlServerCe
                 ACommand.CommandText = "SELECT " + ColumnName + " FROM " + TableName + " LIMIT 1";
                 SqliteDataReader reader = ACommand.ExecuteReader();
                 string sReturnType = reader.GetDataTypeName(0);
+                reader.Close();
                 // Throws when the declared type has no "(", and that is caught as false. A length
                 // check therefore needs a sized type such as "NVARCHAR(20)", where 20 is compared.
                 string sDataType = sReturnType.Substring(0, sReturnType.IndexOf('('));
-                reader.Close();
 
                 return Convert.ToInt32(sReturnType.Replace(sDataType, "").Replace("(", "").Replace(")", "").Split(',')[0]) == Length;
             }
@@ -217,8 +228,8 @@ namespace System.Data.SqlServerCe
             }
         }
         /// <summary>
-        /// The string overloads serialize on the SqliteCommand object instead of using
-        /// ExecuteLocked. They can still run alongside an overload that only uses the flag.
+        /// The string overloads serialize on the SqliteCommand object and also take
+        /// ExecuteLocked, so they wait for an overload that only uses the flag.
         /// </summary>
         public int ExecuteNonQuery(string sql)
         {
@@ -227,6 +238,7 @@ namespace System.Data.SqlServerCe
                 try
                 {
                     CommandText = sql;
+                    ExecuteLocked = true;
                     // CommandText is set before the ALTER COLUMN test, so the shared command keeps
                     // that text even though it is never run.
                     if (sql.Contains("ALTER COLUMN ")) return 1;
@@ -238,6 +250,10 @@ namespace System.Data.SqlServerCe
                     if (CommandText!=null)gmdlUtility.WriteLog("SQL/CommandText: " + sql + " / " + CommandText);
                     gmdlUtility.WriteLog("SQL_ExecuteNonQuery(sql): " + ex.Message);
                     throw ex;
+                }
+                finally
+                {
+                    ExecuteLocked = false;
                 }
             }
         }
@@ -276,6 +292,7 @@ namespace System.Data.SqlServerCe
                 try
                 {
                     CommandText = sql;
+                    ExecuteLocked = true;
                     SqlCeDataReader dr = new SqlCeDataReader(ACommand.ExecuteReader());
                     return dr;
                 }
@@ -293,6 +310,10 @@ namespace System.Data.SqlServerCe
                         gmdlUtility.WriteLog("SQL_ExecuteReader: " + ex.Message);
                         throw ex;
                     }
+                }
+                finally
+                {
+                    ExecuteLocked = false;
                 }
             }
         }
@@ -326,6 +347,7 @@ namespace System.Data.SqlServerCe
                 try
                 {
                     CommandText = sql;
+                    ExecuteLocked = true;
                     SqliteDataReader dr = ACommand.ExecuteReader();
                     SqlCeResultSet ret = new SqlCeResultSet(dr);
                     dr.Close();
@@ -336,6 +358,10 @@ namespace System.Data.SqlServerCe
                     if (CommandText != null) gmdlUtility.WriteLog("SQL/CommandText: " + sql + " / " + CommandText);
                     gmdlUtility.WriteLog("SQL_ExecuteResultSet(sql): " + ex.Message);
                     throw ex;
+                }
+                finally
+                {
+                    ExecuteLocked = false;
                 }
             }
         }
@@ -364,6 +390,7 @@ namespace System.Data.SqlServerCe
                 try
                 {
                     CommandText = sql;
+                    ExecuteLocked = true;
                     return ACommand.ExecuteScalar();
                 }
                 catch (Exception ex)
@@ -371,6 +398,10 @@ namespace System.Data.SqlServerCe
                     if (sql!=null)gmdlUtility.WriteLog("SQL: " + sql);
                     gmdlUtility.WriteLog("SQL_ExecuteScalar(locked): " + ex.Message);
                     throw ex;
+                }
+                finally
+                {
+                    ExecuteLocked = false;
                 }
             }
         }
