@@ -70,10 +70,8 @@ namespace System.Data.SqlServerCe
             ACommandBuilder.DataAdapter.Fill(schemaTable);
             string selectCmd = ACommandBuilder.DataAdapter.SelectCommand.CommandText.ToUpper();
             // The table name is cut from the upper-cased select text, so the INSERT names the
-            // table in upper case. The second Substring reuses the position of the first space in
-            // the whole query, not in the FROM part. The result is only right when that offset
-            // happens to line up with the space after FROM.
-            string tableName = selectCmd.Substring(selectCmd.IndexOf("FROM")).Substring(selectCmd.IndexOf(" ") - 1);
+            // table in upper case. The name is taken as the first word after FROM.
+            string tableName = selectCmd.Substring(selectCmd.IndexOf("FROM") + 4).Trim().Split(new[] { ' ', '\t', '\r', '\n', ';' }, StringSplitOptions.RemoveEmptyEntries)[0];
             string sColumns = string.Empty;
             string sValues = string.Empty;
 
@@ -121,8 +119,8 @@ namespace System.Data.SqlServerCe
                 netDataType = Nullable.GetUnderlyingType(netDataType);
             }
             // Non-string columns get a parameter seeded with the type's default value, such as 0
-            // for an int. A type with no parameterless constructor makes Activator throw here.
-            var param = new SqliteParameter(paramName, Activator.CreateInstance(netDataType));
+            // for an int. Reference types such as byte arrays are seeded with null.
+            var param = new SqliteParameter(paramName, netDataType.IsValueType ? Activator.CreateInstance(netDataType) : null);
 
             param.Direction = ParameterDirection.Input;
             param.SourceColumn = dataCol.ColumnName;
