@@ -97,20 +97,21 @@ namespace SelbeNo
                                             GlobalInfo.Items.StockCode = Item.InnerText;
                                             break;
                                         case "Quantity":
-                                            GlobalInfo.Items.Expected = Convert.ToDecimal(Item.InnerText);
+                                            GlobalInfo.Items.Expected = Convert.ToDecimal(Item.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                                             break;
                                     }
 
                                 }
                                 GlobalInfo.Items.AddNew();
+                                bReturn = true;
                                 break;
                         }
                     }
                 }
             }
 
-            // Always returns false, even after items have been loaded.
-            return false;
+            // Returns true once at least one item has been loaded.
+            return bReturn;
         }
 
         public bool Validate(ref string Item)
