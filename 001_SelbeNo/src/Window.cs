@@ -1092,9 +1092,8 @@ namespace SelbeNo
                 {
                     string ControlName = C.GetType().ToString();
                     // The names are compared with the full type name from GetType().ToString().
-                    // Only the two SelbeNo names can match; the short names never equal a full
-                    // type name.
-                    if (ControlName == "SelbeNo.myControls.QuantityTextBox" || ControlName == "SelbeNo.myControls.myTextbox" || ControlName == "TextBox" || ControlName == "Button" || ControlName == "CheckBox")
+                    // Standard controls are matched by their full framework type names.
+                    if (ControlName == "SelbeNo.myControls.QuantityTextBox" || ControlName == "SelbeNo.myControls.myTextbox" || ControlName == "System.Windows.Forms.TextBox" || ControlName == "System.Windows.Forms.Button" || ControlName == "System.Windows.Forms.CheckBox")
                         C.Enabled = Enabled;
                     if (C.Controls.Count > 0)
                         DisableEnable(C.Controls, Enabled);
@@ -1117,9 +1116,7 @@ namespace SelbeNo
                 {
                     gmdlUtility.WriteDebug("Window.SetbackColor", C.Name + " - " + C.Text + " - " + C.GetType().ToString());
                     string ControlName = C.GetType().ToString();
-                    // These are short names compared with the full type name, so this condition
-                    // does not match framework controls. Children are still searched.
-                    if (ControlName == "Panel" || ControlName == "Label" || ControlName == "TextBox")
+                    if (ControlName == "System.Windows.Forms.Panel" || ControlName == "System.Windows.Forms.Label" || ControlName == "System.Windows.Forms.TextBox")
                     {
                         if (C.BackColor == OldColor)
                             C.BackColor = NewColor;
