@@ -183,6 +183,13 @@ namespace SelbeNo {
 			// Update then empties it.
 			wText = SetWhere();
 
+			int tmpCount = db.ExecuteScalerInteger( "SELECT COUNT(*) FROM Bins" + wText );
+			
+			if (db.Exception) 
+			{
+				db.DisplayError("Bins");
+			}
+			
 			CmdResponse = db.ExecuteScalerInteger( "SELECT Quantity FROM Bins" + wText );
 			
 			if (db.Exception) 
@@ -190,11 +197,11 @@ namespace SelbeNo {
 				db.DisplayError("Bins");
 			}
 			
-			// A zero result means no matching line (or a stored quantity of 0), so a new line is
-			// inserted. Otherwise the quantity is added to the stored one, e.g. stored 5 with
+			// No matching line means a new line is inserted. Otherwise the quantity is added to
+			// the stored one, e.g. stored 5 with
 			// Quantity -5 gives 0 and the line is deleted, while stored 5 with Quantity 3 updates
 			// it to 8.
-			if (CmdResponse == 0)
+			if (tmpCount == 0)
 			{
 				return Add();
 			}
