@@ -300,13 +300,13 @@ namespace SelbeNo
 
         private bool UpdateQuantity(decimal Quantity, int Tare, int Pack, decimal StockingQty)
         {
-            // The filter leaves out TareScan and PackScan, so it can match more rows than the
-            // COUNT check in Save, which also compares both scan columns.
+            // The filter also compares TareScan and PackScan, the same as the COUNT check in Save.
             string sWhere = " WHERE ID = '" + SqlText(sID) + "' AND Item = " + iItem.ToString()
-              + " AND Tare=" + Tare.ToString() + " AND Pack=" + Pack.ToString() + " AND Lot='" + SqlText(sLot) + "' AND Bin='" + SqlText(sBin) + "' AND Serial='" + SqlText(sSerial) + "'";
+              + " AND Tare=" + Tare.ToString() + " AND Pack=" + Pack.ToString() + " AND Lot='" + SqlText(sLot) + "' AND Bin='" + SqlText(sBin) + "' AND Serial='" + SqlText(sSerial)
+              + "' AND TareScan='" + SqlText(sTareScan) + "' AND PackScan='" + SqlText(sPackScan) + "'";
 
             string sSQL = "SELECT Quantity FROM Details" + sWhere;
-            decimal dTestQty = db.ExecuteScalerInteger(sSQL);
+            decimal dTestQty = db.ExecuteScalerDecimal(sSQL);
             dTestQty += Quantity;
 
             // The new total is read, added to in memory and written back, so the change to
@@ -322,7 +322,7 @@ namespace SelbeNo
                 return true;
 
             sSQL = "SELECT StockingQty FROM Details" + sWhere;
-            dTestQty = db.ExecuteScalerInteger(sSQL);
+            dTestQty = db.ExecuteScalerDecimal(sSQL);
             dTestQty += StockingQty;
 
             sSQL = "UPDATE Details SET StockingQty=" + dTestQty.ToString() + sWhere;
@@ -543,8 +543,8 @@ namespace SelbeNo
      // Rows are grouped by entered bin and lot for one line, within the given actual bin.
      // bMinLookup is set because this result has only the grouped columns, and SetFields must not
      // read the others.
-     string sLookUp = "select ID, EnteredBin, Lot, Line, sum(Quantity) as Quantity from Details where ID='" + SqlText(GlobalInfo.Status.Current) + "' and Line=" + Line.ToString() + " and Bin='" + SqlText(Bin) + "'";
-     sLookUp += " Group by ID, Line, EnteredBin, Lot ";
+     string sLookUp = "select ID, EnteredBin, Bin, Lot, Line, sum(Quantity) as Quantity from Details where ID='" + SqlText(GlobalInfo.Status.Current) + "' and Line=" + Line.ToString() + " and Bin='" + SqlText(Bin) + "'";
+     sLookUp += " Group by ID, Line, EnteredBin, Bin, Lot ";
      bMinLookup = true;
      return StartLookup(sLookUp);
  }
@@ -1020,13 +1020,13 @@ namespace SelbeNo
 
         public decimal ExecuteSum(string cText)
         {
-            CmdResponse = db.ExecuteScalerInteger(cText);
+            decimal dSum = db.ExecuteScalerDecimal(cText);
             if (db.Exception)
             {
-                CmdResponse = 0;
+                dSum = 0;
                 db.DisplayError("Detail");
             }
-            return CmdResponse;
+            return dSum;
         }
 
         public SqlCeCommand Command
