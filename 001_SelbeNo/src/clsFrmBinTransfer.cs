@@ -230,7 +230,7 @@ namespace SelbeNo
                 if (Post.CheckWarnings())
                 {
                     Post.ForceIgnoreWarnings = true;
-                    Post.PerformBinTransfer();
+                    SelectPost();
                 }
                 else
                     return false;
@@ -424,9 +424,9 @@ namespace SelbeNo
         {
             if (tbStockCode.Empty)
                 return;
-            // bt is only dereferenced here without a check; with WhseToUse set, frm_Load creates
+            // bt is dereferenced here only when present; with WhseToUse set, frm_Load creates
             // bt unless WhseFlag is also set.
-            if (bWhseToUse)
+            if (bWhseToUse && bt != null)
             {
                 bt.Text = GlobalInfo.StockLookup.WarehouseToUse;
                 cChain.SetFirstFocus(true);
@@ -461,7 +461,7 @@ namespace SelbeNo
 
         /// <summary>
         /// Each call passes the bins already suggested, so Next moves to a different bin. Quantity
-        /// must be an integer or Convert.ToInt32 throws.
+        /// must be an integer, otherwise no bin is requested.
         /// </summary>
         private void RecommendedBin()
         {
@@ -472,6 +472,9 @@ namespace SelbeNo
             if (bt != null)
                 CheckWarehouse = bt.Text.Trim();
             if (string.IsNullOrEmpty(CheckWarehouse))
+                return;
+
+            if (!GlobalInfo.TryParseInt32(tbQuantity.Text))
                 return;
 
             GlobalInfo.gblMessage.ShowMessage("Requesting Bin");
