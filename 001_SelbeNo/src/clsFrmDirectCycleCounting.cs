@@ -437,19 +437,19 @@ namespace SelbeNo
 
             // The cache holds trimmed values but is compared with the untrimmed text, so padded
             // input triggers another lookup.
-            if (static_tbStock_LostFocus_lastWhse == bt.Text && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
+            // bt is null when AssumeWhse is on, so the assumed warehouse is used instead.
+            string whse = bt != null ? bt.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
+            if (static_tbStock_LostFocus_lastWhse == whse && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
             {
                 return;
             }
 
-            // bt is null when AssumeWhse is on, so Display together with AssumeWhse would fail
-            // here.
-            if (bt.Text.Trim().Length == 0 || tbStockCode.Text.Trim().Length == 0)
+            if (whse.Trim().Length == 0 || tbStockCode.Text.Trim().Length == 0)
             {
                 return;
             }
 
-            static_tbStock_LostFocus_lastWhse = bt.Text.Trim();
+            static_tbStock_LostFocus_lastWhse = whse.Trim();
             static_tbStock_LostFocus_lastStk = tbStockCode.Text.Trim();
             tbCurrentQty.Text = GlobalInfo.StockLookup.QuantityToString(AskQuery.StockInWhse(static_tbStock_LostFocus_lastStk, static_tbStock_LostFocus_lastWhse));
         }
