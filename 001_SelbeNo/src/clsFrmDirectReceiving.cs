@@ -346,8 +346,14 @@ namespace SelbeNo
                 }
                 if (tbLabelQty != null)
                 {
-                    // Convert.ToInt32 throws on a label quantity that is not numeric.
-                    Post.LabelCount = Convert.ToInt32(tbLabelQty.Text);
+                    // A label quantity that is not a whole number stops the post.
+                    int iLabelCount;
+                    if (!int.TryParse(tbLabelQty.Text, out iLabelCount))
+                    {
+                        Window.mBoxError("Label quantity must be a whole number");
+                        return false;
+                    }
+                    Post.LabelCount = iLabelCount;
                 }
             }
 
@@ -1261,7 +1267,7 @@ namespace SelbeNo
             }
 
             // ' determine warehouse
-            string sWhse = "E";
+            string sWhse = sLineWH;
             if (tbWarehouse != null)
             {
                 sWhse = tbWarehouse.Text.Trim();
@@ -1271,10 +1277,16 @@ namespace SelbeNo
                 return;
             }
 
+            // A quantity that is not a whole number gets no recommended bin.
+            int iQty;
+            if (!int.TryParse(tbQuantity.Text, out iQty))
+            {
+                return;
+            }
+
             GlobalInfo.gblMessage.ShowMessage("Requesting Bin");
             gclsXML ObjXML = null;
-            // Convert.ToInt32 throws when the quantity has decimals or is not numeric.
-            ObjXML = AskQuery.NextBinQuery(sWhse, bu.Text, Convert.ToInt32(tbQuantity.Text), BinList);
+            ObjXML = AskQuery.NextBinQuery(sWhse, bu.Text, iQty, BinList);
             ParseXML.XML = GlobalInfo.SYSPRO.Query("EDIQRB", ObjXML.XMLString);
 
             GlobalInfo.gblMessage.HideMessage();
