@@ -421,11 +421,12 @@ namespace SelbeNo
 				return;
 			// The test uses the raw text but the saved values are trimmed, so padded input causes
 			// one extra lookup.
-			if (static_tbStock_LostFocus_lastWhse == bt.Text && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
+			string whse = (bt != null) ? bt.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
+			if (static_tbStock_LostFocus_lastWhse == whse && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
 				return;
-			if (bt.Text.Trim().Length == 0 | tbStockCode.Text.Trim().Length == 0)
+			if (whse.Trim().Length == 0 | tbStockCode.Text.Trim().Length == 0)
 				return;
-			static_tbStock_LostFocus_lastWhse = bt.Text.Trim();
+			static_tbStock_LostFocus_lastWhse = whse.Trim();
 			static_tbStock_LostFocus_lastStk = tbStockCode.Text.Trim();
 			
 			tbCurrentQty.Text = GlobalInfo.StockLookup.QuantityToString(AskQuery.StockInWhse(static_tbStock_LostFocus_lastStk, static_tbStock_LostFocus_lastWhse));
