@@ -153,7 +153,7 @@ namespace SelbeNo
                     Post.Warehouse = Post.DestinationWarehouse;
                     if (tbLabelCode != null)
                         Post.LabelCode = tbLabelCode.Text;
-                    if (tbLabelQty != null)
+                    if (tbLabelQty != null && GlobalInfo.TryParseInt32(tbLabelQty.Text))
                         Post.LabelCount = Convert.ToInt32(tbLabelQty.Text);
                     Post.PerformEDISCL();
                     // A label error is shown but does not undo the receipt that has already
