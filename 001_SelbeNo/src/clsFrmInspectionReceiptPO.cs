@@ -250,9 +250,14 @@ namespace SelbeNo
 					Post.LabelCode = tbLabelCode.Text;
 				}
 				if (tbLabelQty != null) {
-					// The label quantity field is reset to "1" by Clear, so it normally holds a
-					// number when converted.
-					Post.LabelCount = System.Convert.ToInt32(tbLabelQty.Text);
+					// A non-numeric label quantity fails the check.
+					int labelCount;
+					if (!int.TryParse(tbLabelQty.Text, out labelCount)) {
+						Window.mBox("Invalid label quantity");
+						tbLabelQty.Focus();
+						return false;
+					}
+					Post.LabelCount = labelCount;
 				}
 			}
 			return true;
@@ -274,7 +279,7 @@ namespace SelbeNo
 			// While a multi-line save is active, any partly entered line is saved first; an empty
 			// line is skipped so that only the earlier saved lines are posted.
 			if (Post.SaveActive()) {
-				if (bu.TextLength > 0 | tbQuantity.TextLength > 0) {
+				if (bu.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) {
 					if (!PerformSave()) {
 						return retBool;
 					}
