@@ -287,9 +287,14 @@ namespace SelbeNo
 					Post.LabelCode = tbLabelCode.Text;
 				}
 				if (tbLabelQty != null) {
-					// Convert.ToInt32 throws on a non-numeric label quantity rather than failing
-					// the check.
-					Post.LabelCount = Convert.ToInt32(tbLabelQty.Text);
+					// A non-numeric label quantity fails the check.
+					int labelCount;
+					if (!int.TryParse(tbLabelQty.Text, out labelCount)) {
+						Window.mBox("Invalid label quantity");
+						tbLabelQty.Focus();
+						return false;
+					}
+					Post.LabelCount = labelCount;
 				}
 			}
 
@@ -320,7 +325,7 @@ namespace SelbeNo
 			// This is important if the user has saved entries which require multiple Ln entries in SYSPRO
 			if (Post.SaveActive()) {
 				// Either we have a valid entry on the screen, or we have no saved entries
-				if ((bu.TextLength > 0 | tbQuantity.TextLength > 0) && !PerformSave()) {
+				if ((bu.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) && !PerformSave()) {
 					return functionReturnValue;
 				}
 			} else if (!CheckPost()) {
