@@ -50,7 +50,7 @@ namespace SelbeNo
             tbSerial.Clear();
             bu.Clear();
             tbQuantity.Clear();
-            tbBin.Clear();
+            if (tbBin != null) tbBin.Clear();
             if (tbBin != null) tbBin.Text = sDefaultBin;
             tbLot.Clear();
             if (tbHierarchy != null) tbHierarchy.Text = sHierarchy;
@@ -135,7 +135,7 @@ namespace SelbeNo
                     // Example: lines of 10 required with 4 issued, then 5 required with 5 issued,
                     // give 15 - 9 = 6.
                     Reqd = dReqd - dIssued;
-                    if (Reqd > 0) dAvail += Reqd;
+                    dAvail = Reqd > 0 ? Reqd : 0;
                     StkAvail = StkReqd - StkIssued;
                     if (StkAvail > 0) dStkAvail += StkAvail;
                     LastHierarchy = Hierarchy;
@@ -239,7 +239,7 @@ namespace SelbeNo
             if (tbSerial.NotEmpty) Post.AddSerial(tbSerial.Text, Post.Quantity);
             if (tbLabelQty != null)
             {
-                if (tbLabelQty.Empty)
+                if (!GlobalInfo.TryParseInt32(tbLabelQty.Text))
                 {
                     Window.mBoxError("Label Quantity Required");
                     return false;
@@ -289,8 +289,10 @@ namespace SelbeNo
             {
                 if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial && tbSerial.Enabled)
                     tbSerial.Focus();
-                else
+                else if (bt != null)
                     bt.Focus();
+                else
+                    bu.Focus();
             }
             else
             {
@@ -351,7 +353,7 @@ namespace SelbeNo
                         AskStr = "Insufficent stock allocated to Job - Allocate?";
                         DoAsk = bAskOverIssue;
                     }
-                    else if(Avail==Qty)
+                    else if(Avail<Qty)
                     {
                         AskStr = "Only " + Avail.ToString("#0.###") + " currently allocated - Allocate remaining?";
                         DoAsk = bAskOverIssue;
@@ -579,9 +581,9 @@ namespace SelbeNo
                 }
             }
             // The default bin is looked up only when the bin flag is "Warehouse" and a warehouse
-            // was entered.
+            // is known.
             if (sBinFlag != "Warehouse") return;
-            string Whse = bt.Trimmed;
+            string Whse = bt != null ? bt.Trimmed : sDefaultWhse;
             if (string.IsNullOrEmpty(Whse)) return;
             GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
             tbBin.Text = GlobalInfo.BinLookup.DefaultBin(bu.Text, Whse);
