@@ -112,6 +112,7 @@ namespace SelbeNo
 			string sHierarchy = string.Empty;
 			string sHierarchy2 = string.Empty;
 			string sUOM2 = string.Empty;
+			dAvail = 0m;
 			foreach (XmlNode XN in ParseXML.CurrentLevel)
 			{
 				if (XN.Name == "WipQuery")
@@ -131,7 +132,6 @@ namespace SelbeNo
 						dStkEnd = 0m;
 						dStkIssued = 0m;
 						dStkDiffEnd = 0m;
-						dAvail = 0m;
 						foreach (XmlNode XN3 in XN2.ChildNodes)
 						{
 							switch (XN3.Name)
@@ -360,6 +360,12 @@ namespace SelbeNo
 				Window.mBoxError("Label Quantity Required");
 				return false;
 			}
+			int iLabelQty;
+			if (tbLabelQty != null && !int.TryParse(tbLabelQty.Text, out iLabelQty))
+			{
+				Window.mBoxError("Invalid Label Quantity");
+				return false;
+			}
 			if (tbHierarchy != null)
 			{
 				Post.Hierarchy = tbHierarchy.Text.Trim();
@@ -467,7 +473,7 @@ namespace SelbeNo
 					sQuestion = "Insufficent stock allocated to Job - Allocate?";
 					bAsk = bAskOverIssue;
 				}
-				else if (dAlloc == dQuantity)
+				else if (dAlloc < dQuantity)
 				{
 					sQuestion = "Only " + dAlloc.ToString("#0.###") + " currently allocated - Allocate remaining?";
 					bAsk = bAskOverIssue;
