@@ -312,7 +312,11 @@ namespace SelbeNo
                 dSpliceRatio = decimal.Zero;
                 if (tbSpliceLength.NotEmpty == true)
                 {
-                    dSpliceRatio = Convert.ToDecimal(tbSpliceLength.Text);
+                    if (decimal.TryParse(tbSpliceLength.Text, out dSpliceRatio) == false)
+                    {
+                        Window.mBoxError("Unable to process splice - invalid splice length");
+                        return false;
+                    }
                     if (dSpliceRatio > decimal.Zero)
                     {
                         // A splice longer than the roll would make the ratio exceed 1 and the
@@ -407,6 +411,10 @@ namespace SelbeNo
                 tmpMillQty = tmpAlloc - tmpAlloc * dSpliceRatio;
                 tmpMillQty *= tmpQty;
                 Post.Quantity = tmpMillQty;
+                Post.StockCode = Scan.StockCode;
+                Post.ClearSerials();
+                if (RollTracking == Tracking.Serial)
+                    Post.AddSerial(this.tbSplice.Text, tmpAlloc - tmpAlloc * dSpliceRatio);
                 Post.PerformJobIssue();
                 if (CheckJobIssue() == false)
                 {
@@ -464,6 +472,9 @@ namespace SelbeNo
 
             gmdlUtility.WriteDebug("Post.WriteDelayedCFF");
             Post.WriteDelayedCFF();
+
+            if (bReject == false)
+                this.Clear(true);
 
             if (bReject == true)
                 Window.mBox("Reject processed");
@@ -605,6 +616,10 @@ namespace SelbeNo
             gmdlUtility.WriteDebug("ProcessGood");
             Post.ClearSerials();
             Post.Serial = string.Empty;
+            // Each unit makes its own plate in the finished bin.
+            Post.Plate = string.Empty;
+            Post.ParentPlate = string.Empty;
+            Post.Bin = sFinBin;
 
             // An empty pallet plate means that a new pallet starts here, so the pallet number
             // advances and the carton-on-pallet count restarts at 1.
@@ -655,7 +670,7 @@ namespace SelbeNo
 
             Post.WriteCFF(this.sSOCFFType, this.sSOFinishedQtyCFF, (decimal)iFinQty, new string[] { SO, SOInitLine });
             // The last carton of the order closes the pallet even if it is not full.
-            if ((decimal)iFinQty == dQtyToMake)
+            if ((decimal)iFinQty >= dQtyToMake)
                 Palletize.ClosePallet();
             gmdlUtility.WriteDebug("ProcessGood - 5");
 
@@ -669,8 +684,6 @@ namespace SelbeNo
             gmdlUtility.WriteDebug("ProcessGood - 6");
 
             Post.WriteCFF(this.sSOCFFType, this.sSOLastCTNCFF, (decimal)iCtnLast, new string[] { SO, SOInitLine });
-
-            this.Clear(true);
 
             return true;
         }
@@ -1139,11 +1152,12 @@ namespace SelbeNo
             this.dVariance = AskQuery.CFFDecimal(this.sSTKVarianceCFF);
             this.dCore = AskQuery.CFFDecimal(this.sSTKCoreCFF);
             this.iCtnQty = AskQuery.CFFInteger(this.sSTKCartonQtyCFF);
-            // The carton quantity is at least 1 and at most the order quantity. This keeps the
+            // The carton quantity is at least 1 and, where the order allows, at most the order quantity. This keeps the
             // divisions below non-zero and one carton no larger than the order.
             if (this.iCtnQty == 0) this.iCtnQty = 1;
             // The cast truncates a fractional order quantity.
             if ((decimal)this.iCtnQty > dQtyToMake) this.iCtnQty = (int)dQtyToMake;
+            if (this.iCtnQty < 1) this.iCtnQty = 1;
             this.iPltQty = AskQuery.CFFInteger(this.sSTKPalletQtyCFF);
             this.dLength = AskQuery.CFFInteger(this.sSTKLengthCFF);
 
