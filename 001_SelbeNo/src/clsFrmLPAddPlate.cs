@@ -236,6 +236,10 @@ namespace SelbeNo
       {
         Post.ParentPlate = Post.Plate;
       }
+      else
+      {
+        Post.ParentPlate = tbLPParent.Text;
+      }
       Post.Plate = string.Empty;
       
       if (lbList.Items.Count > 0)
