@@ -878,17 +878,18 @@ namespace SelbeNo
 
 
 			if (!PostVerify()) {
+				ChainAddToPost = false;
 				return;
 			}
 
 
 			CheckList(ListItemDetail.eItemType.StockCode);
 
-			// Set by PerformPost when it added a pending code. The flag is cleared before the call
-			// so PerformPost goes on to the real post.
+			// Set by PerformPost when it added a pending code. The flag is held during the call
+			// so PerformPost skips the pending code and goes on to the real post.
 			if (ChainAddToPost) {
-				ChainAddToPost = false;
 				PerformPost();
+				ChainAddToPost = false;
 			}
 		}
 
@@ -968,10 +969,11 @@ namespace SelbeNo
 
 			//Add it to the lists
 			CheckList(ListItemDetail.eItemType.Plate);
-			Clear(false);
+			base.Clear(false);
 
-			// In Post mode every accepted plate is posted at once.
-			if (bLPCheck == DirectForm.eLPCheck.Post) {
+			// In Post mode every accepted plate is posted at once. Without multiples CheckList
+			// has already posted it.
+			if (bLPCheck == DirectForm.eLPCheck.Post && bAllowMultiples) {
 				PerformPost();
 			}
 		}
