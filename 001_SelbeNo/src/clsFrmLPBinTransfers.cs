@@ -31,11 +31,11 @@ namespace SelbeNo {
 		private bool PerformChecks() {
 			// With an empty list the plate in the field is posted alone, so a single plate can be
 			// moved without building a list.
-			if (lbList.Items.Count == 0) {
+			bool bAddPlate = lbList.Items.Count == 0;
+			if (bAddPlate) {
 				if (!gmdlChecks.CheckLP(tbLP)) {
 					return false;
 				}
-				AddToList(tbLP.Text);
 			}
 			// The destination bin is checked against the warehouse of the last looked-up plate.
 			if (!gmdlChecks.CheckDestinationBin(tbBin, AskQuery.Warehouse)) {
@@ -46,6 +46,9 @@ namespace SelbeNo {
 			}
 			if (!gmdlChecks.CheckNote(tbNote)) {
 				return false;
+			}
+			if (bAddPlate) {
+				AddToList(tbLP.Text);
 			}
 			return true;
 		}
