@@ -24,6 +24,11 @@ namespace SelbeNo {
 			if (ClearAll) {
 				bu.Clear();
 			} else {
+				if (cList != null) {
+					foreach (BOMComponent c in cList.BOM) {
+						c.Counted = 0;
+					}
+				}
 				cChain.SetFirstFocus();
 			}
 		}
@@ -207,12 +212,25 @@ namespace SelbeNo {
 
 		private decimal dQty;
 
+		private bool PlateListed(string Plate) {
+			foreach (string Line in lbList.Items) {
+				if (Line.StartsWith("C:") && Line.Substring(Line.IndexOf("/") + 1).Trim() == Plate) {
+					return true;
+				}
+			}
+			return false;
+		}
+
 		private void AddLP() {
 			//check and add the LP the the picklist
 			if (!gmdlChecks.CheckLP(tbLP)) {
 				return;
 			}
-			if (lbList.Items.Contains(Post.Plate)) {
+			if (cList == null) {
+				Window.mBoxError("Component stock code not on BOM");
+				return;
+			}
+			if (PlateListed(Post.Plate)) {
 				Window.mBoxError("Duplicate Plate");
 				return;
 			}
@@ -243,8 +261,12 @@ namespace SelbeNo {
 						return;
 					}
 					c.Counted = c.Counted + 1;
-					Index = lbList.FindString("BOM: " + AskQuery.StockCode);
-					lbList.Items[Index] = BOMListText(c);
+					Index = lbList.FindString("BOM: " + AskQuery.StockCode + " (");
+					if (Index < 0) {
+						LoadBOM();
+					} else {
+						lbList.Items[Index] = BOMListText(c);
+					}
 				}
 				// The kit is complete once every component that needs a plate has exactly box size
 				// plates counted.
