@@ -495,6 +495,7 @@ namespace SelbeNo
                 return;
             }
             string strLine = string.Empty;
+            string sParent = Post.ParentPlate;
             for (int i = 1; i <= PlateList.Items.Count; i++)
             {
                 strLine = PlateList.Items[i - 1].ToString();
@@ -502,6 +503,7 @@ namespace SelbeNo
                 {
                     // Only missing plates ("M:") are removed. Unexpected plates ("E:") are shown
                     // to the user and otherwise ignored.
+                    Post.ParentPlate = sParent;
                     LPRemove(strLine.Substring(3));
                 }
             }
@@ -580,7 +582,7 @@ namespace SelbeNo
         {
             // An entry is accepted when it is either a stock code or a plate. The quantity, lot
             // and serial checks still follow.
-            if (!gmdlChecks.CheckStk((TextBox)bu, false, false) && !gmdlChecks.CheckLP((TextBox)tbLP, false))
+            if (!gmdlChecks.CheckStk((TextBox)bu, false, false) && !gmdlChecks.CheckLP((TextBox)bu, false))
             {
                 Window.mBoxError("Invalid stock code or plate");
                 bu.Focus();
