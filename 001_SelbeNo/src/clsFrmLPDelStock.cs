@@ -199,9 +199,9 @@ namespace SelbeNo
                 {
                     if (bDefaultQtyToLP)
                     {
-                        // The plate's overall AskQuery.Quantity is used here, not the matched
-                        // line's quantity.
-                        tbQuantity.Quantity = AskQuery.Quantity;
+                        // The matched line's quantity is used here, not the plate's overall
+                        // AskQuery.Quantity.
+                        tbQuantity.Quantity = detail.Quantity;
                     }
                     tbLot.Text = detail.Lot;
                     tbSerial.Text = detail.Serial;
