@@ -349,6 +349,12 @@ namespace SelbeNo
 					return false;
 				}
 			}
+			else
+			{
+				// The quantity field is disabled, so CheckQty would skip it.
+				Post.Quantity = tbQuantity.Quantity;
+				Post.UOM = tbQuantity.UOM;
+			}
 
 			if (!gmdlChecks.CheckSerial(tbSerial))
 				return false;
@@ -523,7 +529,7 @@ namespace SelbeNo
 			}
 			else
 			{
-				dQtyManufactured += (int)Post.Quantity;
+				dQtyManufactured += (int)dQty;
 			}
 			return true;
 			
@@ -568,7 +574,7 @@ namespace SelbeNo
 			// The carton is printed and closed when combining, when forced, when its count from
 			// the last plate update reaches the carton quantity, or when no carton quantity is
 			// set.
-			if (bCombine || ForcePrint || iCnt == iCtnQty || iCtnQty == 0)
+			if (bCombine || ForcePrint || iCnt >= iCtnQty || iCtnQty == 0)
 			{
 				sLastPlate = sCartonPlate;
 				sLastPlateCount = iCnt.ToString();
