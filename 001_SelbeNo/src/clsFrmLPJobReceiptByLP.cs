@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using System.Collections.Generic;
 
 namespace SelbeNo
 {
@@ -119,6 +120,7 @@ namespace SelbeNo
             }
             Post.AddExtraXMLIn("JobComplete", sResult);
             // Perform by LP or by plate
+            List<string> lPosted = new List<string>();
             if (this.lbList.Items.Count > 0)
             {
                 string s = string.Empty;
@@ -126,7 +128,10 @@ namespace SelbeNo
                 {
                     s = this.lbList.Items[i - 1].ToString();
                     GlobalInfo.gblMessage.ShowMessage("Checking plate " + s);
-                    this.PostOne(s);
+                    if (this.PostOne(s))
+                    {
+                        lPosted.Add(s);
+                    }
                     GlobalInfo.gblMessage.HideMessage();
                 }
             }
@@ -140,9 +145,9 @@ namespace SelbeNo
                     return false;
                 }
                 string s = string.Empty;
-                for (int i = 1; i <= this.lbList.Items.Count; i++)
+                for (int i = 1; i <= lPosted.Count; i++)
                 {
-                    s = this.lbList.Items[i - 1].ToString();
+                    s = lPosted[i - 1];
                     GlobalInfo.gblMessage.ShowMessage("Updating plate " + s);
                     this.PostLP(s);
                     GlobalInfo.gblMessage.HideMessage();
