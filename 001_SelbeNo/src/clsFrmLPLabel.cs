@@ -677,6 +677,11 @@ namespace SelbeNo
                     Window.mBoxError("Starting number Required");
                     return false;
                 }
+                if (!GlobalInfo.TryParseInt32(tbStart.Text.Trim()))
+                {
+                    Window.mBoxError("Invalid Starting number");
+                    return false;
+                }
             }
             if (tbPerSet.Text.Trim().Length == 0)
             {
