@@ -130,7 +130,7 @@ namespace SelbeNo
                 return false;
 
             // do the reprint
-            if (bReprint)
+            if (bReprint && (cbReprint == null || cbReprint.Checked))
             {
                 // The label is reprinted for the parent plate, which holds the merged contents.
                 Post.Plate = tbLPParent.Text;
