@@ -82,11 +82,11 @@ namespace SelbeNo
         {
             // With an empty list the single scanned plate is put on the list, so the posting loop
             // below has at least one entry.
-            if (lbList.Items.Count == 0)
+            bool blnAddScanned = lbList.Items.Count == 0;
+            if (blnAddScanned)
             {
                 if (!gmdlChecks.CheckLP(tbLP))
                     return false;
-                AddToList(tbLP.Text);
             }
 
             if (!gmdlChecks.CheckPO(tbPO))
@@ -97,6 +97,8 @@ namespace SelbeNo
                 return false;
             if (!gmdlChecks.CheckNote(tbNote))
                 return false;
+            if (blnAddScanned)
+                AddToList(tbLP.Text);
             return true;
         }
 		
