@@ -73,13 +73,14 @@ namespace SelbeNo
             {
                 if (!gmdlChecks.CheckLP(tbLP))
                     return false;
-                AddToList(tbLP.Text);
             }
 
             if (!gmdlChecks.CheckInspectionReference(tbInspectionReference))
                 return false;
             if (!gmdlChecks.CheckNote(tbNote))
                 return false;
+            if (lbList.Items.Count == 0)
+                AddToList(tbLP.Text);
             return true;
         }
 		
