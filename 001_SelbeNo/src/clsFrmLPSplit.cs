@@ -333,6 +333,7 @@ namespace SelbeNo
         bool LPRemoveStock()
         {
             Post.Action = "Remove";
+            Post.StockCode = sStk;
 
             if (!gmdlChecks.CheckLP(tbLPParent))
                 return false;
@@ -351,6 +352,8 @@ namespace SelbeNo
         bool LPAddStock()
         {
             Post.Action = "Add";
+            if (bNewStock && tbNewStock.NotEmpty)
+                Post.StockCode = tbNewStock.Text;
 
             Post.ParentPlate = NewLP;
             Post.Plate = string.Empty;
@@ -482,7 +485,7 @@ namespace SelbeNo
             Job = AskQuery.Job;
 
             cChain.CheckBinsByWhse(Warehouse, tbBin);
-			if (cbDefaultBin != null)
+			if (cbDefaultBin != null && tbBin != null)
                 cbDefaultBin.Enabled = tbBin.Enabled;
 
             // Stock code is filled in only when the plate holds one line, then focus jumps to
@@ -535,7 +538,7 @@ namespace SelbeNo
 
         void SetBin()
         {
-            if (tbBin.Enabled)
+            if (tbBin != null && tbBin.Enabled)
             {
                 GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
                 tbBin.Text = GlobalInfo.BinLookup.DefaultBin(bu.Text, AskQuery.Warehouse);
