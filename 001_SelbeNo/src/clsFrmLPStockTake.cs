@@ -423,14 +423,17 @@ namespace SelbeNo
          XmlDocument Doc = new XmlDocument();
          XmlNodeList DocXML;
 
-         // A reply that cannot be parsed leaves an empty document, so no ErrorDescription is found
-         // and the lookup of WarehouseCode has nothing to read.
+         // A reply that cannot be parsed shows its error and this plate is not posted.
          try
          {
             Doc.Load(new System.IO.StringReader(Result));
          }
-         catch
-         { }
+         catch(Exception ex)
+         {
+            GlobalInfo.gblMessage.HideMessage();
+            Window.mBoxError(ex.Message, sName);
+            return;
+         }
 
          DocXML = Doc.GetElementsByTagName("ErrorDescription");
 
