@@ -107,14 +107,13 @@ namespace SelbeNo
 		private bool PerformChecks()
 		{
 			// A single plate that was not added to the list
-			if (lbList.Items.Count == 0)
+			bool bAddPlate = lbList.Items.Count == 0;
+			if (bAddPlate)
 			{
-				// With nothing on the list, the typed plate is checked and added here, so that
-				// PerformActions still posts exactly one plate.
+				// With nothing on the list, the typed plate is checked here and added once all
+				// checks pass, so that PerformActions still posts exactly one plate.
 				if (!gmdlChecks.CheckLP((TextBox)tbLP))
 					return false;
-
-				AddToList(tbLP.Text);
 			}
 
 			if (!gmdlChecks.CheckDestinationWH(bt))
@@ -159,6 +158,8 @@ namespace SelbeNo
 			// AskQuery receives the destination, so that each plate query in PostOne carries it.
 			AskQuery.DestinationWarehouse = Post.DestinationWarehouse;
 			AskQuery.DestinationBin = Post.DestinationBin;
+			if (bAddPlate)
+				AddToList(tbLP.Text);
 			return true;
 		}
 
@@ -177,7 +178,16 @@ namespace SelbeNo
 					// The message stays up across plates; PerformPost hides it once after the
 					// whole list.
 					GlobalInfo.gblMessage.ShowMessage("Checking Plate " + Plate);
-					PostOne(Plate);
+					if (!PostOne(Plate))
+					{
+						// In Post check mode the hidden list holds only the plate field's plate.
+						if (LPCheck == DirectForm.eLPCheck.Post)
+							lbList.Items.Clear();
+						return false;
+					}
+					// A posted plate leaves the list, so posting again after a failure does not
+					// transfer it twice.
+					lbList.Items.RemoveAt(i--);
 				}
 			}
 
