@@ -237,7 +237,7 @@ namespace SelbeNo
             // time.
             if (OnLots || OnBins || cList.Serials == gclsStockCodes.eSerials.Batch)
             {
-                tbQty.Text = iQty.ToString("#.###");
+                tbQty.Text = iQty.ToString("0.############################");
                 tbQty.Enabled = true;
             }
             else
