@@ -156,7 +156,7 @@ namespace SelbeNo
             // Close each form except this one and the program form.
             int Count = MyProject.MyForms.Forms.Count;
             // Count is read once before closing starts.
-            for (int i = 0; i < Count; i++)
+            for (int i = Count - 1; i >= 0; i--)
             {
                 Form F = (Form)MyProject.MyForms.Forms[i];
                 // A form that fails to close is skipped, so the rest are still closed.
@@ -269,10 +269,13 @@ namespace SelbeNo
                 GlobalInfo.Info.Program = GlobalInfo.gblProgram;
                 GlobalInfo.Info.Read();
 
-                // If the databases fail to open, the loop is repeated with no program dialog
-                // shown.
+                // If the databases fail to open, the program is not shown: the loop goes back to
+                // the program chooser, which opens them again, or ends when there is none.
                 if (!GlobalInfo.OpenDatabases())
-                    return true;
+                {
+                    GlobalInfo.Info.Program = gclsInfo.eProgram.eUnknown;
+                    return gmdlMain.ExitToProgramForm;
+                }
             }
 
 			// =======================================================================================================
