@@ -139,7 +139,7 @@ namespace SelbeNo
             Left = (int)((4 * GlobalInfo.gblDisplayFactor.Width));
             // Height is recomputed from the child heights plus a scaled gap, so the fixed size set
             // above is only a starting value.
-            Height = lblMsg.Height + txtInput.Height + btnAccept.Height + (int)(25 / GlobalInfo.gblDisplayFactor.Height);
+            Height = lblMsg.Height + txtInput.Height + btnAccept.Height + (int)(25 * GlobalInfo.gblDisplayFactor.Height);
             // 
             //llMain 
             // 
