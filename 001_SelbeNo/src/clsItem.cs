@@ -674,10 +674,11 @@ namespace SelbeNo
                 db.DisplayError("Items");
                 return;
             }
-            // The fields are loaded even if the row is missing. Read returning false then makes
-            // SetFields fail on the empty reader.
-            idr.Read();
-            SetFields(idr);
+            // The fields are loaded from the row, or cleared if the row is missing.
+            if (idr.Read())
+                SetFields(idr);
+            else
+                Clear();
             idr.Close(); idr.Dispose();
         }
 
@@ -1856,9 +1857,9 @@ namespace SelbeNo
                 iNoCols += ts.GridColumnStyles[i].Width;
             }
             // Spreads the leftover width evenly across every column except the hidden Item column,
-            // which is always the last one. With only the hidden column, iMax is 0 and this
-            // divides by zero. The starting value of 2 in iNoCols reserves a small margin.
-            int iCol = (Width - iNoCols) / iMax;
+            // which is always the last one. With only the hidden column, no width is spread.
+            // The starting value of 2 in iNoCols reserves a small margin.
+            int iCol = iMax >= 0 ? (Width - iNoCols) / (iMax + 1) : 0;
             if (iCol > 0)
             {
                 for (int i = 0; i <= iMax; i++)
