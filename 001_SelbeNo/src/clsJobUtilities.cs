@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -335,11 +336,19 @@ namespace SelbeNo
 			//step does not warrent an exit from the process
 			if (NoMaterialOK)
 				if (Post.ErrorExists(300186))
+				{
+					if (bNegIssue)
+						Post.Quantity = -Post.Quantity;
 					return AutoIssueResponse.eNoMaterial;
+				}
 
 
 			if (Window.mBoxPostError())
+			{
+				if (bNegIssue)
+					Post.Quantity = -Post.Quantity;
 				return AutoIssueResponse.eError;
+			}
 
 			if (!string.IsNullOrEmpty(AutoIssueBin))
 			{
@@ -364,12 +373,14 @@ namespace SelbeNo
 			}
 			catch
 			{
+				if (bNegIssue)
+					Post.Quantity = -Post.Quantity;
 				return AutoIssueResponse.eError;
 			}
 
 			XmlNodeList QtyIssued = XMLDoc.GetElementsByTagName("QtyIssued");
 
-			foreach (XmlNode Node in QtyIssued)
+			foreach (XmlNode Node in QtyIssued.Cast<XmlNode>().ToList())
 			{
 				// Convert.ToDecimal throws on text that is not a number; nothing here catches it.
 				if (Convert.ToDecimal(Node.InnerText) == 0)
@@ -545,8 +556,9 @@ namespace SelbeNo
 					}
 				}
 
-				// The indexer throws if the query gave no bin for this stock code.
-				AddBin(qtyIssued, xNode, bins[stockCode]);
+				// An item whose stock code got no bin from the query is left without one.
+				if (bins.ContainsKey(stockCode))
+					AddBin(qtyIssued, xNode, bins[stockCode]);
 			}
 		}
 
