@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 namespace SelbeNo
@@ -274,7 +275,7 @@ namespace SelbeNo
                                                 Component = childChildChildElement.InnerText;
                                                 break;
                                             case "QtyPer":
-                                                Quantity = Convert.ToDecimal(childChildChildElement.InnerText);
+                                                Quantity = Convert.ToDecimal(childChildChildElement.InnerText, CultureInfo.InvariantCulture);
                                                 break;
                                             case "Warehouse":
                                                 Warehouse = childChildChildElement.InnerText;
@@ -434,29 +435,25 @@ namespace SelbeNo
             sStk = Stock;
             // Restarts from the first entry, so Find always gives the first lot for the stock
             // code.
-            iPtr = 0;
-            ls = LotList[iPtr];
+            iPtr = -1;
+            ls = LotList[0];
             return FindNext();
         }
 
         public bool FindNext()
         {
-            // Stops on the current entry when it already matches, so to move on the caller must
-            // step past it first, or this returns the same entry again.
-            while (sStk != ls.Component)
+            // Steps past the current entry first, then stops on the next matching entry.
+            while (iPtr < LotList.Count - 1)
             {
-                if (iPtr < LotList.Count - 1)
+                ++iPtr;
+                ls = LotList[iPtr];
+                if (sStk == ls.Component)
                 {
-                    ++iPtr;
-                    ls = LotList[iPtr];
-                }
-                else
-                {
-                    return false;
+                    return true;
                 } //if
             }
 
-            return true;
+            return false;
         }
 
         public string Lot
