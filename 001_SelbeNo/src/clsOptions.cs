@@ -1606,6 +1606,7 @@ namespace SelbeNo
                     lclDefaultQty = (eYesNo)Number;
                     break;
                 case "AutoQtyButton":
+                case "AutoQtyBtn":
                     lclAutoQtyBtn = Boolean;
                     break;
                 case "LastCode":
