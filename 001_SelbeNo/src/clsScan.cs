@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data.SqlServerCe;
 using SelbeNo;
 
@@ -317,7 +318,7 @@ namespace SelbeNo
         public bool Add()
         {
             var cText = "INSERT INTO Scans (ID, Scan, TareInfo, PackInfo, Counter, Tare, Pack, StockCode, Quantity, Extra, Line, Item, Warehouse, Lot, Bin, ToShip, DetailPick, ScanStatus, Serial, Weight, StockInfo) ";
-            cText = cText + "values ('" + SqlValue(ID) + "', '" + SqlValue(Scan) + "', '" + SqlValue(TareInfo) + "', '" + SqlValue(PackInfo) + "', " + Counter.ToString() + ", " + Tare.ToString() + ", " + Pack.ToString() + ", '" + SqlValue(StockCode) + "', " + Quantity.ToString() + ", '" + SqlValue(Extra) + "', " + Line.ToString() + ", " + Item.ToString() + ", '" + SqlValue(Warehouse) + "', '" + SqlValue(Lot) + "', '" + SqlValue(Bin) + "', " + ToShip.ToString() + ", " + ((int)DetailPick).ToString() + ", " + ((int)ScanStatus).ToString() + ", '" + Serial.ToSqlString() + "'," + Weight.ToString() + ",'" + SqlValue(StockInfo) + "')";
+            cText = cText + "values ('" + SqlValue(ID) + "', '" + SqlValue(Scan) + "', '" + SqlValue(TareInfo) + "', '" + SqlValue(PackInfo) + "', " + Counter.ToString() + ", " + Tare.ToString() + ", " + Pack.ToString() + ", '" + SqlValue(StockCode) + "', " + Quantity.ToString(CultureInfo.InvariantCulture) + ", '" + SqlValue(Extra) + "', " + Line.ToString() + ", " + Item.ToString() + ", '" + SqlValue(Warehouse) + "', '" + SqlValue(Lot) + "', '" + SqlValue(Bin) + "', " + ToShip.ToString(CultureInfo.InvariantCulture) + ", " + ((int)DetailPick).ToString() + ", " + ((int)ScanStatus).ToString() + ", '" + Serial.ToSqlString() + "'," + Weight.ToString(CultureInfo.InvariantCulture) + ",'" + SqlValue(StockInfo) + "')";
 
             return ExecuteNonQuery(cText);
         }
@@ -609,7 +610,7 @@ namespace SelbeNo
             if (db.ColumnExists("Scans", "TareInfo", 30) == true)
             {
                 db.Alter("Scans", "TareInfo", 50);
-                db.Alter("Scans", "StockInfo", 50);
+                db.Alter("Scans", "PackInfo", 50);
             }
             if (db.ColumnExists("Scans", "StockInfo") == false)
             {
