@@ -111,7 +111,7 @@ namespace SelbeNo
 
                 // On a clash the ID is treated as a number and bumped by one until it is unused. A
                 // 9-digit value always fits in an Int32.
-                ID = Convert.ToString(Convert.ToInt32(ID) + 1);
+                ID = Convert.ToString(Convert.ToInt32(ID) + 1).PadLeft(9, '0');
             }
         }
         public string SavedString
@@ -578,10 +578,10 @@ namespace SelbeNo
             ExecuteNonQuery(cText);
             GlobalInfo.Options.Read();
 
-            DeleteSubTables();
+            DeleteSubTables(cCurrentID);
 
             cText = "UPDATE Status SET State=" + ((int)eState.eStateInProcess).ToString() +
-                ", Counter=0 WHERE ID='" + SqlText(sCurrent) + "'";
+                ", Counter=0 WHERE ID='" + SqlText(cCurrentID) + "'";
             ExecuteNonQuery(cText);
 
             // The in-memory state is updated to match the row written above.
