@@ -486,12 +486,11 @@ namespace SelbeNo
                     }
 
             sLoginDetails = "<LoginDetails>";
-            // Values are joined in as raw text. Any XML-special characters in the credentials go
-            // into the document unescaped.
-            sLoginDetails = sLoginDetails + "<Operator>" + GlobalInfo.Info.OperatorCode + "</Operator>";
-            sLoginDetails = sLoginDetails + "<OperatorPassword>" + GlobalInfo.Info.OperatorPassword + "</OperatorPassword>";
-            sLoginDetails = sLoginDetails + "<Company>" + GlobalInfo.Info.Company + "</Company>";
-            sLoginDetails = sLoginDetails + "<CompanyPassword>" + GlobalInfo.Info.CompanyPassword + "</CompanyPassword>";
+            // Credential values are escaped before they are joined into the document.
+            sLoginDetails = sLoginDetails + "<Operator>" + EncodeXML(GlobalInfo.Info.OperatorCode) + "</Operator>";
+            sLoginDetails = sLoginDetails + "<OperatorPassword>" + EncodeXML(GlobalInfo.Info.OperatorPassword) + "</OperatorPassword>";
+            sLoginDetails = sLoginDetails + "<Company>" + EncodeXML(GlobalInfo.Info.Company) + "</Company>";
+            sLoginDetails = sLoginDetails + "<CompanyPassword>" + EncodeXML(GlobalInfo.Info.CompanyPassword) + "</CompanyPassword>";
             sLoginDetails = sLoginDetails + "<LoginXmlIn>" + LogonXMLIn() + "</LoginXmlIn>";
             sLoginDetails = sLoginDetails + "</LoginDetails>";
 
@@ -979,8 +978,8 @@ namespace SelbeNo
                                 sErrorType = "SoapException: ";
                                 sErrorLong = sErrorLong + ex2.Message;
                                 tw.WriteLine(ex2.StackTrace.ToString());
-                                tw.WriteLine(ex2.Detail.ToString());
-                                tw.WriteLine(ex2.Actor.ToString());
+                                tw.WriteLine(ex2.Detail);
+                                tw.WriteLine(ex2.Actor);
                                 break;
 
                             default:
@@ -1051,10 +1050,10 @@ namespace SelbeNo
         public void DecodeBytes(byte iByte1, byte iByte2, byte iByte3, byte iByte4, ref byte Byte1, ref byte Byte2, ref byte Byte3)
             {
             byte Byte4 = 0;
-            Byte1 = (byte)BASE64_TABLE.IndexOf(iByte1.ToString());
-            Byte2 = (byte)BASE64_TABLE.IndexOf(iByte2.ToString());
-            Byte3 = (byte)BASE64_TABLE.IndexOf(iByte3.ToString());
-            Byte4 = (byte)BASE64_TABLE.IndexOf(iByte4.ToString());
+            Byte1 = (byte)BASE64_TABLE.IndexOf((char)iByte1);
+            Byte2 = (byte)BASE64_TABLE.IndexOf((char)iByte2);
+            Byte3 = (byte)BASE64_TABLE.IndexOf((char)iByte3);
+            Byte4 = (byte)BASE64_TABLE.IndexOf((char)iByte4);
 
             if (Byte3 == 64)
                 Byte3 = 0;
