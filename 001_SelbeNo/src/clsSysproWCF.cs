@@ -3,6 +3,7 @@ using SelbeNo.Microsoft.Tools.ServiceModel;
 using System;
 using System.ServiceModel.Channels;
 using System.Text;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace SelbeNo
@@ -204,9 +205,9 @@ namespace SelbeNo
                     string[] Items = sVersion.Split('.');
                     if (Items.Length >= 2)
                     {
-                        // decimal.Parse follows the current culture, so on a device whose decimal
-                        // separator is a comma the parse throws and the version falls back to 0.
-                        dVersion = decimal.Parse(Items[0] + "." + Items[1]);
+                        // decimal.Parse uses the invariant culture, so the dot is read as the
+                        // decimal separator whatever the device's culture is.
+                        dVersion = decimal.Parse(Items[0] + "." + Items[1], CultureInfo.InvariantCulture);
                     }
                 }
             }
