@@ -935,6 +935,8 @@ namespace SelbeNo
 
             if (ClearAll)
             {
+                GlobalInfo.WhseLookup.Lookup(sWH);
+
                 // Default the Send-To Location
                 if (bLevel)
                 {
@@ -1179,6 +1181,12 @@ namespace SelbeNo
 
             if (!gmdlChecks.CheckNote(tbNote))
                 return result;
+
+            if (tbLabelQty is object && !int.TryParse(tbLabelQty.Text, out _))
+            {
+                Window.mBoxError("Label quantity must be a whole number");
+                return result;
+            }
 
             // Uses Post.Quantity, which is filled in by CheckQty above.
             if (tbSerial.Text.Length > 0)
