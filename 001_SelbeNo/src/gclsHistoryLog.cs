@@ -2,6 +2,7 @@ using System;
 	using System.Data;
 	using System.Windows.Forms;
 	using System.Data.SqlServerCe;
+	using System.Globalization;
     using System.Drawing;
 	
 
@@ -109,9 +110,8 @@ using System;
 	    {
 		    // Closes any earlier cursor first so its reader is not left open.
 		    CloseLookup();
-            // Reads from the Lists table and matches on ID, not from TableName and BO as Lookup
-            // does.
-            dr = gmdlUtility.ExecuteReaderLocked(cmd, "SELECT * FROM Lists WHERE ID='" + (BO ?? String.Empty).Replace("'", "''") + "'");
+            // Reads from TableName and matches on BO, as Lookup does.
+            dr = gmdlUtility.ExecuteReaderLocked(cmd, "SELECT * FROM " + TableName + " WHERE BO='" + (BO ?? String.Empty).Replace("'", "''") + "'");
 		    bActive = true;
 		    bEOF = !dr.Read();
 		    	if (bEOF)
@@ -146,13 +146,17 @@ using System;
             bEOF = true;
         }
         /// <summary>
-        /// Only BO, XMLIn and XMLParameters are copied; the other fields keep their earlier values.
+        /// Copies every column of the current row; a null time becomes DateTime.MinValue.
         /// </summary>
         private void ReadValues()
         {
             BO = dr["BO"].ToString();
             XMLIn = dr["XMLIn"].ToString();
             XMLParameters = dr["XMLParameters"].ToString();
+            XMLOut = dr["XMLOut"].ToString();
+            ExceptionMsg = dr["ExceptionMsg"].ToString();
+            StartTime = (dr["StartTime"] == DBNull.Value) ? new DateTime() : (DateTime)dr["StartTime"];
+            EndTime = (dr["EndTime"] == DBNull.Value) ? new DateTime() : (DateTime)dr["EndTime"];
         }
 
         public string ViewName
@@ -184,10 +188,9 @@ using System;
         public DataTable View(string SelectCommand)
         {
             string s = SelectCommand;
-            // An empty command is replaced by a query that also ends in "ORDER BY" with no column
-            // after it.
+            // An empty command is replaced by a query sorted by ID then Code.
             if (s.Length == 0)
-                s = "SELECT ID, Code, Description FROM Lists ORDER BY ";
+                s = "SELECT ID, Code, Description FROM Lists ORDER BY ID, Code";
 
             sView = "Lists";
 
@@ -313,8 +316,8 @@ using System;
 
             // Cuts at the start of the day PurgeDays ago. Example: 30 days on the 31st at 15:00
             // removes rows that started before midnight on the 1st. The date is written in the
-            // current culture's short form, so the database has to parse that form.
-            string s = "DELETE FROM " + TableName + " WHERE StartTime < '" + d.ToShortDateString()+"'";
+            // invariant yyyy-MM-dd form.
+            string s = "DELETE FROM " + TableName + " WHERE StartTime < '" + d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)+"'";
 			cmd.CommandText= s;
 			try
 			{
