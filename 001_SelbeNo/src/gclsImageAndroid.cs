@@ -63,6 +63,11 @@ namespace SelbeNo
             float posX = 0.0f;
             float posY = 0.0f;
             var isAbsolute = true;
+            float startX = 0.0f;
+            float startY = 0.0f;
+            float ctrlX = 0.0f;
+            float ctrlY = 0.0f;
+            var prevCommand = ' ';
             void updateXY(float x, float y)
             {
                 if (isAbsolute)
@@ -111,7 +116,12 @@ namespace SelbeNo
                         {
                             var x = nextNumber(pathData, ref i);
                             var y = nextNumber(pathData, ref i);
+                            graphicsPath.StartFigure();
                             updateXY(x, y);
+                            startX = posX;
+                            startY = posY;
+                            // Further coordinate pairs after a move are implicit line commands.
+                            command = 'L';
                         }
                         else if (command == 'C')
                         {
@@ -121,55 +131,66 @@ namespace SelbeNo
                             var y2 = nextNumber(pathData, ref i);
                             var xh = nextNumber(pathData, ref i);
                             var yh = nextNumber(pathData, ref i);
-                            // The control points x1..y2 are passed as written, even for relative
-                            // commands; only the end point goes through updateXY.
-                            graphicsPath.AddBezier(posX, posY, x1, y1, x2, y2, xh, yh);
+                            // Relative commands give x1..y2 and the end point as offsets from the
+                            // current point.
+                            var ox = isAbsolute ? 0.0f : posX;
+                            var oy = isAbsolute ? 0.0f : posY;
+                            graphicsPath.AddBezier(posX, posY, ox + x1, oy + y1, ox + x2, oy + y2, ox + xh, oy + yh);
+                            ctrlX = ox + x2;
+                            ctrlY = oy + y2;
                             updateXY(xh, yh);
                         }
                         else if (command == 'S')
                         {
-                            // The first control point is the current point itself, not a
-                            // reflection of the previous control point.
-                            var x1 = posX;
-                            var y1 = posY;
-                            var x2 = nextNumber(pathData, ref i);
-                            var y2 = nextNumber(pathData, ref i);
+                            // The first control point is the reflection of the previous second
+                            // control point, or the current point when the previous command was
+                            // not a cubic curve.
+                            var ox = isAbsolute ? 0.0f : posX;
+                            var oy = isAbsolute ? 0.0f : posY;
+                            var reflect = (prevCommand == 'C') || (prevCommand == 'S');
+                            var x1 = reflect ? 2 * posX - ctrlX : posX;
+                            var y1 = reflect ? 2 * posY - ctrlY : posY;
+                            var x2 = ox + nextNumber(pathData, ref i);
+                            var y2 = oy + nextNumber(pathData, ref i);
                             var xh = nextNumber(pathData, ref i);
                             var yh = nextNumber(pathData, ref i);
-                            graphicsPath.AddBezier(posX, posY, x1, y1, x2, y2, xh, yh);
+                            graphicsPath.AddBezier(posX, posY, x1, y1, x2, y2, ox + xh, oy + yh);
+                            ctrlX = x2;
+                            ctrlY = y2;
                             updateXY(xh, yh);
                         }
                         else if (command == 'H')
                         {
                             var xh = nextNumber(pathData, ref i);
-                            graphicsPath.AddLine(posX, posY, xh, posY);
+                            graphicsPath.AddLine(posX, posY, isAbsolute ? xh : posX + xh, posY);
                             updateX(xh);
                         }
                         else if (command == 'V')
                         {
                             var yh = nextNumber(pathData, ref i);
-                            graphicsPath.AddLine(posX, posY, posX, yh);
+                            graphicsPath.AddLine(posX, posY, posX, isAbsolute ? yh : posY + yh);
                             updateY(yh);
                         }
                         else if (command == 'L')
                         {
                             var xh = nextNumber(pathData, ref i);
                             var yh = nextNumber(pathData, ref i);
-                            graphicsPath.AddLine(posX, posY, xh, yh);
+                            graphicsPath.AddLine(posX, posY, isAbsolute ? xh : posX + xh, isAbsolute ? yh : posY + yh);
                             updateXY(xh, yh);
                         }
                         else if (command == 'Z')
                         {
-                            // Closing resets the pen to the origin, not to the start of the
-                            // subpath.
-                            posX = 0; posY = 0;
+                            // Closing returns the pen to the start of the subpath.
+                            posX = startX; posY = startY;
                             graphicsPath.CloseFigure();
-                            // Steps past the separator after Z. With nothing after Z, i goes past
-                            // the end, which ends the outer loop.
-                            i++;
+                            // Steps past one character after Z unless it is a command letter or
+                            // the end of the data.
+                            if ((i < pathData.Length) && !char.IsLetter(pathData[i]))
+                                i++;
                         }
                         else
                             throw new Exception("Invalid Command: " + command + " at position: " + i);
+                        prevCommand = command;
 
                         while ((i < pathData.Length) && ((pathData[i] == ' ') || (pathData[i] == ',')))
                             i++;
@@ -195,7 +216,11 @@ namespace SelbeNo
         {
             while (value[index] == ' ' || value[index] == ',') index++;
             var start = index;
-            while (index < value.Length && (char.IsNumber(value[index]) || value[index] == '.')) index++;
+            if (value[index] == '-' || value[index] == '+') index++;
+            while (index < value.Length && (char.IsNumber(value[index]) || value[index] == '.' ||
+                ((value[index] == 'e' || value[index] == 'E') && index > start) ||
+                ((value[index] == '-' || value[index] == '+') && (value[index - 1] == 'e' || value[index - 1] == 'E'))))
+                index++;
             return Convert.ToSingle(value.Substring(start, index - start));
         }
 
@@ -254,8 +279,7 @@ namespace SelbeNo
                 else if (node is vectorGroup)
                 {
                     var group = ((vectorGroup)node);
-                    // The group scale is never undone after the children are drawn, so it carries
-                    // over to the nodes that follow.
+                    // The group scale is undone after the children are drawn.
                     if ((group.scaleX > 0) && (group.scaleY > 0))
                         graphics.ScaleTransform(group.scaleX, group.scaleY);
 
@@ -265,12 +289,15 @@ namespace SelbeNo
                     if ((group.translationX != 0) || (group.translationY != 0))
                         graphics.TranslateTransform(group.translationX, group.translationY);
                     drawPaths(group.subpaths, graphics);
-                    // Transforms are undone in reverse order, translate and then rotate.
+                    // Transforms are undone in reverse order, translate, then rotate, then scale.
                     if ((group.translationX != 0) || (group.translationY != 0))
                         graphics.TranslateTransform(-group.translationX, -group.translationY);
 
                     if (group.rotation != 0)
                         graphics.RotateTransform(-group.rotation);
+
+                    if ((group.scaleX > 0) && (group.scaleY > 0))
+                        graphics.ScaleTransform(1 / group.scaleX, 1 / group.scaleY);
 
                 }
                 else if (node is vectorClipPath)
@@ -346,7 +373,7 @@ namespace SelbeNo
             public readonly string strokeLineJoin;
             public readonly string strokeMiterLimit;
             public readonly string fillAlpha;
-            public readonly int strokeWidth; 
+            public readonly float strokeWidth; 
             public  vectorPath(XmlNode xmlNode)
             {
                 name = getNodeTypedValue<string>(xmlNode, "name");
@@ -355,9 +382,7 @@ namespace SelbeNo
                 fillColor = getNodeTypedValue<string>(xmlNode, "fillColor");
                 strokeColor = getNodeTypedValue<string>(xmlNode, "strokeColor");
                 fillAlpha = getNodeTypedValue<string>(xmlNode, "fillAlpha");
-                // Stroke width is parsed as an int, so a fractional value such as "1.5" fails the
-                // conversion.
-                strokeWidth = getNodeTypedValue<int>(xmlNode, "strokeWidth");
+                strokeWidth = getNodeTypedValue<float>(xmlNode, "strokeWidth");
                 strokeAlpha = getNodeTypedValue<string>(xmlNode, "strokeAlpha");
                 strokeLineCap = getNodeTypedValue<string>(xmlNode, "strokeLineCap");
                 strokeLineJoin = getNodeTypedValue<string>(xmlNode, "strokeLineJoin");
