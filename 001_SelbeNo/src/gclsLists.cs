@@ -241,8 +241,8 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// SortCol 0 sorts by ID then Code, 1 by Code and 2 by Description; any other value leaves
-        /// ORDER BY with no column.
+        /// SortCol 0 sorts by ID then Code, 1 by Code, 2 by Description and 3 by Extra; any other
+        /// value sorts by ID then Code.
         /// </summary>
         public DataTable View(int SortCol, bool SortAsc)
         {
@@ -259,6 +259,14 @@ namespace SelbeNo
 
                 case 2:
                     Sql += "Description";
+                    break;
+
+                case 3:
+                    Sql += "Extra";
+                    break;
+
+                default:
+                    Sql += "ID, Code";
                     break;
             } //switch
 
@@ -281,9 +289,8 @@ namespace SelbeNo
             string com = SelectCommand;
             if (com.Length == 0)
             {
-                // This default ends in "ORDER BY " with no column, so an empty argument hands the
-                // adapter an unfinished statement.
-                com = "SELECT ID, Code, Description, Extra FROM Lists ORDER BY ";
+                // This default sorts by ID then Code.
+                com = "SELECT ID, Code, Description, Extra FROM Lists ORDER BY ID, Code";
             }
             // The table name must match the MappingName that Style sets, or the grid will not use
             // the style.
