@@ -119,6 +119,7 @@ namespace SelbeNo {
 
 			// Everything is drawn offscreen first and copied in one call. The empty
 			// OnPaintBackground keeps the surface from being erased in between.
+			gcOffscreen.Dispose();
 			e.Graphics.DrawImage(m_bmpOffscreen, 0, 0);
 
 			base.OnPaint(e);
@@ -132,6 +133,7 @@ namespace SelbeNo {
 			// Only pixel (0,0) is read. Copying to a Bitmap lets this work for any Image type.
 			System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(image);
 			System.Drawing.Color col = bitmap.GetPixel(0, 0);
+			bitmap.Dispose();
 			return col;
 		}
 
