@@ -146,9 +146,9 @@ namespace SelbeNo {
             System.Drawing.Font fontGridHeader = new System.Drawing.Font(dgInfo.Font.Name, dgInfo.Font.Size, System.Drawing.FontStyle.Bold);
             dgInfo.TableStyles.Add(GlobalInfo.Options.CommentStyle(fontGridHeader, dgInfo));
           }
-          // Assigning through the property sets lineChanged again, so the next Show after a
-          // comment load always reloads.
-          Line = 0;
+          // Resetting the field directly leaves lineChanged clear, so the next Show after a
+          // comment load reloads only when a line has been assigned again.
+          line = 0;
           dgInfo.ReadOnly = true;
           break;
       }
