@@ -359,12 +359,16 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// The move handler runs even when no mouse button is pressed, so the control follows the
-        /// pointer for as long as iY is set. The vertical position is held between 1 and iYMax.
+        /// The move handler moves the control only while a mouse button is pressed, using the
+        /// offset recorded in iY at the press. The vertical position is held between 1 and iYMax.
         /// Only vertical dragging is supported.
         /// </summary>
         private void gcntlMsg_MouseMove(object sender, MouseEventArgs e)
         {
+            if (e.Button == MouseButtons.None)
+            {
+                return;
+            }
             Top += e.Y - iY;
             if (Top < 1)
             {
