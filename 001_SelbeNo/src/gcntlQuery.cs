@@ -579,6 +579,12 @@ namespace SelbeNo {
 					xml1 = AskQuery.ShipmentQuery(sInfo);
 					break;
 			}
+			if (xml1 == null) {
+				GlobalInfo.gblMessage.HideMessage();
+				Buttons(true);
+				inQuery = false;
+				return;
+			}
 			gclsXML xml = new gclsXML("Parameters");
 			xml.AddTag("Query", s1);
 			xml.AddTag("XSL", XSL);
@@ -654,11 +660,13 @@ namespace SelbeNo {
 			Clear();
 			wbResults.Hide();
 			try {
-				// Deletes every .html file in SystemDir, including saved results. Any failure
-				// stops the loop silently.
-				string[] f = Directory.GetFileSystemEntries(gmdlMain.SystemDir, "*.html");
-				foreach (string afile in f) {
-					File.Delete(Path.Combine(gmdlMain.SystemDir, Path.GetFileName(afile)));
+				// Outside demo mode, deletes every .html file in SystemDir, including saved
+				// results; demo mode keeps its prebuilt pages. Any failure stops the loop silently.
+				if (GlobalInfo.gblDemo != GlobalInfo.Demo.Yes) {
+					string[] f = Directory.GetFileSystemEntries(gmdlMain.SystemDir, "*.html");
+					foreach (string afile in f) {
+						File.Delete(Path.Combine(gmdlMain.SystemDir, Path.GetFileName(afile)));
+					}
 				}
 			} catch { }
 		}
@@ -959,10 +967,8 @@ namespace SelbeNo {
 					break;
 				case "vbq":
 					if (PerformVBS(s2)) {
-						// Script output replaces the current page. Because qt is then not None,
-						// the block below also reposts s2 under the current type.
+						// Script output replaces the current page.
 						qFile = gmdlSave.SaveToFile(Post.XMLOut, "vbq", "html");
-						qt = lclQueryType;
 						ShowResults();
 					}
 					GlobalInfo.SYSPRO.Logoff();
