@@ -178,7 +178,7 @@ namespace SelbeNo
 		/// The search starts after the last match. Scanning the same code again therefore moves to
 		/// the next row holding it, cycling through duplicates. CurrentCol holds a row index, and
 		/// columns 0 and 1 are compared. With Rows = 10 and CurrentRow = 3, rows 4..9 are tried,
-		/// then 0 up to the grid's current row.
+		/// then 0..3.
 		/// </summary>
 		private void ProcessInput(string Scan)
 		{
@@ -218,7 +218,7 @@ namespace SelbeNo
 					if (CurrentCol == Rows && !bAllRows)
 					{
 						CurrentCol = 0;
-						EndRow = this.dgCodes.CurrentRowIndex;
+						EndRow = this.CurrentRow + 1;
 					}
 				}
 
