@@ -1024,8 +1024,8 @@ namespace SelbeNo
 
 					bool bCont = false;
 					// Walks every code match for the scanned value until one maps to an item on
-					// this order or the matches run out. NextMatch is called even after a hit, so
-					// the lookup is closed and the stock code is read afterwards.
+					// this order or the matches run out. The stock code of a hit is kept before
+					// the lookup is closed.
 					do
 					{
 						bCont = GlobalInfo.Items.LookUp(GlobalInfo.Codes.StockCode);
@@ -1033,12 +1033,14 @@ namespace SelbeNo
 							gmdlUtility.WriteLog("LookupStockInItems Items.LookUp found: " + GlobalInfo.Codes.ScanCode);
 						else
 							gmdlUtility.WriteLog("LookupStockInItems Items.LookUp failed to find: " + GlobalInfo.Codes.ScanCode);
-						GlobalInfo.Codes.NextMatch();
+						if (bCont)
+							NewCode = GlobalInfo.Codes.StockCode;
+						else
+							GlobalInfo.Codes.NextMatch();
 					} while (!(bCont || GlobalInfo.Codes.EOF));
 					GlobalInfo.Codes.CloseLookup();
 					if (bCont)
 					{
-						NewCode = GlobalInfo.Codes.StockCode;
 						gmdlUtility.WriteLog("LookupStockInItems NewCode =  " + GlobalInfo.Codes.ScanCode);
 						return true;
 					}
