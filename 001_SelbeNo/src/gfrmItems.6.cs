@@ -226,9 +226,9 @@ namespace SelbeNo
                     Quantity = tmpQty;
                     QuantityPer = tmpQtyPer;
                     StockingQty = tmpStkQty;
-                    // StockingQtyPer takes the value of StockingQty after multiplication, not
-                    // tmpStkQtyPer, so it holds the carton total.
-                    StockingQtyPer = StockingQty;
+                    // StockingQtyPer takes the per-carton value held in tmpStkQtyPer, not the
+                    // carton total.
+                    StockingQtyPer = tmpStkQtyPer;
                     Cartons = tmpCartons;
                     GlobalInfo.Details.Lot = tmpLot;
                     GlobalInfo.Details.Bin = tmpBin;
@@ -1063,7 +1063,7 @@ namespace SelbeNo
             {
                 // A manual serial with quantity one is saved at once. If the save fails, the
                 // inputs are cleared and focus returns to the serial field.
-                if (Scan.SerialMethod == Scan.Method.Manual && Convert.ToInt32(tbQty.Text) == 1)
+                if (Scan.SerialMethod == Scan.Method.Manual && Convert.ToDecimal(tbQty.Text) == 1M)
                 {
 
 
