@@ -973,6 +973,8 @@ namespace SelbeNo
 				if (imgStart == -1)
 				{
 					imgStart = ImageURL.ToLower().IndexOf("<stockcode>");
+					if (imgStart == -1)
+						return string.Empty;
 					// 11 is the length of "<stockcode>". For example, ImageURL
 					// "img/<StockCode>.png" with stock code "A1" gives "img/A1.png". The token is
 					// found case-insensitively, but the surrounding text keeps its original
