@@ -284,6 +284,7 @@ namespace SelbeNo
 
             // Rows come in Select order; the loop stops once nLimit items are written, so at most
             // nLimit codes are listed.
+            if (Constants.DT != null)
             foreach (DataRow dr in Constants.DT.Select(GetWhereClause()))
             {
                 XML.AddLevel("Item");
@@ -707,7 +708,8 @@ namespace SelbeNo
 
             Convert.ToString(uri.Substring(1, index - 1).ToLower());
             actionContent = System.Uri.UnescapeDataString(uri.Substring(index + 1));
-            LookupTextBox.Text = actionContent;
+            if (LookupTextBox != null)
+                LookupTextBox.Text = actionContent;
             // Navigation is cancelled before the event fires and the dialog closes, so the page
             // stays put.
             e.Cancel = true;
