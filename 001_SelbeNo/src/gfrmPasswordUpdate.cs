@@ -87,13 +87,13 @@ namespace SelbeNo
             lblOldPwd.Name      = "lblOldPwd";
             lblOldPwd.Size      = new Size(234, 52);
             lblOldPwd.TabIndex  = 1;
-            lblOldPwd.Text      = OldPassword;
+            lblOldPwd.Text      = GlobalInfo.Translation.Translate("Old Password") + ":";
             lblOldPwd.TextAlign = ContentAlignment.TopLeft;
             lblOldPwd.BackColor = Color.Transparent;
             tbOldPwd.Name       = "tbOldPwd";
             tbOldPwd.Size       = new Size(181, 20);
             tbOldPwd.TabIndex   = 2;
-            tbOldPwd.Text       = "tbOldPwd";
+            tbOldPwd.Text       = String.Empty;
             lblNewPwd1.Name     = "lblNewPwd1";
             lblNewPwd1.Size     = new Size(234, 52);
             lblNewPwd1.TabIndex = 1;
@@ -103,7 +103,7 @@ namespace SelbeNo
             tbNewPwd1.Name      = "tbNewPwd1";
             tbNewPwd1.Size      = new Size(181, 20);
             tbNewPwd1.TabIndex  = 2;
-            tbNewPwd1.Text      = "tbNewPwd1";
+            tbNewPwd1.Text      = String.Empty;
             lblNewPwd2.Name     = "lblNewPwd2";
             lblNewPwd2.Size     = new Size(234, 52);
             lblNewPwd2.TabIndex = 1;
@@ -113,7 +113,7 @@ namespace SelbeNo
             tbNewPwd2.Name      = "tbNewPwd2";
             tbNewPwd2.Size      = new Size(181, 20);
             tbNewPwd2.TabIndex  = 2;
-            tbNewPwd2.Text      = "tbNewPwd2";
+            tbNewPwd2.Text      = String.Empty;
 
             btnAccept.BackColor = SystemColors.ButtonFace;
             btnAccept.DialogResult = DialogResult.OK;
@@ -121,7 +121,7 @@ namespace SelbeNo
             btnAccept.Size = Scaling.Scaled(new Size(100, 24));
             btnAccept.TabIndex = 1;
             btnAccept.Text = GlobalInfo.Translation.Translate(R.gcAccept);
-            btnAccept.Enabled = false;
+            btnAccept.Enabled = true;
             btnAccept.Click += new System.EventHandler(btnAccept_Click);
 
             btnCancel.BackColor = SystemColors.ButtonFace;
@@ -189,7 +189,12 @@ namespace SelbeNo
         private void btnAccept_Click(object sender, System.EventArgs e)
         {
 
-            // Only the first new-password box is returned. The second box is not read here.
+            // Only the first new-password box is returned; the second box must match it.
+            if (tbOldPwd.Text != (OldPassword ?? String.Empty) || tbNewPwd1.Text != tbNewPwd2.Text)
+            {
+                this.DialogResult = DialogResult.None;
+                return;
+            }
             NewPassword = tbNewPwd1.Text;
             Cancelled = false;
             Close();
