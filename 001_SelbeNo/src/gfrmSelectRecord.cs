@@ -302,9 +302,10 @@ namespace SelbeNo
 
                 if (OnAccept != null)
                 {
-                    // The row index from the grid is used directly against the source table's
-                    // Rows.
-                    OnAccept(drSource.Rows[Row], Column);
+                    // The row index from the grid refers to the bound view, so it is mapped
+                    // through the currency manager's list to the underlying row.
+                    var cm = (CurrencyManager)dgItems.BindingContext[dgItems.DataSource, dgItems.DataMember];
+                    OnAccept(((DataRowView)cm.List[Row]).Row, Column);
                 }
 
                 Window.SaveColumnWidths(dgItems.TableStyles[0], this.Name + GlobalInfo.gblSystem);
@@ -321,6 +322,8 @@ namespace SelbeNo
             catch (Exception ex)
             {
                 string e = ex.Message;
+                EnableButtons(true);
+                Window.mBox(e);
             }
         }
 
