@@ -96,6 +96,7 @@ namespace SelbeNo
             Window.Center(bntResetGrids);
             Window.Center(bntResetForms);
             bntResetForms.Top = Window.Below(bntResetGrids);
+            PanelEntry.Height = Window.Below(bntResetForms);
 
         }
         private void gfrmSettings_Activated(object sender, EventArgs e)
