@@ -59,6 +59,7 @@ namespace SelbeNo
 		private bool frmLoaded = false;
 		private bool oneSelected = false;
 		private bool inFtpUpdate = false;
+		private int ftpUpdateCount = 0;
 		private Dictionary<string, FtpListItem[]> folderCache;
 		private FtpListItem currentFolder;
 		private bool ftpInitialized = false;
@@ -313,18 +314,26 @@ namespace SelbeNo
 		/// </summary>
 		private FtpListItem[] GetFilesIn(FtpListItem folder)
 		{
-			if (!folderCache.ContainsKey(folder.FullName))
+			bool cached;
+			lock (folderCache)
+			{
+				cached = folderCache.ContainsKey(folder.FullName);
+			}
+			if (!cached)
 			{
 				// This is the only place a cache miss starts a fetch. Each fetch is added to the
 				// cache under its full path.
 				FtpUpdateAsync(folder.FullName);
 			}
-			while (inFtpUpdate)
+			while (Thread.VolatileRead(ref ftpUpdateCount) > 0)
 			{
 				Thread.Sleep(50);
 			}
 			FtpListItem[] files;
-			folderCache.TryGetValue(folder.FullName, out files);
+			lock (folderCache)
+			{
+				folderCache.TryGetValue(folder.FullName, out files);
+			}
 			return files;
 		}
 
@@ -377,6 +386,7 @@ namespace SelbeNo
 		{
 			// Set before the thread starts so that a GetFilesIn already waiting cannot see false
 			// before the fetch begins.
+			Interlocked.Increment(ref ftpUpdateCount);
 			inFtpUpdate = true;
 			GlobalInfo.gblMessage.ShowMessage("Contacting Update Server");
 			new Thread(() =>
@@ -414,7 +424,11 @@ namespace SelbeNo
 									if (DateTime.TryParse(listItem.Name, out date))
 									{
 										GlobalInfo.gblMessage.ShowMessage("Getting Current Updates");
-										folderCache.Add(listItem.FullName, ftpClient.GetListing(listItem.FullName));
+										FtpListItem[] listing = ftpClient.GetListing(listItem.FullName);
+										lock (folderCache)
+										{
+											folderCache[listItem.FullName] = listing;
+										}
 										optCurrent.Tag = new FtpListItem[] { listItem };
 									}
 									else if (listItem.Name == "Evaluation")
@@ -450,7 +464,11 @@ namespace SelbeNo
 							}
 							catch { }
 							GlobalInfo.gblMessage.ShowMessage("Getting Availabe Updates for " + folder);
-							folderCache.Add(path, ftpClient.GetListing(path));
+							FtpListItem[] listing = ftpClient.GetListing(path);
+							lock (folderCache)
+							{
+								folderCache[path] = listing;
+							}
 						}
 						ftpClient.Disconnect();
 					}
@@ -463,6 +481,7 @@ namespace SelbeNo
 					// Always runs, so a failed fetch still ends the wait loop in GetFilesIn.
 					GlobalInfo.gblMessage.HideMessage();
 					inFtpUpdate = false;
+					Interlocked.Decrement(ref ftpUpdateCount);
 				}
 			}).Start();
 		}
