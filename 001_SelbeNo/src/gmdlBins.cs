@@ -64,10 +64,11 @@ namespace SelbeNo
                         }
                         catch (Exception err)
                         {
-                            // An exception while importing a page is shown but does not set AtEnd,
-                            // so the loop asks for the next page again with the StartAfter it had
-                            // reached.
+                            // An exception while importing a page is shown, ends the paging loop
+                            // and marks the run as failed.
                             Window.mBox(err.Message);
+                            ErrMsg = err.Message;
+                            AtEnd = true;
                         }
                     }
                 }
@@ -143,7 +144,10 @@ namespace SelbeNo
                         // An unparseable saved date sends no LastUpdate tag, but Update stays
                         // true, so rows are still matched against existing records instead of
                         // always added.
-                        StartAfter = string.Empty;
+                        if (LoopCount == 1)
+                        {
+                            StartAfter = string.Empty;
+                        }
                     }
                 }
 
