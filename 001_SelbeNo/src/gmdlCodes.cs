@@ -95,6 +95,7 @@ namespace SelbeNo
             catch (Exception ex)
             {
                 Window.mBox(ex.Message);
+                ErrMsg = ex.Message;
             }
             finally
             {
@@ -138,7 +139,7 @@ namespace SelbeNo
             catch (Exception ex)
             {
                 gmdlUtility.WriteDebug("ImportScanCodes", ex.Message);
-                Window.mBoxError("Import Scan Code Error: " + ex.Message);
+                ErrMsg = "Import Scan Code Error: " + ex.Message;
                 return false;
             }
 
