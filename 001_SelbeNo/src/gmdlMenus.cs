@@ -513,6 +513,7 @@ namespace SelbeNo
                 bool wasSuccessful = false;
                 bool restoreWhereMade = false;
                 //FIRST CHECK IF THERE ARE ZIP FILES AND USE THEM IF SO:
+                try{
                 System.Collections.Generic.List<System.IO.FileInfo> filesList = new System.IO.DirectoryInfo(gmdlMain.Backup_Folder()).GetFiles("*.zip").OrderByDescending(f => ((f.LastWriteTime.Year <= 1601) ? f.CreationTime : f.LastWriteTime)).ToList();
                 if (filesList.Count > 0){
                     using (System.IO.Compression.ZipArchive archive = System.IO.Compression.ZipFile.Open(filesList[0].FullName, System.IO.Compression.ZipArchiveMode.Read))
@@ -544,6 +545,9 @@ namespace SelbeNo
                         }
                         GlobalInfo.gblMessage.HideMessage();
                     }
+                }
+                } catch {
+                    GlobalInfo.gblMessage.HideMessage();
                 }
                 // Loose "*_Backup.xml" files in the backup folder are used only when no zip exists
                 // or no zip entry restored.
