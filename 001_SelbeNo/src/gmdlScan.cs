@@ -177,9 +177,9 @@ namespace SelbeNo
             {
                 if (Code.Length > GlobalInfo.Info.TareCodeLen)
                 {
-                    // The tare number is read one character after the prefix length, unlike the
+                    // The tare number is read directly after the prefix length, like the
                     // pack branch.
-                    Value = Convert.ToInt32(Code.Substring(GlobalInfo.Info.TareCodeLen + 1));
+                    Value = Convert.ToInt32(Code.Substring(GlobalInfo.Info.TareCodeLen));
                 }
                 if (Value == 0)
                 {
