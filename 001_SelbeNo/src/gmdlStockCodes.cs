@@ -87,8 +87,7 @@ namespace SelbeNo
 
                     else
                     {
-                        // An exception from one page is shown but does not set AtEnd, so the loop
-                        // asks again from the same StartAfter.
+                        // An exception from one page ends the loop and is reported as the error.
                         try
                         {
                             if (!ImportCodes(false))
@@ -96,7 +95,8 @@ namespace SelbeNo
                         } // try
                         catch (Exception ex)
                         {
-                            Window.mBox(ex.Message);
+                            ErrMsg = ex.Message;
+                            AtEnd = true;
                         }
                     } // else if (!RetrieveCodes())
                 } // while
@@ -115,8 +115,8 @@ namespace SelbeNo
             GlobalInfo.SYSPRO.StayConnected = false;
 
             // ErrMsg is empty only when the last page parsed as InventoryListQuery without an
-            // ErrorMessage element; a page that failed to load as XML leaves it untouched and
-            // still counts as success here.
+            // ErrorMessage element; a page that failed to load as XML sets it and counts as a
+            // failure here.
             if (string.IsNullOrEmpty(ErrMsg))  // This really doesn't work because some exception could kill things
             {
                 // The stored update time comes from the server's date and time in the last page,
@@ -155,6 +155,7 @@ namespace SelbeNo
             catch (System.Exception ex)
             {
                 gmdlUtility.WriteDebug("ImportCodes", ex.Message);
+                ErrMsg = "Invalid Information Returned";
                 return false;
             } // catch
 
