@@ -400,8 +400,8 @@ namespace SelbeNo
 
 		private void btnSave_Click(object sender, EventArgs e)
 		{
-			// Saves the trimmed text as typed. It is not normalized, and it is only picked up by
-			// new ltmCls instances.
+			// Saves the trimmed text, as normalized when the text box lost focus. It is only picked
+			// up by new ltmCls instances.
 			GlobalInfo.Info.SaveInfo("LTMServer",txtURL.Text.Trim());
 		}
 
@@ -433,8 +433,8 @@ namespace SelbeNo
 
 		private void txtURL_LostFocus(object sender, EventArgs e)
 		{
-			// The normalized result is discarded, so the text box keeps what the user typed.
-			CheckURL(txtURL.Text, string.Empty);
+			// The normalized result replaces what the user typed in the text box.
+			txtURL.Text = CheckURL(txtURL.Text, string.Empty);
 		}
 
 
@@ -443,7 +443,7 @@ namespace SelbeNo
 
 			string sItem = UpdateString.Trim();
 
-			if (sItem.Length > 0 && sItem.ToUpper().StartsWith("HTTP:") == false)
+			if (sItem.Length > 0 && sItem.ToUpper().StartsWith("HTTP:") == false && sItem.ToUpper().StartsWith("HTTPS:") == false)
 			{
 				sItem = "http://" + sItem + "/" + (sDefault.Length > 0 ? sDefault + "/" : string.Empty);
 			}
