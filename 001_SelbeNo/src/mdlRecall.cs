@@ -63,8 +63,8 @@ namespace SelbeNo
         public static bool Recall(string sID, bool CheckForExport, bool Force, bool Update, bool Clear)
         {
             // When sID does not split into ID and split, the current status ID is used;
-            // chkLevelCode is only refreshed on this path and otherwise keeps its value from an
-            // earlier call.
+            // chkLevelCode is only set on this path and is otherwise left empty.
+            chkLevelCode = string.Empty;
             if (!GlobalInfo.Status.SplitID(sID, ref chkID, ref chkSplit))
                 if (GlobalInfo.Status.ID != null) if (GlobalInfo.Status.ID.Length > 0)
                     {
@@ -117,8 +117,13 @@ namespace SelbeNo
                         {
                             // The local status for this ID is deleted before the export is loaded,
                             // so a failed load leaves no status for it.
-                            GlobalInfo.Status.Delete(chkFullID);
-                            bAns = GlobalInfo.Individual.RetrieveAndLoad(XMLFile,Update);
+                            if (XMLFile.Length == 0)
+                                bAns = true;
+                            else
+                            {
+                                GlobalInfo.Status.Delete(chkFullID);
+                                bAns = GlobalInfo.Individual.RetrieveAndLoad(XMLFile,Update);
+                            }
                         }
                     }
                     break;
