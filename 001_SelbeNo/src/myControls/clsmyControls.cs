@@ -799,7 +799,7 @@ namespace SelbeNo.myControls
         if (lclDecimals == 0)
           mask = "#";
         if (lclDecimals > 0)
-          mask = "#.######".Substring(0, lclDecimals + 1);
+          mask = "#.######".Substring(0, lclDecimals + 2);
 
         Text = lclQty.ToString(mask);
         SetInfo();
@@ -1041,7 +1041,8 @@ namespace SelbeNo.myControls
         }
         else
         {
-          qty = calcQty(ref func, ref strValue, qty);
+          if (strValue.Trim().Length > 0)
+            qty = calcQty(ref func, ref strValue, qty);
           switch (ltrCurr)
           {
             case " ":
@@ -1087,7 +1088,7 @@ namespace SelbeNo.myControls
         decimal i = 0;
         if (Value.Trim().Length > 0)
         {
-          i = Convert.ToDecimal(Value.Trim());
+          decimal.TryParse(Value.Trim(), out i);
         }
         switch (Func)
         {
