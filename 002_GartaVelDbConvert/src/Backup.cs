@@ -77,6 +77,7 @@ namespace GartaVel.DbConvert
                                 // SQLite has no bool type, so true/false are written as 1/0 and
                                 // restored into the integer column as numbers.
                                 if (val is bool) val = Convert.ToInt16(val);
+                                if (val is byte[]) val = Convert.ToBase64String((byte[])val);
                                 XElement data = new XElement("Column", new XAttribute("Name", reader.GetName(i)), new XAttribute("Type", reader.GetDataTypeName(i)), val);
                                 // A null column gets no element at all, so on restore the insert
                                 // leaves it out and the column takes its default.
