@@ -110,9 +110,13 @@ namespace GartaVel.DbConvert
                             bAdd = true;
                             String paramName = "@p" + paramIndex++;
                             inscmd.CommandText += String.Format("{0}, ", paramName);
-                            // Every value is bound as text from the XML; SQLite column affinity
-                            // decides the stored type.
-                            inscmd.Parameters.AddWithValue(paramName, col.Value);
+                            // Every value is bound as text from the XML, save binary ones, which the
+                            // backup wrote as Base64; SQLite column affinity decides the stored type.
+                            string colType = ((string)col.Attribute("Type")).ToLower();
+                            if (colType.Contains("binary") || colType == "image" || colType == "rowversion")
+                                inscmd.Parameters.AddWithValue(paramName, Convert.FromBase64String(col.Value));
+                            else
+                                inscmd.Parameters.AddWithValue(paramName, col.Value);
                         }
                         inscmd.CommandText = inscmd.CommandText.TrimEnd(removeChars) + ")";
 
