@@ -358,7 +358,7 @@ namespace SelbeNo
 						break;
 
 					case "Quantity":
-						GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText);
+						GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 
 					case "UOM":

@@ -110,14 +110,12 @@ namespace SelbeNo
             XML.AddTag("Comments", "Yes");
             XML.AddTag("Kits", "Yes");
 
-            // A split shipment found by Check takes precedence, and cNew is ignored. Otherwise
-            // cNew must be non-null, because the parameterless overload passes null and would
-            // throw here when no split is pending.
+            // A split shipment found by Check takes precedence, and cNew is ignored.
             if (sShipment.Length > 0)
                 XML.AddTag("Shipment", sShipment);
             else
             {
-                foreach (string Doc in cNew)
+                foreach (string Doc in cNew ?? new List<string>())
                 {
                     // In update mode, or when shipments are entered directly, each entry is sent
                     // as a Shipment tag rather than an Order tag.
@@ -690,7 +688,7 @@ namespace SelbeNo
                         }
                     case "ShipQty":
                         {
-                            GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText);
+                            GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         }
                     case "UOM":
@@ -710,7 +708,7 @@ namespace SelbeNo
                         }
                     case "PackQty":
                         {
-                            GlobalInfo.Items.PackQty = Convert.ToDecimal(Node.InnerText);
+                            GlobalInfo.Items.PackQty = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         }
                     case "Lots":
@@ -774,7 +772,7 @@ namespace SelbeNo
                         }
                     case "QtyPer":
                         {
-                            GlobalInfo.Items.QuantityPer = Convert.ToDecimal(Node.InnerText);
+                            GlobalInfo.Items.QuantityPer = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         }
                 }

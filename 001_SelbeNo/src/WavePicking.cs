@@ -97,16 +97,14 @@ namespace SelbeNo
             XML.AddTag("Return", "File");
             XML.AddTag("Comments", "Yes");
             XML.AddTag("Kits", "Yes");
-            // A split wave number set by Check takes priority over the list passed in. When it is
-            // empty, cNew must not be null or the foreach throws, so the parameterless overload
-            // only works after Check has set a split.
+            // A split wave number set by Check takes priority over the list passed in.
             if (sWavePick.Length > 0)
             {
                 XML.AddTag("WavePick", sWavePick);
             }
             else
             {
-                foreach (string sPick in cNew)
+                foreach (string sPick in cNew ?? new System.Collections.Generic.List<string>())
                 {
                     XML.AddTag("WavePick", sPick);
                 }
@@ -625,7 +623,7 @@ namespace SelbeNo
                         GlobalInfo.Items.Description = Node.InnerText;
                         break;
                     case "ShipQty":
-                        GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText);
+                        GlobalInfo.Items.Expected = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "UOM":
                         GlobalInfo.Items.UOM = Node.InnerText;
@@ -637,7 +635,7 @@ namespace SelbeNo
                         GlobalInfo.Items.Lot = Node.InnerText;
                         break;
                     case "PackQty":
-                        GlobalInfo.Items.PackQty = Convert.ToDecimal(Node.InnerText);
+                        GlobalInfo.Items.PackQty = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "Lots":
                         GlobalInfo.Items.Lots = gclsInfo.eYesNo.Yes;
@@ -680,7 +678,7 @@ namespace SelbeNo
                         GlobalInfo.Items.Kit = LastKit;
                         break;
                     case "QtyPer":
-                        GlobalInfo.Items.QuantityPer = Convert.ToDecimal(Node.InnerText);
+                        GlobalInfo.Items.QuantityPer = Convert.ToDecimal(Node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                 }
             }
