@@ -1226,6 +1226,12 @@ namespace SelbeNo
             if (sUOM != Job.UOM)
             { Post.Quantity = GlobalInfo.StockLookup.ConvertUOM(tbQuantity.Quantity, sUOM, Job.UOM); }
 
+            if (tbLabelQty != null && !int.TryParse(tbLabelQty.Text, out _))
+            {
+                Window.mBoxError("Label quantity must be a whole number");
+                return false;
+            }
+
             if (bLabels)
             {
                 Post.Labels = bLabels;
