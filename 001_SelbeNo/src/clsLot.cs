@@ -126,14 +126,14 @@ namespace SelbeNo
             iCounter = GlobalInfo.Details.Counter;
 
             wText = SetWhere();
-            // A missing row and a stored quantity of zero both come back as 0 and both go to
-            // insert.
+            // Only a missing row goes to insert; a stored quantity of zero is added to like any other.
+            int tmpCount = db.ExecuteScalerInteger("SELECT COUNT(*) FROM Lots" + wText);
             CmdResponse = db.ExecuteScalerInteger("SELECT Quantity FROM Lots" + wText);
             if (db.Exception)
             {
                 db.DisplayError("Lots");
             } //if
-            if (CmdResponse == 0)
+            if (tmpCount == 0)
             {
                 return Add();
             }
