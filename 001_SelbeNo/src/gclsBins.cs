@@ -204,8 +204,7 @@ namespace SelbeNo
         }
 
         /// <summary>
-        /// SortCol 0 to 3 maps to the four columns in grid order; any other value leaves ORDER BY
-        /// without a column and the query fails.
+        /// SortCol 0 to 3 maps to the four columns in grid order; any other value sorts by bin.
         /// </summary>
         public DataTable View(int SortCol, bool SortAsc)
         {
@@ -227,6 +226,9 @@ namespace SelbeNo
                     break;
                 case 3:
                     queryString += "Translation";
+                    break;
+                default:
+                    queryString += "Bin";
                     break;
             }
 
