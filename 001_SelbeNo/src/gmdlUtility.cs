@@ -928,8 +928,7 @@ namespace SelbeNo
                     try
                     {
                         // An exception ends the loop as well, because ImportWTL sets AtEnd to true
-                        // before it can throw. The message is shown and ErrMsg keeps its previous
-                        // value.
+                        // before it can throw. The message is shown and kept in ErrMsg.
                         if (!gmdlWarehouses.ImportWTL())
                             AtEnd = true;
                     }
@@ -937,6 +936,7 @@ namespace SelbeNo
                     {
 
                         Window.mBox(ex.Message);
+                        ErrMsg = ex.Message;
                     }
                 }
             }
