@@ -200,6 +200,41 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// With the offered lines sorted, the line tapped is the one selected.
+        /// </summary>
+        [Fact]
+        public void TheLineTappedInASortedOfferIsTheOneSelected()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(() => GlobalInfo.Info.SaveInfo("SelectIfMult", gclsInfo.eProgram.eReceiving, "Yes"));
+                InReceiving(Erp, Main =>
+                {
+                    gfrmItems Items = NewReceiver(Main, "202");
+                    object Chosen = null;
+                    P.Show<gfrmSelectRecord>(() => Fields.Fill(Items, "tbStock", "A100", "tbQty", string.Empty), Select =>
+                    {
+                        gcntDataGrid Offered = Named<gcntDataGrid>(Select, "dgItems");
+                        DataTable Rows = (DataTable)Offered.DataSource;
+                        Offered.SortColumn("Item", false);
+                        Chosen = Rows.DefaultView[0]["Item"];
+                        Assert.Equal(Rows.Rows[1]["Item"], Chosen);
+                        Rectangle Cell = Offered.GetCellBounds(0, 0);
+                        Ui.Click(Offered, new Point(Cell.X + 2, Cell.Y + 2));
+                    });
+                    gcntDataGrid Lines = Named<gcntDataGrid>(Items, "dgItems");
+                    DataView Shown = ((DataTable)Lines.DataSource).DefaultView;
+                    Assert.Equal(new[] { Chosen }, Enumerable.Range(0, Shown.Count).Where(i => Lines.IsSelected(i)).Select(i => Shown[i]["Item"]));
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.Info.ClearCode("SelectIfMult"));
+            }
+        }
+
+        /// <summary>
         /// The quantity panel of the items screen (Change on a line) opens its keypad inside it,
         /// takes a decimal quantity from the keys and counts it on the line.
         /// </summary>

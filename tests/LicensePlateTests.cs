@@ -117,6 +117,41 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// LP Split changing the stock code takes the old code off the plate it splits from.
+        /// </summary>
+        [Fact]
+        public void LPSplitToANewStockCodeTakesTheOldCodeOffTheCurrentPlate()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPSplit);
+                    GlobalInfo.Info.SaveInfo("Change", gclsInfo.eProgram.eLPSplit, "Yes");
+                });
+                Erp.Connect(P, true, true);
+                P.Show<clsFrmLPSplit>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPSplit), Screen =>
+                {
+                    Fields.Fill(Screen, "tbLPParent", "LP000000000000006", "tbStock", "FG100", "tbQty", "1", "tbNewStock", "A100");
+                    Fields.Post(Screen);
+                });
+                P.OnUi(delegate
+                {
+                    Assert.Empty(P.Messages);
+                    GlobalInfo.SYSPRO.DisableRegistrationCheck();
+                    XElement Plate = XElement.Parse(GlobalInfo.SYSPRO.Query("EDILPQ", new AskQueryClass().LPQuery("LP000000000000006").XMLString));
+                    Assert.Equal("3", Plate.Element("LicensePlate").Element("Item").Element("Quantity").Value);
+                });
+            }
+            finally
+            {
+                P.OnUi(() => GlobalInfo.Info.ClearCode("Change"));
+            }
+        }
+
+        /// <summary>
         /// LP Acceptance: a sales order with no job yet creates one (Action A) for the order's
         /// stock code and quantity; a carton's weight from a mill roll is allocated to and issued
         /// on the job from the roll, which keeps the rest, and the carton is received on it.
@@ -161,6 +196,53 @@ namespace SelbeNo.Tests
                 {
                     GlobalInfo.Info.ClearCode("FinishedWhse");
                     GlobalInfo.Info.ClearCode("CompWhse");
+                });
+            }
+        }
+
+        /// <summary>
+        /// LP Acceptance of two cartons in one post counts both on the order line.
+        /// </summary>
+        [Fact]
+        public void LPAcceptanceOfTwoCartonsCountsBothOnTheOrder()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPAcceptance);
+                    GlobalInfo.Info.SaveInfo("FinishedWhse", gclsInfo.eProgram.eLPAcceptance, "FG");
+                    GlobalInfo.Info.SaveInfo("CompWhse", gclsInfo.eProgram.eLPAcceptance, "FI");
+                    GlobalInfo.Info.SaveInfo("AskQty", gclsInfo.eProgram.eLPAcceptance, "Yes");
+                    foreach (string[] Field in new[] { new[] { "SOFinished", "Finished" }, new[] { "SOPalletLP", "PalletLP" }, new[] { "SOPalletCount", "PalletCount" }, new[] { "SOLastCarton", "LastCarton" } })
+                        GlobalInfo.Info.SaveInfo("CFF", gclsInfo.eProgram.eUniversal, Field[0], Field[1]);
+                    // The screen reads its settings when it is made.
+                    My.MyProject.Forms.clsFrmLPAcceptance = null;
+                });
+                Erp.Connect(P, true, true);
+                P.Show<clsFrmLPAcceptance>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPAcceptance), Screen =>
+                {
+                    Fields.Fill(Screen, "tbSO", "100", "tbCustom2", "MR0001", "tbWeight", "52", "tbQty", "2");
+                    Fields.Post(Screen);
+                });
+                P.OnUi(delegate
+                {
+                    GlobalInfo.SYSPRO.DisableRegistrationCheck();
+                    Assert.Empty(P.Messages);
+                    Assert.Contains("<Numeric>2</Numeric>", GlobalInfo.SYSPRO.Query("EDIQCF", "<Query><CFFType>ORD</CFFType><CFFName>Finished</CFFName><Key1>100</Key1></Query>"));
+                });
+            }
+            finally
+            {
+                P.OnUi(delegate
+                {
+                    GlobalInfo.Info.ClearCode("FinishedWhse");
+                    GlobalInfo.Info.ClearCode("CompWhse");
+                    GlobalInfo.Info.ClearCode("AskQty");
+                    GlobalInfo.Info.ClearCode("CFF");
+                    My.MyProject.Forms.clsFrmLPAcceptance = null;
                 });
             }
         }

@@ -98,6 +98,74 @@ namespace SelbeNo.Tests
             }
         }
 
+        /// <summary>
+        /// With the bin restricted to a default, the screen has no bin field; it opens and issues
+        /// from the default bin.
+        /// </summary>
+        [Fact]
+        public void JobIssueWithTheBinRestrictedIssuesFromTheDefaultBin()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(delegate
+                {
+                    gmdlSettings.SetOne(SettingsNode("<JobIssues BinFlag=\"Restrict\" BinDefault=\"R01\" />"));
+                    SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                });
+                try
+                {
+                    Assert.Empty(Use<clsFrmJobIssues>(Erp, gclsInfo.eProgram.eJobIssues, Screen =>
+                    {
+                        Fields.Fill(Screen, "tbJob", "10", "tbWhse", "RM", "tbStock", "A100", "tbQty", "4");
+                        Fields.Post(Screen);
+                    }));
+                }
+                finally
+                {
+                    P.OnUi(delegate
+                    {
+                        GlobalInfo.Info.ClearCode("BinFlag");
+                        GlobalInfo.Info.ClearCode("BinDefault");
+                        SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                    });
+                }
+                Assert.Equal(496m, OnHand("A100", "R01"));
+            }
+        }
+
+        /// <summary>
+        /// With the warehouse assumed (no warehouse field) and the current quantity shown, a
+        /// stock code typed and left shows no error.
+        /// </summary>
+        [Fact]
+        public void StockTakeWithTheWarehouseAssumedTakesAStockCode()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(delegate
+                {
+                    gmdlSettings.SetOne(SettingsNode("<DirectStockTake AssumeWhse=\"Yes\" CurrentQty=\"Display\" />"));
+                    SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                });
+                try
+                {
+                    Assert.Empty(Use<clsFrmDirectStockTake>(Erp, gclsInfo.eProgram.eDirectStockTake, Screen =>
+                    {
+                        Fields.Fill(Screen, "tbStock", "A100", "tbQty", "1");
+                    }));
+                }
+                finally
+                {
+                    P.OnUi(delegate
+                    {
+                        GlobalInfo.Info.ClearCode("AssumeWhse");
+                        GlobalInfo.Info.ClearCode("CurrentQty");
+                        SelbeNo.My.MyProject.MyForms.ClearAllForms();
+                    });
+                }
+            }
+        }
+
         [Fact]
         public void POReceiptPostsTheFieldsAndRetriesAnInspectionLineIntoInspection()
         {
@@ -291,6 +359,38 @@ namespace SelbeNo.Tests
                 string[] Label = File.ReadAllLines(Directory.GetFiles(Path.Combine(Erp.DataDir, "Files", "Print")).Single());
                 Assert.Equal(2, Label.Count(l => l == "StockCode: A100"));
                 Assert.Equal(2, Label.Count(l => l == "Quantity: 5"));
+            }
+        }
+
+        /// <summary>
+        /// Backflushing with the label quantity asked: a label quantity that isn't a whole number
+        /// is refused before the backflush is posted.
+        /// </summary>
+        [Fact]
+        public void BackflushRefusesALabelQuantityThatIsNotAWholeNumber()
+        {
+            using (ErpServer Erp = new ErpServer())
+            try
+            {
+                P.OnUi(delegate
+                {
+                    GlobalInfo.Info.SaveInfo("Labels", gclsInfo.eProgram.eBackFlushing, "Yes");
+                    GlobalInfo.Info.SaveInfo("LabelQty", gclsInfo.eProgram.eBackFlushing, "Ask");
+                });
+                string[] Shown = Use<clsFrmBackFlush>(Erp, gclsInfo.eProgram.eBackFlushing, Screen =>
+                {
+                    Fields.Fill(Screen, "tbWhse", "RM", "tbStock", "FG100", "tbQty", "1", "tbBin", "R01", "tbLabelQty", "x");
+                    Fields.Post(Screen);
+                });
+                Assert.Equal(new[] { "Label quantity must be a whole number" }, Shown);
+            }
+            finally
+            {
+                P.OnUi(delegate
+                {
+                    GlobalInfo.Info.ClearCode("Labels");
+                    GlobalInfo.Info.ClearCode("LabelQty");
+                });
             }
         }
     }
