@@ -346,7 +346,7 @@ namespace SelbeNo
                 queryString += "StockCode";
 
             queryString += ", Quantity, BoxFlag FROM Codes ORDER BY ";
-            // SortCol 0 to 3 maps to the grid columns; any other value leaves ORDER BY incomplete.
+            // SortCol 0 to 3 maps to the grid columns; any other value sorts by ScanCode.
             switch (SortCol)
             {
                 case 0:
@@ -360,6 +360,9 @@ namespace SelbeNo
                     break;
                 case 3:
                     queryString += "BoxFlag";
+                    break;
+                default:
+                    queryString += "ScanCode";
                     break;
             }
 

@@ -163,8 +163,8 @@ using System;
         { get { return (sView); } }
 
         /// <summary>
-        /// SortCol 0 sorts by ID then Code, 1 by Code, 2 by Description. Any other value leaves the
-        /// query ending in "ORDER BY".
+        /// SortCol 0 sorts by ID then Code, 1 by Code, 2 by Description. Any other value sorts by
+        /// ID then Code.
         /// </summary>
         public DataTable View(int SortCol, bool SortAsc)
         {
@@ -174,6 +174,7 @@ using System;
                 case 0: SelectCommand += "ID, Code"; break;
                 case 1: SelectCommand += "Code"; break;
                 case 2: SelectCommand += "Description"; break;
+                default: SelectCommand += "ID, Code"; break;
             }
             // DESC applies to the last sort column only, so for SortCol 0 the order is "ID, Code
             // DESC".
