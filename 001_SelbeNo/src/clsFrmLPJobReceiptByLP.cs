@@ -41,14 +41,13 @@ namespace SelbeNo
             Post.RealTimeGL = this.RealTime;
             Post.Basis = this.Job.Basis;
             // 03/16/2017 - mandatory plate and operation
-            if (this.lbList.Items.Count == 0)
+            bool bAddPlate = this.lbList.Items.Count == 0;
+            if (bAddPlate)
             {
                 if (!gmdlChecks.CheckLP(this.tbLP))
                 {
                     return false;
                 }
-                // Add the current plate to the list
-                this.AddToList(this.tbLP.Text);
             }
             // Get operation from lookup
             this.bInterop = false;
@@ -101,6 +100,11 @@ namespace SelbeNo
                         return false;
                     }
                 }
+            }
+            // Add the current plate to the list once all checks have passed
+            if (bAddPlate)
+            {
+                this.AddToList(this.tbLP.Text);
             }
             // get the job complete flag
             string sResult = "N";
