@@ -24,8 +24,8 @@ namespace SelbeNo
 		protected Post.ScriptActionResponse ScriptResponse;
 
 		// Standard Fields
-		protected myTextbox bt;
-		protected StockTextBox bu;
+		protected myTextbox tbStdWhse;
+		protected StockTextBox tbStdStock;
 		protected QuantityTextBox tbQuantity;
 		protected myTextbox tbBin, tbLot, tbSerial, tbInspectionReference;
 		protected myTextbox tbNote;
@@ -214,7 +214,7 @@ namespace SelbeNo
 		{
 			if (ClearStock)
 			{
-				ClearTB(bu);
+				ClearTB(tbStdStock);
 			}
 
 			if (ClearAll)
@@ -237,7 +237,7 @@ namespace SelbeNo
 			ClearTB(tbOperation);
 			if (ClearWH)
 			{
-				ClearTB(bt);
+				ClearTB(tbStdWhse);
 			}
 			ClearTB(tbScrapCode);
 			ClearTB(tbScrapQty);

@@ -101,14 +101,14 @@ namespace SelbeNo
             if (ClearAll)
             {
                 tbBin.Clear();
-                if (bt == null)
+                if (tbStdWhse == null)
                 {
                     cChain.ToFocus = tbStockCode;
                 }
                 else
                 {
-                    bt.Text = sDefaultWhse;
-                    cChain.ToFocus = bt;
+                    tbStdWhse.Text = sDefaultWhse;
+                    cChain.ToFocus = tbStdWhse;
                 }
             }
             else
@@ -119,13 +119,13 @@ namespace SelbeNo
             switch (GlobalInfo.Info.FirstScan)
             {
                 case gclsInfo.eFirstScan.eSerial:
-                    if (bt != null)
-                        bt.Text = sDefaultWhse;
+                    if (tbStdWhse != null)
+                        tbStdWhse.Text = sDefaultWhse;
                     cChain.ToFocus = tbSerial;
                     break;
                 case gclsInfo.eFirstScan.eLot:
-                    if (bt != null)
-                        bt.Text = sDefaultWhse;
+                    if (tbStdWhse != null)
+                        tbStdWhse.Text = sDefaultWhse;
                     cChain.ToFocus = tbLot;
                     break;
             }
@@ -144,7 +144,7 @@ namespace SelbeNo
             // Check Warehouse
             if (bWhseFlag)
                 Post.Warehouse = sDefaultWhse;
-            else if (!gmdlChecks.CheckWH(bt))
+            else if (!gmdlChecks.CheckWH(tbStdWhse))
                 return false;
 
             // Check Stock
@@ -316,8 +316,8 @@ namespace SelbeNo
             }
             if (!bWhseFlag && !bWhseToUse)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
-                LastParent = bt.Parent;
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+                LastParent = tbStdWhse.Parent;
             }
 
             tbStockCode = cChain.CreateStockCode();
@@ -331,7 +331,7 @@ namespace SelbeNo
             // With WhseToUse the warehouse box comes after the stock code, because it is filled
             // from the stock lookup when the stock code loses focus.
             if (!bWhseFlag && bWhseToUse)
-                bt = cChain.CreateTB(eFieldType.Warehouse);
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
 
             tbQuantity = cChain.CreateQty();
             // The stock box is given the quantity box, so it must be created first.
@@ -406,8 +406,8 @@ namespace SelbeNo
                 return;
 
             string CheckWarehouse = sDefaultWhse;
-            if (bt != null)
-                CheckWarehouse = bt.Text.Trim();
+            if (tbStdWhse != null)
+                CheckWarehouse = tbStdWhse.Text.Trim();
             if (string.IsNullOrEmpty(CheckWarehouse))
                 return;
 
@@ -424,11 +424,11 @@ namespace SelbeNo
         {
             if (tbStockCode.Empty)
                 return;
-            // bt is dereferenced here only when present; with WhseToUse set, frm_Load creates
-            // bt unless WhseFlag is also set.
-            if (bWhseToUse && bt != null)
+            // tbStdWhse is dereferenced here only when present; with WhseToUse set, frm_Load creates
+            // tbStdWhse unless WhseFlag is also set.
+            if (bWhseToUse && tbStdWhse != null)
             {
-                bt.Text = GlobalInfo.StockLookup.WarehouseToUse;
+                tbStdWhse.Text = GlobalInfo.StockLookup.WarehouseToUse;
                 cChain.SetFirstFocus(true);
             }
             if (!bDisplayDefault)
@@ -436,8 +436,8 @@ namespace SelbeNo
             string CheckWarehouse = sDefaultWhse;
             // A warehouse box, when present, takes priority over the configured default, even when
             // it is blank.
-            if (bt != null)
-                CheckWarehouse = bt.Trimmed;
+            if (tbStdWhse != null)
+                CheckWarehouse = tbStdWhse.Trimmed;
             if (string.IsNullOrEmpty(CheckWarehouse))
                 return;
 
@@ -469,8 +469,8 @@ namespace SelbeNo
                 return;
 
             string CheckWarehouse = sDefaultWhse;
-            if (bt != null)
-                CheckWarehouse = bt.Text.Trim();
+            if (tbStdWhse != null)
+                CheckWarehouse = tbStdWhse.Text.Trim();
             if (string.IsNullOrEmpty(CheckWarehouse))
                 return;
 
@@ -520,7 +520,7 @@ namespace SelbeNo
                 return;
             if (tbStockCode.Empty)
                 return;
-            if (bt != null && bt.Empty)
+            if (tbStdWhse != null && tbStdWhse.Empty)
                 return;
             if (tbQuantity.Empty)
                 return;

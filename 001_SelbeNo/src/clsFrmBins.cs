@@ -30,8 +30,8 @@ namespace SelbeNo
 
             if (ClearAll)
             {
-                bt.Text = string.Empty;
-                bt.Focus();
+                tbStdWhse.Text = string.Empty;
+                tbStdWhse.Focus();
             }
             else
             {
@@ -50,7 +50,7 @@ namespace SelbeNo
 
             // A blank warehouse skips the warehouse check; a non-blank one must pass it before
             // anything is sent.
-            if (bt.Text.Trim().Length > 0 && !gmdlChecks.CheckWH(bt))
+            if (tbStdWhse.Text.Trim().Length > 0 && !gmdlChecks.CheckWH(tbStdWhse))
                 return (PerformPost);
             Post.Bin = tbToBin.Text;
             Post.Notation = tbLocation.Text;
@@ -61,7 +61,7 @@ namespace SelbeNo
             if (Post.ErrorMessage.Length > 0)
             {
                 MessageBox.Show(Post.ErrorMessage, "Posting Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
-                bt.Focus();
+                tbStdWhse.Focus();
             }
             else
             {
@@ -83,7 +83,7 @@ namespace SelbeNo
             if (!StartLoad())
                 return;
 
-            bt = cChain.CreateTB(eFieldType.Warehouse);
+            tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
 
             tbToBin = cChain.CreateTB(eFieldType.Bin, "tbToBin", "Bin:");
 
@@ -114,7 +114,7 @@ namespace SelbeNo
         /// </summary>
         private void btnCheck_Click(System.Object sender, System.EventArgs e)
         {
-            if (bt.Text.Trim().Length > 0 && !gmdlChecks.CheckWH(bt))
+            if (tbStdWhse.Text.Trim().Length > 0 && !gmdlChecks.CheckWH(tbStdWhse))
                 return;
 
             Post.Bin = tbToBin.Text;
@@ -127,7 +127,7 @@ namespace SelbeNo
             {
                 MessageBox.Show(Post.ErrorMessage, "Lookup Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                 tbLocation.Text = string.Empty;
-                bt.Focus();
+                tbStdWhse.Focus();
                 return;
             }
 

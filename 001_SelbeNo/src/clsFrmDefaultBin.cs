@@ -27,24 +27,24 @@ namespace SelbeNo
 
         /// <summary>
         /// The stock code and bin are always cleared; a full clear also clears the warehouse and
-        /// focuses it, otherwise focus goes to the stock code so the warehouse is kept. Clearing bu
+        /// focuses it, otherwise focus goes to the stock code so the warehouse is kept. Clearing tbStdStock
         /// again in the else branch has no further effect.
         /// </summary>
         internal override void Clear(bool ClearAll)
         {
             Post.Clear();
-            bu.Text = string.Empty;
+            tbStdStock.Text = string.Empty;
             tbToBin.Text = string.Empty;
 
             if (ClearAll)
             {
-                bt.Text = string.Empty;
-                bt.Focus();
+                tbStdWhse.Text = string.Empty;
+                tbStdWhse.Focus();
             }
             else
             {
-                bu.Text = string.Empty;
-                bu.Focus();
+                tbStdStock.Text = string.Empty;
+                tbStdStock.Focus();
             }
         }
 
@@ -55,12 +55,12 @@ namespace SelbeNo
         {
             bool Result = false;
 
-            if (!gmdlChecks.CheckWH(bt))
+            if (!gmdlChecks.CheckWH(tbStdWhse))
             {
                 return Result;
             }
 
-            if (!gmdlChecks.CheckStk((TextBox)bu))
+            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
             {
                 return Result;
             }
@@ -82,7 +82,7 @@ namespace SelbeNo
             if (Post.ErrorMessage.Length > 0)
             {
                 MessageBox.Show(Post.ErrorMessage, "Posting Error", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1);
-                bt.Focus();
+                tbStdWhse.Focus();
             }
             else
             {
@@ -103,8 +103,8 @@ namespace SelbeNo
                 return;
             }
 
-            bt = cChain.CreateTB(eFieldType.Warehouse);
-            bu = cChain.CreateStockCode();
+            tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+            tbStdStock = cChain.CreateStockCode();
             btnLookup = cChain.CreateBTN("btnLookup", "Lookup");
             btnLookup.Click += btnLookup_Click;
             tbToBin = cChain.CreateTB(eFieldType.Bin, "tbToBin", "Default Bin:");
@@ -134,12 +134,12 @@ namespace SelbeNo
         /// </summary>
         private void btnLookup_Click(object sender, EventArgs e)
         {
-            if (!gmdlChecks.CheckWH(bt))
+            if (!gmdlChecks.CheckWH(tbStdWhse))
             {
                 return;
             }
 
-            if (!gmdlChecks.CheckStk((TextBox)bu))
+            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
             {
                 return;
             }
@@ -155,7 +155,7 @@ namespace SelbeNo
             if (Post.ErrorMessage.Length > 0)
             {
                 MessageBox.Show(Post.ErrorMessage, "Lookup Error", MessageBoxButtons.OK, MessageBoxIcon.Stop, MessageBoxDefaultButton.Button1);
-                bt.Focus();
+                tbStdWhse.Focus();
                 return;
             }
 

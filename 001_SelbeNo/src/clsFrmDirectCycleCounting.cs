@@ -75,18 +75,18 @@ namespace SelbeNo
 
             ClearNoteAndReference(ClearAll);
 
-            if (bt != null)
+            if (tbStdWhse != null)
             {
                 if (ClearAll)
                 {
-                    bt.Clear();
+                    tbStdWhse.Clear();
                 }
 
                 // When a serial or lot is scanned first, the warehouse is cleared on every pass as
                 // well.
                 if (GlobalInfo.Info.FirstScan != 0)
                 {
-                    bt.Clear();
+                    tbStdWhse.Clear();
                 }
             }
 
@@ -116,7 +116,7 @@ namespace SelbeNo
 
             Post.CycleCount = tbCycleCount.Trimmed;
 
-            if (!gmdlChecks.CheckWH(bt))
+            if (!gmdlChecks.CheckWH(tbStdWhse))
             {
                 return false;
             }
@@ -350,8 +350,8 @@ namespace SelbeNo
 
             if (!bAssumeWhse)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
-                cChain.AddLastButton(bt.Parent);
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+                cChain.AddLastButton(tbStdWhse.Parent);
             }
             
             if (!bRetainStk)
@@ -437,8 +437,8 @@ namespace SelbeNo
 
             // The cache holds trimmed values but is compared with the untrimmed text, so padded
             // input triggers another lookup.
-            // bt is null when AssumeWhse is on, so the assumed warehouse is used instead.
-            string whse = bt != null ? bt.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
+            // tbStdWhse is null when AssumeWhse is on, so the assumed warehouse is used instead.
+            string whse = tbStdWhse != null ? tbStdWhse.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
             if (static_tbStock_LostFocus_lastWhse == whse && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
             {
                 return;

@@ -114,7 +114,7 @@ namespace SelbeNo
             sLineUOM = string.Empty;
             dLineQty = 0;
 
-            bu.Clear();
+            tbStdStock.Clear();
             // The quantity field is reset to "1" only when the default-quantity parameter is One.
             ClearTB((myControls.myTextbox)tbQuantity, "1", cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One);
 
@@ -187,7 +187,7 @@ namespace SelbeNo
             }
             else
             {
-                cChain.ToFocus = bu;
+                cChain.ToFocus = tbStdStock;
             }
             cChain.ForceFocus();
 
@@ -222,13 +222,13 @@ namespace SelbeNo
             // validated against inventory.
             if (Post.Warehouse == "**")
             {
-                Post.StockCode = bu.Text;            // ' stock code at work
+                Post.StockCode = tbStdStock.Text;            // ' stock code at work
                 Post.DestinationWarehouse = sNonStockedWhse;
                 // ' destination warehouse may be blank for auto generate
             }
             else
             {
-                if (!gmdlChecks.CheckStk(bu))
+                if (!gmdlChecks.CheckStk(tbStdStock))
                 {
                     return false;
                 }
@@ -381,7 +381,7 @@ namespace SelbeNo
             {
                 // In save mode, the current line is saved first only if a stock code or quantity
                 // has been typed. An empty line lets the saved receipts post on their own.
-                if ((bu.TextLength > 0 || tbQuantity.TextLength > 0) && !PerformSave())
+                if ((tbStdStock.TextLength > 0 || tbQuantity.TextLength > 0) && !PerformSave())
                 {
                     return false;
                 }
@@ -836,7 +836,7 @@ namespace SelbeNo
                 if (iLine > 0)
                 {
                     // ' found match
-                    bu.Description.Text = sDesc;
+                    tbStdStock.Description.Text = sDesc;
                     if (tbWarehouse == null)
                     {
                         // ' warehouse comes from stock code
@@ -981,13 +981,13 @@ namespace SelbeNo
                 cChain.CheckStockCode = AutoJobPost == eAutoJobPost.No;
             }
 
-            bu = cChain.CreateStockCode();
-            bu.ShowInspection = true;
+            tbStdStock = cChain.CreateStockCode();
+            tbStdStock.ShowInspection = true;
 
             cChain.DisplayStockError = !bNeedLookup;
 
             tbQuantity = cChain.CreateQty();
-            bu.Qty = tbQuantity;
+            tbStdStock.Qty = tbQuantity;
 
             if (sBinsOption != "Default")
             {
@@ -1103,7 +1103,7 @@ namespace SelbeNo
 
             // The stock code must validate first, which also loads the StockLookup that the next
             // check reads.
-            if (!gmdlChecks.CheckStk(bu))
+            if (!gmdlChecks.CheckStk(tbStdStock))
             {
                 return;
             }
@@ -1120,7 +1120,7 @@ namespace SelbeNo
             gclsXML ObjXML = new gclsXML("SetupInvMaster", false);       // "SetupInvMaster"
             ObjXML.AddLevel("Item");
             ObjXML.AddLevel("Key");
-            ObjXML.AddTag("StockCode", bu.Text);
+            ObjXML.AddTag("StockCode", tbStdStock.Text);
             ObjXML.EndLevel();
             ObjXML.AddTag("SerialMethod", "M");
             ObjXML.Close();
@@ -1197,19 +1197,19 @@ namespace SelbeNo
                 if (tbWarehouse.Text == "**")
                 {
                     Post.Warehouse = "**";
-                    Post.StockCode = bu.Text;
+                    Post.StockCode = tbStdStock.Text;
                 }
                 else
                 {
                     if (!gmdlChecks.CheckWH(tbWarehouse))
                         return;
-                    if (!gmdlChecks.CheckStk(bu))
+                    if (!gmdlChecks.CheckStk(tbStdStock))
                         return;
                 }
             }
             else
             {
-                Post.StockCode = bu.Text;
+                Post.StockCode = tbStdStock.Text;
             }
 
             if (!CheckStockInPO())
@@ -1219,7 +1219,7 @@ namespace SelbeNo
                 if (string.IsNullOrEmpty(GlobalInfo.SYSPRO.ErrorString))
                 {
                     MessageBox.Show("Stock code not found on purchase order", "Direct Receiving", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
-                    bu.Focus();
+                    tbStdStock.Focus();
                 }
                 else
                 {
@@ -1261,7 +1261,7 @@ namespace SelbeNo
         void RecommendedBin()
         {
 
-            if (bu.Empty || tbBin == null)
+            if (tbStdStock.Empty || tbBin == null)
             {
                 return;
             }
@@ -1286,7 +1286,7 @@ namespace SelbeNo
 
             GlobalInfo.gblMessage.ShowMessage("Requesting Bin");
             gclsXML ObjXML = null;
-            ObjXML = AskQuery.NextBinQuery(sWhse, bu.Text, iQty, BinList);
+            ObjXML = AskQuery.NextBinQuery(sWhse, tbStdStock.Text, iQty, BinList);
             ParseXML.XML = GlobalInfo.SYSPRO.Query("EDIQRB", ObjXML.XMLString);
 
             GlobalInfo.gblMessage.HideMessage();

@@ -26,7 +26,7 @@ namespace SelbeNo
 		{
 			Post.Clear();
 			
-			bu.Text = string.Empty;
+			tbStdStock.Text = string.Empty;
 			if ((tbQuantity != null))
 				tbQuantity.Clear();
 		
@@ -37,15 +37,15 @@ namespace SelbeNo
 				tbUser.Clear();;
 				tbPassword.Clear();;
 				tbRequisition.Clear();
-				if ((bt != null))
-					bt.Clear();
+				if ((tbStdWhse != null))
+					tbStdWhse.Clear();
 				if ((tbSupplier != null))
 					tbSupplier.Clear();
 				cChain.ToFocus = tbRequisition;
 			}
 			else
 			{
-				cChain.ToFocus = bu;
+				cChain.ToFocus = tbStdStock;
 			}
 			
 			cChain.ForceFocus();
@@ -63,8 +63,8 @@ namespace SelbeNo
 			
 			Post.User = tbUser.Text.Trim();
 			Post.Password = tbPassword.Text.Trim();
-			if ((bt != null))
-                if (!gmdlChecks.CheckWH(bt)) return function;
+			if ((tbStdWhse != null))
+                if (!gmdlChecks.CheckWH(tbStdWhse)) return function;
 			
 			if ((tbSupplier != null))
                 if (!gmdlChecks.CheckSupplier(tbSupplier)) return function;
@@ -80,7 +80,7 @@ namespace SelbeNo
 			Post.PO = tbRequisition.Text.Trim();
             if (!gmdlChecks.CheckReq(tbRequisition)) return function;
 			
-            if (!gmdlChecks.CheckStk(bu)) return function;
+            if (!gmdlChecks.CheckStk(tbStdStock)) return function;
 			
             if (!gmdlChecks.CheckQty(tbQuantity)) return function;
 			
@@ -108,7 +108,7 @@ namespace SelbeNo
 			Post.PerformReqRequest();
 			
             cChain.LastVisible = true;
-            bu.Focus();
+            tbStdStock.Focus();
             // mBoxPostError() returns true when it reported an error; the fields are then kept so
             // the user can correct and resend.
             if (!Window.mBoxPostError())
@@ -134,12 +134,12 @@ namespace SelbeNo
 			// Warehouse and supplier fields exist only when enabled for this program, so the rest
 			// of the form checks them for null before use.
 			if (GlobalInfo.Info.IsYes("Warehouse", "", EProgram))
-				bt = cChain.CreateTB(eFieldType.Warehouse);
+				tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
 			if (GlobalInfo.Info.IsYes("Supplier", "", EProgram))
 				tbSupplier = cChain.CreateTB(eFieldType.Other, "Supplier", "Supplier:");
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			tbQuantity = cChain.CreateQty();
-			bu.Qty = tbQuantity;
+			tbStdStock.Qty = tbQuantity;
 			bv = cChain.CreateTB(eFieldType.Reference, "", "Reason:");
 			tbNote = cChain.CreateTB(eFieldType.Notation, "", "Notes:");
 			

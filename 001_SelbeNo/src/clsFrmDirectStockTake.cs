@@ -100,15 +100,15 @@ namespace SelbeNo
 				cbReplace.Checked = false;
 			ClearNoteAndReference(ClearAll);
 			
-			if ((bt != null))
+			if ((tbStdWhse != null))
 			{
 				if (ClearAll)
-					bt.Clear();
+					tbStdWhse.Clear();
 				// Unless warehouse is the first scan, it is cleared after every post, even a
 				// partial clear.
 				if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eWhse)
 					// Clear the warehouse
-					bt.Clear();
+					tbStdWhse.Clear();
 			}
 			bZeroButton = false;
 			
@@ -126,7 +126,7 @@ namespace SelbeNo
 			Post.CreateLots = bCreateLots;
 			Post.CreateSerials = bCreateSerials;
 			
-            if (!gmdlChecks.CheckWH(bt)) return false;
+            if (!gmdlChecks.CheckWH(tbStdWhse)) return false;
 			
             if (!gmdlChecks.CheckStk(tbStockCode)) return false;
 			
@@ -358,8 +358,8 @@ namespace SelbeNo
 				tbBin = cChain.CreateTB(eFieldType.Bin);
 			if (!bAssumeWhse)
 			{
-				bt = cChain.CreateTB(eFieldType.Warehouse);
-				cChain.AddLastButton(bt.Parent as Panel);
+				tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+				cChain.AddLastButton(tbStdWhse.Parent as Panel);
 			}
 			
 			if (!bRetainStk)
@@ -421,7 +421,7 @@ namespace SelbeNo
 				return;
 			// The test uses the raw text but the saved values are trimmed, so padded input causes
 			// one extra lookup.
-			string whse = (bt != null) ? bt.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
+			string whse = (tbStdWhse != null) ? tbStdWhse.Text : (GlobalInfo.StockLookup.WarehouseToUse ?? string.Empty);
 			if (static_tbStock_LostFocus_lastWhse == whse && static_tbStock_LostFocus_lastStk == tbStockCode.Text)
 				return;
 			if (whse.Trim().Length == 0 | tbStockCode.Text.Trim().Length == 0)

@@ -37,8 +37,8 @@ namespace SelbeNo
 		{
 			Post.Clear();
 			
-			if (bu != null)
-				bu.Clear();
+			if (tbStdStock != null)
+				tbStdStock.Clear();
 			if (tbJob != null)
 				tbJob.Clear();
 			if (tbPO != null)
@@ -74,8 +74,8 @@ namespace SelbeNo
 		{
 			Post.Clear();
 			
-			if ((bu != null) && bu.NotEmpty)
-                if (!gmdlChecks.CheckStk(bu)) return false;
+			if ((tbStdStock != null) && tbStdStock.NotEmpty)
+                if (!gmdlChecks.CheckStk(tbStdStock)) return false;
 			
 			if ((tbJob != null) && tbJob.NotEmpty)
                 if (!gmdlChecks.CheckJob(tbJob)) return false;
@@ -159,7 +159,7 @@ namespace SelbeNo
 			// Serial override checking is turned off for this form before any fields are created.
 			cChain.CheckSerialOverride = false;
 			if (bAskStockCode)
-				bu = cChain.CreateStockCode();
+				tbStdStock = cChain.CreateStockCode();
 			
 			if (bAskJob)
 				tbJob = cChain.CreateTB(eFieldType.Job);

@@ -26,11 +26,11 @@ namespace SelbeNo
             if (!bStickyRef || bLastRefHadOneLine)
             {
                 tbReference.Clear();
-                bt.Clear();
+                tbStdWhse.Clear();
                 tbToWhse.Clear();
             }
             ClearTB(tbLine);
-            bu.Clear();
+            tbStdStock.Clear();
             tbQuantity.Clear();
             ClearTB(tbBin);
             ClearTB(tbSerial);
@@ -38,7 +38,7 @@ namespace SelbeNo
             if (ClearAll)
             {
                 tbReference.Clear();
-                bt.Clear();
+                tbStdWhse.Clear();
                 tbToWhse.Clear();
                 tbNote.Clear();
             }
@@ -48,12 +48,12 @@ namespace SelbeNo
         public override bool PerformPost()
         {
             Post.Clear();
-            Post.Warehouse = bt.Text;
+            Post.Warehouse = tbStdWhse.Text;
             Post.DestinationWarehouse = tbToWhse.Text;
-            if (!gmdlChecks.CheckStk(bu))
+            if (!gmdlChecks.CheckStk(tbStdStock))
                 return false;
-            if (!bu.Enabled)
-                Post.StockCode = bu.Trimmed;
+            if (!tbStdStock.Enabled)
+                Post.StockCode = tbStdStock.Trimmed;
             if (!gmdlChecks.CheckQty(tbQuantity, true))
                 return false;
             if (!gmdlChecks.CheckBin(tbBin, Post.DestinationWarehouse))
@@ -118,7 +118,7 @@ namespace SelbeNo
             if (Post.Line == 0)
             {
                 Window.mBoxError(sMessage);
-                bu.Focus();
+                tbStdStock.Focus();
                 return false;
             }
             Post.PerformWhseTransfer();
@@ -129,8 +129,8 @@ namespace SelbeNo
             {
                 if ((tbLine != null))
                     tbLine.Focus();
-                else if (bu.Enabled)
-                    bu.Focus();
+                else if (tbStdStock.Enabled)
+                    tbStdStock.Focus();
                 else
                     tbQuantity.Focus();
             }
@@ -216,9 +216,9 @@ namespace SelbeNo
             // tbLine exists only when bAskLine is set; elsewhere it may be null.
             if (bAskLine)
                 tbLine = cChain.CreateTB(eFieldType.Other, "Line", "GIT Line:", 50);
-            bt = cChain.CreateTB(eFieldType.Warehouse);
-            bt.Enabled = false;
-            Window.SetFieldBkgrd(bt);
+            tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+            tbStdWhse.Enabled = false;
+            Window.SetFieldBkgrd(tbStdWhse);
             tbToWhse = cChain.CreateTB(eFieldType.Warehouse, "ToWhse", "To Whse:");
             tbToWhse.Enabled = false;
             Window.SetFieldBkgrd(tbToWhse);
@@ -237,17 +237,17 @@ namespace SelbeNo
 
             // Pre places controls, stock code doesn't need focus
 
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
             // Stock code is display-only until a multi-line reference enables it in
             // tbRef_Validating.
-            bu.Enabled = false;
-            Window.SetFieldBkgrd(bu);
+            tbStdStock.Enabled = false;
+            Window.SetFieldBkgrd(tbStdStock);
             if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial)
                 tbSerial = cChain.CreateTB(eFieldType.Serial);
             if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eLot)
                 tbLot = cChain.CreateTB(eFieldType.Lot);
             tbQuantity = cChain.CreateQty();
-            bu.Qty = tbQuantity;
+            tbStdStock.Qty = tbQuantity;
             // The bin field is created only when the bin can be chosen. The "D" option uses the
             // default bin instead.
             if (!sBinOption.StartsWith("D"))
@@ -341,9 +341,9 @@ namespace SelbeNo
                 Clear();
                 return;
             }
-            bt.Text = sCurFromWH;
+            tbStdWhse.Text = sCurFromWH;
             tbToWhse.Text = sCurToWh;
-            bu.Clear();
+            tbStdStock.Clear();
             tbSerial.Clear();
             tbLot.Clear();
             tbQuantity.Clear();
@@ -353,9 +353,9 @@ namespace SelbeNo
             if (Lines.Count == 1)
             {
                 bLastRefHadOneLine = true;
-                bu.Enabled = false;
-                bu.BackColor = GlobalInfo.gblInfoColor;
-                bu.Text = Lines[0].StockCode;
+                tbStdStock.Enabled = false;
+                tbStdStock.BackColor = GlobalInfo.gblInfoColor;
+                tbStdStock.Text = Lines[0].StockCode;
                 tbSerial.Enabled = false;
                 tbSerial.BackColor = GlobalInfo.gblInfoColor;
                 tbSerial.Text = Lines[0].Serial;
@@ -370,9 +370,9 @@ namespace SelbeNo
             else
             {
                 bLastRefHadOneLine = false;
-                bu.Clear();
-                bu.Enabled = true;
-                Window.SetFieldBkgrd(bu);
+                tbStdStock.Clear();
+                tbStdStock.Enabled = true;
+                Window.SetFieldBkgrd(tbStdStock);
                 tbSerial.Clear();
                 // With several lines, serial and lot are enabled from bSerials and bLots. LoadGIT
                 // always sets both to true, so both fields open.
@@ -381,7 +381,7 @@ namespace SelbeNo
                 tbLot.Clear();
                 tbLot.Enabled = bLots;
                 Window.SetFieldBkgrd(tbLot);
-                cChain.ToFocus = bu;
+                cChain.ToFocus = tbStdStock;
             }
             cChain.CheckBinsByWhse(tbToWhse, tbBin);
             cChain.ForceFocus();

@@ -95,7 +95,7 @@ namespace SelbeNo
 			Post.Clear();
 			sLineUOM = string.Empty;
 			dLineQty = 0;
-			bu.Clear();
+			tbStdStock.Clear();
 			ClearTB(tbQuantity, "1", cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One);
 			// With a single bin option the bin is kept between lines and cleared only on a full
 			// clear.
@@ -148,7 +148,7 @@ namespace SelbeNo
 				}
 				cChain.ToFocus = tbPO;
 			} else {
-				cChain.ToFocus = bu;
+				cChain.ToFocus = tbStdStock;
 			}
 			cChain.ForceFocus();
 		}
@@ -171,15 +171,15 @@ namespace SelbeNo
 			// A "**" warehouse means a non-stocked item: the stock code is not validated and the
 			// receipt goes to the configured non-stocked warehouse.
 			if (Post.Warehouse == "**") {
-				Post.StockCode = bu.Text;
+				Post.StockCode = tbStdStock.Text;
 				Post.DestinationWarehouse = sNonStockedWhse;
-			} else if (!gmdlChecks.CheckStk(bu)) {
+			} else if (!gmdlChecks.CheckStk(tbStdStock)) {
 				return false;
 			} else {
 				Post.Inspection = GlobalInfo.StockLookup.Inspection == gclsStockCodes.eInspection.Yes;
 			}
 			if (Post.Warehouse != "**") {
-				if (!gmdlChecks.CheckStk(bu)) {
+				if (!gmdlChecks.CheckStk(tbStdStock)) {
 					return false;
 				}
 				Post.Inspection = GlobalInfo.StockLookup.Inspection == gclsStockCodes.eInspection.Yes;
@@ -279,7 +279,7 @@ namespace SelbeNo
 			// While a multi-line save is active, any partly entered line is saved first; an empty
 			// line is skipped so that only the earlier saved lines are posted.
 			if (Post.SaveActive()) {
-				if (bu.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) {
+				if (tbStdStock.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) {
 					if (!PerformSave()) {
 						return retBool;
 					}
@@ -504,7 +504,7 @@ namespace SelbeNo
 			}
 			Post.Line = iLine;
 			if (iLine > 0) {
-				bu.Description.Text = sDesc;
+				tbStdStock.Description.Text = sDesc;
 				// Without a warehouse field the warehouse, its bins and the serial and lot
 				// settings are all taken from the matched order line.
 				if (tbWarehouse == null) {
@@ -587,12 +587,12 @@ namespace SelbeNo
 			} else {
 				cChain.CheckStockCode = AutoJobPost == eAutoJobPost.No;
 			}
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			// When a lookup follows each stock entry, that lookup reports a stock code missing
 			// from the order, so the chain does not report stock errors itself.
 			cChain.DisplayStockError = !bNeedLookup;
 			tbQuantity = cChain.CreateQty();
-			bu.Qty = tbQuantity;
+			tbStdStock.Qty = tbQuantity;
 			// With the Default bin option there is no bin field and every receipt uses
 			// RecBinsDefault.
 			if (sBinsOption != "Default") {
@@ -664,7 +664,7 @@ namespace SelbeNo
 
 		private void MenuActionsSerialize(object sender, EventArgs e)
 		{
-			if (!gmdlChecks.CheckStk(bu)) {
+			if (!gmdlChecks.CheckStk(tbStdStock)) {
 				return;
 			}
 			if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials.None) {
@@ -675,7 +675,7 @@ namespace SelbeNo
 			gclsXML s = new gclsXML("SetupInvMaster", false);
 			s.AddLevel("Item");
 			s.AddLevel("Key");
-			s.AddTag("StockCode", bu.Text);
+			s.AddTag("StockCode", tbStdStock.Text);
 			s.EndLevel();
 			s.AddTag("SerialMethod", "M");
 			s.Close();
@@ -734,14 +734,14 @@ namespace SelbeNo
 			if (tbWarehouse != null) {
 				if (tbWarehouse.Text == "**") {
 					Post.Warehouse = "**";
-					Post.StockCode = bu.Text;
+					Post.StockCode = tbStdStock.Text;
 				} else if (!gmdlChecks.CheckWH(tbWarehouse)) {
 					return;
-				} else if (!gmdlChecks.CheckStk(bu)) {
+				} else if (!gmdlChecks.CheckStk(tbStdStock)) {
 					return;
 				}
 			} else {
-				Post.StockCode = bu.Text;
+				Post.StockCode = tbStdStock.Text;
 			}
 			if (!CheckStockInPO()) {
 				// The not-found warning is shown only when the query itself reported no error,
@@ -749,7 +749,7 @@ namespace SelbeNo
 				if (string.IsNullOrEmpty(GlobalInfo.SYSPRO.ErrorString)) {
 					MessageBox.Show("Stock code not found on purchase order", "PO Inspection Receiving", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 				}
-				bu.Focus();
+				tbStdStock.Focus();
 				return;
 			}
 			if (bDispQty) {

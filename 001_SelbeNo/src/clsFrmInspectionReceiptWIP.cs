@@ -94,7 +94,7 @@ namespace SelbeNo
 			sLineUOM = string.Empty;
 			dLineQty = 0;
 
-			bu.Clear();
+			tbStdStock.Clear();
 
 			// The quantity box is refilled with "1" only when the default quantity setting is One.
 			ClearTB(tbQuantity, "1", cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One);
@@ -157,7 +157,7 @@ namespace SelbeNo
 
 				cChain.ToFocus = tbPO;
 			} else {
-				cChain.ToFocus = bu;
+				cChain.ToFocus = tbStdStock;
 			}
 
 			cChain.ForceFocus();
@@ -193,10 +193,10 @@ namespace SelbeNo
       {
 				// For "**" the stock code is taken as typed without a stock master check, because
 				// a non-stocked code has no stock record.
-				Post.StockCode = bu.Text;
+				Post.StockCode = tbStdStock.Text;
 				Post.DestinationWarehouse = sNonStockedWhse; //Could be the same as sLineWH, but we can't be sure, so only change on purpose!
 			}
-			else if (!gmdlChecks.CheckStk(bu)) {
+			else if (!gmdlChecks.CheckStk(tbStdStock)) {
 				return false;
 			} else {
 				Post.Inspection = GlobalInfo.StockLookup.Inspection == gclsStockCodes.eInspection.Yes;
@@ -205,7 +205,7 @@ namespace SelbeNo
 			// This repeats the stock check of the branch above, so a stocked warehouse runs
 			// CheckStk twice.
 			if (Post.Warehouse != "**") {
-				if (!gmdlChecks.CheckStk(bu)) {
+				if (!gmdlChecks.CheckStk(tbStdStock)) {
 					return false;
 				} else {
 					Post.Inspection = GlobalInfo.StockLookup.Inspection == gclsStockCodes.eInspection.Yes;
@@ -325,7 +325,7 @@ namespace SelbeNo
 			// This is important if the user has saved entries which require multiple Ln entries in SYSPRO
 			if (Post.SaveActive()) {
 				// Either we have a valid entry on the screen, or we have no saved entries
-				if ((bu.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) && !PerformSave()) {
+				if ((tbStdStock.TextLength > 0 | (tbQuantity.TextLength > 0 & !(cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One & tbQuantity.Text == "1"))) && !PerformSave()) {
 					return functionReturnValue;
 				}
 			} else if (!CheckPost()) {
@@ -620,7 +620,7 @@ namespace SelbeNo
 			Post.Line = lineNumber;
 			if (lineNumber > 0 ) {
 				//Fill in some non-standard handheld values
-				bu.Description.Text = sDesc;
+				tbStdStock.Description.Text = sDesc;
 				// Without a warehouse box the warehouse, bins and serial or lot settings follow
 				// the matched line.
 				if (tbWarehouse == null) {
@@ -725,11 +725,11 @@ namespace SelbeNo
 				cChain.CheckStockCode = (AutoJobPost == eAutoJobPost.No ); //Auto posting means next stock code overrides
 			}
 
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			cChain.DisplayStockError = !bNeedLookup;
 
 			tbQuantity = cChain.CreateQty();
-			bu.Qty = tbQuantity;
+			tbStdStock.Qty = tbQuantity;
 
 			//Make a choice of entering a bin only the first time - generally Production
 			//  issues stuff from anywhere so a bin would not be required / sensible
@@ -837,7 +837,7 @@ namespace SelbeNo
 		/// </summary>
 		private void MenuActionsSerialize(object sender, System.EventArgs e)
 		{
-			if ( ! gmdlChecks.CheckStk(bu) )
+			if ( ! gmdlChecks.CheckStk(tbStdStock) )
 				return ;
 
 			if (GlobalInfo.StockLookup.Serials != gclsStockCodes.eSerials .None) 
@@ -850,7 +850,7 @@ namespace SelbeNo
 			gclsXML tX = new gclsXML("SetupInvMaster", false);
 			tX.AddLevel("Item");
 			tX.AddLevel("Key");
-			tX.AddTag("StockCode", bu.Text);
+			tX.AddTag("StockCode", tbStdStock.Text);
 			tX.EndLevel();
 			tX.AddTag("SerialMethod", "M");
 			tX.Close();
@@ -926,17 +926,17 @@ namespace SelbeNo
 				if (tbWarehouse.Text == "**") // If user enters ** in warehouse, let them SAVE (!!!)
         {
 					Post.Warehouse = "**";
-					Post.StockCode = bu.Text ;
+					Post.StockCode = tbStdStock.Text ;
 				} else {
 					if (!gmdlChecks.CheckWH(tbWarehouse)) {
 						return;
 					}
-					if (!gmdlChecks.CheckStk(bu)) {
+					if (!gmdlChecks.CheckStk(tbStdStock)) {
 						return;
 					}
 				}
 			} else {
-				Post.StockCode = bu.Text;
+				Post.StockCode = tbStdStock.Text;
 			}
 			if (!CheckStockInPO()) {
 				// An empty error string means the query worked but no line matched, so only a
@@ -945,7 +945,7 @@ namespace SelbeNo
 					//0 indicated via flag that we had a no hit against query - it's not a serious matter so not warning, handling
 					MessageBox.Show("Stock code not found on purchase order", "WIP Inspection Receiving", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 				}
-				bu.Focus();
+				tbStdStock.Focus();
 				return;
 			}
 

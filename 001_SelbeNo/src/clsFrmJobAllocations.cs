@@ -42,18 +42,18 @@ namespace SelbeNo
 		internal override void Clear(bool ClearAll)
 		{
 			Post.Clear();
-			bu.Clear();
+			tbStdStock.Clear();
 			tbQuantity.Clear();
 
 			if ( ClearAll )
       {
         tbJob.Clear();
-				bt.Clear();
+				tbStdWhse.Clear();
 				cChain.ToFocus = tbJob;
 			}
 			else
 			{
-				cChain.ToFocus = bu;
+				cChain.ToFocus = tbStdStock;
 			}
 			cChain.ForceFocus();
 
@@ -71,9 +71,9 @@ namespace SelbeNo
 			Post.Clear();
 			if ( ! gmdlChecks.CheckJob(tbJob) )
 				return functionReturnValue;
-			if ( ! gmdlChecks.CheckWH(bt) )
+			if ( ! gmdlChecks.CheckWH(tbStdWhse) )
 				return functionReturnValue;
-			if ( ! gmdlChecks.CheckStk(bu) )
+			if ( ! gmdlChecks.CheckStk(tbStdStock) )
 				return functionReturnValue;
 			if ( ! gmdlChecks.CheckQty(tbQuantity) )
 				return functionReturnValue;
@@ -89,7 +89,7 @@ namespace SelbeNo
 			if (Post.ErrorMessage.Length > 0)
       {
 				System.Windows.Forms.MessageBox.Show(Post.ErrorMessage, "Posting Error", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
-				bt.Focus();
+				tbStdWhse.Focus();
 			}
 			else 
 			{
@@ -115,10 +115,10 @@ namespace SelbeNo
 			tbJob = cChain.CreateTB(eFieldType.Job);
 			cChain.AddLastButton(tbJob.Parent);
 
-			bt = cChain.CreateTB(eFieldType.Warehouse);
-			bu = cChain.CreateStockCode();
+			tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+			tbStdStock = cChain.CreateStockCode();
       tbQuantity = cChain.CreateQty();
-      bu.Qty = tbQuantity ;
+      tbStdStock.Qty = tbQuantity ;
 
 
 			this.Controls.Add(cChain.AddButtons());

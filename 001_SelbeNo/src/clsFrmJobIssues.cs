@@ -48,7 +48,7 @@ namespace SelbeNo
             Post.Clear();
             base.Clear(ClearAll);
             tbSerial.Clear();
-            bu.Clear();
+            tbStdStock.Clear();
             tbQuantity.Clear();
             if (tbBin != null) tbBin.Clear();
             if (tbBin != null) tbBin.Text = sDefaultBin;
@@ -62,7 +62,7 @@ namespace SelbeNo
             }
             tbJob.Clear();
 
-            if (bt != null) bt.Text = sDefaultWhse;
+            if (tbStdWhse != null) tbStdWhse.Text = sDefaultWhse;
             cChain.ToFocus = tbJob;
             cChain.ForceFocus();
         }
@@ -226,8 +226,8 @@ namespace SelbeNo
             Post.Clear();
             Post.RealTimeGL = bRealTime;
             if (!gmdlChecks.CheckJob(tbJob)) return false;
-            if (!gmdlChecks.CheckWH(bt)) return false;
-            if (!gmdlChecks.CheckStk(bu)) return false;
+            if (!gmdlChecks.CheckWH(tbStdWhse)) return false;
+            if (!gmdlChecks.CheckStk(tbStdStock)) return false;
             if (!gmdlChecks.CheckQty(tbQuantity)) return false;
             if (!gmdlChecks.CheckBin(tbBin)) return false;
             // When bins are restricted to a default, no bin box is created, so the configured
@@ -289,10 +289,10 @@ namespace SelbeNo
             {
                 if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial && tbSerial.Enabled)
                     tbSerial.Focus();
-                else if (bt != null)
-                    bt.Focus();
+                else if (tbStdWhse != null)
+                    tbStdWhse.Focus();
                 else
-                    bu.Focus();
+                    tbStdStock.Focus();
             }
             else
             {
@@ -467,12 +467,12 @@ namespace SelbeNo
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eLot)
                 tbLot = cChain.CreateTB(eFieldType.Lot);
 
-            // A restricted warehouse has no textbox, so bt stays null and the default warehouse is
+            // A restricted warehouse has no textbox, so tbStdWhse stays null and the default warehouse is
             // used.
-            if (!bWhseFlag) bt = cChain.CreateTB(eFieldType.Warehouse);
-            bu = cChain.CreateStockCode();
+            if (!bWhseFlag) tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+            tbStdStock = cChain.CreateStockCode();
             tbQuantity = cChain.CreateQty();
-            bu.Qty = tbQuantity;
+            tbStdStock.Qty = tbQuantity;
             // The bin box is omitted only when the bin is restricted and a default bin exists.
             if (sBinFlag != "Restrict" || string.IsNullOrEmpty(sDefaultBin)) tbBin = cChain.CreateTB(eFieldType.Bin);
             if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial)
@@ -503,8 +503,8 @@ namespace SelbeNo
 
             cChain.StockEvent += new ControlChain.EventHandlerWithValid(Stock_Event);
             // Both handlers catch a scanned stock code arriving while the field is not focused.
-            bu.TextChanged += new EventHandler(TbStockCode_ValidateWhenChanged);
-            bu.LostFocus += new EventHandler(TbStockCode_ValidateWhenChanged);
+            tbStdStock.TextChanged += new EventHandler(TbStockCode_ValidateWhenChanged);
+            tbStdStock.LostFocus += new EventHandler(TbStockCode_ValidateWhenChanged);
 
             EndLoad();
             frm_Activated(sender, e); // needed if loaded from menu
@@ -517,7 +517,7 @@ namespace SelbeNo
         /// <param name="e"></param>
         private void TbStockCode_ValidateWhenChanged(object sender, EventArgs e)
         {
-            if (bu.NotEmpty && !bu.Focused)
+            if (tbStdStock.NotEmpty && !tbStdStock.Focused)
                 Stock_Event(true);
         }
 
@@ -530,7 +530,7 @@ namespace SelbeNo
             if (gmdlMain.CurrentForm != this.Name) return;
             // The lookup is skipped unless something needs it, or unless the warehouse is "**". In
             // that case the stock code is taken as typed, without warehouse or stock checks.
-            if (!bNeedLookup && (bt == null || bt.Text != "**")) return;
+            if (!bNeedLookup && (tbStdWhse == null || tbStdWhse.Text != "**")) return;
             if (bDispQty) tbQuantity.Extra = String.Empty;
 
             // First check the information to make sure it is good.
@@ -541,29 +541,29 @@ namespace SelbeNo
             if (bWhseFlag)
                 Post.Warehouse = sDefaultWhse;
             { 
-                if (bt != null)
+                if (tbStdWhse != null)
                 {
-                    if (bt.Text == "**")
+                    if (tbStdWhse.Text == "**")
                     {
                         Post.Warehouse = "**";
-                        Post.StockCode = bu.Text;
+                        Post.StockCode = tbStdStock.Text;
                     }
                     else
                     {
-                        if (!gmdlChecks.CheckWH(bt)) return;
-                        if (!gmdlChecks.CheckStk(bu)) return;
+                        if (!gmdlChecks.CheckWH(tbStdWhse)) return;
+                        if (!gmdlChecks.CheckStk(tbStdStock)) return;
                     }
                 }
-                else Post.StockCode = bu.Text;
+                else Post.StockCode = tbStdStock.Text;
 
-                GlobalInfo.StockLookup.Lookup(bu.Text);
+                GlobalInfo.StockLookup.Lookup(tbStdStock.Text);
                 if (QueryMaterial() == 0 && !bExists && sAutoAllocate!="Yes")
                  {
                      // An error message is shown only if the query did not already report an
                      // error.
                      if (string.IsNullOrEmpty(GlobalInfo.SYSPRO.ErrorString))
                         Window.mBoxError("Stock code not found in job allocations");
-                     bu.Focus();
+                     tbStdStock.Focus();
                      return;
                  }
 
@@ -583,10 +583,10 @@ namespace SelbeNo
             // The default bin is looked up only when the bin flag is "Warehouse" and a warehouse
             // is known.
             if (sBinFlag != "Warehouse") return;
-            string Whse = bt != null ? bt.Trimmed : sDefaultWhse;
+            string Whse = tbStdWhse != null ? tbStdWhse.Trimmed : sDefaultWhse;
             if (string.IsNullOrEmpty(Whse)) return;
             GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
-            tbBin.Text = GlobalInfo.BinLookup.DefaultBin(bu.Text, Whse);
+            tbBin.Text = GlobalInfo.BinLookup.DefaultBin(tbStdStock.Text, Whse);
             GlobalInfo.gblMessage.HideMessage();
             return;
         }

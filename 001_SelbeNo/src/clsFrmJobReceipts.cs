@@ -282,9 +282,9 @@ namespace SelbeNo
 
             if (bCreateJob)
             {
-                bu = cChain.CreateStockCode();
-                cChain.AddLastButton(bu.Parent);
-                bt = cChain.CreateTB(SelbeNo.eFieldType.Warehouse);
+                tbStdStock = cChain.CreateStockCode();
+                cChain.AddLastButton(tbStdStock.Parent);
+                tbStdWhse = cChain.CreateTB(SelbeNo.eFieldType.Warehouse);
             }
             else
             {
@@ -295,10 +295,10 @@ namespace SelbeNo
             if (Job.OperationAsk) { tbOperation = cChain.CreateTB(eFieldType.Operation); }
             if (bDispStk && !bCreateJob)
             {
-                bu = cChain.CreateStockCode();
-                bu.Enabled = false;
+                tbStdStock = cChain.CreateStockCode();
+                tbStdStock.Enabled = false;
             }
-            if (bu != null) { bu.ShowInspection = true; }
+            if (tbStdStock != null) { tbStdStock.ShowInspection = true; }
 
             if (!bQtyFromPrevOp)
             {
@@ -494,7 +494,7 @@ namespace SelbeNo
 
             if (bWhseTransfer)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
                 cChain.ConnectWhseToBin = false;
             }
 
@@ -631,7 +631,7 @@ namespace SelbeNo
                 if (sComplete == "AskOne" && Job.QtyRemaining == decimal.One)
                 { cbComplete.Checked = true; }
 
-                if (bDispStk) { bu.Text = Job.StockCode; }
+                if (bDispStk) { tbStdStock.Text = Job.StockCode; }
 
                 cChain.AutoQuantity = true;
                 cChain.CheckAutoQuantity();
@@ -1049,7 +1049,7 @@ namespace SelbeNo
             Job.LastJob = string.Empty;
             if (bDispStk)
             {
-                if (ClearAll) { bu.Clear(); }
+                if (ClearAll) { tbStdStock.Clear(); }
             }
 
             if (tbQuantity!=null)
@@ -1084,9 +1084,9 @@ namespace SelbeNo
             {
                 if (bCreateJob)
                 {
-                    bu.Clear();
-                    cChain.ToFocus = bu;
-                    bt.Clear();                    
+                    tbStdStock.Clear();
+                    cChain.ToFocus = tbStdStock;
+                    tbStdWhse.Clear();                    
                 }
                 else
                 {
@@ -1129,8 +1129,8 @@ namespace SelbeNo
             }
             if (bCreateJob)
             {
-                if (!gmdlChecks.CheckStk(bu)) { return false; }
-                if (!gmdlChecks.CheckWH(bt)) { return false; }
+                if (!gmdlChecks.CheckStk(tbStdStock)) { return false; }
+                if (!gmdlChecks.CheckWH(tbStdWhse)) { return false; }
             }
             bInterop = false;
             if (tbOperation != null)
@@ -1186,7 +1186,7 @@ namespace SelbeNo
             {
                 // For existing jobs, the warehouse field is a transfer destination and is checked
                 // only when filled.
-                if (bt != null) { if (bt.NotEmpty) { if (!gmdlChecks.CheckDestinationWH(bt)) { return false; } } }
+                if (tbStdWhse != null) { if (tbStdWhse.NotEmpty) { if (!gmdlChecks.CheckDestinationWH(tbStdWhse)) { return false; } } }
             }
 
             if (tbSerial != null)
@@ -1597,7 +1597,7 @@ namespace SelbeNo
             if (!bTestMode)
             {
                 cChain.LastVisible = true;
-                if (bu != null) { Post.StockCode = bu.Text; }
+                if (tbStdStock != null) { Post.StockCode = tbStdStock.Text; }
 
                 string X = "N";
                 if (cbComplete != null)
@@ -1669,7 +1669,7 @@ namespace SelbeNo
             {
                 Window.FlashError(this);
                 Window.mBoxPostError();
-                if (bCreateJob) { bu.Focus(); }
+                if (bCreateJob) { tbStdStock.Focus(); }
                 else { tbJob.Focus(); }
                 return false;
             }
@@ -1883,7 +1883,7 @@ namespace SelbeNo
         {
             // The transfer runs only after a receipt, and only when the destination differs from
             // the job warehouse. Errors are shown but do not fail the post.
-            if (bWhseTransfer && bt.TextLength > 0 && Post.DestinationWarehouse != Job.Warehouse)
+            if (bWhseTransfer && tbStdWhse.TextLength > 0 && Post.DestinationWarehouse != Job.Warehouse)
             {
                 Post.StockCode = Job.StockCode;
                 Post.Warehouse = Job.Warehouse;

@@ -62,7 +62,7 @@ namespace SelbeNo
 			Post.Clear();
 			base.Clear(ClearAll);
 			tbSerial.Clear();
-			bu.Clear();
+			tbStdStock.Clear();
 			tbQuantity.Clear();
 			tbBin.Clear();
 			tbLot.Clear();
@@ -77,9 +77,9 @@ namespace SelbeNo
 				tbLabelQty.Text = "1";
 			}
 			tbJob.Clear();
-			if (bt != null)
+			if (tbStdWhse != null)
 			{
-				bt.Text = sDefaultWhse;
+				tbStdWhse.Text = sDefaultWhse;
 			}
 			cChain.ToFocus = tbJob;
 			cChain.ForceFocus();
@@ -321,11 +321,11 @@ namespace SelbeNo
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckWH(bt))
+			if (!gmdlChecks.CheckWH(tbStdWhse))
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckStk((TextBox)bu))
+			if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
 			{
 				return false;
 			}
@@ -405,9 +405,9 @@ namespace SelbeNo
 				{
 					tbSerial.Focus();
 				}
-				else if (bt != null)
+				else if (tbStdWhse != null)
 				{
-					bt.Focus();
+					tbStdWhse.Focus();
 				}
 			}
 			else
@@ -575,15 +575,15 @@ namespace SelbeNo
 				{
 					tbLot = cChain.CreateTB(eFieldType.Lot);
 				}
-				// With the warehouse restriction on, no warehouse field is created. bt stays null
+				// With the warehouse restriction on, no warehouse field is created. tbStdWhse stays null
 				// and the default warehouse is used instead.
 				if (!bWhseFlag)
 				{
-					bt = cChain.CreateTB(eFieldType.Warehouse);
+					tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
 				}
-				bu = cChain.CreateStockCode();
+				tbStdStock = cChain.CreateStockCode();
 				tbQuantity = cChain.CreateQty();
-				bu.Qty = tbQuantity;
+				tbStdStock.Qty = tbQuantity;
 				tbBin = cChain.CreateTB(eFieldType.Bin);
 				if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial)
 				{
@@ -630,7 +630,7 @@ namespace SelbeNo
 			if (!(gmdlMain.CurrentForm != Name))
 			{
 				bool bQuery = bNeedLookup;
-				if (bt != null && bt.Text == "**")
+				if (tbStdWhse != null && tbStdWhse.Text == "**")
 				{
 					bQuery = true;
 				}
@@ -648,22 +648,22 @@ namespace SelbeNo
 						{
 							Post.Warehouse = sDefaultWhse;
 						}
-						if (bt != null)
+						if (tbStdWhse != null)
 						{
 							// "**" skips warehouse validation, and the stock code is taken without
 							// a check.
-							if (bt.Text == "**")
+							if (tbStdWhse.Text == "**")
 							{
 								Post.Warehouse = "**";
-								Post.StockCode = bu.Text;
+								Post.StockCode = tbStdStock.Text;
 							}
 							else
 							{
-								if (!gmdlChecks.CheckWH(bt))
+								if (!gmdlChecks.CheckWH(tbStdWhse))
 								{
 									return;
 								}
-								if (!gmdlChecks.CheckStk((TextBox)bu))
+								if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
 								{
 									return;
 								}
@@ -671,9 +671,9 @@ namespace SelbeNo
 						}
 						else
 						{
-							Post.StockCode = bu.Text;
+							Post.StockCode = tbStdStock.Text;
 						}
-						GlobalInfo.StockLookup.Lookup(bu.Text);
+						GlobalInfo.StockLookup.Lookup(tbStdStock.Text);
 						// Zero also covers a failed query. In that case the query error has
 						// already been shown, so the not-found message appears only when there is
 						// no error string.
@@ -683,7 +683,7 @@ namespace SelbeNo
 							{
 								Window.mBoxError("Stock code not found in job allocations");
 							}
-							bu.Focus();
+							tbStdStock.Focus();
 						}
 						else
 						{

@@ -67,7 +67,7 @@ namespace SelbeNo
 			sLastJob = string.Empty;
 			if (bDispStk)
 			{
-				bu.Clear();
+				tbStdStock.Clear();
 			}
 			if (ClearAll)
 			{
@@ -331,8 +331,8 @@ namespace SelbeNo
                 }
                 if (bDispStk)
                 {
-                    this.bu = this.cChain.CreateStockCode();
-                    this.bu.Enabled = false;
+                    this.tbStdStock = this.cChain.CreateStockCode();
+                    this.tbStdStock.Enabled = false;
                 }
                 if (!bQtyFromPrevOp)
                 {
@@ -435,7 +435,7 @@ namespace SelbeNo
             }
             if (this.bDispStk)
             {
-                this.bu.Text = GlobalInfo.StockLookup.StockCode;
+                this.tbStdStock.Text = GlobalInfo.StockLookup.StockCode;
             }
         }
 

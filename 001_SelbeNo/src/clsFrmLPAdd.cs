@@ -238,8 +238,8 @@ namespace SelbeNo
             }
 
             tbLP = cChain.CreateTB(eFieldType.Other, "LP", "Plate : ", 150);
-            bu = cChain.CreateStockCode();
-            bu.Enabled = false;
+            tbStdStock = cChain.CreateStockCode();
+            tbStdStock.Enabled = false;
 
             tbCustom1 = cChain.CreateTB(eFieldType.Other, "Custom1", "Carton Config", 100);
             tbCustom1.Enabled = false;

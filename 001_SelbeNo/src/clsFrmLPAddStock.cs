@@ -178,7 +178,7 @@ namespace SelbeNo
 
 			cChain.AutoQuantity = true;
 
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			tbQuantity = cChain.CreateQty(bMultiplier);
 			tbLot = cChain.CreateTB(eFieldType.Lot);
 			tbSerial = cChain.CreateTB(eFieldType.Serial);
@@ -205,7 +205,7 @@ namespace SelbeNo
 			cbCreateParent.CheckStateChanged += (chksender, chke) => {
 				if (cbCreateParent.Checked) {
 					{
-						bu.Focus();
+						tbStdStock.Focus();
 					}
 				}
 			};
@@ -277,8 +277,8 @@ namespace SelbeNo
 				tbLPParent.Text = string.Empty;
 				tbLPParent.Focus();
 			} else {
-				bu.Text = string.Empty;
-				bu.Focus();
+				tbStdStock.Text = string.Empty;
+				tbStdStock.Focus();
 			}
 		}
 
@@ -290,7 +290,7 @@ namespace SelbeNo
 		/// </summary>
 		public override bool PerformPost()
 		{
-			if (!string.IsNullOrEmpty(bu.Text) && !ChainAddToPost) {
+			if (!string.IsNullOrEmpty(tbStdStock.Text) && !ChainAddToPost) {
 				//' Auto add the stock code
 				ChainAddToPost = true;
 				btnAdd_Click(null, null);
@@ -744,7 +744,7 @@ namespace SelbeNo
 
 			// The Add methods return false for a duplicate. That is reported to the user but still
 			// returns true, so the caller goes on as if the item was handled.
-			bool result = (type == ListItemDetail.eItemType.Plate) ? ItemList.AddPlateToList(bu.Trimmed, tbQuantity.Quantity) : ItemList.AddStockToList(bu.Trimmed, tbQuantity.Quantity, tbLot.Trimmed, tbSerial.Trimmed, bSum, Post.LPDetailUser1, Post.LPDetailUser2, Post.LPDetailUser3, Post.LPDetailUser4, Post.LPDetailUser5);
+			bool result = (type == ListItemDetail.eItemType.Plate) ? ItemList.AddPlateToList(tbStdStock.Trimmed, tbQuantity.Quantity) : ItemList.AddStockToList(tbStdStock.Trimmed, tbQuantity.Quantity, tbLot.Trimmed, tbSerial.Trimmed, bSum, Post.LPDetailUser1, Post.LPDetailUser2, Post.LPDetailUser3, Post.LPDetailUser4, Post.LPDetailUser5);
 
 			if (!result) {
 				Window.mBoxError("Already on the list");
@@ -759,7 +759,7 @@ namespace SelbeNo
 			}
 
 			base.Clear(false);
-			bu.Focus();
+			tbStdStock.Focus();
 
 			// With multiples off, a scanned plate is posted at once, so each post has a single
 			// child plate.
@@ -787,7 +787,7 @@ namespace SelbeNo
 			}
 			PlateList.Items.Add(Item);
 			base.Clear(false);
-			bu.Focus();
+			tbStdStock.Focus();
 
 			if (Item.StartsWith("S:") & !bAllowMultiples) {
 				PerformPost();
@@ -800,9 +800,9 @@ namespace SelbeNo
 			// A scan passes when it is a valid stock code (a plate scanned into the box is listed by
 			// LookupStock). Every failure path clears ChainAddToPost so the automatic post does not
 			// run.
-			if (!gmdlChecks.CheckStk(bu, false, false)) {
+			if (!gmdlChecks.CheckStk(tbStdStock, false, false)) {
 				Window.mBoxError("Invalid stock code or plate");
-				bu.Focus();
+				tbStdStock.Focus();
 				ChainAddToPost = false;
 				return;
 			}
@@ -925,7 +925,7 @@ namespace SelbeNo
 			xmlOutG.Append("<OpenBracket>(</OpenBracket>");
 			xmlOutG.Append("<Column>MStockCode</Column>");
 			xmlOutG.Append("<Condition>EQ</Condition>");
-			xmlOutG.Append("<Value>" + System.Security.SecurityElement.Escape(bu.Text) + "</Value>");
+			xmlOutG.Append("<Value>" + System.Security.SecurityElement.Escape(tbStdStock.Text) + "</Value>");
 			xmlOutG.Append("<CloseBracket>)</CloseBracket>");
 			xmlOutG.Append("</Expression>");
 			xmlOutG.Append("</Where>");
@@ -954,11 +954,11 @@ namespace SelbeNo
 				return;
 			}
 
-			if (!gmdlChecks.CheckLP(bu)) {
+			if (!gmdlChecks.CheckLP(tbStdStock)) {
 				return;
 			}
 
-			string Plate = bu.Text.Trim();
+			string Plate = tbStdStock.Text.Trim();
 			// When the check mode is not None, the plate must pass the active, stock, stock-take,
 			// top-plate and warehouse checks before it is listed.
 			if (bLPCheck != DirectForm.eLPCheck.None) {

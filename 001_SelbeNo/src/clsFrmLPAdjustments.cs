@@ -19,7 +19,7 @@ namespace SelbeNo {
 		internal override void Clear(bool ClearAll) {
 			base.Clear(ClearAll);
 			tbLP.Clear();
-			bu.Clear();
+			tbStdStock.Clear();
 			tbSerial.Clear();
 			tbLot.Clear();
 			tbQuantity.Clear();
@@ -39,7 +39,7 @@ namespace SelbeNo {
 			if (!gmdlChecks.CheckLP(tbLP,true,true,true)) {
 				return false;
 			}
-			if (!gmdlChecks.CheckStk(bu)) {
+			if (!gmdlChecks.CheckStk(tbStdStock)) {
 				return false;
 			}
 			if (!gmdlChecks.CheckSerial(tbSerial)) {
@@ -179,7 +179,7 @@ namespace SelbeNo {
 			bMultiplier = GlobalInfo.Info.IsYes("Multiplier", EProgram);
 			//Add control
 			tbLP = cChain.CreateTB(eFieldType.Plate);
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			tbQuantity = cChain.CreateQty(bMultiplier);
 			tbSerial = cChain.CreateTB(eFieldType.Serial);
 			tbLot = cChain.CreateTB(eFieldType.Lot);
@@ -249,12 +249,12 @@ namespace SelbeNo {
 			LPContainer = AskQuery.Container;
 			// The first plate line's stock code is proposed; LookupStock then picks the line that
 			// matches the code finally entered.
-			bu.Text = AskQuery.LineDetails[0].StockCode;
+			tbStdStock.Text = AskQuery.LineDetails[0].StockCode;
 			cChain.ForceFocus(tbQuantity);
 		}
 
 		private void OldSetLPDetails() {
-			bu.Text = AskQuery.StockCode;
+			tbStdStock.Text = AskQuery.StockCode;
 			tbLot.Text = AskQuery.Lot;
 			tbSerial.Text = AskQuery.Serial;
 			Warehouse = AskQuery.Warehouse;
@@ -275,7 +275,7 @@ namespace SelbeNo {
 			// Pos is set to -1 on a match to stop the loop; any other value left at the end means
 			// no line matched.
 			while (Pos < AskQuery.LineDetails.Count && Pos != -1) {
-				if (AskQuery.LineDetails[Pos].StockCode == bu.Trimmed)  {
+				if (AskQuery.LineDetails[Pos].StockCode == tbStdStock.Trimmed)  {
 					if (bDefaultQtyToLP) {
 						// The default quantity is the negative of the line's quantity, so posting
 						// it removes the whole line.
@@ -293,7 +293,7 @@ namespace SelbeNo {
 				ClearTB(tbLot);
 				ClearTB(tbSerial);
 				Window.mBoxError("Stock code not found on license plate!");
-				cChain.ForceFocus(bu);
+				cChain.ForceFocus(tbStdStock);
 			}
 		}
 		#endregion

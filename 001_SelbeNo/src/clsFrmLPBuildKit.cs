@@ -22,7 +22,7 @@ namespace SelbeNo {
 			// After a post the kit stock code is kept so the next carton of the same kit can be
 			// built straight away.
 			if (ClearAll) {
-				bu.Clear();
+				tbStdStock.Clear();
 			} else {
 				if (cList != null) {
 					foreach (BOMComponent c in cList.BOM) {
@@ -106,7 +106,7 @@ namespace SelbeNo {
 				return;
 			}
 			//Add control
-			bu = cChain.CreateStockCode();
+			tbStdStock = cChain.CreateStockCode();
 			tbExtra1 = cChain.CreateTB(eFieldType.Other, "BoxSize", "Box Size", 150);
 			tbExtra2 = cChain.CreateTB(eFieldType.Other, "Inspector", "Inspector", 150);
 			tbLP = cChain.CreateTB(eFieldType.Plate,"LP","Plate : ",150);
@@ -132,7 +132,7 @@ namespace SelbeNo {
 			if (!Valid) {
 				return;
 			}
-			if (!gmdlChecks.CheckStk(bu)) {
+			if (!gmdlChecks.CheckStk(tbStdStock)) {
 				return;
 			}
 			// A carton quantity above zero becomes the default box size; otherwise the field is

@@ -112,11 +112,11 @@ namespace SelbeNo
                     tbLP.Clear();
                     tbLP.Focus();
                 }
-                if ((bu != null))
+                if ((tbStdStock != null))
                 {
-                    bu.Clear();
+                    tbStdStock.Clear();
                     tbQuantity.Clear();
-                    bu.Focus();
+                    tbStdStock.Focus();
                 }
             }
             if ((tbGL != null))
@@ -216,7 +216,7 @@ namespace SelbeNo
             }
             else
             {
-                bu = cChain.CreateStockCode(string.Empty, "Plate/Stock :");
+                tbStdStock = cChain.CreateStockCode(string.Empty, "Plate/Stock :");
                 tbQuantity = cChain.CreateQty();
                 btnAdd = cChain.CreateBTN("Add", "Add");
             }
@@ -582,10 +582,10 @@ namespace SelbeNo
         {
             // An entry is accepted when it is either a stock code or a plate. The quantity, lot
             // and serial checks still follow.
-            if (!gmdlChecks.CheckStk((TextBox)bu, false, false) && !gmdlChecks.CheckLP((TextBox)bu, false))
+            if (!gmdlChecks.CheckStk((TextBox)tbStdStock, false, false) && !gmdlChecks.CheckLP((TextBox)tbStdStock, false))
             {
                 Window.mBoxError("Invalid stock code or plate");
-                bu.Focus();
+                tbStdStock.Focus();
                 return;
             }
             if (!gmdlChecks.CheckQty(tbQuantity))
@@ -605,7 +605,7 @@ namespace SelbeNo
                 Window.mBoxError("Stock code is not license plated!");
                 return;
             }
-            string line = "S: " + bu.Text + " / " + tbQuantity.Quantity.ToString();
+            string line = "S: " + tbStdStock.Text + " / " + tbQuantity.Quantity.ToString();
             if (System.Convert.ToBoolean(GlobalInfo.StockLookup.Lots))
             {
                 line = line + " / " + tbLot.Text;
@@ -634,11 +634,11 @@ namespace SelbeNo
             {
                 return;
             }
-            if (!gmdlChecks.CheckLP((TextBox)bu))
+            if (!gmdlChecks.CheckLP((TextBox)tbStdStock))
             {
                 return;
             }
-            CheckList("P: " + bu.Text);
+            CheckList("P: " + tbStdStock.Text);
             Clear(false);
         }
     }

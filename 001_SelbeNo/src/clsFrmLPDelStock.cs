@@ -18,7 +18,7 @@ namespace SelbeNo
         internal override void Clear(bool ClearAll)
         {
             base.Clear(ClearAll);
-            bu.Clear();
+            tbStdStock.Clear();
             if (ClearAll)
             {
                 tbLPParent.Clear();
@@ -26,8 +26,8 @@ namespace SelbeNo
             }
             else
             {
-                bu.Text = string.Empty;
-                bu.Focus();
+                tbStdStock.Text = string.Empty;
+                tbStdStock.Focus();
             }
         }
 
@@ -45,7 +45,7 @@ namespace SelbeNo
             }
             Post.ParentPlate = Post.Plate;
             Post.Plate = string.Empty;
-            if (!gmdlChecks.CheckStk((TextBox)bu))
+            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
             {
                 return false;
             }
@@ -99,7 +99,7 @@ namespace SelbeNo
             }
             bMultiplier = GlobalInfo.Info.IsYes("Multiplier", EProgram);
             tbLPParent = cChain.CreateTB(eFieldType.ParentPlate);
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
             tbQuantity = cChain.CreateQty(bMultiplier);
             tbLot = cChain.CreateTB(eFieldType.Lot);
             tbSerial = cChain.CreateTB(eFieldType.Serial);
@@ -158,7 +158,7 @@ namespace SelbeNo
         {
             if (AskQuery.LineDetails.Count == 1)
             {
-                bu.Text = AskQuery.StockCode;
+                tbStdStock.Text = AskQuery.StockCode;
                 tbQuantity.Quantity = AskQuery.Quantity;
                 tbLot.Text = AskQuery.Lot;
                 tbSerial.Text = AskQuery.Serial;
@@ -166,11 +166,11 @@ namespace SelbeNo
             }
             else
             {
-                bu.Clear();
+                tbStdStock.Clear();
                 tbQuantity.Clear();
                 tbLot.Clear();
                 tbSerial.Clear();
-                cChain.ForceFocus(bu);
+                cChain.ForceFocus(tbStdStock);
             }
         }
 
@@ -195,7 +195,7 @@ namespace SelbeNo
             while (i < AskQuery.LineDetails.Count && i != -1)
             {
                 AskQueryClass.LineDetail detail = AskQuery.LineDetails[i];
-                if (detail.StockCode == bu.Trimmed)
+                if (detail.StockCode == tbStdStock.Trimmed)
                 {
                     if (bDefaultQtyToLP)
                     {
@@ -216,7 +216,7 @@ namespace SelbeNo
             if (i != -1)
             {
                 Window.mBoxError("Stock code not found on license plate!");
-                cChain.ForceFocus(bu);
+                cChain.ForceFocus(tbStdStock);
             }
         }
     }

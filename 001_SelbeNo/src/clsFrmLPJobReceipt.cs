@@ -89,8 +89,8 @@ namespace SelbeNo
 				sBasis = sBasis.Substring(0, 1);
 
 			tbJob = cChain.CreateTB(eFieldType.Job);
-            bu = cChain.CreateStockCode();
-            bu.Enabled = false;
+            tbStdStock = cChain.CreateStockCode();
+            tbStdStock.Enabled = false;
             // With a bin option starting with "D" no bin is asked for, and CheckPost uses the
             // default bin.
             if (!sBinOption.StartsWith("D")) tbBin = cChain.CreateTB(eFieldType.Bin);
@@ -170,8 +170,8 @@ namespace SelbeNo
 
 			GlobalInfo.StockLookup.Lookup(StockCode);
 
-            if (bu != null)
-                bu.Text = StockCode;
+            if (tbStdStock != null)
+                tbStdStock.Text = StockCode;
             
             iCtnQty = (int)GlobalInfo.StockLookup.CartonQty();
 
@@ -226,8 +226,8 @@ namespace SelbeNo
 			
 			dQtyRemaining = dQtyToMake - (int)dQtyMfg;
 
-            if (bu != null)
-                bu.Text = GlobalInfo.StockLookup.StockCode;
+            if (tbStdStock != null)
+                tbStdStock.Text = GlobalInfo.StockLookup.StockCode;
 
 			if (tbCtnQty != null)
 			{
@@ -275,8 +275,8 @@ namespace SelbeNo
 
 				StockCode = string.Empty;
 
-				if (bu != null)
-					bu.Text = string.Empty;
+				if (tbStdStock != null)
+					tbStdStock.Text = string.Empty;
 				cChain.ToFocus = tbJob;
 
 				if (tbQuantity != null)
@@ -328,7 +328,7 @@ namespace SelbeNo
 			Post.RealTimeGL = bRealTime;
 			Post.Basis = sBasis;
 
-			if (!gmdlChecks.CheckStk((System.Windows.Forms.TextBox)bu))
+			if (!gmdlChecks.CheckStk((System.Windows.Forms.TextBox)tbStdStock))
 				return false;
 			if (!gmdlChecks.CheckBin((System.Windows.Forms.TextBox)tbBin))
 				return false;
@@ -370,11 +370,11 @@ namespace SelbeNo
 			if (!gmdlChecks.CheckNote(tbNote))
 				return false;
 
-            if (bt != null)
+            if (tbStdWhse != null)
             {
-                if (bt.TextLength > 0)
+                if (tbStdWhse.TextLength > 0)
                 {
-                    if (!gmdlChecks.CheckDestinationWH(bt)) return false;
+                    if (!gmdlChecks.CheckDestinationWH(tbStdWhse)) return false;
                 }
             }
 
@@ -663,7 +663,7 @@ namespace SelbeNo
 			// Each new plate gets one unit of the stock code. All plates are recorded before
 			// labels are printed.
 			Post.Clear();
-			Post.StockCode = bu.Text;
+			Post.StockCode = tbStdStock.Text;
 			Post.Quantity = 1;
 			if (NewPlates.Count > 0)
 			{

@@ -133,9 +133,9 @@ namespace SelbeNo
             if ((sFirst == "Job") && (bAskJob != gclsInfo.eRequired.IsNotRequested)) tbJob = cChain.CreateTB(eFieldType.Job);
             if (bAskStock != gclsInfo.eRequired.IsNotRequested) 
             {
-                bu = cChain.CreateStockCode();
+                tbStdStock = cChain.CreateStockCode();
                 ClearStock = true;
-                if (sFirst == "Job") bu.ReadOnly = true;
+                if (sFirst == "Job") tbStdStock.ReadOnly = true;
             }
             if (bAskStockQty != gclsInfo.eRequired.IsNotRequested)
             {
@@ -145,7 +145,7 @@ namespace SelbeNo
             }
             if (bAskWhse != gclsInfo.eRequired.IsNotRequested)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
                 ClearWH = false;
             }
             if (bAskBin != gclsInfo.eRequired.IsNotRequested)
@@ -229,9 +229,9 @@ namespace SelbeNo
             {
                 // Warehouse and bin go back to their configured defaults, and the bin choices are
                 // refreshed for that warehouse.
-                ClearTB(bt, sWhse);
+                ClearTB(tbStdWhse, sWhse);
                 ClearTB(tbBin, sBin);
-                cChain.CheckBinsByWhse(bt, tbBin);
+                cChain.CheckBinsByWhse(tbStdWhse, tbBin);
             }
 
             cChain.SetFirstFocus();
@@ -266,14 +266,14 @@ namespace SelbeNo
                 if ((bAskLP == gclsInfo.eRequired.IsRequired) || ((bAskLP == gclsInfo.eRequired.IsOptional) && tbLP.NotEmpty))
                     if (!gmdlChecks.CheckLP(tbLP)) return false;
 
-            if ((bAskStock != gclsInfo.eRequired.IsNotRequested) && ((bAskStock == gclsInfo.eRequired.IsRequired) || ((bAskStock == gclsInfo.eRequired.IsOptional) && bu.NotEmpty)))
-                if (!gmdlChecks.CheckStk(bu)) return false;
+            if ((bAskStock != gclsInfo.eRequired.IsNotRequested) && ((bAskStock == gclsInfo.eRequired.IsRequired) || ((bAskStock == gclsInfo.eRequired.IsOptional) && tbStdStock.NotEmpty)))
+                if (!gmdlChecks.CheckStk(tbStdStock)) return false;
 
             if ((bAskStockQty != gclsInfo.eRequired.IsNotRequested) && ((bAskStockQty == gclsInfo.eRequired.IsRequired) || ((bAskStockQty == gclsInfo.eRequired.IsOptional) && tbStockQty.NotEmpty)))
                 if (!gmdlChecks.CheckQty(tbStockQty, false, "Stock Quantity")) return false;
 
-            if ((bAskWhse != gclsInfo.eRequired.IsNotRequested) && ((bAskWhse == gclsInfo.eRequired.IsRequired) || ((bAskWhse == gclsInfo.eRequired.IsOptional) && bt.NotEmpty)))
-                if (!gmdlChecks.CheckWH(bt)) return false;
+            if ((bAskWhse != gclsInfo.eRequired.IsNotRequested) && ((bAskWhse == gclsInfo.eRequired.IsRequired) || ((bAskWhse == gclsInfo.eRequired.IsOptional) && tbStdWhse.NotEmpty)))
+                if (!gmdlChecks.CheckWH(tbStdWhse)) return false;
             if ((bAskBin != gclsInfo.eRequired.IsNotRequested) && ((bAskBin == gclsInfo.eRequired.IsRequired) || ((bAskBin == gclsInfo.eRequired.IsOptional) && tbBin.NotEmpty)))
                 if (!gmdlChecks.CheckBin(tbBin)) return false;
             if ((bAskSO != gclsInfo.eRequired.IsNotRequested) && ((bAskSO == gclsInfo.eRequired.IsRequired) || ((bAskSO == gclsInfo.eRequired.IsOptional) && tbSO.NotEmpty)))
@@ -444,13 +444,13 @@ namespace SelbeNo
         private bool AddDetails()
         {
             if (bAskStock == gclsInfo.eRequired.IsNotRequested) return true;
-            if (bu.Empty) return true;
+            if (tbStdStock.Empty) return true;
 
             // PushAndClear wipes the posting fields, so the lot is saved first and put back
             // afterwards.
             string sSave = Post.Lot;
             Post.PushAndClear();
-            Post.StockCode = bu.Text;
+            Post.StockCode = tbStdStock.Text;
             Post.Quantity = 1;
             // The stock quantity is never below 1. An empty or zero entry still attaches one unit.
             if ((bAskStockQty != gclsInfo.eRequired.IsNotRequested) && (tbStockQty.Quantity > 1))
@@ -572,7 +572,7 @@ namespace SelbeNo
         {
             if (!StartLoad()) return;
 
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
             tbSerial = cChain.CreateTB(eFieldType.Serial, "MillRoll", "Mill Roll ID:", 150);
             cChain.SerialsOptional = true;
             tbSO = cChain.CreateTB(eFieldType.SO);
@@ -620,7 +620,7 @@ namespace SelbeNo
             lastReject = String.Empty;
             tbExtra4.Clear();
             tbExtra5.Clear();
-            bu.Clear();
+            tbStdStock.Clear();
             tbSerial.Clear();
             tbSO.Clear();
             tbQuantity.Clear();
@@ -633,7 +633,7 @@ namespace SelbeNo
 
         public override bool PerformPost()
         {
-            if (bu.Text.Trim().Length == 0)
+            if (tbStdStock.Text.Trim().Length == 0)
             {
                 Window.mBoxError("Stock Code Required");
                 return false;
@@ -702,7 +702,7 @@ namespace SelbeNo
             Post.LabelCount = 1;
 
 
-            if (!gmdlChecks.CheckStk(bu)) return false;
+            if (!gmdlChecks.CheckStk(tbStdStock)) return false;
 
             if (!gmdlChecks.CheckSerial(tbSerial)) return false;
             // The mill roll must be found and must be in warehouse "FI".
@@ -739,7 +739,7 @@ namespace SelbeNo
                 Window.mBoxError("Sales order has an invalid number of stock code lines");
                 return false;
             }
-            if (AskQuery.LineDetails[0].StockCode!=bu.Text)
+            if (AskQuery.LineDetails[0].StockCode!=tbStdStock.Text)
             {
                 Window.mBoxError("Sales order stock code does not match entered stock code");
                 return false;

@@ -105,7 +105,7 @@ namespace SelbeNo
             bMultiplier = GlobalInfo.Info.IsYes("Multiplier", EProgram);
 
             tbLPParent = cChain.CreateTB(eFieldType.Plate, "LPParent", "Current LP");
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
             tbQuantity = cChain.CreateQty(bMultiplier);
             tbSerial = cChain.CreateTB(eFieldType.Serial);
             tbLot = cChain.CreateTB(eFieldType.Lot);
@@ -142,7 +142,7 @@ namespace SelbeNo
             base.Clear(ClearAll);
             
             tbLPParent.Clear();
-            bu.Clear();
+            tbStdStock.Clear();
             tbQuantity.Clear();
 
             if (tbLP != null)
@@ -191,7 +191,7 @@ namespace SelbeNo
         {
             if (!gmdlChecks.CheckLP(tbLPParent))
                 return false;
-            if (!gmdlChecks.CheckStk(bu))
+            if (!gmdlChecks.CheckStk(tbStdStock))
                 return false;
             if (!gmdlChecks.CheckQty(tbQuantity))
                 return false;
@@ -492,11 +492,11 @@ namespace SelbeNo
             // quantity.
             if (AskQuery.LineDetails.Count == 1 && bFillStock)
             {
-                bu.Text = AskQuery.StockCode;
+                tbStdStock.Text = AskQuery.StockCode;
                 cChain.ForceFocus(tbQuantity);
             }
             else
-                cChain.ForceFocus(bu);
+                cChain.ForceFocus(tbStdStock);
         }
 
         private void LookupStock(bool Valid)
@@ -515,7 +515,7 @@ namespace SelbeNo
 			// the code.
 			while (intCount < AskQuery.LineDetails.Count && intCount != -1)
 			{
-                if (AskQuery.LineDetails[intCount].StockCode == bu.Trimmed)
+                if (AskQuery.LineDetails[intCount].StockCode == tbStdStock.Trimmed)
                 {
                     if (bDefaultQtyToLP)
                         tbQuantity.Quantity = AskQuery.Quantity;
@@ -532,7 +532,7 @@ namespace SelbeNo
 			if (intCount != -1)
 			{
 				Window.mBoxError("Stock code not found on license plate!");
-                cChain.ForceFocus(bu);
+                cChain.ForceFocus(tbStdStock);
 			}
 		}
 
@@ -541,7 +541,7 @@ namespace SelbeNo
             if (tbBin != null && tbBin.Enabled)
             {
                 GlobalInfo.gblMessage.ShowMessage("Looking up Default Bin");
-                tbBin.Text = GlobalInfo.BinLookup.DefaultBin(bu.Text, AskQuery.Warehouse);
+                tbBin.Text = GlobalInfo.BinLookup.DefaultBin(tbStdStock.Text, AskQuery.Warehouse);
                 GlobalInfo.gblMessage.HideMessage();
             }
         }

@@ -127,7 +127,7 @@ namespace SelbeNo
          // The warehouse and bin boxes exist only when they are verified. Later code tests these
          // boxes for null, not the settings.
          if(vWhse != eLPVerify.None)
-            bt = cChain.CreateTB(eFieldType.Warehouse);
+            tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
 
          if(vBin != eLPVerify.None)
             tbBin = cChain.CreateTB(eFieldType.Bin);
@@ -171,8 +171,8 @@ namespace SelbeNo
          // same location.
          if(ClearAll)
          {
-            if(bt != null)
-               bt.Clear();
+            if(tbStdWhse != null)
+               tbStdWhse.Clear();
 
             if(tbBin != null)
                tbBin.Clear();
@@ -292,8 +292,8 @@ namespace SelbeNo
 
          // Each check runs only if the one before it passed, so a warehouse correction is posted
          // before the bin is checked.
-         if(Result && bt != null)
-            Result = CheckItem(vWhse, bt.Text, AskQuery.Warehouse, "Warehouse");
+         if(Result && tbStdWhse != null)
+            Result = CheckItem(vWhse, tbStdWhse.Text, AskQuery.Warehouse, "Warehouse");
 
          if(Result && tbBin != null)
             Result = CheckItem(vBin, tbBin.Text, AskQuery.Bin, "Bin");
@@ -460,7 +460,7 @@ namespace SelbeNo
 
             while(TheXML != null)
             {
-               TheXML.InnerText = bt.Text.Trim();
+               TheXML.InnerText = tbStdWhse.Text.Trim();
 
                TheXML = TheXML.NextSibling;
             }

@@ -27,7 +27,7 @@ namespace SelbeNo
 
          tbLPNewParent = cChain.CreateTB(eFieldType.Other, "LPNewParent", "New Plate", 150);
 
-         bu = cChain.CreateStockCode();
+         tbStdStock = cChain.CreateStockCode();
 
          tbQuantity = cChain.CreateQty();
 
@@ -54,7 +54,7 @@ namespace SelbeNo
 
          // After a successful transfer the plates are kept and focus returns to the stock code, so
          // more items can be moved between the same pair of plates.
-         bu.Clear();
+         tbStdStock.Clear();
 
          if(ClearAll)
          {
@@ -65,8 +65,8 @@ namespace SelbeNo
          }
          else
          {
-            bu.Text = string.Empty;
-            bu.Focus();
+            tbStdStock.Text = string.Empty;
+            tbStdStock.Focus();
          }
       }
       #endregion
@@ -94,7 +94,7 @@ namespace SelbeNo
             return false;
          }
 
-         if(!gmdlChecks.CheckStk(bu))
+         if(!gmdlChecks.CheckStk(tbStdStock))
             return false;
 
          if(!gmdlChecks.CheckQty(tbQuantity))
@@ -111,7 +111,7 @@ namespace SelbeNo
 
          Post.Plate = tbLPParent.Text;
          Post.PlateInfo A = default(Post.PlateInfo);
-         A.StockCode = bu.Text;
+         A.StockCode = tbStdStock.Text;
          // The quantity has already passed CheckQty before it is converted here.
          A.Quantity = Convert.ToDecimal(tbQuantity.Text);
          if(tbLot.Enabled)

@@ -24,8 +24,8 @@ namespace SelbeNo
             tbLP.Clear();
             // Each optional field exists only when its setting asks for it, so every one is
             // null-checked before use.
-            if (bt != null)
-            { bt.Clear(); }
+            if (tbStdWhse != null)
+            { tbStdWhse.Clear(); }
             if (tbBin != null)
             { tbBin.Clear(); }
             if (tbSO != null)
@@ -96,7 +96,7 @@ namespace SelbeNo
             // Controls are created in this order, and that order sets the field sequence the chain
             // steps through on the device.
             if (bAskWhse != gclsInfo.eRequired.IsNotRequested)
-            { bt = cChain.CreateTB(eFieldType.Warehouse); }
+            { tbStdWhse = cChain.CreateTB(eFieldType.Warehouse); }
             if (bAskBin != gclsInfo.eRequired.IsNotRequested)
             { tbBin = cChain.CreateTB(eFieldType.Bin); }
             if (bAskSO != gclsInfo.eRequired.IsNotRequested)
@@ -215,8 +215,8 @@ namespace SelbeNo
 
         void SetLPDetails()
         {
-            if (bt != null)
-            { bt.Text = AskQuery.Warehouse; }
+            if (tbStdWhse != null)
+            { tbStdWhse.Text = AskQuery.Warehouse; }
 
             if (tbBin != null)
             { tbBin.Text = AskQuery.Bin; }
@@ -255,7 +255,7 @@ namespace SelbeNo
             { return false; }
 
             if (bAskWhse != gclsInfo.eRequired.IsNotRequested)
-            { if ((bAskWhse == gclsInfo.eRequired.IsRequired) | ((bAskWhse == gclsInfo.eRequired.IsOptional) & bt.NotEmpty)) { if (!gmdlChecks.CheckWH(bt)) { return false; } } }
+            { if ((bAskWhse == gclsInfo.eRequired.IsRequired) | ((bAskWhse == gclsInfo.eRequired.IsOptional) & tbStdWhse.NotEmpty)) { if (!gmdlChecks.CheckWH(tbStdWhse)) { return false; } } }
             if (bAskBin != gclsInfo.eRequired.IsNotRequested)
             { if ((bAskBin == gclsInfo.eRequired.IsRequired) | ((bAskBin == gclsInfo.eRequired.IsOptional) & tbBin.NotEmpty)) { if (!gmdlChecks.CheckBin(tbBin)) { return false; } } }
             if (bAskSO != gclsInfo.eRequired.IsNotRequested)

@@ -33,7 +33,7 @@ namespace SelbeNo
             base.Clear(ClearAll);
 
             tbLP.Clear();
-            bu.Clear();
+            tbStdStock.Clear();
             tbQuantity.Clear();
             if (tbGL != null)
             { if (ClearAll || bGLReset) { tbGL.Text = sGLDefault; } }
@@ -58,7 +58,7 @@ namespace SelbeNo
             bGLReset = GlobalInfo.Info.IsYes("GLReset", string.Empty, EProgram);
 
             tbLP = cChain.CreateTB(eFieldType.Plate);
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
             tbQuantity = cChain.CreateQty();
             if (GLOption == "Optional" || GLOption == "Required")
             { tbGL = cChain.CreateTB(eFieldType.Other, "GL", "G/L Code", 150); }
@@ -114,7 +114,7 @@ namespace SelbeNo
 
         void SetLPDetails()
         {
-            bu.Text = AskQuery.StockCode;
+            tbStdStock.Text = AskQuery.StockCode;
             Warehouse = AskQuery.Warehouse;
             Bin = AskQuery.Bin;
             Quantity = AskQuery.Quantity;
@@ -132,7 +132,7 @@ namespace SelbeNo
 
             if (! gmdlChecks.CheckLP(tbLP))
             { return false; }
-            if (! gmdlChecks.CheckStk(bu))
+            if (! gmdlChecks.CheckStk(tbStdStock))
             { return false; }
             if (! gmdlChecks.CheckQty(tbQuantity, true))
             { return false; }

@@ -95,7 +95,7 @@ namespace SelbeNo
 		{
 			base.Clear(ClearAll);
 			tbLP.Clear();
-			bt.Clear();
+			tbStdWhse.Clear();
 			tbBin.Clear();
 			// Focus goes back to the first field of the chain, so the next scan starts at the top.
 			cChain.SetFirstFocus();
@@ -116,7 +116,7 @@ namespace SelbeNo
 					return false;
 			}
 
-			if (!gmdlChecks.CheckDestinationWH(bt))
+			if (!gmdlChecks.CheckDestinationWH(tbStdWhse))
 				return false;
 
 			// A transfer into the warehouse the plate is already in is refused before any bin or
@@ -378,7 +378,7 @@ namespace SelbeNo
 
 			// Fields
 			tbLP = cChain.CreateTB(eFieldType.Plate);
-			bt = cChain.CreateTB(eFieldType.Warehouse, "WH", "To Warehouse");
+			tbStdWhse = cChain.CreateTB(eFieldType.Warehouse, "WH", "To Warehouse");
 			tbBin = cChain.CreateTB(eFieldType.Warehouse, "Bin", "To Bin");
 			bv = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);

@@ -90,7 +90,7 @@ namespace SelbeNo
         {
             Post.Clear();
 
-            if (!(bu == null) && bu.NotEmpty && !gmdlChecks.CheckStk(bu)) { return false; }
+            if (!(tbStdStock == null) && tbStdStock.NotEmpty && !gmdlChecks.CheckStk(tbStdStock)) { return false; }
             if (!(tbJob == null) && tbJob.NotEmpty && !gmdlChecks.CheckJob(tbJob)) { return false; }
             if (!(tbPO == null) && tbPO.NotEmpty && !gmdlChecks.CheckPO(tbPO)) { return false; }
 
@@ -179,7 +179,7 @@ namespace SelbeNo
             // check is turned off.
             cChain.CheckSerialOverride = false;
 
-            if (bAskStockCode) { bu = cChain.CreateStockCode(); }
+            if (bAskStockCode) { tbStdStock = cChain.CreateStockCode(); }
             if (bAskJob) { tbJob = cChain.CreateTB(eFieldType.Job); }
             if (bAskPO) { tbPO = cChain.CreateTB(eFieldType.PO); }
             if (bAskWhse) { tbWhse = cChain.CreateTB(eFieldType.Warehouse); }

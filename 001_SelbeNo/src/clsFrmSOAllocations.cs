@@ -54,8 +54,8 @@ namespace SelbeNo
                     break;
             }
 
-            bu = cChain.CreateStockCode();
-            bu.Enabled = !bLineEntry;
+            tbStdStock = cChain.CreateStockCode();
+            tbStdStock.Enabled = !bLineEntry;
             cChain.StockEvent += new ControlChain.EventHandlerWithValid(tbStock_Event);
 
             // A bin field is created only for the Operator and Default bin flags; with Restrict,
@@ -139,12 +139,12 @@ namespace SelbeNo
             }
 
             Post.StockCode = sStk;
-            if (!gmdlChecks.CheckStk(bu))
+            if (!gmdlChecks.CheckStk(tbStdStock))
             {
                 return false;
             }
 
-            if (!gmdlChecks.CheckWH(bt))
+            if (!gmdlChecks.CheckWH(tbStdWhse))
             {
                 return false;
             }
@@ -257,7 +257,7 @@ namespace SelbeNo
             {
                 // The first line with this stock code supplies the defaults, even if later lines
                 // carry the same code.
-                if (LD.StockCode == bu.Text)
+                if (LD.StockCode == tbStdStock.Text)
                 {
                     LineFound = true;
                     SetDefaults(LD, true);
@@ -268,7 +268,7 @@ namespace SelbeNo
             if (!LineFound)
             {
                 Window.mBoxError("Stock Code not found on sales order!");
-                cChain.ForceFocus(bu);
+                cChain.ForceFocus(tbStdStock);
                 return;
             }
 
@@ -347,7 +347,7 @@ namespace SelbeNo
 
         void SetDefaults(AskQueryClass.LineDetail LD, bool SetScreenDefaults)
         {
-            this.bu.Text = LD.StockCode;
+            this.tbStdStock.Text = LD.StockCode;
             this.sStk = LD.StockCode;
             this.sWhse = LD.Warehouse;
 

@@ -38,8 +38,8 @@ namespace SelbeNo
 
             if (ClearAll)
             {
-                this.bt.Clear();
-                this.cChain.ToFocus = this.bt;
+                this.tbStdWhse.Clear();
+                this.cChain.ToFocus = this.tbStdWhse;
             }
             else
             {
@@ -49,7 +49,7 @@ namespace SelbeNo
             // In serial-first mode the serial field takes focus even after a partial clear.
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial)
             {
-                this.bt.Clear();
+                this.tbStdWhse.Clear();
                 this.cChain.ToFocus = this.tbSerial;
             }
 
@@ -67,7 +67,7 @@ namespace SelbeNo
             // check on the old code can compare the two settings.
             gclsStockCodes.eSerials eSerialSettings = GlobalInfo.StockLookup.Serials;
 
-            if (!gmdlChecks.CheckWH(this.bt)) return false;
+            if (!gmdlChecks.CheckWH(this.tbStdWhse)) return false;
             if (!gmdlChecks.CheckStk(this.tbOldStock)) return false;
 
             if (this.tbNewStock.Text.Trim() == this.tbOldStock.Text.Trim())
@@ -206,7 +206,7 @@ namespace SelbeNo
             // clear and the warehouse stays.
             if (Window.mBoxPostError())
             {
-                this.bt.Focus();
+                this.tbStdWhse.Focus();
             }
             else
             {
@@ -295,8 +295,8 @@ namespace SelbeNo
 
             // ADD controls
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) this.tbSerial = this.cChain.CreateTB(eFieldType.Serial);
-            this.bt = this.cChain.CreateTB(eFieldType.Warehouse);
-            this.cChain.AddLastButton(this.bt.Parent);
+            this.tbStdWhse = this.cChain.CreateTB(eFieldType.Warehouse);
+            this.cChain.AddLastButton(this.tbStdWhse.Parent);
             this.tbOldStock = this.cChain.CreateStockCode(string.Empty, "Old Code");
             this.tbQuantity = this.cChain.CreateQty();
             // A bin field is only shown when bins are used and the bin is not taken from the

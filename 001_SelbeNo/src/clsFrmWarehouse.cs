@@ -64,7 +64,7 @@ namespace SelbeNo {
         }
 
         internal override void Clear(bool ClearAll) {
-            this.bu.Clear();
+            this.tbStdStock.Clear();
             this.tbQuantity.Clear();
             if (this.tbBin != null) {
                 this.tbBin.Clear();
@@ -116,24 +116,24 @@ namespace SelbeNo {
                 }
                 if (this.tbToWhse != null)
                     this.tbToWhse.Text = this.sDefaultToWhse;
-                if (this.bt == null) {
-                    this.cChain.ToFocus = (Control)this.bu;
+                if (this.tbStdWhse == null) {
+                    this.cChain.ToFocus = (Control)this.tbStdStock;
                 }
                 else {
-                    this.bt.Text = this.sDefaultWhse;
-                    this.cChain.ToFocus = (Control)this.bt;
+                    this.tbStdWhse.Text = this.sDefaultWhse;
+                    this.cChain.ToFocus = (Control)this.tbStdWhse;
                 }
             }
             else
-                this.cChain.ToFocus = (Control)this.bu;
+                this.cChain.ToFocus = (Control)this.tbStdStock;
             // When the serial is scanned first, focus goes to the serial field whatever ClearAll
             // says, and the source warehouse is set back to its default.
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) {
-                if (this.bt != null)
-                    this.bt.Text = this.sDefaultWhse;
+                if (this.tbStdWhse != null)
+                    this.tbStdWhse.Text = this.sDefaultWhse;
                 this.cChain.ToFocus = (Control)this.tbSerial;
             }
-            this.cChain.CheckBinsByWhse((TextBox)this.bt, (TextBox)this.tbBin);
+            this.cChain.CheckBinsByWhse((TextBox)this.tbStdWhse, (TextBox)this.tbBin);
             // The destination bin rule is applied only when both destination fields exist and are
             // enabled. For types that take no destination, the bin stays as
             // AfterTransferTypeChanged left it.
@@ -185,9 +185,9 @@ namespace SelbeNo {
             Post.WhseTransferType = this.TransferType;
             if (this.bWhseFlag)
                 Post.Warehouse = this.sDefaultWhse;
-            else if (!gmdlChecks.CheckWH(this.bt))
+            else if (!gmdlChecks.CheckWH(this.tbStdWhse))
                 return false;
-            if (!gmdlChecks.CheckStk((TextBox)this.bu))
+            if (!gmdlChecks.CheckStk((TextBox)this.tbStdStock))
                 return false;
             if (!gmdlChecks.CheckQty(this.tbQuantity.Multiplier, (TextBox)this.tbQuantity))
                 return false;
@@ -360,15 +360,15 @@ namespace SelbeNo {
                     this.cChain.AddLastButton((Panel)this.tbSerial.Parent);
             }
             if (!this.bWhseFlag) {
-                this.bt = this.cChain.CreateTB(eFieldType.Warehouse);
-                this.cChain.AddLastButton((Panel)this.bt.Parent);
-                this.bt.LostFocus += new EventHandler(this.tbWh_LostFocus);
+                this.tbStdWhse = this.cChain.CreateTB(eFieldType.Warehouse);
+                this.cChain.AddLastButton((Panel)this.tbStdWhse.Parent);
+                this.tbStdWhse.LostFocus += new EventHandler(this.tbWh_LostFocus);
             }
-            this.bu = this.cChain.CreateStockCode();
+            this.tbStdStock = this.cChain.CreateStockCode();
             if (this.bWhseFlag && GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eNone)
-                this.cChain.AddLastButton((Panel)this.bu.Parent);
+                this.cChain.AddLastButton((Panel)this.tbStdStock.Parent);
             this.tbQuantity = this.cChain.CreateQty();
-            this.bu.Qty = this.tbQuantity;
+            this.tbStdStock.Qty = this.tbQuantity;
             this.cChain.DirectBinCode = false;
             if (GlobalInfo.Info.Bins)
                 this.tbBin = this.cChain.CreateTB(eFieldType.Bin);
@@ -491,10 +491,10 @@ namespace SelbeNo {
             // Runs only in serial-first mode, and only when a warehouse is entered, no quantity is
             // entered yet and scanned warehouse quantities exist. The quantity is then taken from
             // that warehouse's count for the serial.
-            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial || string.IsNullOrEmpty(this.bt.Text) || !string.IsNullOrEmpty(this.tbQuantity.Text) || Scan.Warehouses == null)
+            if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial || string.IsNullOrEmpty(this.tbStdWhse.Text) || !string.IsNullOrEmpty(this.tbQuantity.Text) || Scan.Warehouses == null)
                 return;
-            if (Scan.Warehouses.ContainsKey(this.bt.Text))
-                this.tbQuantity.Text = Scan.Warehouses[this.bt.Text].ToString();
+            if (Scan.Warehouses.ContainsKey(this.tbStdWhse.Text))
+                this.tbQuantity.Text = Scan.Warehouses[this.tbStdWhse.Text].ToString();
             this.cChain.FirstFocus(true);
             this.cChain.ForceFocus();
         }
@@ -514,8 +514,8 @@ namespace SelbeNo {
             if (!(gmdlMain.CurrentForm == this.Name && ((Control)sender).Name == "tbToWhse"))
                 return;
             string str1 = this.sDefaultWhse;
-            if (this.bt != null)
-                str1 = this.bt.Text;
+            if (this.tbStdWhse != null)
+                str1 = this.tbStdWhse.Text;
             string str2 = str1;
             if (str2.Length == 0 || this.tbToWhse.Text.Length == 0 || !this.CheckTransfers())
                 return;
@@ -530,8 +530,8 @@ namespace SelbeNo {
         private bool CheckTransfers(bool SetExpense) {
             string Warehouse = this.sDefaultWhse;
             string ToWarehouse = this.sDefaultToWhse;
-            if (this.bt != null)
-                Warehouse = this.bt.Text;
+            if (this.tbStdWhse != null)
+                Warehouse = this.tbStdWhse.Text;
             if (this.tbToWhse != null)
                 ToWarehouse = this.tbToWhse.Text;
             // When the pair is not in the route table, no check is made and the transfer is
@@ -575,8 +575,8 @@ namespace SelbeNo {
         private bool CheckMessage() {
             string Warehouse1 = this.sDefaultWhse;
             string Warehouse2 = this.sDefaultToWhse;
-            if (this.bt != null)
-                Warehouse1 = this.bt.Text;
+            if (this.tbStdWhse != null)
+                Warehouse1 = this.tbStdWhse.Text;
             if (this.tbToWhse != null)
                 Warehouse2 = this.tbToWhse.Text;
             // The message is not shown again for the same pair once it has been accepted. Changing
@@ -595,8 +595,8 @@ namespace SelbeNo {
         private void tbWH_Validating(object sender, CancelEventArgs e) {
             string Warehouse = this.sDefaultWhse;
             string ToWarehouse = this.sDefaultToWhse;
-            if (this.bt != null)
-                Warehouse = this.bt.Text;
+            if (this.tbStdWhse != null)
+                Warehouse = this.tbStdWhse.Text;
             if (this.tbToWhse != null)
                 ToWarehouse = this.tbToWhse.Text;
             if (Warehouse.Length == 0 || ToWarehouse.Length == 0)
@@ -604,14 +604,14 @@ namespace SelbeNo {
             e.Cancel = this.CheckTransfers();
             if (!e.Cancel)
                 return;
-            this.bt.Text = string.Empty;
+            this.tbStdWhse.Text = string.Empty;
         }
 
         private void tbToWh_Validating(object sender, CancelEventArgs e) {
             string Warehouse = this.sDefaultWhse;
             string ToWarehouse = this.sDefaultToWhse;
-            if (this.bt != null)
-                Warehouse = this.bt.Text;
+            if (this.tbStdWhse != null)
+                Warehouse = this.tbStdWhse.Text;
             if (this.tbToWhse != null)
                 ToWarehouse = this.tbToWhse.Text;
             if (string.IsNullOrEmpty(Warehouse) || string.IsNullOrEmpty(ToWarehouse))
@@ -627,7 +627,7 @@ namespace SelbeNo {
                     this.tbToWhse.Text = string.Empty;
                 }
                 else {
-                    if (!this.bDisplayDefault || this.tbToWhse.Text.Length == 0 || this.bu.Text.Length == 0)
+                    if (!this.bDisplayDefault || this.tbToWhse.Text.Length == 0 || this.tbStdStock.Text.Length == 0)
                         return;
                     GlobalInfo.WhseLookup.Lookup(this.tbToWhse.Text);
                     if (!GlobalInfo.WhseLookup.Bins)
@@ -636,7 +636,7 @@ namespace SelbeNo {
                     // The default bin is looked up only when the destination warehouse uses bins
                     // and a stock code is entered. It is then filled in over any bin already
                     // typed.
-                    this.tbToBin.Text = Post.COMFCH("InvWarehouse", "DefaultBin", this.bu.Text, "N", this.tbToWhse.Text);
+                    this.tbToBin.Text = Post.COMFCH("InvWarehouse", "DefaultBin", this.tbStdStock.Text, "N", this.tbToWhse.Text);
                     GlobalInfo.gblMessage.HideMessage();
                 }
             }
@@ -683,15 +683,15 @@ namespace SelbeNo {
         private void cChain_FunctionKey(Keys Key) {
             // F4 needs a stock code and a source warehouse. The recommended bin that is picked
             // fills the destination bin, not the source bin.
-            if (Key != Keys.F4 || this.bu.Empty)
+            if (Key != Keys.F4 || this.tbStdStock.Empty)
                 return;
             string str = this.sDefaultWhse;
-            if (this.bt != null)
-                str = this.bt.Text.Trim();
+            if (this.tbStdWhse != null)
+                str = this.tbStdWhse.Text.Trim();
             if (string.IsNullOrEmpty(str))
                 return;
             My.MyProject.Forms.gfrmQuery.QueryType = gfrmQuery.eQueryType.RecommendedBin;
-            My.MyProject.Forms.gfrmQuery.LookupCode = this.bu.Text;
+            My.MyProject.Forms.gfrmQuery.LookupCode = this.tbStdStock.Text;
             My.MyProject.Forms.gfrmQuery.Warehouse = str;
             My.MyProject.Forms.gfrmQuery.AcceptResponse = true;
             My.MyProject.Forms.gfrmQuery.ShowDialog();

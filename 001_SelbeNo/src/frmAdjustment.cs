@@ -162,12 +162,12 @@ namespace SelbeNo
 
             if (ClearAll)
             {
-                if (bt == null)
+                if (tbStdWhse == null)
                     cChain.ToFocus = tbStock;
                 else
                 {
-                    bt.Text = sDefaultWhse;
-                    cChain.ToFocus = bt;
+                    tbStdWhse.Text = sDefaultWhse;
+                    cChain.ToFocus = tbStdWhse;
                 }
             }
             else
@@ -179,7 +179,7 @@ namespace SelbeNo
             // its default and the cursor always starts on the serial field.
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial)
             {
-                ClearTB(bt, sDefaultWhse);
+                ClearTB(tbStdWhse, sDefaultWhse);
                 cChain.ToFocus = tbSerial;
             }
 
@@ -202,7 +202,7 @@ namespace SelbeNo
 
             // Common
             Post.Warehouse = sDefaultWhse;
-            if (!gmdlChecks.CheckWH(bt))
+            if (!gmdlChecks.CheckWH(tbStdWhse))
                 return false;
 
             if (!gmdlChecks.CheckStk(tbStock))
@@ -317,7 +317,7 @@ namespace SelbeNo
             cChain.LastVisible = true;  // Last can be seen.  For something like 2.2.3 which failed
             if (Window.mBoxPostError())
             {
-                cChain.ToFocus = bt;  // go to warehouse if fail.  This is the case of queue save fails.
+                cChain.ToFocus = tbStdWhse;  // go to warehouse if fail.  This is the case of queue save fails.
                 cChain.ForceFocus();
                 return false;
             }
@@ -484,9 +484,9 @@ namespace SelbeNo
             // the stock code.
             if (!bWhseFlag && !bWhseToUse)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
-                bt.LostFocus += tbWH_LostFocus;
-                btnCtrl = bt.Parent;
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+                tbStdWhse.LostFocus += tbWH_LostFocus;
+                btnCtrl = tbStdWhse.Parent;
             }
 
             tbStock = cChain.CreateStockCode();
@@ -502,8 +502,8 @@ namespace SelbeNo
             // tbStock_LostFocus fills it in from the stock.
             if (!bWhseFlag && bWhseToUse)
             {
-                bt = cChain.CreateTB(eFieldType.Warehouse);
-                bt.LostFocus += tbWH_LostFocus;
+                tbStdWhse = cChain.CreateTB(eFieldType.Warehouse);
+                tbStdWhse.LostFocus += tbWH_LostFocus;
             }
 
             if (showCurrent)
@@ -596,17 +596,17 @@ namespace SelbeNo
             }
 
             // Physicals only allow single bin warehouses
-            if (bt.Empty)
+            if (tbStdWhse.Empty)
             {
                 return;
             }
 
-            GlobalInfo.WhseLookup.Lookup(bt.Text);
+            GlobalInfo.WhseLookup.Lookup(tbStdWhse.Text);
 
             if (GlobalInfo.WhseLookup.Bins)
             {
                 Window.mBoxError("Physicals not allowed on multi-bin warehouses");
-                cChain.ForceFocus(bt);
+                cChain.ForceFocus(tbStdWhse);
             }
 
         }
@@ -626,8 +626,8 @@ namespace SelbeNo
             if (bWhseToUse)
             {
                 sDefaultWhse = GlobalInfo.StockLookup.WarehouseToUse;
-                if (bt is object)  // first scan is likely serial
-                    bt.Text = sDefaultWhse;
+                if (tbStdWhse is object)  // first scan is likely serial
+                    tbStdWhse.Text = sDefaultWhse;
                 cChain.SetFirstFocus(true);
             }
 
@@ -637,8 +637,8 @@ namespace SelbeNo
             }
 
             string msg = sDefaultWhse;
-            if (bt is object)
-                msg = bt.Trimmed;
+            if (tbStdWhse is object)
+                msg = tbStdWhse.Trimmed;
 
             // The lookup is cached on the trimmed stock code but compared with the untrimmed text,
             // so stock codes with padding are queried again.
@@ -908,7 +908,7 @@ namespace SelbeNo
         {
             Post.Clear();
 
-            bu.Clear();
+            tbStdStock.Clear();
 
             tbQuantity.Clear();
 
@@ -1157,7 +1157,7 @@ namespace SelbeNo
 
 
 
-            if (!gmdlChecks.CheckStk(bu))
+            if (!gmdlChecks.CheckStk(tbStdStock))
                 return result;
 
             if (!gmdlChecks.CheckQty(tbQuantity))
@@ -1294,13 +1294,13 @@ namespace SelbeNo
             if (bRoute)
                 tbRoute = cChain.CreateTB(eFieldType.Other, "Route", "Route:", 30);
 
-            bu = cChain.CreateStockCode();
+            tbStdStock = cChain.CreateStockCode();
 
             if (!bAskWH)
-                cChain.AddLastButton(bu.Parent);
+                cChain.AddLastButton(tbStdStock.Parent);
 
             tbQuantity = cChain.CreateQty();
-            bu.Qty = tbQuantity;
+            tbStdStock.Qty = tbQuantity;
 
             if (bAskBin)
                 tbBin = cChain.CreateTB(eFieldType.Bin);
