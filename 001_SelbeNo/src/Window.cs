@@ -653,14 +653,14 @@ namespace SelbeNo
             int Count = Widths.Length - 1;
             if (Count > TableStyle.GridColumnStyles.Count)
                 Count = TableStyle.GridColumnStyles.Count;
-            for (int Binner = 0; Binner <= Count - 1; Binner++)
+            for (int Column = 0; Column <= Count - 1; Column++)
             {
                 // Zero-width (hidden) columns stay hidden, and saved widths of 0 are ignored.
-                if (TableStyle.GridColumnStyles[Binner].Width > 0)
+                if (TableStyle.GridColumnStyles[Column].Width > 0)
                 {
-                    int Wid = Convert.ToInt32(Widths[Binner]);
+                    int Wid = Convert.ToInt32(Widths[Column]);
                     if (Wid > 0)
-                        TableStyle.GridColumnStyles[Binner].Width = Wid;
+                        TableStyle.GridColumnStyles[Column].Width = Wid;
                 }
             }
         }

@@ -763,7 +763,7 @@ namespace SelbeNo
         {
             // A scan is written only once, even if it was recorded several times. The ScanDetail
             // wrapper is written only when at least one scan exists.
-            var baseBarios = new HashSet<string>();
+            var writtenScans = new HashSet<string>();
             var scanDetail = false;
             GlobalInfo.Scans.LookUpByID(GlobalInfo.Status.BaseID);
             while (!GlobalInfo.Scans.EOF)
@@ -774,10 +774,10 @@ namespace SelbeNo
                     scanDetail = true;
                 }
                 GlobalInfo.Scans.NextMatch();
-                if (!baseBarios.Contains(GlobalInfo.Scans.Scan))
+                if (!writtenScans.Contains(GlobalInfo.Scans.Scan))
                 {
                     p.AddTag("Scan", GlobalInfo.Scans.Scan);
-                    baseBarios.Add(GlobalInfo.Scans.Scan);
+                    writtenScans.Add(GlobalInfo.Scans.Scan);
                 }
             }
 
