@@ -62,7 +62,7 @@ namespace SelbeNo
 		protected QuantityTextBox tbScrapQty;
 		protected myTextbox tbMaterialCode, tbMaterialBin;
 		protected QuantityTextBox tbMaterialQty;
-		protected myTextbox bv;
+		protected myTextbox tbReference;
 		protected myTextbox tbLabelCode;
 		protected myTextbox tbLabelQty;
 		protected myTextbox tbExtra1, tbExtra2, tbExtra3, tbExtra4, tbExtra5;
@@ -272,12 +272,12 @@ namespace SelbeNo
 		/// </summary>
 		internal void ClearNoteAndReference(bool ClearAll)
 		{
-			if (bv != null)
+			if (tbReference != null)
 			{
 				if (ClearAll || cChain.CommonParameters.RefReset)
 				{
 					DefaultReference = cChain.CommonParameters.RefValue;
-					bv.Text = DefaultReference;
+					tbReference.Text = DefaultReference;
 				}
 			}
 			if (tbNote != null)
@@ -885,7 +885,7 @@ namespace SelbeNo
 		}
 		internal virtual bool GLCheckRef()
 		{
-			return GLCheck(bv, "R");
+			return GLCheck(tbReference, "R");
 		}
 		internal virtual bool GLCheckNote()
 		{

@@ -170,7 +170,7 @@ namespace SelbeNo
                 return false;
 
             // Check Reference
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
                 return false;
 
             // Check Note
@@ -210,7 +210,7 @@ namespace SelbeNo
                 }
             }
             // A true result from RunTest ends the post without posting.
-            if (Post.RunTest(bv, tbNote))
+            if (Post.RunTest(tbReference, tbNote))
                 return false;
             if (!PostVerify())
                 return false;
@@ -357,7 +357,7 @@ namespace SelbeNo
 
             cChain.AddRevRel(ref tbRevision, ref tbRelease);
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             switch (GlobalInfo.Info.FindInfoString("Labels", "", EProgram))

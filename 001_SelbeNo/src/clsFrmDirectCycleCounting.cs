@@ -173,7 +173,7 @@ namespace SelbeNo
                 return false;
             }
 
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
             {
                 return false;
             }
@@ -398,7 +398,7 @@ namespace SelbeNo
                 tbLot = cChain.CreateTB(eFieldType.Lot);
             }
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
      
             if (ReplaceOptions != eReplaceOptions.NotAllowed)
             {

@@ -324,7 +324,7 @@ namespace SelbeNo
                 return false;
             }
 
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
             {
                 return false;
             }
@@ -1049,7 +1049,7 @@ namespace SelbeNo
             }
 
             AddLPFields();
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             Controls.Add(cChain.AddButtons(true));

@@ -84,7 +84,7 @@ namespace SelbeNo
 			
             if (!gmdlChecks.CheckQty(tbQuantity)) return function;
 			
-            if (!gmdlChecks.CheckRef(bv)) return function;
+            if (!gmdlChecks.CheckRef(tbReference)) return function;
 			
             if (!gmdlChecks.CheckNote(tbNote)) return function;
 			
@@ -140,7 +140,7 @@ namespace SelbeNo
 			tbStdStock = cChain.CreateStockCode();
 			tbQuantity = cChain.CreateQty();
 			tbStdStock.Qty = tbQuantity;
-			bv = cChain.CreateTB(eFieldType.Reference, "", "Reason:");
+			tbReference = cChain.CreateTB(eFieldType.Reference, "", "Reason:");
 			tbNote = cChain.CreateTB(eFieldType.Notation, "", "Notes:");
 			
             this.Controls.Add(cChain.AddButtons());

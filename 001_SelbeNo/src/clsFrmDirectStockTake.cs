@@ -158,7 +158,7 @@ namespace SelbeNo
 			
             if (!gmdlChecks.CheckLot(tbLot)) return false;
 			
-            if (!gmdlChecks.CheckRef(bv)) return false;
+            if (!gmdlChecks.CheckRef(tbReference)) return false;
 			
 			if ((tbTicket != null))
                 if (!gmdlChecks.CheckTicket(tbTicket)) return false;
@@ -392,7 +392,7 @@ namespace SelbeNo
 				tbLot = cChain.CreateTB(eFieldType.Lot);
 			}
 			
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
 			if (bTicket)
 				tbTicket = cChain.CreateTB(eFieldType.Other, "Ticket", "Ticket #");
 			

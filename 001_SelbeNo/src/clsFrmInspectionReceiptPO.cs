@@ -236,7 +236,7 @@ namespace SelbeNo
 					Post.AddSerial(sAutoSerial, Post.Quantity);
 				}
 			}
-			if (!gmdlChecks.CheckRef(bv)) {
+			if (!gmdlChecks.CheckRef(tbReference)) {
 				return false;
 			}
 			if (!gmdlChecks.CheckNote(tbNote)) {
@@ -628,7 +628,7 @@ namespace SelbeNo
 					tbLabelQty = cChain.CreateTB(eFieldType.Other, "LabelQty", "Label Qty");
 				}
 			}
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);
 			this.Controls.Add(cChain.AddButtons(true));
 			if (bSerialize) {

@@ -267,7 +267,7 @@ namespace SelbeNo
 				Post.AddSerial( sAutoSerial, Post.Quantity ) ;
 			}
 
-			if (!gmdlChecks.CheckRef(bv)) {
+			if (!gmdlChecks.CheckRef(tbReference)) {
 				return false;
 			}
 
@@ -783,7 +783,7 @@ namespace SelbeNo
 			//Warehouse, Reference and Notes are optional, but almost zero cost in added functionality
 			// can be tricky for the operator to decide if current information should be saved, so
 			// please do not move these!
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
       tbNote = cChain.CreateTB( eFieldType.Notation ) ;
 
 

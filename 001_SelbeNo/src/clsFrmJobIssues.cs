@@ -234,7 +234,7 @@ namespace SelbeNo
             // default bin is posted.
             if (sBinFlag == "Restrict" && !string.IsNullOrEmpty(sDefaultBin)) Post.Bin = sDefaultBin;
             if (!gmdlChecks.CheckLot(tbLot)) return false;
-            if (!gmdlChecks.CheckRef(bv)) return false;
+            if (!gmdlChecks.CheckRef(tbReference)) return false;
             if (!gmdlChecks.CheckNote(tbNote)) return false;
             if (tbSerial.NotEmpty) Post.AddSerial(tbSerial.Text, Post.Quantity);
             if (tbLabelQty != null)
@@ -487,7 +487,7 @@ namespace SelbeNo
                 tbHierarchy.Text = sHierarchy;
             }
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             /// Setup for labels

@@ -489,7 +489,7 @@ namespace SelbeNo
                 Window.HDistribute(btnMaterial);
             }
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             if (bWhseTransfer)
@@ -1179,7 +1179,7 @@ namespace SelbeNo
                     case "CFF": Post.Lot = sLotCFFInfo; break;
                 }
             }
-            if (!gmdlChecks.CheckRef(bv)) { return false; }
+            if (!gmdlChecks.CheckRef(tbReference)) { return false; }
             if (!gmdlChecks.CheckNote(tbNote)) { return false; }
 
             if (!bCreateJob)

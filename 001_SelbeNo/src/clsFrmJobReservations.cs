@@ -341,7 +341,7 @@ namespace SelbeNo
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckRef(bv))
+			if (!gmdlChecks.CheckRef(tbReference))
 			{
 				return false;
 			}
@@ -599,7 +599,7 @@ namespace SelbeNo
 					sHierarchy = GlobalInfo.Info.FindInfoString("Hierarchy", string.Empty, EProgram);
 					tbHierarchy.Text = sHierarchy;
 				}
-				bv = cChain.CreateTB(eFieldType.Reference);
+				tbReference = cChain.CreateTB(eFieldType.Reference);
 				tbNote = cChain.CreateTB(eFieldType.Notation);
 				switch (GlobalInfo.Info.FindInfoString("Labels", string.Empty, EProgram))
 				{

@@ -109,7 +109,7 @@ namespace SelbeNo
 					return false;
 				}
 			}
-			if (!gmdlChecks.CheckRef(bv))
+			if (!gmdlChecks.CheckRef(tbReference))
 			{
 				return false;
 			}
@@ -354,7 +354,7 @@ namespace SelbeNo
                     Window.HDistribute(new System.Windows.Forms.Control[] { this.btnScrap });
                 }
                 this.cChain.CheckSerialOverride = false;
-                this.bv = this.cChain.CreateTB(eFieldType.Reference);
+                this.tbReference = this.cChain.CreateTB(eFieldType.Reference);
                 this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
                 this.cChain.DirectCode += new ControlChain.DirectCodeEventHandler(this.CheckCode);
                 this.cChain.JobEvent += new ControlChain.EventHandlerWithCancel(this.tbJob_Event);

@@ -63,7 +63,7 @@ namespace SelbeNo {
 				}
 				Post.LedgerCode = tbGL.Text;
 			}
-			if (!gmdlChecks.CheckRef(bv)) {
+			if (!gmdlChecks.CheckRef(tbReference)) {
 				return false;
 			}
 			if (!gmdlChecks.CheckNote(tbNote)) {
@@ -189,7 +189,7 @@ namespace SelbeNo {
 				tbGL = cChain.CreateTB(eFieldType.Other, "GL", "G/L Code", 150);
 				tbGL.Text = sGLDefault;
 			}
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);
 			//Add event handlers
 			cChain.ValidatePlate += new ControlChain.ValidateEventHandler(HandleValidate);

@@ -41,7 +41,7 @@ namespace SelbeNo {
 			if (!gmdlChecks.CheckDestinationBin(tbBin, AskQuery.Warehouse)) {
 				return false;
 			}
-			if (!gmdlChecks.CheckRef(bv)) {
+			if (!gmdlChecks.CheckRef(tbReference)) {
 				return false;
 			}
 			if (!gmdlChecks.CheckNote(tbNote)) {
@@ -144,7 +144,7 @@ namespace SelbeNo {
 			if (sDisplayDefault == "Ask") {
 				cbDefaultBin = cChain.CreateCB("cbDefaultBin", "Transfer to default bin?");
 			}
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);
 			Panel pnlList = AddListBox("Selected LPs");
 			// In Post mode plates are not listed, so the list panel is hidden.

@@ -152,7 +152,7 @@ namespace SelbeNo
                 }
                 Post.LedgerCode = tbGL.Text;
             }
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
             {
                 return false;
             }
@@ -224,7 +224,7 @@ namespace SelbeNo
             {
                 tbGL = cChain.CreateTB(eFieldType.Other, "GL", "G/L Code", 150);
             }
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
             PlateList = cChain.CreateListBox("LabelType", "Selected");
             Panel panel = null;

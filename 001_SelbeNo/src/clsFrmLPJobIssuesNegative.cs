@@ -47,7 +47,7 @@ namespace SelbeNo
 
             tbLP = cChain.CreateTB(eFieldType.Plate);
             if (bQty) tbQuantity = cChain.CreateQty();
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             EndLoad();

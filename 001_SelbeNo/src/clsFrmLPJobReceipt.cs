@@ -365,7 +365,7 @@ namespace SelbeNo
             if (!gmdlChecks.CheckLot((System.Windows.Forms.TextBox)tbLot))
                 return false;
 			
-			if (!gmdlChecks.CheckRef(bv))
+			if (!gmdlChecks.CheckRef(tbReference))
 				return false;
 			if (!gmdlChecks.CheckNote(tbNote))
 				return false;

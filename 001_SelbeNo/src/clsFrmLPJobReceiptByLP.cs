@@ -81,7 +81,7 @@ namespace SelbeNo
                 this.tbCost.Focus();
                 return false;
             }
-            if (!gmdlChecks.CheckRef(this.bv))
+            if (!gmdlChecks.CheckRef(this.tbReference))
             {
                 return false;
             }
@@ -461,7 +461,7 @@ namespace SelbeNo
             {
                 this.cbComplete = this.cChain.CreateCB("Complete", "Job complete?");
             }
-            bv = this.cChain.CreateTB(eFieldType.Reference);
+            tbReference = this.cChain.CreateTB(eFieldType.Reference);
             this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
             Panel pList = this.AddListBox("Selected LPs");
             // In Post mode plates are never listed, so the list is hidden and summary posting is

@@ -41,7 +41,7 @@ namespace SelbeNo
             tbPO = cChain.CreateTB(eFieldType.PO);
             tbLP = cChain.CreateTB(eFieldType.Plate);
             tbBin = cChain.CreateTB(eFieldType.Bin);
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             Panel plLP = AddListBox("Selected LPs");
@@ -93,7 +93,7 @@ namespace SelbeNo
                 return false;
             if (!gmdlChecks.CheckBin(tbBin))
                 return false;
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
                 return false;
             if (!gmdlChecks.CheckNote(tbNote))
                 return false;

@@ -62,7 +62,7 @@ namespace SelbeNo
             tbQuantity = cChain.CreateQty();
             if (GLOption == "Optional" || GLOption == "Required")
             { tbGL = cChain.CreateTB(eFieldType.Other, "GL", "G/L Code", 150); }
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
             cChain.ValidatePlate += new ControlChain.ValidateEventHandler(HandleValidate);
 
@@ -161,7 +161,7 @@ namespace SelbeNo
                 Post.LedgerCode = tbGL.Text;
             }
 
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
             { return false; }
             if (!gmdlChecks.CheckNote(tbNote))
             { return false; }

@@ -132,7 +132,7 @@ namespace SelbeNo
 			if (!gmdlChecks.CheckDestinationBin(tbBin, Post.DestinationWarehouse))
 				return false;
 
-			if (!gmdlChecks.CheckRef(bv))
+			if (!gmdlChecks.CheckRef(tbReference))
 				return false;
 
 			if (!gmdlChecks.CheckNote(tbNote))
@@ -279,12 +279,12 @@ namespace SelbeNo
 
 			// With the reference-to-status option on, an empty reference clears the plate's
 			// message and a filled one becomes its status message.
-			if (bRefToStatus && bv != null)
+			if (bRefToStatus && tbReference != null)
 			{
-				if (bv.Empty)
+				if (tbReference.Empty)
 					Post.AddExtraXMLIn("Clear", "Message");
 				else
-					Post.AddExtraXMLIn("StatusMessage", bv.Text);
+					Post.AddExtraXMLIn("StatusMessage", tbReference.Text);
 			}
 
 			Post.PerformLPMaster();
@@ -380,7 +380,7 @@ namespace SelbeNo
 			tbLP = cChain.CreateTB(eFieldType.Plate);
 			tbStdWhse = cChain.CreateTB(eFieldType.Warehouse, "WH", "To Warehouse");
 			tbBin = cChain.CreateTB(eFieldType.Warehouse, "Bin", "To Bin");
-			bv = cChain.CreateTB(eFieldType.Reference);
+			tbReference = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);
 
 			// List of selected plates, hidden when plates are checked on post

@@ -129,7 +129,7 @@ namespace SelbeNo
             if (!gmdlChecks.CheckDestinationWH(this.tbNewWhse)) return false;
             if (!gmdlChecks.CheckDestinationBin(this.tbNewBin, Post.DestinationWarehouse)) return false;
 
-            if (!gmdlChecks.CheckRef(this.bv)) return false;
+            if (!gmdlChecks.CheckRef(this.tbReference)) return false;
             if (!gmdlChecks.CheckNote(this.tbNote)) return false;
 
             // Serial
@@ -319,7 +319,7 @@ namespace SelbeNo
                 this.tbNewWhse = this.cChain.CreateTB(eFieldType.Warehouse, "NewWhse", "New Warehouse");
                 this.tbNewBin = this.cChain.CreateTB(eFieldType.Bin, "NewBin", "New Bin");
             }
-            this.bv = this.cChain.CreateTB(eFieldType.Reference);
+            this.tbReference = this.cChain.CreateTB(eFieldType.Reference);
             this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
 
             // continue add form

@@ -175,7 +175,7 @@ namespace SelbeNo {
             if (str.Length < 300)
                 return true;
             MessageBox.Show("GIT Reference Exists", "Warehouse Transfers", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
-            this.bv.Focus();
+            this.tbReference.Focus();
             return false;
         }
 
@@ -208,7 +208,7 @@ namespace SelbeNo {
             }
             if ((TransferType == gclsInfo.eWhseTransfer.eImmediate || TransferType == gclsInfo.eWhseTransfer.eIn) && !gmdlChecks.CheckDestinationBin(this.tbToBin, Post.DestinationWarehouse))
                 return false;
-            if (!gmdlChecks.CheckRef(this.bv))
+            if (!gmdlChecks.CheckRef(this.tbReference))
                 return false;
             // The GIT reference check applies only to Out transfers, only when CheckGITRef is on,
             // and only when a reference was entered. An empty reference skips the query.
@@ -234,7 +234,7 @@ namespace SelbeNo {
                     }
                 }
             }
-            if (Post.RunTest(this.bv, this.tbNote))
+            if (Post.RunTest(this.tbReference, this.tbNote))
                 return false;
             if (!this.PostVerify())
                 return false;
@@ -382,7 +382,7 @@ namespace SelbeNo {
             }
             if (GlobalInfo.Info.Bins)
                 this.tbToBin = this.cChain.CreateTB(eFieldType.Bin, "ToBin", "To Bin:");
-            this.bv = this.cChain.CreateTB(eFieldType.Reference);
+            this.tbReference = this.cChain.CreateTB(eFieldType.Reference);
             this.tbNote = this.cChain.CreateTB(eFieldType.Notation);
             if (GlobalInfo.Info.FindInfoString("Expense", string.Empty, GlobalInfo.gblProgram) == "Allow") {
                 this.cbExpense = this.cChain.CreateCB("Expense", "Expense after transfer");
@@ -414,7 +414,7 @@ namespace SelbeNo {
         private void SetWhseLabels() {
             if (!GlobalInfo.Info.GIT)
                 return;
-            this.bv.Parent.Controls[0].Text = GlobalInfo.Translation.Translate((this.TransferType != gclsInfo.eWhseTransfer.eOut) ? "Reference" : "GTR Ref.") + ":";
+            this.tbReference.Parent.Controls[0].Text = GlobalInfo.Translation.Translate((this.TransferType != gclsInfo.eWhseTransfer.eOut) ? "Reference" : "GTR Ref.") + ":";
         }
 
         private void rbWhseOut_CheckedChanged(object sender, EventArgs e) {

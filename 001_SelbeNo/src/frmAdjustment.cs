@@ -251,7 +251,7 @@ namespace SelbeNo
                 return false;
             }
 
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
                 return false;
 
             if (!gmdlChecks.CheckNote(tbNote))
@@ -271,7 +271,7 @@ namespace SelbeNo
             }
 
             // A true result from RunTest ends the post without sending anything.
-            if (Post.RunTest(bv, tbNote))
+            if (Post.RunTest(tbReference, tbNote))
                 return false;
 
 
@@ -549,7 +549,7 @@ namespace SelbeNo
             }
 
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
 
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
@@ -1176,7 +1176,7 @@ namespace SelbeNo
             if (!gmdlChecks.CheckLot(tbLot))
                 return result;
 
-            if (!gmdlChecks.CheckRef(bv))
+            if (!gmdlChecks.CheckRef(tbReference))
                 return result;
 
             if (!gmdlChecks.CheckNote(tbNote))
@@ -1309,7 +1309,7 @@ namespace SelbeNo
             cChain.CheckSerialOverride = false;
             tbLot = cChain.CreateTB(eFieldType.Lot);
 
-            bv = cChain.CreateTB(eFieldType.Reference);
+            tbReference = cChain.CreateTB(eFieldType.Reference);
             tbNote = cChain.CreateTB(eFieldType.Notation);
 
             switch (GlobalInfo.Info.FindInfoString("Labels", "", EProgram))
