@@ -43,7 +43,7 @@ namespace GartaVel.DbConvert
 
                 foreach (XElement table in xDoc.Root.Elements("Table"))
                 {
-                    string tableName = (string)table.Attribute("Name").Value;
+                    string tableName = table.Attribute("Name").Value;
 
                     // IF NOT EXISTS lets a rerun reuse a table already made, so rows can be
                     // inserted a second time.
@@ -51,21 +51,21 @@ namespace GartaVel.DbConvert
 
                     foreach (XElement column in table.Elements("Column"))
                     {
-                        String columnName = (string)column.Attribute("Name").Value;
-                        String dataType = (string)column.Attribute("Type").Value;
+                        String columnName = column.Attribute("Name").Value;
+                        String dataType = column.Attribute("Type").Value;
 
                         // Char types need Length from the backup; a missing attribute throws here
                         // and stops the folder.
                         if (dataType.ToLower().Contains("char"))
                         {
-                            String length = (string)column.Attribute("Length").Value;
+                            String length = column.Attribute("Length").Value;
                             dataType = dataType + string.Format(" ({0})", length);
                         }
 
                         else if (dataType == "numeric" || dataType == "decimal")
                         {
-                            String precision = (string)column.Attribute("Precision").Value;
-                            String scale = (string)column.Attribute("Scale").Value;
+                            String precision = column.Attribute("Precision").Value;
+                            String scale = column.Attribute("Scale").Value;
                             dataType = dataType + string.Format(" ({0},{1})", precision, scale);
                         }
 
@@ -96,7 +96,7 @@ namespace GartaVel.DbConvert
                         bool bAdd = false;
                         foreach (XElement col in row.Elements("Column"))
                         {
-                            String name = (string)col.Attribute("Name").Value;
+                            String name = col.Attribute("Name").Value;
                             inscmd.CommandText += String.Format("{0}, ", QuoteName(name));
                         }
                         inscmd.CommandText = inscmd.CommandText.TrimEnd(removeChars);

@@ -181,7 +181,7 @@ namespace SelbeNo
 
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
 
-            RectangleF Rect = new RectangleF(0, 0, (float)Width, (float)Height);
+            RectangleF Rect = new RectangleF(0, 0, Width, Height);
 
             // Get the rounding points
 

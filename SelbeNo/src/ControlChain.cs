@@ -1727,7 +1727,7 @@ namespace SelbeNo
         {
             int lTop = Top;
             if (lTop == -1)
-                lTop = PanelMain.Parent.ClientRectangle.Top + ((Form)MainForm).AutoScrollPosition.Y;
+                lTop = PanelMain.Parent.ClientRectangle.Top + MainForm.AutoScrollPosition.Y;
 
             int lHeight = Height;
             if (lHeight == -1 && PanelBtns != null)
@@ -1786,7 +1786,7 @@ namespace SelbeNo
                 PanelNote.Enabled = !(GlobalInfo.Info.Notation == gclsInfo.eReference.eNotDisplayed);
             }
             PanelMain.Top = lTop;
-            PanelMain.Left = PanelMain.Parent.ClientRectangle.Left + ((Form)MainForm).AutoScrollPosition.X;
+            PanelMain.Left = PanelMain.Parent.ClientRectangle.Left + MainForm.AutoScrollPosition.X;
             PanelMain.Width = PanelMain.Parent.ClientRectangle.Width;
             PanelMain.Height = lHeight - GlobalInfo.HeightBorder;
             PanelMain.Top += (int)(GlobalInfo.gblPanelTopAdjustment * GlobalInfo.gblDisplayFactor.Height);
@@ -2123,7 +2123,7 @@ namespace SelbeNo
             // later Enter still works.
             if (static_bIgnoreCR)
             {
-                if (cChar == (char)GlobalInfo.Cr || cChar == (char)GlobalInfo.Tab)
+                if (cChar == GlobalInfo.Cr || cChar == GlobalInfo.Tab)
                 {
                     gmdlUtility.WriteDebug("ControlChain.Handle_KeyPress", new string[] { "Ignore CR" });
                     e.Handled = true;

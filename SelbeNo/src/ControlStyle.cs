@@ -149,7 +149,7 @@ namespace SelbeNo
       {
         if (value[0] == '#')
         {
-          return Color.FromArgb(((value.Length > 7) ? (int)0 : unchecked((int)0xFF000000))
+          return Color.FromArgb(((value.Length > 7) ? 0 : unchecked((int)0xFF000000))
                                 + Int32.Parse(value.Substring(1), System.Globalization.NumberStyles.HexNumber));
         }
         else

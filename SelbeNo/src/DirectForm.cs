@@ -334,11 +334,11 @@ namespace SelbeNo
 					}
 					if (TestingInputPanel == true)
 					{
-						Input.Accept((string)GlobalInfo.gblScans.Dequeue());
+						Input.Accept(GlobalInfo.gblScans.Dequeue());
 					}
 					else
 					{
-						cChain.ProcessInput((string)GlobalInfo.gblScans.Dequeue());
+						cChain.ProcessInput(GlobalInfo.gblScans.Dequeue());
 					}
 				}
 			}

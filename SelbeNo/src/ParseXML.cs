@@ -241,7 +241,7 @@ namespace SelbeNo
 
         public IEnumerator GetEnumerator()
         {
-            return (IEnumerator)new MyLevel(_NodeList);
+            return new MyLevel(_NodeList);
         }
 
         public MyNode Item(int index)

@@ -197,7 +197,7 @@ namespace SelbeNo
             {
                 foreach (Control c2 in c)
                 {
-                    c1 = (Control)c2;
+                    c1 = c2;
                     if (c1.Enabled)
                     {
                         Count++;
@@ -220,7 +220,7 @@ namespace SelbeNo
             {
                 foreach (Control c2 in c)
                 {
-                    c1 = (Control)c2;
+                    c1 = c2;
                     if (c1.Enabled)
                     {
                         c1.Left = Pos;
@@ -242,7 +242,7 @@ namespace SelbeNo
             {
                 foreach (Control c2 in c)
                 {
-                    c1 = (Control)c2;
+                    c1 = c2;
                     if (c1.Enabled)
                     {
                         Count++;
@@ -261,7 +261,7 @@ namespace SelbeNo
             {
                 foreach (Control c2 in c)
                 {
-                    c1 = (Control)c2;
+                    c1 = c2;
                     if (c1.Enabled)
                     {
                         c1.Left = Pos;

@@ -60,12 +60,12 @@ namespace SelbeNo
                 return Result;
             }
 
-            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
+            if (!gmdlChecks.CheckStk(tbStdStock))
             {
                 return Result;
             }
 
-            if (!gmdlChecks.CheckBin((TextBox)tbToBin))
+            if (!gmdlChecks.CheckBin(tbToBin))
             {
                 return Result;
             }
@@ -139,7 +139,7 @@ namespace SelbeNo
                 return;
             }
 
-            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
+            if (!gmdlChecks.CheckStk(tbStdStock))
             {
                 return;
             }

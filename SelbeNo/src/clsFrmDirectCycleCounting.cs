@@ -121,7 +121,7 @@ namespace SelbeNo
                 return false;
             }
 
-            if (!gmdlChecks.CheckStk((TextBox)tbStockCode))
+            if (!gmdlChecks.CheckStk(tbStockCode))
             {
                 return false;
             }
@@ -158,7 +158,7 @@ namespace SelbeNo
                 }
             }
 
-            if (!gmdlChecks.CheckBin((TextBox)tbBin))
+            if (!gmdlChecks.CheckBin(tbBin))
             {
                 return false;
             }
@@ -168,7 +168,7 @@ namespace SelbeNo
                 return false;
             }
 
-            if (!gmdlChecks.CheckLot((TextBox)tbLot))
+            if (!gmdlChecks.CheckLot(tbLot))
             {
                 return false;
             }

@@ -116,7 +116,7 @@ namespace SelbeNo
 
             tbStdStock.Clear();
             // The quantity field is reset to "1" only when the default-quantity parameter is One.
-            ClearTB((myControls.myTextbox)tbQuantity, "1", cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One);
+            ClearTB(tbQuantity, "1", cChain.CommonParameters.DefaultQty == gclsInfo.eDefaultQty.One);
 
             // With the Single bins option, the bin is kept between lines and is cleared only on a
             // full clear.

@@ -325,7 +325,7 @@ namespace SelbeNo
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
+			if (!gmdlChecks.CheckStk(tbStdStock))
 			{
 				return false;
 			}
@@ -333,11 +333,11 @@ namespace SelbeNo
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckBin((TextBox)tbBin))
+			if (!gmdlChecks.CheckBin(tbBin))
 			{
 				return false;
 			}
-			if (!gmdlChecks.CheckLot((TextBox)tbLot))
+			if (!gmdlChecks.CheckLot(tbLot))
 			{
 				return false;
 			}
@@ -663,7 +663,7 @@ namespace SelbeNo
 								{
 									return;
 								}
-								if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
+								if (!gmdlChecks.CheckStk(tbStdStock))
 								{
 									return;
 								}

@@ -438,7 +438,7 @@ namespace SelbeNo
             else
             {
                 // Good goods receipt a full carton quantity per unit scanned.
-                Post.Quantity = (decimal)this.iCtnQty * tmpQty;
+                Post.Quantity = iCtnQty * tmpQty;
             }
 
             // In weight mode the receipt is the gross weight times the quantity, which overrides
@@ -466,7 +466,7 @@ namespace SelbeNo
             {
                 // One set of plates and pallet updates is made per unit; this stops at the first
                 // failure.
-                for (int j = 1; (decimal)j <= tmpQty && bRC; j++)
+                for (int j = 1; j <= tmpQty && bRC; j++)
                     bRC = this.ProcessGood();
             }
 
@@ -668,9 +668,9 @@ namespace SelbeNo
             // The finished quantity is counted in stocking units, one carton's quantity per plate.
             iFinQty += this.iCtnQty;
 
-            Post.WriteCFF(this.sSOCFFType, this.sSOFinishedQtyCFF, (decimal)iFinQty, new string[] { SO, SOInitLine });
+            Post.WriteCFF(this.sSOCFFType, this.sSOFinishedQtyCFF, iFinQty, new string[] { SO, SOInitLine });
             // The last carton of the order closes the pallet even if it is not full.
-            if ((decimal)iFinQty >= dQtyToMake)
+            if (iFinQty >= dQtyToMake)
                 Palletize.ClosePallet();
             gmdlUtility.WriteDebug("ProcessGood - 5");
 
@@ -678,12 +678,12 @@ namespace SelbeNo
             if (this.sPPlate != Palletize.PalletPlate)
             {
                 Post.WriteCFF(this.sSOCFFType, this.sSOPalletLPCFF, Palletize.PalletPlate, new string[] { SO, SOInitLine });
-                Post.WriteCFF(this.sSOCFFType, this.sSOPalletCntCFF, (decimal)iPltCnt, new string[] { SO, SOInitLine });
+                Post.WriteCFF(this.sSOCFFType, this.sSOPalletCntCFF, iPltCnt, new string[] { SO, SOInitLine });
                 this.sPPlate = Palletize.PalletPlate;
             }
             gmdlUtility.WriteDebug("ProcessGood - 6");
 
-            Post.WriteCFF(this.sSOCFFType, this.sSOLastCTNCFF, (decimal)iCtnLast, new string[] { SO, SOInitLine });
+            Post.WriteCFF(this.sSOCFFType, this.sSOLastCTNCFF, iCtnLast, new string[] { SO, SOInitLine });
 
             return true;
         }
@@ -1031,7 +1031,7 @@ namespace SelbeNo
             // The job quantity and reject count come from the job itself, and they drive the
             // rounding and the reject counter.
             this.dQtyToMakeOnJob = AskQuery.QtyToMake;
-            this.dRejQty = (decimal)AskQuery.CFFInteger(sJobRejectCFF);
+            this.dRejQty = AskQuery.CFFInteger(sJobRejectCFF);
         }
 
         private bool JobCreate()
@@ -1156,7 +1156,7 @@ namespace SelbeNo
             // divisions below non-zero and one carton no larger than the order.
             if (this.iCtnQty == 0) this.iCtnQty = 1;
             // The cast truncates a fractional order quantity.
-            if ((decimal)this.iCtnQty > dQtyToMake) this.iCtnQty = (int)dQtyToMake;
+            if (iCtnQty > dQtyToMake) this.iCtnQty = (int)dQtyToMake;
             if (this.iCtnQty < 1) this.iCtnQty = 1;
             this.iPltQty = AskQuery.CFFInteger(this.sSTKPalletQtyCFF);
             this.dLength = AskQuery.CFFInteger(this.sSTKLengthCFF);
@@ -1179,8 +1179,8 @@ namespace SelbeNo
             dRejMin = dMin;
             this.dMax += this.dCore;
             dRejMax = dMax;
-            this.dMin *= (decimal)this.iCtnQty;
-            this.dMax *= (decimal)this.iCtnQty;
+            this.dMin *= iCtnQty;
+            this.dMax *= iCtnQty;
             if (this.dVariance == decimal.Zero)
                 this.tbCustom1.Text = this.dMin.ToString("N2");
             else

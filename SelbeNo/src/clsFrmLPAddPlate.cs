@@ -209,7 +209,7 @@ namespace SelbeNo
 
       //Source Plate, ie. No need to enter Master LP and then Detail.
 
-      if (!cbCreateParent.Checked && !gmdlChecks.CheckLP((TextBox)tbLPParent))
+      if (!cbCreateParent.Checked && !gmdlChecks.CheckLP(tbLPParent))
         return false;
       
       LastInput = eInputs.None;
@@ -253,7 +253,7 @@ namespace SelbeNo
           Post.PlateList.Add(pi);
         }
       }
-      else if (!gmdlChecks.CheckLP((TextBox)tbLP))
+      else if (!gmdlChecks.CheckLP(tbLP))
       {
         return false;
       }
@@ -461,14 +461,14 @@ namespace SelbeNo
 
     private void AskAllInput()
     {
-      gfrmInputMany frmInput = new gfrmInputMany(this, "Please Enter", (Action)(() =>
+      gfrmInputMany frmInput = new gfrmInputMany(this, "Please Enter", () =>
       {
-        if (this.CreateParent())
-          this.PerformAdd();
-      }), (Action)(() =>
+          if (this.CreateParent())
+              this.PerformAdd();
+      }, () =>
       {
-        this.cChain.ForceFocus((Control)this.tbLPParent);
-      }));
+          this.cChain.ForceFocus(tbLPParent);
+      });
 
       frmInput.Text = GlobalInfo.Translation.Translate("License Plate Details");
 
@@ -663,7 +663,7 @@ namespace SelbeNo
       switch (Name)
       {
         case "tbLPParent":
-          if (!gmdlChecks.CheckLP((TextBox)tbLPParent))
+          if (!gmdlChecks.CheckLP(tbLPParent))
           {
             Cancel = true;
           }
@@ -687,7 +687,7 @@ namespace SelbeNo
     {
       // Check then add to list
 
-      if (!gmdlChecks.CheckLP((TextBox)tbLP))
+      if (!gmdlChecks.CheckLP(tbLP))
         return false;
 
       string Plate = tbLP.Trimmed;

@@ -139,7 +139,7 @@ namespace SelbeNo
                 return true;
             }
             Post.Clear();
-            if (!gmdlChecks.CheckLP((TextBox)tbLPParent))
+            if (!gmdlChecks.CheckLP(tbLPParent))
             {
                 return false;
             }
@@ -233,7 +233,7 @@ namespace SelbeNo
             // inside the same panel.
             PlateList.Height *= 8;
             btnAccept = cChain.CreateBTN(R.gcAccept, R.gcAccept);
-            btnAccept.Parent = (Control)panel;
+            btnAccept.Parent = panel;
             btnAccept.Top = PlateList.Top + PlateList.Height;
             btnAccept.Left = PlateList.Left;
             btnAccept.Enabled = false;
@@ -330,7 +330,7 @@ namespace SelbeNo
             {
                 case "tbLPParent":
                     {
-                        if (!gmdlChecks.CheckLP((TextBox)tbLPParent))
+                        if (!gmdlChecks.CheckLP(tbLPParent))
                         {
                             Cancel = true;
                         }
@@ -342,7 +342,7 @@ namespace SelbeNo
                     }
                 case "tbLP":
                     {
-                        if (!gmdlChecks.CheckLP((TextBox)tbLP))
+                        if (!gmdlChecks.CheckLP(tbLP))
                         {
                             break;
                         }
@@ -582,7 +582,7 @@ namespace SelbeNo
         {
             // An entry is accepted when it is either a stock code or a plate. The quantity, lot
             // and serial checks still follow.
-            if (!gmdlChecks.CheckStk((TextBox)tbStdStock, false, false) && !gmdlChecks.CheckLP((TextBox)tbStdStock, false))
+            if (!gmdlChecks.CheckStk(tbStdStock, false, false) && !gmdlChecks.CheckLP(tbStdStock, false))
             {
                 Window.mBoxError("Invalid stock code or plate");
                 tbStdStock.Focus();
@@ -592,7 +592,7 @@ namespace SelbeNo
             {
                 return;
             }
-            if (!gmdlChecks.CheckLot((TextBox)tbLot))
+            if (!gmdlChecks.CheckLot(tbLot))
             {
                 return;
             }
@@ -634,7 +634,7 @@ namespace SelbeNo
             {
                 return;
             }
-            if (!gmdlChecks.CheckLP((TextBox)tbStdStock))
+            if (!gmdlChecks.CheckLP(tbStdStock))
             {
                 return;
             }

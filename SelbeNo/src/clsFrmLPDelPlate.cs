@@ -38,14 +38,14 @@ namespace SelbeNo
         {
             Post.Clear();
             Post.Action = "Remove";
-            if (!gmdlChecks.CheckLP((TextBox)tbLPParent))
+            if (!gmdlChecks.CheckLP(tbLPParent))
             {
                 return false;
             }
             // The value from the parent check is saved as the parent before the child check
             // overwrites Post.Plate.
             Post.ParentPlate = Post.Plate;
-            if (!gmdlChecks.CheckLP((TextBox)tbLP))
+            if (!gmdlChecks.CheckLP(tbLP))
             {
                 return false;
             }

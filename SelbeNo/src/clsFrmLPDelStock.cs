@@ -39,13 +39,13 @@ namespace SelbeNo
         {
             Post.Clear();
             Post.Action = "Remove";
-            if (!gmdlChecks.CheckLP((TextBox)tbLPParent))
+            if (!gmdlChecks.CheckLP(tbLPParent))
             {
                 return false;
             }
             Post.ParentPlate = Post.Plate;
             Post.Plate = string.Empty;
-            if (!gmdlChecks.CheckStk((TextBox)tbStdStock))
+            if (!gmdlChecks.CheckStk(tbStdStock))
             {
                 return false;
             }
@@ -53,7 +53,7 @@ namespace SelbeNo
             {
                 return false;
             }
-            if (!gmdlChecks.CheckLot((TextBox)tbLot))
+            if (!gmdlChecks.CheckLot(tbLot))
             {
                 return false;
             }
@@ -118,7 +118,7 @@ namespace SelbeNo
 
             // Every plate validation on this form checks the parent. The Name argument is not
             // looked at.
-            Cancel = !gmdlChecks.CheckLP((TextBox)tbLPParent);
+            Cancel = !gmdlChecks.CheckLP(tbLPParent);
             if (!Cancel)
             {
                 Cancel = !LookupLP(tbLPParent.Text);
@@ -182,7 +182,7 @@ namespace SelbeNo
             }
             if (!cChain.QtyAutoSet)
             {
-                ClearTB((myControls.myTextbox)tbQuantity);
+                ClearTB(tbQuantity);
             }
             ClearTB(tbLot);
             ClearTB(tbSerial);

@@ -58,7 +58,7 @@ namespace SelbeNo
                     Post.PlateList.Add(T);
                 }
             }
-            else if (!gmdlChecks.CheckLP((TextBox)tbLP)) return false;
+            else if (!gmdlChecks.CheckLP(tbLP)) return false;
             GlobalInfo.gblMessage.ShowMessage("Updated License Plate");
             if (Program == gclsInfo.eProgram.eLPHoldOn)
             {
@@ -86,7 +86,7 @@ namespace SelbeNo
         /// </summary>
         private bool CheckPlate()
         {
-            if (!gmdlChecks.CheckLP((TextBox)tbLP))
+            if (!gmdlChecks.CheckLP(tbLP))
             {
                 return true;
             }

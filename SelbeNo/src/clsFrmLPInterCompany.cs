@@ -57,9 +57,9 @@ namespace SelbeNo
                 Window.mBoxError("Either Plate or Shipment number required!");
                 return false;
             }
-            if (!string.IsNullOrEmpty(tbLP.Text) && !gmdlChecks.CheckLP((TextBox)tbLP)) 
+            if (!string.IsNullOrEmpty(tbLP.Text) && !gmdlChecks.CheckLP(tbLP)) 
                 return false;
-            if (!string.IsNullOrEmpty(tbShipment.Text) && !gmdlChecks.CheckShipment((TextBox)tbShipment))
+            if (!string.IsNullOrEmpty(tbShipment.Text) && !gmdlChecks.CheckShipment(tbShipment))
                 return false;
             if (string.IsNullOrEmpty(tbCompany.Text))
             {

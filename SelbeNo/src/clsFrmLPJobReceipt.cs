@@ -211,7 +211,7 @@ namespace SelbeNo
 			// While combining, the shown manufactured quantity includes what is collected but not
 			// yet posted. dQtyRemaining is recomputed from it, so later checks allow for the
 			// pending amount.
-			decimal dQtyMfg = (decimal)dQtyManufactured;
+			decimal dQtyMfg = dQtyManufactured;
 
 			if (bCombining)
 				dQtyMfg += Post.Quantity;
@@ -328,9 +328,9 @@ namespace SelbeNo
 			Post.RealTimeGL = bRealTime;
 			Post.Basis = sBasis;
 
-			if (!gmdlChecks.CheckStk((System.Windows.Forms.TextBox)tbStdStock))
+			if (!gmdlChecks.CheckStk(tbStdStock))
 				return false;
-			if (!gmdlChecks.CheckBin((System.Windows.Forms.TextBox)tbBin))
+			if (!gmdlChecks.CheckBin(tbBin))
 				return false;
 			if (sBinOption.StartsWith("D"))
 				Post.Bin = sBinDefault;
@@ -362,7 +362,7 @@ namespace SelbeNo
 			if (tbSerial != null && tbSerial.Text.Length > 0)
 				Post.AddSerial(tbSerial.Text, Post.Quantity);
 
-            if (!gmdlChecks.CheckLot((System.Windows.Forms.TextBox)tbLot))
+            if (!gmdlChecks.CheckLot(tbLot))
                 return false;
 			
 			if (!gmdlChecks.CheckRef(tbReference))
@@ -401,7 +401,7 @@ namespace SelbeNo
 				{
 					// A serial is checked when the collected quantity differs from the carton
 					// quantity or a serial was typed.
-					if (Post.Quantity != (decimal)iCtnQty || tbSerial.Text.Length > 0)
+					if (Post.Quantity != iCtnQty || tbSerial.Text.Length > 0)
 					{
 						if (!gmdlChecks.CheckSerial(tbSerial))
 							return false;

@@ -112,7 +112,7 @@ namespace SelbeNo
 			{
 				// With nothing on the list, the typed plate is checked here and added once all
 				// checks pass, so that PerformActions still posts exactly one plate.
-				if (!gmdlChecks.CheckLP((TextBox)tbLP))
+				if (!gmdlChecks.CheckLP(tbLP))
 					return false;
 			}
 
@@ -299,7 +299,7 @@ namespace SelbeNo
 		/// </summary>
 		private bool CheckPlate()
 		{
-			if (!gmdlChecks.CheckLP((TextBox)tbLP))
+			if (!gmdlChecks.CheckLP(tbLP))
 				return true;
 
 			string Plate = tbLP.Text.Trim();

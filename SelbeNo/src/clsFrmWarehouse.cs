@@ -69,12 +69,12 @@ namespace SelbeNo {
             if (this.tbBin != null) {
                 this.tbBin.Clear();
                 this.tbBin.Enabled = true;
-                Window.SetFieldBkgrd((Control)this.tbBin);
+                Window.SetFieldBkgrd(tbBin);
             }
             if (this.tbToBin != null) {
                 this.tbToBin.Clear();
                 this.tbToBin.Enabled = this.bToBinEnabled;
-                Window.SetFieldBkgrd((Control)this.tbToBin);
+                Window.SetFieldBkgrd(tbToBin);
             }
             if (this.tbSerial != null)
                 this.tbSerial.Clear();
@@ -117,28 +117,28 @@ namespace SelbeNo {
                 if (this.tbToWhse != null)
                     this.tbToWhse.Text = this.sDefaultToWhse;
                 if (this.tbStdWhse == null) {
-                    this.cChain.ToFocus = (Control)this.tbStdStock;
+                    this.cChain.ToFocus = tbStdStock;
                 }
                 else {
                     this.tbStdWhse.Text = this.sDefaultWhse;
-                    this.cChain.ToFocus = (Control)this.tbStdWhse;
+                    this.cChain.ToFocus = tbStdWhse;
                 }
             }
             else
-                this.cChain.ToFocus = (Control)this.tbStdStock;
+                this.cChain.ToFocus = tbStdStock;
             // When the serial is scanned first, focus goes to the serial field whatever ClearAll
             // says, and the source warehouse is set back to its default.
             if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial) {
                 if (this.tbStdWhse != null)
                     this.tbStdWhse.Text = this.sDefaultWhse;
-                this.cChain.ToFocus = (Control)this.tbSerial;
+                this.cChain.ToFocus = tbSerial;
             }
-            this.cChain.CheckBinsByWhse((TextBox)this.tbStdWhse, (TextBox)this.tbBin);
+            this.cChain.CheckBinsByWhse(tbStdWhse, tbBin);
             // The destination bin rule is applied only when both destination fields exist and are
             // enabled. For types that take no destination, the bin stays as
             // AfterTransferTypeChanged left it.
             if (this.tbToWhse != null && this.tbToBin != null && this.tbToWhse.Enabled && this.tbToBin.Enabled)
-                this.cChain.CheckBinsByWhse((TextBox)this.tbToWhse, (TextBox)this.tbToBin);
+                this.cChain.CheckBinsByWhse(tbToWhse, tbToBin);
             this.cChain.ForceFocus();
         }
 
@@ -187,13 +187,13 @@ namespace SelbeNo {
                 Post.Warehouse = this.sDefaultWhse;
             else if (!gmdlChecks.CheckWH(this.tbStdWhse))
                 return false;
-            if (!gmdlChecks.CheckStk((TextBox)this.tbStdStock))
+            if (!gmdlChecks.CheckStk(tbStdStock))
                 return false;
-            if (!gmdlChecks.CheckQty(this.tbQuantity.Multiplier, (TextBox)this.tbQuantity))
+            if (!gmdlChecks.CheckQty(this.tbQuantity.Multiplier, tbQuantity))
                 return false;
-            if (!gmdlChecks.CheckBin((TextBox)this.tbBin))
+            if (!gmdlChecks.CheckBin(tbBin))
                 return false;
-            if (!gmdlChecks.CheckLot((TextBox)this.tbLot))
+            if (!gmdlChecks.CheckLot(tbLot))
                 return false;
             if (this.tbSerial.NotEmpty) {
                 Post.AddSerial(this.tbSerial.Text, Post.Quantity);
@@ -278,7 +278,7 @@ namespace SelbeNo {
             bool flag = false;
             if (!gmdlChecks.CheckWH(this.tbToWhse))
                 return flag;
-            if (!gmdlChecks.CheckBin((TextBox)this.tbToBin))
+            if (!gmdlChecks.CheckBin(tbToBin))
                 return flag;
             Post.PerformINVTME();
             return true;
@@ -390,25 +390,25 @@ namespace SelbeNo {
             }
             if (!string.IsNullOrEmpty(this.sReportCode))
                 this.btnReport = this.cChain.CreateBTN("Report", "Report", new EventHandler(this.btnReport_Click));
-            this.Controls.Add((Control)this.cChain.AddButtons());
+            this.Controls.Add(this.cChain.AddButtons());
             this.cChain.AutoPost = GlobalInfo.Info.IsYes("AutoPost", string.Empty, this.EProgram);
             this.bCheckSerialSetWhse = GlobalInfo.Info.IsNotNo("SerialFirstWhse", string.Empty, this.EProgram);
             this.cChain.CheckSerialSetBin = GlobalInfo.Info.IsNotNo("SerialFirstBin", string.Empty, this.EProgram);
             // Called with false so the fields are enabled for the starting type without Clear
             // running before the form has finished loading.
             this.AfterTransferTypeChanged(false);
-            gmdlMenus.AddQueries((Form)this);
-            gmdlMenus.AddModules((Form)this);
-            gmdlMenus.AddHelp((Form)this);
-            gmdlMenus.AddContextMenu((Form)this);
+            gmdlMenus.AddQueries(this);
+            gmdlMenus.AddModules(this);
+            gmdlMenus.AddHelp(this);
+            gmdlMenus.AddContextMenu(this);
             this.imgSignal = NetworkStatus.CreateImage();
-            this.Controls.Add((Control)this.imgSignal);
-            this.bMaximized = Window.Restore((Form)this);
+            this.Controls.Add(imgSignal);
+            this.bMaximized = Window.Restore(this);
             this.cChain.FunctionKey += new ControlChain.FunctionKeyEventHandler(this.cChain_FunctionKey);
             this.cChain.CREvent += new ControlChain.CREventEventHandler(this.HandleCR);
             this.cChain.DirectCode += new ControlChain.DirectCodeEventHandler(this.CheckCode);
             this.Activated += new EventHandler(this.frm_Activated);
-            this.frm_Activated((object)sender, e);
+            this.frm_Activated(sender, e);
         }
 
         private void SetWhseLabels() {
@@ -474,11 +474,11 @@ namespace SelbeNo {
             }
             if (this.tbToWhse != null) {
                 this.tbToWhse.Enabled = this.bToWhEnabled;
-                Window.SetFieldBkgrd((Control)this.tbToWhse);
+                Window.SetFieldBkgrd(tbToWhse);
             }
             if (this.tbToBin != null) {
                 this.tbToBin.Enabled = this.bToBinEnabled;
-                Window.SetFieldBkgrd((Control)this.tbToBin);
+                Window.SetFieldBkgrd(tbToBin);
             }
             if (this.cbExpense != null)
                 this.cbExpense.Enabled = this.bExpense;
@@ -502,10 +502,10 @@ namespace SelbeNo {
         private void tbToWh_LostFocus(object sender, EventArgs e) {
             if (this.tbToBin == null)
                 return;
-            this.cChain.CheckBinsByWhse((TextBox)this.tbToWhse, (TextBox)this.tbToBin);
+            this.cChain.CheckBinsByWhse(tbToWhse, tbToBin);
             if (!this.tbToBin.Enabled || !string.IsNullOrEmpty(this.tbToBin.Text))
                 return;
-            this.cChain.ForceFocus((Control)this.tbToBin);
+            this.cChain.ForceFocus(tbToBin);
         }
 
         private void HandleCR(object sender, ref bool MoveFocus) {
@@ -652,15 +652,15 @@ namespace SelbeNo {
                 // then moves to the next field that has not been scanned.
                 if (this.tbBin.Text.Length == 0 || !this.tbToBin.Enabled) {
                     this.tbBin.Text = InputInfo;
-                    this.cChain.ForceFocus((Control)this.tbToBin);
+                    this.cChain.ForceFocus(tbToBin);
                 }
                 else {
                     this.tbToBin.Text = InputInfo;
                     if (GlobalInfo.Info.FirstScan != gclsInfo.eFirstScan.eSerial) {
-                        this.cChain.ForceFocus((Control)this.tbSerial);
+                        this.cChain.ForceFocus(tbSerial);
                     }
                     else {
-                        this.cChain.ForceFocus((Control)this.tbLot);
+                        this.cChain.ForceFocus(tbLot);
                     }
                 }
             }

@@ -559,7 +559,7 @@ namespace SelbeNo
             // Returns false only when an expected quantity is required, no open line was found,
             // and the overage setting is 0. Otherwise the line shown is accepted even if it is
             // full.
-            if (GlobalInfo.Options.ExpectedQuantity && !bFound && ((int)GlobalInfo.Options.Overage) == 0)
+            if (GlobalInfo.Options.ExpectedQuantity && !bFound && GlobalInfo.Options.Overage == 0)
             {
                 // No match on code found and must fit within the amount remaining
                 MessageBox.Show("No Open Lines!");
@@ -1101,13 +1101,13 @@ namespace SelbeNo
                 case eCountedFlag.Partial:
                     // An unset colour falls back to the window colour, and so does any unknown
                     // flag value.
-                    return (System.Nullable<Color>)PartialColor ?? System.Drawing.SystemColors.Window;
+                    return PartialColor ?? System.Drawing.SystemColors.Window;
                 case eCountedFlag.Zero:
-                    return (System.Nullable<Color>)ZeroColor ?? System.Drawing.SystemColors.Window;
+                    return ZeroColor ?? System.Drawing.SystemColors.Window;
                 case eCountedFlag.Counted:
-                    return (System.Nullable<Color>)CountedColor ?? System.Drawing.SystemColors.Window;
+                    return CountedColor ?? System.Drawing.SystemColors.Window;
                 case eCountedFlag.UnCounted:
-                    return (System.Nullable<Color>)UncountedColor ?? System.Drawing.SystemColors.Window;
+                    return UncountedColor ?? System.Drawing.SystemColors.Window;
                 default:
                     return System.Drawing.SystemColors.Window;
 

@@ -74,7 +74,7 @@ namespace SelbeNo
                     }
                     // The control is refreshed on its own thread when called from a background
                     // thread.
-                    if (((Control)cMsg).InvokeRequired)
+                    if (cMsg.InvokeRequired)
                         cMsg.InvokeRefresh();
                     else
                         cMsg.Refresh();
@@ -96,7 +96,7 @@ namespace SelbeNo
                     {
                         cMsg.Message2 = value;
                     }
-                    if (((Control)cMsg).InvokeRequired)
+                    if (cMsg.InvokeRequired)
                         cMsg.InvokeRefresh();
                     else
                         cMsg.Refresh();
@@ -187,7 +187,7 @@ namespace SelbeNo
         {
             if (bMsg)
             {
-                if (((Control)cMsg).InvokeRequired)
+                if (cMsg.InvokeRequired)
                     cMsg.InvokeShow();
                 else
                     cMsg.Show();

@@ -380,7 +380,7 @@ namespace SelbeNo
             DataRow dr = null;
             foreach (DataRow drRow in  ds.Tables[sView].Rows)
             {
-                dr = (DataRow)drRow;
+                dr = drRow;
                 dr[ColEXTRA] = gmdlChecks.ReformBasedOnProgram(dr[ColEXTRA].ToString());
                 // A "(+)" marker flags jobs with more than one extra value.
                 if (Convert.ToInt32(dr[ColEXTRACOUNT]) > 1)

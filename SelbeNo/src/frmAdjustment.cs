@@ -88,7 +88,7 @@ namespace SelbeNo
         {
             cChain.SetupForm(EProgram);
 
-            if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial && (int)cChain.CommonParameters.DefaultQty != 0)
+            if (GlobalInfo.Info.FirstScan == gclsInfo.eFirstScan.eSerial && cChain.CommonParameters.DefaultQty != 0)
             {
                 cChain.CheckSerialSetQty = false;
             }

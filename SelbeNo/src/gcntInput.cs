@@ -29,7 +29,7 @@ namespace SelbeNo {
 			// Top uses the designer Height, which changes a few lines later, so the result is only
 			// roughly centered.
 			this.Top = (this.Parent.Height - this.Height) / 2;
-			this.Width = (int) this.Parent.ClientSize.Width - (int) (8 * GlobalInfo.gblDisplayFactor.Width);
+			this.Width = Parent.ClientSize.Width - (int) (8 * GlobalInfo.gblDisplayFactor.Width);
 			this.Left = (int) (4 * GlobalInfo.gblDisplayFactor.Width);
 			// Height is the sum of the label, box and button heights plus 25 px for gaps and
 			// border.

@@ -74,7 +74,7 @@ namespace SelbeNo {
 
       lblmsg.Visible = false;
 
-      dgInfo.DataSource = (System.Data.DataTable) null;
+      dgInfo.DataSource = null;
     }
 
     public string Message

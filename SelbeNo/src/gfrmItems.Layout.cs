@@ -512,7 +512,7 @@ namespace SelbeNo
             decimal filledQty = GlobalInfo.Items.FilledQty();
             int remainingQty = GlobalInfo.Options.ReadInteger("RemainingQty", "");
             if (remainingQty > 0)
-                fillRate = (filledQty / (decimal)remainingQty);
+                fillRate = (filledQty / remainingQty);
 
             Window.mBox("Current fill = " + fillRate.ToString("#0.##%"));
         }
@@ -659,7 +659,7 @@ namespace SelbeNo
 				GlobalInfo.Options.GoToTare(int.Parse(exists)); //We're going to a tare that already exists
 			}
 			//There is no pallet tracking data stored currently
-			else if ((int)GlobalInfo.Options.TareStatus == (int)clsOptions.eStatus.eStatusClosed)
+			else if (GlobalInfo.Options.TareStatus == (int)clsOptions.eStatus.eStatusClosed)
 			{
 				GlobalInfo.Options.TareStatus = clsOptions.eStatus.eStatusInProcess;
 				//Set the counter to 1 for this ID
@@ -725,7 +725,7 @@ namespace SelbeNo
 					GlobalInfo.Options.GoToPack(int.Parse(sResult));
 				}
 			}
-			else if ((int)eStatus == (int)clsOptions.eStatus.eStatusClosed) //No existing data, be this tare / pack
+			else if (eStatus == (int)clsOptions.eStatus.eStatusClosed) //No existing data, be this tare / pack
 			{
 				// Nothing is open, so a new tare or pack is opened below and the ID is stored on
 				// it.

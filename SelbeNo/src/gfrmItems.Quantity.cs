@@ -636,7 +636,7 @@ namespace SelbeNo
 
                 gfmiBin.OnValidateTB = delegate (TextBoxStyled inputTB, CancelEventArgs e)
                 {
-                    TextBoxStyled tbs = inputTB as TextBoxStyled;
+                    TextBoxStyled tbs = inputTB;
                     if (GlobalInfo.Info.GetCaseFlag)
                     {
                         tbs.Text = tbs.Text.ToUpper();

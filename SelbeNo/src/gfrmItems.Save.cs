@@ -1199,7 +1199,7 @@ namespace SelbeNo
             {
                 return;
             }
-            Window.Save((Form)this, ref bMaximized);
+            Window.Save(this, ref bMaximized);
             SuspendLayout();
             Window.Center(lblHeader);
             if (cChain != null && cChain.MainPanel != null)

@@ -466,7 +466,7 @@ namespace SelbeNo
 		/// </summary>
 		private void FindNextField()
 		{
-			if ((int)NextField == 0) {
+			if (NextField == 0) {
 				FirstScanField();
 			}
 			bool CheckField = false;

@@ -337,7 +337,7 @@ namespace SelbeNo
             // given; the sum picks the where clause, so text plus filter gives 3.
             byte val = 0;
             if (LookupTextBox != null && !String.IsNullOrEmpty(tbInfo.Text)) val = 1;
-            if (!String.IsNullOrEmpty(Filter)) val += (byte)2;
+            if (!String.IsNullOrEmpty(Filter)) val += 2;
             return val;
         }
 

@@ -143,7 +143,7 @@ namespace SelbeNo
                 int iDataSize = 0;
                 // Counted in bytes while Read counts characters, so with multi-byte text the total
                 // shown is only an estimate.
-                double iDataCount = System.Math.Ceiling((double)iSize / 500000.0);
+                double iDataCount = System.Math.Ceiling(iSize / 500000.0);
                 long i = 0;
                 string strXML = string.Empty;
 

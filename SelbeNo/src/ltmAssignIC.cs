@@ -334,9 +334,9 @@ public class ltmAssignIC : FormBase
 		cChain = new ControlChain(this);
 		// setup the data
 		cChain.AddCB(ref cbTesting);
-		cChain.AddTB((Control)tbLoad, eFieldType.Other);
-		cChain.AddTB((Control)tbLine, eFieldType.Other);
-		cChain.AddTB((Control)tbIC, eFieldType.Other);
+		cChain.AddTB(tbLoad, eFieldType.Other);
+		cChain.AddTB(tbLine, eFieldType.Other);
+		cChain.AddTB(tbIC, eFieldType.Other);
 		cChain.AddRB(ref rbCTAlu);
 		cChain.AddRB(ref rbCTCop);
 		cChain.AddRB(ref rbCTMix);

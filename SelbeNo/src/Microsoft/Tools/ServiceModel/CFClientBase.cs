@@ -60,7 +60,7 @@ namespace SelbeNo.Microsoft.Tools.ServiceModel
                 // sends it, so the message itself is created without one.
                 using (Stream requestStream = webRequest.GetRequestStream())
                 {
-                    encoder.WriteMessage(Message.CreateMessage(binding.MessageVersion, (string)null, new XmlSerializerBodyWriter(request)), requestStream);
+                    encoder.WriteMessage(Message.CreateMessage(binding.MessageVersion, null, new XmlSerializerBodyWriter(request)), requestStream);
                 }
                 WebResponse webResponse;
                 try
