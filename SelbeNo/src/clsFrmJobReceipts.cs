@@ -1226,7 +1226,7 @@ namespace SelbeNo
             if (sUOM != Job.UOM)
             { Post.Quantity = GlobalInfo.StockLookup.ConvertUOM(tbQuantity.Quantity, sUOM, Job.UOM); }
 
-            if (tbLabelQty != null && !int.TryParse(tbLabelQty.Text, out _))
+            if (tbLabelQty != null && !GlobalInfo.TryParseInt32(tbLabelQty.Text))
             {
                 Window.mBoxError("Label quantity must be a whole number");
                 return false;

@@ -360,8 +360,7 @@ namespace SelbeNo
 				Window.mBoxError("Label Quantity Required");
 				return false;
 			}
-			int iLabelQty;
-			if (tbLabelQty != null && !int.TryParse(tbLabelQty.Text, out iLabelQty))
+			if (tbLabelQty != null && !GlobalInfo.TryParseInt32(tbLabelQty.Text))
 			{
 				Window.mBoxError("Invalid Label Quantity");
 				return false;

@@ -1182,7 +1182,7 @@ namespace SelbeNo
             if (!gmdlChecks.CheckNote(tbNote))
                 return result;
 
-            if (tbLabelQty is object && !int.TryParse(tbLabelQty.Text, out _))
+            if (tbLabelQty is object && !GlobalInfo.TryParseInt32(tbLabelQty.Text))
             {
                 Window.mBoxError("Label quantity must be a whole number");
                 return result;
