@@ -58,7 +58,6 @@ namespace SelbeNo
 
 		private bool frmLoaded = false;
 		private bool oneSelected = false;
-		private bool inFtpUpdate = false;
 		private int ftpUpdateCount = 0;
 		private Dictionary<string, FtpListItem[]> folderCache;
 		private FtpListItem currentFolder;
@@ -384,10 +383,9 @@ namespace SelbeNo
 
 		void FtpUpdateAsync(string path = HomeDir)
 		{
-			// Set before the thread starts so that a GetFilesIn already waiting cannot see false
+			// Counted before the thread starts so that a GetFilesIn already waiting cannot see zero
 			// before the fetch begins.
 			Interlocked.Increment(ref ftpUpdateCount);
-			inFtpUpdate = true;
 			GlobalInfo.gblMessage.ShowMessage("Contacting Update Server");
 			new Thread(() =>
 			{
@@ -480,7 +478,6 @@ namespace SelbeNo
 				{
 					// Always runs, so a failed fetch still ends the wait loop in GetFilesIn.
 					GlobalInfo.gblMessage.HideMessage();
-					inFtpUpdate = false;
 					Interlocked.Decrement(ref ftpUpdateCount);
 				}
 			}).Start();
