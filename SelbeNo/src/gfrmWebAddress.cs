@@ -84,12 +84,10 @@ namespace SelbeNo
 				{
 					if (useCredentials)
 					{
-						UriBuilder builder = new UriBuilder(Url);
-						// Operator and company values are joined with "}" and placed in the URL's
-						// user-info part.
-						builder.UserName = GlobalInfo.SYSPRO.OperatorCode + "}" + GlobalInfo.SYSPRO.CompanyID;
-						builder.Password = GlobalInfo.SYSPRO.OperatorPassword + "}" + GlobalInfo.SYSPRO.CompanyPassword;
-						webBrowser.Url = builder.Uri;
+						// Operator and company values are joined with "}" and sent as basic
+						// authentication, not in the URL.
+						string Credentials = GlobalInfo.SYSPRO.OperatorCode + "}" + GlobalInfo.SYSPRO.CompanyID + ":" + GlobalInfo.SYSPRO.OperatorPassword + "}" + GlobalInfo.SYSPRO.CompanyPassword;
+						webBrowser.Navigate(new System.Uri(Url), null, null, "Authorization: Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Credentials)) + "\r\n");
 					}
 					else
 					{
