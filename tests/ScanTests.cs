@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SelbeNo.My;
@@ -50,7 +51,8 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
-        /// System → Scanner Test lists each scan typed through its Scan Entry, the newest on top.
+        /// System → Scanner Test lists each scan typed through its Scan Entry, the newest on top,
+        /// also after another window had the focus.
         /// </summary>
         [Fact]
         public void ScannerTestListsTheScansOfItsScanEntry()
@@ -58,6 +60,8 @@ namespace SelbeNo.Tests
             P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
                 P.Show<ScanTest>(() => Screens.MenuItem(Menu, "System", "Scanner Test").PerformClick(), Test =>
                 {
+                    foreach (string On in new[] { "OnDeactivate", "OnActivated" })
+                        typeof(Form).GetMethod(On, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Test, new object[] { System.EventArgs.Empty });
                     foreach (string Scan in new[] { "ABC123", "DEF456" })
                         P.Show<InputForm>(() => Test.ContextMenu.MenuItems.Cast<MenuItem>().Single(i => i.Text == "Scan Entry").PerformClick(), Input =>
                         {

@@ -139,13 +139,14 @@ namespace SelbeNo
         private void frm_Activated(object sender, System.EventArgs e)
 		{
             NetworkStatus.Image = imgSignal;
-            // Reader setup and clearing the list happen only when coming from another form, so
-            // reactivating this form keeps its rows.
-            if (gmdlMain.CurrentForm == this.Name) { return; }
-            gmdlMain.CurrentForm = this.Name;
-			// The handler must be assigned before StartRead so the first scans are delivered.
+			// The handler must be assigned before StartRead so the first scans are delivered. It
+			// is set again on every activation because Deactivate clears it.
 			Scanning.MyEventHandler = ScanEventHandler;
 			Scanning.StartRead();
+            // Clearing the list happens only when coming from another form, so reactivating this
+            // form keeps its rows.
+            if (gmdlMain.CurrentForm == this.Name) { return; }
+            gmdlMain.CurrentForm = this.Name;
 			dt.Clear();
         }
 
@@ -153,7 +154,7 @@ namespace SelbeNo
 		{
             NetworkStatus.ClearImage();
             // The handler is detached and reading stopped while inactive; frm_Activated reattaches
-            // them only after a different form became current.
+            // them.
             Scanning.MyEventHandler = null;
             Scanning.StopRead();
 		}
