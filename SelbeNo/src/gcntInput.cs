@@ -142,8 +142,13 @@ namespace SelbeNo {
 
     public void Cancel()
     {
-      // Cancel does not check Required. Enter/Esc reach it through KeyPress even when the Cancel
-      // button is disabled.
+      // Esc reaches Cancel through KeyPress even when the Cancel button is disabled, so a
+      // required prompt is refused here too.
+      if (Required) {
+        Window.mBoxError("Input required!");
+        this.txtInput.Focus();
+        return;
+      }
       this.Visible = false;
 
       Active = false;
