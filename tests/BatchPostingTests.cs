@@ -146,7 +146,9 @@ namespace SelbeNo.Tests
                 {
                     Enter(Items, "tbStock", "A100", "tbBin", "A01", "tbQty", "3");
                     Enter(Items, "tbStock", "A100", "tbBin", "A02", "tbQty", "2");
+                    Assert.EndsWith(" - Pulling", Named<Label>(Items, "lblHeader").Text);
                     Items.btnPut.PerformClick();
+                    Assert.EndsWith(" - Put Away", Named<Label>(Items, "lblHeader").Text);
                     Enter(Items, "tbStock", "A100", "tbBin", "B01", "tbQty", "3");
                     Enter(Items, "tbStock", "A100", "tbBin", "B01", "tbQty", "2");
                     Enter(Items, "tbStock", "ZZZ9", "tbBin", "B01");

@@ -582,13 +582,10 @@ namespace SelbeNo
 					switch (GlobalInfo.gblDirection)
 					{
 						case GlobalInfo.Direction.PutAwayOrCount:
-							// In staged transfers the header label is the opposite of the
-							// direction name: Put shows "Pulling", and any other direction shows
-							// "Put Away".
-							Msg = Msg + " - Pulling";
+							Msg = Msg + " - Put Away";
 							break;
 						default:
-							Msg = Msg + " - Put Away";
+							Msg = Msg + " - Pulling";
 							break;
 					}
 
