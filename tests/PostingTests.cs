@@ -363,6 +363,25 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// A requisition line is posted to the requisition typed, and carries no lot.
+        /// </summary>
+        [Fact]
+        public void RequisitionPostsTheLineToTheRequisitionTyped()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                Assert.Empty(Use<clsFrmDirectRequisitions>(Erp, gclsInfo.eProgram.eDirectRequisitions, Screen =>
+                {
+                    Fields.Fill(Screen, "tbUser", "HANDHELD", "tbPassword", "hh1", "tbRequisition", "R7", "tbStock", "A100", "tbQty", "2");
+                    Fields.Post(Screen);
+                }));
+                XElement Item = XElement.Load(gmdlMain.SystemDir + "EDITRQ.xml").Descendants("Item").Single();
+                Assert.Equal("R7", (string)Item.Element("Requisition"));
+                Assert.Null(Item.Element("Lot"));
+            }
+        }
+
+        /// <summary>
         /// Backflushing with the label quantity asked: a label quantity that isn't a whole number
         /// is refused before the backflush is posted.
         /// </summary>

@@ -721,7 +721,7 @@ namespace SelbeNo
                 return false;
             }
 
-            Post.Lot = H;
+            Post.PO = H;
             return true;
         }
 
