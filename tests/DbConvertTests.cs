@@ -60,6 +60,10 @@ namespace SelbeNo.Tests
                 Assert.Equal(0, GartaVel.DbConvert.DbConvert.Main(new[] { Folder }));
                 Assert.Equal(new[] { "Stock.oldsdf", "Stock.wms" }, Array.ConvertAll(Directory.GetFiles(Folder), Path.GetFileName).OrderBy(f => f));
                 Assert.Equal(Before, Run(Path.Combine(Folder, "Stock.wms"), Read));
+                // Run again as after a failure in the folder, with the original not yet renamed.
+                File.Move(Path.Combine(Folder, "Stock.oldsdf"), Sdf);
+                Assert.Equal(0, GartaVel.DbConvert.DbConvert.Main(new[] { Folder }));
+                Assert.Equal(Before, Run(Path.Combine(Folder, "Stock.wms"), Read));
 
                 File.WriteAllText(Path.Combine(Folder, "Broken.sdf"), "Not a database, though long enough to hold a database header.");
                 Assert.Equal(-1, GartaVel.DbConvert.DbConvert.Main(new[] { Folder }));

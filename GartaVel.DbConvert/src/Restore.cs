@@ -45,8 +45,8 @@ namespace GartaVel.DbConvert
                 {
                     string tableName = table.Attribute("Name").Value;
 
-                    // IF NOT EXISTS lets a rerun reuse a table already made, so rows can be
-                    // inserted a second time.
+                    // IF NOT EXISTS lets a rerun reuse a table already made; its rows are
+                    // deleted below, so they are not inserted a second time.
                     SqliteCommand cmd = new SqliteCommand(string.Format("CREATE TABLE IF NOT EXISTS {0} (", QuoteName(tableName)), conn);
 
                     foreach (XElement column in table.Elements("Column"))
@@ -76,6 +76,7 @@ namespace GartaVel.DbConvert
                     // closing the list.
                     cmd.CommandText = cmd.CommandText.TrimEnd(removeChars) + ")";
                     cmd.ExecuteNonQuery();
+                    new SqliteCommand(string.Format("DELETE FROM {0}", QuoteName(tableName)), conn).ExecuteNonQuery();
 
                     #region Add Index
                     
