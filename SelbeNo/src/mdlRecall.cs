@@ -373,7 +373,7 @@ namespace SelbeNo
 
     /// <summary>
     /// Sends a status change for each ID to EDIGCU. When IDList is null, only the current status ID
-    /// is sent. Split and LevelCode come from the current options, not from the ID being sent.
+    /// is sent. Split comes from the ID being sent, LevelCode from the current options.
     /// </summary>
     public static bool UpdateStatus(string newStatus, bool DisplayError, System.Collections.Generic.List<string> IDList)
     {
@@ -403,7 +403,7 @@ namespace SelbeNo
             if (GlobalInfo.Status.SplitID(ID,ref thisChkID, ref thisChkSplit))
             {
                 XMLObj.AddTag("ID", thisChkID);
-                XMLObj.AddTag("Split", GlobalInfo.Options.Split);
+                XMLObj.AddTag("Split", thisChkSplit);
                 XMLObj.AddTag("LevelCode", GlobalInfo.Options.LevelCode);
             }
             else
