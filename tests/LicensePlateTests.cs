@@ -89,6 +89,38 @@ namespace SelbeNo.Tests
         }
 
         /// <summary>
+        /// LP Warehouse Transfers moves the plate to the warehouse and bin typed; the To Bin box
+        /// takes a bin code (20 characters), not a warehouse code (10).
+        /// </summary>
+        [Fact]
+        public void LPWhseTransferMovesThePlateToTheBinTyped()
+        {
+            using (ErpServer Erp = new ErpServer())
+            {
+                P.OnUi(delegate
+                {
+                    P.Messages.Clear();
+                    P.ChooseProgram(gclsInfo.eProgram.eLPWhseTransfers);
+                    GlobalInfo.Info.Bins = true;
+                });
+                Erp.Connect(P, true, true);
+                P.Show<clsFrmLPWhseTransfers>(() => gmdlMain.ShowModule(gclsInfo.eProgram.eLPWhseTransfers), Screen =>
+                {
+                    Assert.Equal(20, Fields.Find<TextBox>(Screen, "tbBin").MaxLength);
+                    Fields.Fill(Screen, "tbLP", "LP000000000000001", "tbWH", "RM", "tbBin", "R01");
+                    Fields.Post(Screen);
+                });
+                P.OnUi(delegate
+                {
+                    Assert.Empty(P.Messages);
+                    GlobalInfo.SYSPRO.DisableRegistrationCheck();
+                    XElement Plate = XElement.Parse(GlobalInfo.SYSPRO.Query("EDILPQ", new AskQueryClass().LPQuery("LP000000000000001").XMLString));
+                    Assert.Equal(new[] { "RM", "R01" }, new[] { "Warehouse", "Bin" }.Select(e => Plate.Descendants(e).First().Value));
+                });
+            }
+        }
+
+        /// <summary>
         /// LP Transfer Stock sends the plate the stock comes from as well as the one it goes to.
         /// </summary>
         [Fact]

@@ -379,7 +379,7 @@ namespace SelbeNo
 			// Fields
 			tbLP = cChain.CreateTB(eFieldType.Plate);
 			tbStdWhse = cChain.CreateTB(eFieldType.Warehouse, "WH", "To Warehouse");
-			tbBin = cChain.CreateTB(eFieldType.Warehouse, "Bin", "To Bin");
+			tbBin = cChain.CreateTB(eFieldType.Bin, "Bin", "To Bin");
 			tbReference = cChain.CreateTB(eFieldType.Reference);
 			tbNote = cChain.CreateTB(eFieldType.Notation);
 
