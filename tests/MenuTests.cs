@@ -1,8 +1,10 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using SelbeNo.My;
 using Xunit;
@@ -168,7 +170,8 @@ namespace SelbeNo.Tests
 
         /// <summary>
         /// Services → Updates, then Download → Program Update lists the installs of the current
-        /// release (the dated folder under /HandheldClients on the update server).
+        /// release (the dated folder under /HandheldClients on the update server), also on a device
+        /// whose culture's calendar can't read the release date (Saudi Arabia's, Um Al Qura).
         /// </summary>
         [Fact]
         public void ProgramUpdateListsTheCurrentInstallsOnTheUpdateServer()
@@ -179,7 +182,13 @@ namespace SelbeNo.Tests
                 Directory.CreateDirectory(Current);
                 File.WriteAllText(Path.Combine(Current, "Handheld.msi"), string.Empty);
                 Ftp.PointProgramAt(P);
-                P.Show<gfrmProgram>(() => MyProject.Forms.gfrmProgram.ShowDialog(), Menu =>
+                P.Show<gfrmProgram>(delegate
+                {
+                    CultureInfo Culture = Thread.CurrentThread.CurrentCulture;
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("ar-SA");
+                    try { MyProject.Forms.gfrmProgram.ShowDialog(); }
+                    finally { Thread.CurrentThread.CurrentCulture = Culture; }
+                }, Menu =>
                     P.Show<gfrmUpdate>(() => Screens.MenuItem(Menu, "Services", "Updates").PerformClick(), Updates =>
                         P.Show<gfrmUpdateProgram>(() => Screens.MenuItem(Updates, "Download", "Program Update").PerformClick(), Program =>
                         {

@@ -121,8 +121,8 @@ namespace SelbeNo
             {
                 SetupOne(cbProgram, "Program");
                 // Split('(')[0] keeps only the text before any parenthesis, so a date string with
-                // a suffix still parses. Convert.ToDateTime parses with the current culture.
-                cbProgram.Text = "Program ( " + Convert.ToDateTime("October 29, 2024".Split('(')[0]).ToString("MM/dd/yyyy") + " )";
+                // a suffix still parses. The English month name parses with the invariant culture.
+                cbProgram.Text = "Program ( " + Convert.ToDateTime("October 29, 2024".Split('(')[0], System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yyyy") + " )";
             }
 
             ResumeLayout(true);

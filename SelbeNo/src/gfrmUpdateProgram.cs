@@ -198,7 +198,7 @@ namespace SelbeNo
 			Window.CheckPosition(this);
 			// Takes the text of gblVersion before the first '(' as a date and shows it as
 			// MM/dd/yyyy. Text before '(' that does not parse as a date throws here.
-			lblHeader.Text = "You last updated: " + Convert.ToDateTime(GlobalInfo.gblVersion.Split('(')[0]).ToString("MM/dd/yyyy");
+			lblHeader.Text = "You last updated: " + Convert.ToDateTime(GlobalInfo.gblVersion.Split('(')[0], System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yyyy");
 			ResumeLayout(true);
 		}
 
@@ -419,7 +419,7 @@ namespace SelbeNo
 									// release. Its listing is cached at once, and Current gets a
 									// one-item folder array. If several dated folders exist, the
 									// last one listed wins.
-									if (DateTime.TryParse(listItem.Name, out date))
+									if (DateTime.TryParse(listItem.Name, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out date))
 									{
 										GlobalInfo.gblMessage.ShowMessage("Getting Current Updates");
 										FtpListItem[] listing = ftpClient.GetListing(listItem.FullName);
